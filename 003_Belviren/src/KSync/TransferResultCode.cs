@@ -1,0 +1,6 @@
+namespace KSync;
+
+public abstract class TransferResultCode
+{
+    public abstract int GetErrorCode();
+}

@@ -1,0 +1,11 @@
+namespace Belviren.GpgQueue
+{
+    public interface IQTaskConfigDecryptVerify
+    {
+        bool NoAutoKeyRetrieve { get; set; }
+
+        bool IgnoreMdcError { get; set; }
+
+        string Passphrase { get; set; }
+    }
+}

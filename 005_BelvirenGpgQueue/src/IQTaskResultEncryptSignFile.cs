@@ -1,0 +1,7 @@
+namespace Belviren.GpgQueue
+{
+    public interface IQTaskResultEncryptSignFile : IQTaskResultEncryptSign
+    {
+        string Filename { get; set; }
+    }
+}

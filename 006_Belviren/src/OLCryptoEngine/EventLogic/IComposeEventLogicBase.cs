@@ -1,0 +1,8 @@
+namespace Belviren.OLCryptoEngine.EventLogic
+{
+    public interface IComposeEventLogicBase
+    {
+        void OnSendProcessStarted();
+        void OnSendProcessFailed();
+    }
+}

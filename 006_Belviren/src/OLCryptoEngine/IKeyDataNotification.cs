@@ -1,0 +1,9 @@
+namespace Belviren.OLCryptoEngine
+{
+    using System;
+
+    public interface IKeyDataNotification
+    {
+        event EventHandler KeyListChanged;
+    }
+}

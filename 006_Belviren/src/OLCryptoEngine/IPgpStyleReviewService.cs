@@ -1,0 +1,9 @@
+namespace Belviren.OLCryptoEngine
+{
+    using Belviren.GPG;
+
+    public interface IPgpStyleReviewService
+    {
+        PgpMailInfo CheckPGPStyleOfMailItem();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Belviren.OLCryptoEngine.ItemProcessor
+{
+    public enum EAttachmentTyp
+    {
+        eUnknown,
+        eCryptoData,
+        eCryptoTransport,
+        eInsertedDecryptedData,
+        eOwnPublicKey
+    }
+}

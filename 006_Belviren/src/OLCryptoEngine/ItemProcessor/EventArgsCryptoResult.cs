@@ -1,0 +1,25 @@
+using Belviren.GPG.GnuPG;
+using Belviren.GpgQueue;
+using System;
+
+namespace Belviren.OLCryptoEngine.ItemProcessor
+{
+    public class EventArgsCryptoResult : EventArgs
+    {
+        public EventArgsCryptoResult(
+            EncryptionInfo encInfo = EncryptionInfo.UNKNOWN,
+            SignInfo signInfo = SignInfo.UNKNOWN,
+            string moreInfo = "",
+            IQTaskResult cryptoResult = null)
+        {
+            this.EncInfo = encInfo;
+            this.SignInfo = signInfo;
+            this.MoreInfo = moreInfo;
+            this.CryptoResult = cryptoResult;
+        }
+        public EncryptionInfo EncInfo { get; set; } 
+        public SignInfo SignInfo { get; set; } 
+        public string MoreInfo { get; set; } 
+        public IQTaskResult CryptoResult { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Belviren.OLCryptoEngine.ItemProcessor
+{
+    using Belviren.OLCryptoEngine.SendOptionsProcessing;
+
+    public interface ICryptoProcessorRecipient
+    {
+        GupRecipient GetGupRecipient();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Belviren.OLCryptoEngine.SendOptionsProcessing
+{
+    public interface ISendOptionsProcessor
+    {
+        void OverwriteSendOptionsPersistent(SendOptions so);
+
+        void SendOptionsInitParentSettings(SendOptions so);
+        SendOptions CalculateActualSendOptions();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belviren.OLCryptoEngine.SendOptionsProcessing
+{
+    public interface ISendOptionsProvider
+    {
+        SendOptions GetOptions();
+    }
+}

@@ -1,0 +1,24 @@
+using Belviren.OutlookCommon.Interop.Outlook;
+using Microsoft.Office.Interop.Outlook;
+using System.Diagnostics.CodeAnalysis;
+using System.Diagnostics.Contracts;
+
+namespace Belviren.OLKernel.EventWrapper
+{
+    /// <summary>
+    /// Event wrapper for the application item load event
+    /// </summary>
+    public class ApplItemLoad : GenericDefaultEventWrapperWithItem
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="item">Outlook Application object</param>
+        /// <param name="evHandler">Event handler</param>
+        public ApplItemLoad(Microsoft.Office.Interop.Outlook.Application item,
+                            WrapperEventHandlerWithItem<ItemEventWrapper> evHandler)
+            : base(item, evHandler, EventFactory.ERemoveEvent.eDontRemove)
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Belviren.OLKernel.EventWrapper
+{
+    public delegate bool DelegateExecEventHelperBool ();
+}

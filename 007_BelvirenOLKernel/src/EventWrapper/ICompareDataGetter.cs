@@ -1,0 +1,9 @@
+using System;
+
+namespace Belviren.OLKernel.EventWrapper
+{
+    public interface ICompareDataGetter : IDisposable
+    {
+        object DataToCompare { get; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Belviren.OLKernel.EventWrapper
+{
+    public delegate void ItemEvents10Handler (ItemEvents10EventWrapper wrapper);
+}

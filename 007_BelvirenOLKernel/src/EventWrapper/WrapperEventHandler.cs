@@ -1,0 +1,4 @@
+namespace Belviren.OLKernel.EventWrapper
+{
+    public delegate void WrapperEventHandler<WType> (WType wrapper) where WType:ItemEventWrapper;
+}

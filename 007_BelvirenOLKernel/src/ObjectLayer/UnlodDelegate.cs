@@ -1,0 +1,4 @@
+namespace Belviren.OLKernel.ObjectLayer
+{
+    public delegate void UnlodDelegate (string entryId);
+}

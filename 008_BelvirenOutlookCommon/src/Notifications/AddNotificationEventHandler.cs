@@ -1,0 +1,4 @@
+namespace Belviren.OutlookCommon.Notifications
+{
+    public delegate void AddNotificationEventHandler(object sender, AddNotificationEventArgs e);
+}

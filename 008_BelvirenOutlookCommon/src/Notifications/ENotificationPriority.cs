@@ -1,0 +1,10 @@
+namespace Belviren.OutlookCommon.Notifications
+{
+    public enum ENotificationPriority
+    {
+        Ultimate,
+        High,
+        Medium,
+        Low,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Belviren.OutlookCommon.Notifications
+{
+    public enum ENotificationType
+    {
+        Information,
+        Question,
+        Warning,
+        Error,
+    }
+}

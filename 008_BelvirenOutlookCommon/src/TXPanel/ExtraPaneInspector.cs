@@ -1,0 +1,42 @@
+using Belviren.OutlookCommon.Properties;
+using Belviren.Tools;
+using Belviren.Tools.Logging;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Outlook;
+using Microsoft.Office.Tools;
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Belviren.OutlookCommon.TXPanel
+{
+    public class ExtraPaneInspector : ExtraPaneInjected
+    {
+        public ExtraPaneInspector()
+        {
+        }
+
+        public T Show<T>(object insp, object data) where T : PaneForm
+        {
+            if (SetMainHWndMainAndDpiContext(insp))
+            {
+                IntPtr hWndDockWindow = WindowFinder.Find(WindowFinder.EWindow.MailInspectorCompose, HWndMain);
+                IntPtr hWndReadingBody = WindowFinder.Find(WindowFinder.EWindow.MailInspectorTopDock, HWndMain);
+                if (ExtraPane.IsValidHandle(hWndDockWindow) && ExtraPane.IsValidHandle(hWndReadingBody))
+                {
+                    try
+                    {
+                        T oPaneForm = Activator.CreateInstance(typeof(T), data) as T;
+                        InjectForm(oPaneForm, HWndMain, hWndDockWindow, hWndReadingBody, hWndDockWindow);
+                        return oPaneForm;
+                    }
+                    catch (Win32Exception ex)
+                    {
+                        Environment.LogTxPanel.LogString(Resources.ExtraPane, Resources.ExtraPaneShow, ex.ToString(), -1, GupLogger.EGupLogType.Error);
+                    }
+                }
+            }
+            return null;
+        }
+    }
+}

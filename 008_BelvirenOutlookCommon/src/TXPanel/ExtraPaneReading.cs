@@ -1,0 +1,43 @@
+using Belviren.OutlookCommon.Properties;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Outlook;
+using System;
+using System.ComponentModel;
+using Belviren.Tools.Logging;
+using Microsoft.Office.Tools;
+using Belviren.Tools;
+using Belviren.Tools.Settings;
+using System.Windows.Forms;
+
+namespace Belviren.OutlookCommon.TXPanel
+{
+    public class ExtraPaneReading : ExtraPaneInjected
+    {
+        public ExtraPaneReading()
+        {
+        }
+
+        public T Show<T>(object exp, object data) where T : PaneForm
+        {
+            SetMainHWndMainAndDpiContext(exp);
+            IntPtr hWndDockWindow = WindowFinder.Find(WindowFinder.EWindow.MailReadingAreaFirstChild, HWndMain);               // L'embarcation (Booms) se fait directement dans hWndDockWindow !
+            IntPtr hWndReadingBody = WindowFinder.Find(WindowFinder.EWindow.MailReadingAreaSecondChild, HWndMain);
+            IntPtr hWndSeparator = WindowFinder.Find(WindowFinder.EWindow.MailReadingSeparator, HWndMain);
+            if (ExtraPane.IsValidHandle(hWndDockWindow) && ExtraPane.IsValidHandle(hWndReadingBody) && ExtraPane.IsValidHandle(hWndSeparator))
+            {
+                try
+                {
+                    T oPaneForm = Activator.CreateInstance(typeof(T), data) as T;
+                    InjectForm(oPaneForm, hWndDockWindow, hWndReadingBody, IntPtr.Zero, hWndReadingBody);
+                    return oPaneForm;
+                }
+                catch (Win32Exception ex)
+                {
+                    Environment.LogTxPanel.LogString(Resources.ExtraPane, Resources.ExtraPaneShow, ex.ToString(), -1, GupLogger.EGupLogType.Error);
+                }
+            }
+
+            return null;
+        }
+    }
+}

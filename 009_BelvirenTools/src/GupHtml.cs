@@ -1,0 +1,90 @@
+using System;
+using System.Drawing;
+using System.Text;
+using Belviren.Tools.Extensions;
+
+namespace Belviren.Tools
+{
+  public static class GupHtml
+  {
+    public static string HexValuesFromColor(Color col)
+    {
+      var strHex = string.Format(@"#{0}{1}{2}", col.R.ToString("X2"), col.G.ToString("X2"), col.B.ToString(@"X2"));      return strHex;
+    }
+
+    public static string HtmlEncodeSpecialChars(string htmlCode, bool insertHexCode)
+    {
+      var result = new StringBuilder();
+      for (int pos = 0; pos < htmlCode.Length; pos++)
+      {
+        char c = htmlCode[pos];
+        if (((int) c) > 127)
+        {
+          if (!insertHexCode)
+            result.Append(@"&#" + ((int) c)+ @";");
+          else
+          {
+            var thexColor = (int) c;
+            result.Append(@"&#x" + thexColor.ToString(@"X") + @";");
+          }
+        }
+        else
+          result.Append(c);
+      }
+      return result.ToString();
+    }
+
+    public static string FullHtmlEncodeText(string txtToEncode)
+    {
+      if (!string.IsNullOrEmpty(txtToEncode))
+      {
+
+        txtToEncode = txtToEncode.Replace(@"<", @"&lt;");
+        txtToEncode = HtmlEncodeSpecialChars(txtToEncode, false);
+        txtToEncode =txtToEncode.Replace(@">", @"&gt;");
+        txtToEncode =txtToEncode.Replace(@"<br>", @"<br />");
+
+        txtToEncode = txtToEncode.Replace(@"""", @"&quot;");
+        return txtToEncode;
+
+      }
+      return string.Empty;
+    }
+
+    public static string InsertHtmlCodeIntoMailbody(string codeToInsert, string htmlToExtend, bool atTheEnd = false)
+    {
+      if (string.IsNullOrEmpty(codeToInsert))
+        return htmlToExtend;
+
+      int iIdx = (atTheEnd ? htmlToExtend.ToLower().LastIndexOf(@"</body") : htmlToExtend.ToLower().IndexOf(@"<body"));
+      if (iIdx >= 0 && !atTheEnd)
+      {
+        iIdx = htmlToExtend.IndexOf(@">", iIdx, StringComparison.Ordinal);
+        if (iIdx >= 0)
+          iIdx++;
+
+      }
+
+      if (iIdx >= 0)
+        htmlToExtend = htmlToExtend.Insert(iIdx, codeToInsert);
+
+      return htmlToExtend;
+    }
+
+    public static string GetHeadContentFromHtml(string htmlBody)
+    {
+      string strHeader;
+      if (htmlBody.ToLower().Contains(@"<head"))
+        strHeader = htmlBody.Between("<head", "</head", true).Trim();
+      else
+      {
+        //no head-tags, only header tags
+        strHeader = htmlBody.Between("<html", "</head", true).Trim();
+        strHeader = strHeader.Behind(@">", false).Trim();
+      }
+      if (string.IsNullOrEmpty(strHeader))
+        return string.Empty;
+      return strHeader;
+    }
+  }
+}

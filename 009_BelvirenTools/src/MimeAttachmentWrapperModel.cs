@@ -1,0 +1,11 @@
+namespace Belviren.Tools
+{
+    public class MimeAttachmentWrapperModel : MimeEntityWrapperModel
+    {
+        public MimeAttachmentWrapperModel()
+        {
+
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Belviren.Tools
+{
+    public class OutlookSettingsException : Exception
+    {
+        public OutlookSettingsException(string message)
+            : base(message)
+        { }
+    }
+}

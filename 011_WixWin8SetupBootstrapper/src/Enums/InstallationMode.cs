@@ -1,0 +1,11 @@
+namespace Wix.Win8SetupBootstrapper.Enums
+{
+    public enum InstallationMode
+    {
+        Undefined,
+        Install,
+        Uninstall,
+        Repair,
+        Cancel
+    }
+}

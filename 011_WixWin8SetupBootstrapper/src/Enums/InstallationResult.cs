@@ -1,0 +1,11 @@
+namespace Wix.Win8SetupBootstrapper.Enums
+{
+    public enum InstallationResult
+    {
+        Unknown,
+        Success,
+        SuccessRestartRequired,
+        Canceled,
+        Error
+    }
+}
