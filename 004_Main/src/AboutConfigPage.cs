@@ -47,17 +47,17 @@ internal sealed class AboutConfigPage : ConfigPage
 	{
 		if (!Environment.Config.bwg().IsReadOnly)
 			Environment.Config.bwg().Value =
-				cbHomedirBackup.Checked ? ProgressDialog.ConfigSetting.Activate : ProgressDialog.ConfigSetting.Off;
+				cbHomedirBackup.Checked ? ProgressDialog.ConfigSetting.Automatic : ProgressDialog.ConfigSetting.Off;
 	}
 
 	private void initGUI()
 	{
-		// The checkbox is ticked only for Activate, and the update button stays disabled while the
-		// setting is Undefined.
+		// The checkbox is ticked only for Automatic, and the update button stays disabled while the
+		// setting is Off.
 		cbHomedirBackup.Enabled = !Environment.Config.bwg().IsReadOnly;
-		cbHomedirBackup.Checked = (ProgressDialog.ConfigSetting)Environment.Config.bwg() == ProgressDialog.ConfigSetting.Activate;
+		cbHomedirBackup.Checked = (ProgressDialog.ConfigSetting)Environment.Config.bwg() == ProgressDialog.ConfigSetting.Automatic;
 		button3.Enabled =
-			(ProgressDialog.ConfigSetting)Environment.Config.bwg() != ProgressDialog.ConfigSetting.Undefined;
+			(ProgressDialog.ConfigSetting)Environment.Config.bwg() != ProgressDialog.ConfigSetting.Off;
 
 		LicenseManager license = LicenseManager.bls(null, false, true);
 		string textToShow = null;

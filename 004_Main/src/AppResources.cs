@@ -21,6 +21,8 @@ internal static class AppResources
 
     private static Image Blank() => new Bitmap(16, 16);
 
+    public static string AccountPageDescription() => nameof(AccountPageDescription);
+    public static string AccountPageTitle() => nameof(AccountPageTitle);
     public static string AddInIsDisabled => nameof(AddInIsDisabled);
     public static string AddInIsDisabled_PleaseRestartOutlook => nameof(AddInIsDisabled_PleaseRestartOutlook);
     public static string AppName => nameof(AppName);

@@ -13,11 +13,12 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using EnvConfig = Belviren.GPG4O.Main.Environment.Config;
 using AppConfig = Belviren.GPG4O.Main.Config.Config;
 
 internal sealed class LanguageConfigPage : ConfigPage
 {
+    private static AppConfig EnvConfig => AppConfig.Instance;
+
     /// <summary>
     /// Lower-cased code of the configured language, read in initLanguage to preselect the matching
     /// combo entry.

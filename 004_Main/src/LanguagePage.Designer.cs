@@ -4,8 +4,8 @@ using System.ComponentModel;
 using System.Drawing;
 using GupGui;
 using Belviren.Tools;
-using Belviren.GALVIBEX.Main.Config;
-using Belviren.GALVIBEX.Main.ConfigDialog;
+using Belviren.GPG4O.Main.Config;
+using Belviren.GPG4O.Main.ConfigDialog;
 
 internal sealed partial class LanguagePage : ConfigPage
 {

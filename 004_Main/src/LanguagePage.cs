@@ -12,11 +12,11 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
 using System.Threading;
-using Belviren.GALVIBEX.Main;
-using Belviren.GALVIBEX.Main.Config;
-using Belviren.GALVIBEX.Main.ConfigDialog;
+using Belviren.GPG4O.Main;
+using Belviren.GPG4O.Main.Config;
+using Belviren.GPG4O.Main.ConfigDialog;
 using Belviren.Tools;
-using Belviren.GALVIBEX.KeyManagement;
+using Belviren.KeyManagement;
 
 partial class LanguagePage : ConfigPage
 {
@@ -34,11 +34,11 @@ partial class LanguagePage : ConfigPage
 	{
 		InitializeComponent();
 		this.Description = AppResources.LanguagePageDescription
-			.Replace(Tags.TAG_APPLICATION_NAME, AppResources.ApplicationName);
+			.Replace(Tags.TAG_APPLICATION_NAME, AppResources.ApplicationName());
 		this.Title = AppResources.LanguagePageTitle
-			.Replace(Tags.TAG_APPLICATION_NAME, AppResources.ApplicationName);
+			.Replace(Tags.TAG_APPLICATION_NAME, AppResources.ApplicationName());
 		this.lblLanguage.Text = this.lblLanguage.Text
-			.Replace(Tags.TAG_APPLICATION_NAME, AppResources.ApplicationName);
+			.Replace(Tags.TAG_APPLICATION_NAME, AppResources.ApplicationName());
 		// Order matters: InitializeConfig searches the items that InitializeLanguages adds.
 		InitializeLanguages();
 		InitializeConfig();
@@ -79,7 +79,7 @@ partial class LanguagePage : ConfigPage
 	private void InitializeLanguages()
 	{
 		m_InitUI = true;
-		String[] supportedLangs = Belviren.GALVIBEX.Main.Config.Config.SupportedLanguages;
+		String[] supportedLangs = Belviren.GPG4O.Main.Config.Config.SupportedLanguages;
 
 		cbLanguages.Items.Clear();
 		for (Int32 i = 0; i < supportedLangs.Length; i++)
@@ -103,13 +103,13 @@ partial class LanguagePage : ConfigPage
 			cbLanguages.Items.Add(new LanguageItem(supportedLangs[i], lang));
 		}
 		m_InitUI = false;
-		cbLanguages.Enabled = !Belviren.GALVIBEX.Main.Environment.Config.Language.IsReadOnly;
+		cbLanguages.Enabled = !Belviren.GPG4O.Main.Environment.Config.Language.IsReadOnly;
 	}
 
 	private void OnCbLanguagesSelectedIndexChanged(Object sender, EventArgs e)
 	{
 		// With a locked language setting, a selection change never reaches ChangeCulture.
-		if (Belviren.GALVIBEX.Main.Environment.Config.Language.IsReadOnly)
+		if (Belviren.GPG4O.Main.Environment.Config.Language.IsReadOnly)
 		{
 			return;
 		}
@@ -119,7 +119,7 @@ partial class LanguagePage : ConfigPage
 		}
 		String lang = GetLanguage(-1);
 
-		Belviren.GALVIBEX.Main.Environment.Config.ChangeCulture(lang);
+		Belviren.GPG4O.Main.Environment.Config.ChangeCulture(lang);
 		m_OnLanguageChanged(this, EventArgs.Empty);
 	}
 

@@ -34,12 +34,12 @@ public static class OldAppDataFileMoveService
 
     private static string GetOldSettingsFolderPath()
     {
-        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"GPG4o");
+        return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), @"GPG4o");
     }
 
     private static string GetNewSettingsFolderPath()
     {
-        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"BelvirenOutlook");
+        return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), @"BelvirenOutlook");
     }
 
     private static void MoveFilesInNewFolder()

@@ -27,7 +27,7 @@ using Belviren.Tools;
 using Belviren.Tools.Logging;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
-using Environment = Belviren.GPG4O.Main.Config.Environment;
+using Environment = Belviren.GPG4O.Main.Environment;
 using Exception = System.Exception;
 using View = Microsoft.Office.Interop.Outlook.View;
 

@@ -364,7 +364,7 @@ namespace Belviren.GPG4O.Main.ConfigDialog
 
         /// <summary>
         /// Takes the highest validation state over all pages, starting from All, and enables OK
-        /// only if that state is below None. One page at None or higher therefore disables OK. The
+        /// only if that state is below Error. One page at Error or higher therefore disables OK. The
         /// image column is hidden only when every page reports GpgOnly.
         /// </summary>
         private void HandleSpecialPages()
@@ -387,7 +387,7 @@ namespace Belviren.GPG4O.Main.ConfigDialog
 
             this.grdvPages.Columns[this.imgColClassification.Index].Visible = atLeastOnePageNeedsOpenPGP;
 
-            this.btnOK.Enabled = confLevel < ConfigPage.ValidationState.None;
+            this.btnOK.Enabled = confLevel < ConfigPage.ValidationState.Error;
         }
 
         /// <summary>

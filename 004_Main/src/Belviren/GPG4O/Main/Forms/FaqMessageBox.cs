@@ -3,7 +3,6 @@
  * the constructor; clicking the link opens its stored URL, and the button closes the dialog.
  */
 using Belviren.GPG;
-using Belviren.GPG4O.DataContainer.Constants;
 using Belviren.OLKernel;
 using Belviren.Tools;
 using System;

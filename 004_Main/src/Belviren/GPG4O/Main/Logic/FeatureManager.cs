@@ -6,10 +6,9 @@
  * whatever window is active.
  */
 using Belviren.GPG;
-using Belviren.GPG4O.Main.Environment;
+using static Belviren.GPG4O.Main.Environment;
 using Belviren.GpgQueue;
 using Belviren.OLCryptoEngine.FeaturesInterface;
-using Belviren.GPG4O.Main.GUI.Ribbon;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
 using Outlook = Microsoft.Office.Interop.Outlook;

@@ -10,7 +10,7 @@
 using System;
 using System.IO;
 using Belviren.GPG;
-using Belviren.GPG4O.Main.Environment;
+using static Belviren.GPG4O.Main.Environment;
 using Belviren.OutlookCommon.Notifications;
 using Belviren.Tools;
 using Belviren.Tools.Logging;

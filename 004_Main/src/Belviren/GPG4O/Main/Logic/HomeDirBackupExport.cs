@@ -3,7 +3,7 @@
  * because its name differs from the base name, the constructor keeps the caller's destination.
  */
 using Belviren.GPG;
-using Belviren.GPG4O.Main.Environment;
+using static Belviren.GPG4O.Main.Environment;
 
 namespace Belviren.GPG4O.Main.Logic
 {

@@ -13,10 +13,8 @@ using System.Windows.Forms;
 
 using Belviren.GPG;
 using Belviren.GPG4O.Main.ConfigDialog;
-using Belviren.GPG4O.Main.Environment;
+using static Belviren.GPG4O.Main.Environment;
 using Belviren.GPG4O.Main.Logic;
-using Belviren.GPG4O.Main.Properties;
-using Belviren.GPG4O.Main.Security;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.Tools;
 using Belviren.Tools.Logging;

@@ -451,17 +451,17 @@ namespace Belviren.GPG4O.Main.RuleEditor
                             }
                         case 2:
                             {
-                                cellTooltip = AppResources.encryptionExplanation() + Environment.NewLine + getEncryptionString(Rulemanager.Instance.Rules[((DataGridViewRow)row).Index].Encrypt);
+                                cellTooltip = AppResources.encryptionExplanation() + System.Environment.NewLine + getEncryptionString(Rulemanager.Instance.Rules[((DataGridViewRow)row).Index].Encrypt);
                                 break;
                             }
                         case 3:
                             {
-                                cellTooltip = AppResources.signingExplanation() + Environment.NewLine + getSigningString(Rulemanager.Instance.Rules[((DataGridViewRow)row).Index].Sign);
+                                cellTooltip = AppResources.signingExplanation() + System.Environment.NewLine + getSigningString(Rulemanager.Instance.Rules[((DataGridViewRow)row).Index].Sign);
                                 break;
                             }
                         case 4:
                             {
-                                cellTooltip = AppResources.pgpstyleExplanation() + Environment.NewLine + getPgpStyleString(Rulemanager.Instance.Rules[((DataGridViewRow)row).Index].PGPStyle);
+                                cellTooltip = AppResources.pgpstyleExplanation() + System.Environment.NewLine + getPgpStyleString(Rulemanager.Instance.Rules[((DataGridViewRow)row).Index].PGPStyle);
                                 break;
                             }
                     }
@@ -634,7 +634,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
                             }
                     }
 
-                    condition += Environment.NewLine;
+                    condition += System.Environment.NewLine;
                     var like = item.Like;
                     switch (like)
                     {
@@ -665,9 +665,9 @@ namespace Belviren.GPG4O.Main.RuleEditor
                             }
                     }
 
-                    condition += Environment.NewLine;
+                    condition += System.Environment.NewLine;
                     condition += item.Value;
-                    condition += Environment.NewLine;
+                    condition += System.Environment.NewLine;
                 }
 
                 row.Cells[1].ToolTipText = condition;
