@@ -285,6 +285,9 @@ internal static class AppResources
     public static Image ValidImage() => Blank();
     public static Image WarningImage() => Blank();
     public static string WhatYouShouldKnowAboutThisDocument() => nameof(WhatYouShouldKnowAboutThisDocument);
+    public static string UpdateNeedsLicense() => nameof(UpdateNeedsLicense);
+    public static string UpdateSearching() => nameof(UpdateSearching);
+    public static string UpdateServerUnavailable() => nameof(UpdateServerUnavailable);
 }
 
 /// <summary>

@@ -45,6 +45,11 @@ namespace Belviren.GPG4O.Main.Forms
         private MessageBalloon _messageBalloonDeatails;
 
         /// <summary>
+        /// The mail shown, set through MailItemLayer.
+        /// </summary>
+        private IMailItemLayer MailItemLayerInt;
+
+        /// <summary>
         /// Owns toolTip1, so Dispose releases the tooltip through it; the other controls are
         /// released as children of the form.
         /// </summary>
