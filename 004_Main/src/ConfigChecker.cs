@@ -337,7 +337,7 @@ internal static class ConfigChecker
         {
             _configuredAccounts = new List<string>();
 
-            foreach (var accountSettings in Environment.Config.AccountSettings)
+            foreach (var accountSettings in Environment.Config.GetAccountSettingsCollection())
             {
               accountEmailAddress = accountSettings.Value.AccountEmailAddress;
               // Empty addresses and duplicates are skipped, so two accounts with the same address

@@ -34,7 +34,7 @@ namespace Belviren.GPG4O.Main.Config
 	using global::System.Windows.Forms;
 	using Environment = global::Belviren.GPG4O.Main.Environment;
 
-	public class Config : global::Belviren.OLCryptoEngine.IConfigAccountSettings, global::Belviren.OLCryptoEngine.IConfigCryptoEngine, global::Belviren.Tools.IConfigCulture, global::Belviren.GPG.IConfigGnuPG, global::Belviren.GPG.IConfigGnuPGWrapper, global::Belviren.GPG.IConfigKeyMgmt, global::Belviren.Tools.IPropAccessor, global::Belviren.KeyManagement.IGuiKeyMgmt, global::Belviren.GPG.IConfigKeyRingBackup
+	public partial class Config : global::Belviren.OLCryptoEngine.IConfigAccountSettings, global::Belviren.OLCryptoEngine.IConfigCryptoEngine, global::Belviren.Tools.IConfigCulture, global::Belviren.GPG.IConfigGnuPG, global::Belviren.GPG.IConfigGnuPGWrapper, global::Belviren.GPG.IConfigKeyMgmt, global::Belviren.Tools.IPropAccessor, global::Belviren.KeyManagement.IGuiKeyMgmt, global::Belviren.GPG.IConfigKeyRingBackup
 	{
 		/// <summary>
 		/// Rebuilt from the current Language value on every read, so it follows a culture change;

@@ -614,8 +614,8 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
 
         /// <summary>
         /// Saves the language, the show-at-start choice and the GnuPG settings. The selected key
-        /// becomes the default for the selected account, with GnuPG active, before buu(true) is
-        /// called.
+        /// becomes the default for the selected account, with GnuPG active, before the account
+        /// settings are saved.
         /// </summary>
         private void showNextPage() {
             Environment.Config.Language.Value = configPageStartP.GetSelectedLanguage();
@@ -627,7 +627,7 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
             accset.DefaultKey = SelectedPrivateKey;
             accset.IsGnuPGActive = true;
 
-            Environment.Config.buu(true);
+            Environment.Config.NotifyOnAccountSettingsChanged(true);
 
             // Set before the optional test mail, so the result is OK whatever happens with the
             // mail.

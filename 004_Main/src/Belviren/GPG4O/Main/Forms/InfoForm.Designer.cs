@@ -191,11 +191,11 @@ namespace Belviren.GPG4O.Main.Forms
             {
                 if ((string)Environment.Config.Language == "LANGUAGE_CODE")
                 {
-                    System.Diagnostics.Process.Start(global::Belviren.GPG4O.Main.Config.Config.HomepageUrlPrimary.ToString());
+                    System.Diagnostics.Process.Start(global::Belviren.GPG4O.Main.Config.Config.uriToGpg4oDe.ToString());
                 }
                 else
                 {
-                    System.Diagnostics.Process.Start(global::Belviren.GPG4O.Main.Config.Config.HomepageUrlSecondary.ToString());
+                    System.Diagnostics.Process.Start(global::Belviren.GPG4O.Main.Config.Config.uriToGpg4oEn.ToString());
                 }
             });
             // 

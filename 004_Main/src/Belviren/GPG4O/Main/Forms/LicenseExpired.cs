@@ -195,10 +195,10 @@ namespace Belviren.GPG4O.Main.Forms
         {
             if ((string)Config.Config.Instance.Language == StringTable.jp(951938326))
             {
-                System.Diagnostics.Process.Start(Config.Config.btz.ToString());
+                System.Diagnostics.Process.Start(Config.Config.uriToGpg4oDe.ToString());
                 return;
             }
-            System.Diagnostics.Process.Start(Config.Config.bua.ToString());
+            System.Diagnostics.Process.Start(Config.Config.uriToGpg4oEn.ToString());
         }
         /// <summary>
         /// Replaces the hint wholesale, so placeholder replacement and formatting from the

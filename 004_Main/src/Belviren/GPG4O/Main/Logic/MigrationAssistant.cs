@@ -343,7 +343,7 @@ namespace Belviren.GPG4O.Main.Logic
 
                 try
                 {
-                    if (Environment.Config.S_migration_han(Path.Combine(WorkingDir, GpgAdditionalData.GPG4OConfigName)))
+                    if (Environment.Config.ImportSettingsFromXmlRegFile(Path.Combine(WorkingDir, GpgAdditionalData.GPG4OConfigName)))
                         KeyServerCollection.Instance.Reload();
                 }
                 catch (FileNotFoundException)
@@ -511,7 +511,7 @@ namespace Belviren.GPG4O.Main.Logic
                     return false;
                 }
 
-                Environment.Config.S_migration_hex(Path.Combine(workingDir, GpgAdditionalData.GPG4OConfigName));
+                Environment.Config.ExportSettingsToXmlRegFile(Path.Combine(workingDir, GpgAdditionalData.GPG4OConfigName));
                 GupFileDirectory.CreateZip(outputPath, workingDir);
             }
             finally
