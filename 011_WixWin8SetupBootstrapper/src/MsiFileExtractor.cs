@@ -6,6 +6,7 @@ using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Deployment.WindowsInstaller.Package;
 using Microsoft.Tools.WindowsInstallerXml;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using FileAttributes = System.IO.FileAttributes;
 
 namespace Wix.Win8SetupBootstrapper
 {

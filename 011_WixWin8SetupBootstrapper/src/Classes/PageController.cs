@@ -6,11 +6,10 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Wix.Win8SetupBootstrapper.Classes.Configuration;
 using Wix.Win8SetupBootstrapper.Enums;
 using Wix.Win8SetupBootstrapper.ViewModels;
-using Wix.Win8SetupBootstrapper.Views;
 
 namespace Wix.Win8SetupBootstrapper.Classes
 {
-    public abstract class PageController
+    public abstract partial class PageController
     {
         private readonly RootViewModel _rootViewModel;
         private LinkedList<Pages> _pageSequence;
@@ -140,37 +139,32 @@ namespace Wix.Win8SetupBootstrapper.Classes
             FrameworkElement newUiControl = null;
 
             _rootViewModel.ShowCloseButton();
+            CreatePageView(newPage, ref newUiControl);
 
             if (newPage == Pages.WelcomePage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing WelcomePage");
-                newUiControl = new WelcomePageView(_rootViewModel);
                 _rootViewModel.EnableLangSelectionBox();
             }
             if (newPage == Pages.UninstallPage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing UninstallPage");
-                newUiControl = new UninstallPageView(_rootViewModel);
             }
             if (newPage == Pages.LicensePage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing LicensePage");
-                newUiControl = new LicensePageView(_rootViewModel);
             }
             if (newPage == Pages.FeaturesPage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing Features Page");
-                newUiControl = new FeaturesPageView(_rootViewModel);
             }
             if (newPage == Pages.ConfigurationPage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing Configuration Page");
-                newUiControl = new ConfigurationPageView(_rootViewModel);
             }
             if (newPage == Pages.ProgressPage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing Progress Page");
-                newUiControl = new ProgressPageView(_rootViewModel);
                 _rootViewModel.DisableLangSelectionBox();
                 _rootViewModel.HideCloseButton();
                 if (_rootViewModel.UninstallMode)
@@ -181,25 +175,21 @@ namespace Wix.Win8SetupBootstrapper.Classes
             if (newPage == Pages.FinishPage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing Finish Page");
-                newUiControl = new FinishPageView(_rootViewModel);
                 _rootViewModel.ShowNextButton();
             }
             if (newPage == Pages.UninstallFinishPage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing UninstallFinish Page");
-                newUiControl = new UninstallFinishPageView(_rootViewModel);
                 _rootViewModel.ShowNextButton();
             }
             if (newPage == Pages.FinishErrorPage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing FinishError Page");
-                newUiControl = new FinishErrorPageView(_rootViewModel);
                 _rootViewModel.ShowNextButton();
             }
             if (newPage == Pages.UninstallFinishErrorPage)
             {
                 _rootViewModel.Bootstrapper.Engine.Log(LogLevel.Standard, "Initializing UninstallFinishError Page");
-                newUiControl = new UninstallFinishErrorPageView(_rootViewModel);
                 _rootViewModel.ShowNextButton();
             }
 
@@ -207,5 +197,8 @@ namespace Wix.Win8SetupBootstrapper.Classes
 
             _rootViewModel.UpdateLang();
         }
+
+        // Creates the page's view; written in PageController.View.cs, which is built with the views.
+        partial void CreatePageView(Pages newPage, ref FrameworkElement newUiControl);
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Data;
 using MahApps.Metro.Controls;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
-using WixBootstrapper.Model;
 using Wix.Win8SetupBootstrapper.ViewModels;
 
 namespace Wix.Win8SetupBootstrapper.Views
@@ -28,8 +27,8 @@ namespace Wix.Win8SetupBootstrapper.Views
             }
             catch (Exception ex)
             {
-                Engine.Log(LogLevel.Verbose, "Failed to find Lang resource");
-                Engine.Log(LogLevel.Verbose, "Exception message: " + ex.Message);
+                WixBootstrapper.Model.Engine.Log(LogLevel.Verbose, "Failed to find Lang resource");
+                WixBootstrapper.Model.Engine.Log(LogLevel.Verbose, "Exception message: " + ex.Message);
             }
         }
     }

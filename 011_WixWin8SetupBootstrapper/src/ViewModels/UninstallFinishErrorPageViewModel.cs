@@ -1,0 +1,9 @@
+namespace Wix.Win8SetupBootstrapper.ViewModels
+{
+    public class UninstallFinishErrorPageViewModel : FinishErrorPageViewModel
+    {
+        public UninstallFinishErrorPageViewModel(RootViewModel rootViewModel) : base(rootViewModel)
+        {
+        }
+    }
+}
