@@ -17,11 +17,11 @@ namespace Wix.Win8SetupBootstrapper.ViewModels
     {
         private readonly PageUiController _pageController;
         private object _currentControl;
+        private Classes.Configuration.Configuration _configuration;
 
         internal RootViewModel(WixBootstrapper bootstrapper) : base(bootstrapper)
         {
             Dispatcher = Dispatcher.CurrentDispatcher;
-            Configuration = ConfigurationLoader.Load();
             InstallationMode = bootstrapper.Command.Action == LaunchAction.Uninstall ? InstallationMode.Uninstall : InstallationMode.Install;
             PackagesList = BundleInfoLoader.Load().Packages.Select(package => new PackageItemViewModel(package.Id)).ToList();
             bootstrapper.DetectBegin += (sender, e) =>
@@ -48,7 +48,8 @@ namespace Wix.Win8SetupBootstrapper.ViewModels
 
         public IntPtr Hwnd { get; set; }
 
-        public Classes.Configuration.Configuration Configuration { get; private set; }
+        /// <summary>Configuration.xml's model, loaded when the configuration page first reads it.</summary>
+        public Classes.Configuration.Configuration Configuration => _configuration ?? (_configuration = ConfigurationLoader.Load());
 
         public List<PackageItemViewModel> PackagesList { get; private set; }
 
