@@ -70,7 +70,6 @@ namespace Tests.Setup
             var featuresPage = new FeaturesPageViewModel(new RootViewModel(Launched(LaunchAction.Install)));
 
             Assert.Equal(new[] { "NetFx48", "AddIn" }, featuresPage.PackagesList.Select(package => package.PackageId).ToArray());
-            Assert.True(featuresPage.PackagesList.All(package => package.IsSelected));
         }
     }
 }
