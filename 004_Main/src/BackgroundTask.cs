@@ -34,7 +34,7 @@ internal sealed class BackgroundTask : BackgroundWorker
         Resume
     }
 
-    private enum Step
+    internal enum Step
     {
         Reset,
         Running,

@@ -23,7 +23,7 @@ using Belviren.OutlookCommon;
 using Belviren.OutlookCommon.TXPanel;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
-using Belviren.Tools.NotifyEventManager;
+using static Belviren.Tools.NotifyEventManager;
 using static Belviren.GPG.GnuPG;
 
 namespace Belviren.GPG4O.Main.Forms
