@@ -23,7 +23,7 @@ namespace Belviren.GPG4O.Main
     {
         public static readonly GUIProxy Instance = new GUIProxy();
 
-        private readonly OutlookNotfificationController notificationController = new OutlookNotfificationController();
+        private readonly NotificationController notificationController = new NotificationController();
 
         private GUIProxy()
         {
@@ -181,7 +181,7 @@ namespace Belviren.GPG4O.Main
             notificationController.UnRegisterView(viewSource);
         }
 
-        public OutlookNotfificationController NotficationController => notificationController;
+        public NotificationController NotficationController => notificationController;
 
         #endregion
 

@@ -1,6 +1,6 @@
 /*
  * The add-in's shared object, created by Environment.GlobalAddin. StartupGPG4O runs once the crypto
- * engine has the host application: the first-run wizard when the configuration asks for it, the
+ * engine has the host application: the sending rules from the product folder, the first-run wizard when the configuration asks for it, the
  * configuration checker with its report handler and first check, the automatic update check, the
  * home-directory backup with its activation prompt, the policy warning and the licence hint.
  * Each step is logged and a failing one does not stop the others. ShutdownGPG4O stops what
@@ -15,6 +15,7 @@ using Belviren.GPG4O.Main.Licensing;
 using Belviren.GPG4O.Main.Logic;
 using Belviren.GPG4O.Main.Update;
 using Belviren.OLCryptoEngine;
+using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.OutlookCommon;
 using Belviren.Tools.Logging;
 
@@ -71,7 +72,8 @@ namespace Belviren.GPG4O.Main.GUI
             using (new GupAutomaticLogger())
             {
                 EnsureAddinGlobals();
-                bool succeeded = Run(RunFirstStartWizard);
+                bool succeeded = Run(() => Rulemanager.Instance.LoadRules(Tools.GetAppDataDirectory()));
+                succeeded &= Run(RunFirstStartWizard);
                 succeeded &= Run(() =>
                 {
                     ConfigChecker.AddReportHandler(OnInvalidConfiguration);
