@@ -1,8 +1,9 @@
 /*
  * The add-in's shared object, created by Environment.GlobalAddin. StartupGPG4O runs once the crypto
- * engine has the host application: the sending rules from the product folder, the first-run wizard when the configuration asks for it, the
- * configuration checker with its report handler and first check, the automatic update check, the
- * home-directory backup with its activation prompt, the policy warning and the licence hint.
+ * engine has the host application: it loads the sending rules from the product folder, then starts
+ * the first-run wizard when the configuration asks for it, the configuration checker with its report
+ * handler and first check, the automatic update check, the home-directory backup with its
+ * activation prompt, the policy warning and the licence hint.
  * Each step is logged and a failing one does not stop the others. ShutdownGPG4O stops what
  * StartupGPG4O started.
  */
