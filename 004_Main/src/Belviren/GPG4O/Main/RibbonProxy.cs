@@ -129,7 +129,7 @@ namespace Belviren.GPG4O.Main
         {
             // Only delete actions are checked; every other key action, or a null argument, passes
             // through untouched.
-            if (e == null || e.KeyAction != KeyManagement.KeyMngmt.EKeyAction.Delete)
+            if (e == null || e.KeyAction != KeyManagement.KeyMngmt.EKeyAction.DelKey)
             {
                 return;
             }
@@ -204,7 +204,7 @@ namespace Belviren.GPG4O.Main
             {
                 using (AttachmentLayer attachmentLayer = new AttachmentLayer(attachment))
                 {
-                    bool isLic = (attachmentLayer.GetItemProcessor<LicenseProcessorAttachment>() as LicenseProcessorAttachment).IsLicenseFile;
+                    bool isLic = (attachmentLayer.GetItemProcessor<LicenseProcessorAttachment>() as LicenseProcessorAttachment).IsLicenseAttachment;
                     if (isLic)
                     {
                         using (TempFileHelper tempFile = new TempFileHelper())
@@ -359,7 +359,7 @@ namespace Belviren.GPG4O.Main
                 {
                     using (AttachmentLayer attachmentLayer = new AttachmentLayer(attachment))
                     {
-                        return (attachmentLayer.GetItemProcessor<LicenseProcessorAttachment>() as LicenseProcessorAttachment).IsLicenseFile;
+                        return (attachmentLayer.GetItemProcessor<LicenseProcessorAttachment>() as LicenseProcessorAttachment).IsLicenseAttachment;
                     }
                 });
             }

@@ -1,0 +1,42 @@
+using System.IO;
+using Belviren.OLCryptoEngine.SendOptionsProcessing;
+using Xunit;
+
+namespace Tests.Main
+{
+    public class RuleManagerTests
+    {
+        [Fact]
+        public void RuleAddedSavedAndMatchedForRecipient()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            try
+            {
+                Rulemanager rules = Rulemanager.Instance;
+                rules.LoadRules(dir);
+                Rule rule = new Rule { Name = "partners", Encrypt = SendOptions.Encrypt.Yes, Sign = SendOptions.Sign.No };
+                rule.Conditions.Add(new Condition(Condition.ConditionField.To, Condition.ConditionLike.EndsWith, "@partner.example"));
+                // As the rule editor's grid adds a rule and the overview saves on closing.
+                rule.ListIndex = rules.Rules.Count;
+                rules.Rules.Add(rule);
+                rules.Rules.updateRuleIndex();
+                rules.SaveRules(null);
+
+                rules.LoadRules(dir);
+                MatchingRules matching = rules.GetMatchingRules(new[] { "bob@partner.example", "eve@other.example" }, "alice@home.example", "offer");
+
+                Assert.Single(matching);
+                Assert.Equal("partners", matching[0].Name);
+                Assert.True(matching[0].AffectsRecipient("bob@partner.example"));
+                Assert.False(matching[0].AffectsRecipient("eve@other.example"));
+                Assert.Equal(SendOptions.Encrypt.Yes, matching[0].Encrypt);
+            }
+            finally
+            {
+                Rulemanager.Instance.Rules.Clear();
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
