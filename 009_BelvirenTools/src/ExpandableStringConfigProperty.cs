@@ -39,7 +39,7 @@ namespace Belviren.Tools
 				var expandedValue = base.Value;
 				try
 				{
-					expandedValue = Environment.ExpandEnvironmentVariables(expandedValue);
+					expandedValue = System.Environment.ExpandEnvironmentVariables(expandedValue);
 				}
 				catch
 				{ }

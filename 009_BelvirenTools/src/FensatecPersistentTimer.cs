@@ -1,4 +1,3 @@
-using Belviren.Tools.Text;
 using System;
 
 namespace Belviren.Tools

@@ -3,7 +3,7 @@ using System.Reflection;
 
 namespace Belviren.Tools
 {
-    public static class FensatecReflection
+    public class FensatecReflection
     {
         /// <summary>
         /// Get the value of a property with a specific name of a class instance

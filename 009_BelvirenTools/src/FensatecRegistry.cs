@@ -7,7 +7,7 @@ using System.Text;
 
 namespace Belviren.Tools
 {
-    public static class FensatecRegistry
+    public class FensatecRegistry
     {
         #region Interop
         // https://msdn.microsoft.com/en-us/library/windows/desktop/ms724884(v=vs.85).aspx

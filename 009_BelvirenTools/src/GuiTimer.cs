@@ -209,7 +209,7 @@ namespace Belviren.Tools
 					createParams.ExStyle = 0;
 					createParams.ClassStyle = 0;
 					createParams.Caption = this.GetType().Name;
-					if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+					if (System.Environment.OSVersion.Platform == PlatformID.Win32NT)
 						createParams.Parent = GupWinAPI.HWND_MESSAGE;
 					this.CreateHandle(createParams);
 				}

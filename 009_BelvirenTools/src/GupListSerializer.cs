@@ -13,7 +13,7 @@ namespace Belviren.Tools
     private string m_sFilename;
     private List<T> m_lList;
 
-    public GupListSerializer(string fileName, ESerializeType typ)
+    public GupListSerializer(string fileName, ESerializeType typ = ESerializeType.EXml)
     {
       m_sFilename = fileName;
       m_type = typ;

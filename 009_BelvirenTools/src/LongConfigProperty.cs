@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using Belviren.Tools.ExceptionManagement;
 using System.Globalization;
 using System.Windows;
 

@@ -16,7 +16,7 @@ namespace Belviren.Tools
         /// <returns>OS name as string</returns>
         public static string GetOSName()
         {
-            OperatingSystem osVersion = Environment.OSVersion;
+            OperatingSystem osVersion = System.Environment.OSVersion;
             string result = "Unknown";
 
             switch (osVersion.Platform)

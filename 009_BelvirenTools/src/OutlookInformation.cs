@@ -36,7 +36,7 @@ namespace Belviren.Tools
             }
         }
 
-        public string Bitness => Environment.Is64BitProcess ? "OS64" : "OS32";
+        public string Bitness => System.Environment.Is64BitProcess ? "OS64" : "OS32";
 
         public string PathToOutlookRegSubKey => "Software\\Microsoft\\Office\\" + OutlookVersion.Major + @".0\Outlook";
 

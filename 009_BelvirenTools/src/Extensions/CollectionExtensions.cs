@@ -10,6 +10,17 @@ namespace Belviren.Tools.Extensions
 {
 	public static class CollectionExtensions
 	{
+		/// <summary>True when the sequence is not null and holds an element.</summary>
+		public static bool AnyOrDefault<T>(this IEnumerable<T> source)
+		{
+			return source != null && source.Any();
+		}
+
+		public static bool AnyItems<T>(this IEnumerable<T> source)
+		{
+			return source.AnyOrDefault();
+		}
+
 		/// <summary>
 		/// When maxCount is positive, the oldest item at index 0 is dropped on overflow: adding "d"
 		/// to ["a","b","c"] with maxCount 3 gives ["b","c","d"]. An item that is already present is

@@ -67,6 +67,18 @@ namespace Belviren.Tools.Extensions
 			return myself;
 		}
 
+		/// <summary>Empties what stands between start and end.</summary>
+		public static string ReplaceBetween(this string myself, string start, string end)
+		{
+			return myself.ReplaceBetween(string.Empty, start, end);
+		}
+
+		/// <summary>The text masked for logs (see GupString.CryptString).</summary>
+		public static string CryptString(this string myself, int visibleChars = 3, char mask = '*')
+		{
+			return GupString.CryptString(myself, visibleChars, mask);
+		}
+
 		public static string HashedStr(this string myself)
 		{
 			// Formats the string's GetHashCode after a fixed prefix. A null string formats as 0,

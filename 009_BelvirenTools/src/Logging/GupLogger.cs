@@ -4,17 +4,14 @@ using System.Diagnostics;
 using System.Net;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
-using Belviren.Tools.Encrypt;
-using Belviren.Tools.Resources;
 using System.Linq;
-using Belviren.Tools.ExceptionManagement;
 using System.Collections.Generic;
 using System.Management;
 using static Belviren.Tools.Logging.GupLogger;
 
 namespace Belviren.Tools.Logging
 {
-    public static class GupLogger
+    public class GupLogger
     {
         // Define your DLL entry function type
         public delegate void LoggerDelegate([MarshalAs(UnmanagedType.LPTStr)] string logMessage);
@@ -32,6 +29,14 @@ namespace Belviren.Tools.Logging
             LogFunc = 6, // function call
             LogTime = 7, // logging for timing checks
             LogStack = 8, // logging data stack dumps
+            // the names the callers use; GupFastLogger.BaseLevel places each on the scale above
+            Always = 20, Quiet, Application, eCONSOLE,
+            Fatal = 30, Corruption, eHighError, Severe,
+            Error = 40, eConfigError, Exception, Config, Warning, Warn, WARN, eWarning, MajorWarning, Gpg,
+            Debug = 60, DEBUG, LOG_DEBUG, Normal, eNormal, Log, LAuto,
+            Info = 70, Information, TechInfo, Notice,
+            Detail = 80, eTrace, GPGLogging, OLCryptoMediatorLogging,
+            DebugBulk = 90, ObjectTrace,
         }
         [Flags]
         public enum EGupLogCategorie : short
@@ -52,6 +57,9 @@ namespace Belviren.Tools.Logging
             Spare = 1,
             Normal = 2,
             Detailed = 3,
+            Error = 4,
+            Warning = 5,
+            Information = 6,
         }
 
         public const EGupLogType cDefaultLogType = EGupLogType.LogFunc;
@@ -227,7 +235,7 @@ namespace Belviren.Tools.Logging
 
         static string regExpReplacerOthers( string e, bool i )
         {
-            string userProfile = Environment.GetFolderPath( Environment.SpecialFolder.UserProfile );
+            string userProfile = System.Environment.GetFolderPath( System.Environment.SpecialFolder.UserProfile );
             string userProfileReversed = userProfile.Replace( '\\', '/' );
             e = e.Replace( userProfile, "~" );
             e = e.Replace( userProfileReversed, "~" );
@@ -381,9 +389,13 @@ namespace Belviren.Tools.Logging
             m_Logger.LogString( str, logType, disableMaskingData, showCallStack, String.Empty, usedLogger );
         }
 
-        public static void LogException( Exception ex, bool bError = true, bool bInner = false )
+        public static void LogException( Exception ex, bool bError = true, bool bInner = false, bool ExceptionIsNonCritical = false, bool rethrowException = false, bool tryZip = false )
         {
-            m_Logger.LogException( ex, bError, bInner );
+            m_Logger.LogException( ex, bError && !ExceptionIsNonCritical, bInner );
+            if ( rethrowException )
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture( ex ).Throw();
+            }
         }
 
         public static void SetLogLevel( EGupLogType logLevel )

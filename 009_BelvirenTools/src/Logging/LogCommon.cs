@@ -1,7 +1,4 @@
 using System;
-using Belviren.Tools.Encrypt;
-using Belviren.Tools.Resources;
-using Belviren.Tools.ExceptionManagement;
 using System.Management;
 using static Belviren.Tools.Logging.GupLogger;
 

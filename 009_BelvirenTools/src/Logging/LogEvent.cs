@@ -1,7 +1,4 @@
 using System;
-using Belviren.Tools.Encrypt;
-using Belviren.Tools.Resources;
-using Belviren.Tools.ExceptionManagement;
 using System.Management;
 using static Belviren.Tools.Logging.GupLogger;
 
@@ -16,7 +13,7 @@ namespace Belviren.Tools.Logging
             string evStr = LogCommon.FormatLog(evTitle, data, info, time);
 
             IBasicLogger usedLogger =( logger != null) ?logger: GupLogger.GetBasicLogger();
-            switch( logType )
+            switch( GupFastLogger.BaseLevel( logType ) )
             {
                 case EGupLogType.LogAlways:
                     usedLogger.LogAlways(evStr);
@@ -47,7 +44,7 @@ namespace Belviren.Tools.Logging
         static void logDuration( IBasicLogger userLogger, int startTime, string title, string data, string info )
         {
             title = String.IsNullOrEmpty( title ) ? "time" : title;
-            userLogger.LogString( title, data, info, (Environment.TickCount - startTime), EGupLogType.LogDebug );
+            userLogger.LogString( title, data, info, (System.Environment.TickCount - startTime), EGupLogType.LogDebug );
         }
 
         public class DurationBasicLogger : GupAutomaticLogger
@@ -78,7 +75,7 @@ namespace Belviren.Tools.Logging
                 this._data = data;
                 _info = info;
                 _useLogger = (logger == null) ? GupLogger.GetBasicLogger() : logger;
-                _startTime = Environment.TickCount;
+                _startTime = System.Environment.TickCount;
                 logDuration( _useLogger, (int)this._startTime, this._evTitle, this._data, _info );
             }
             public void Dispose()

@@ -97,5 +97,10 @@ namespace Belviren.Tools.Logging
         {
             return GetModuleLogger( "guplogic", "Process" );
         }
+
+        internal static ModuleLogger td()
+        {
+            return GetGuplogicLogger();
+        }
     }
 }

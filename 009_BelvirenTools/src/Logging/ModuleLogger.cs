@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using Belviren.Tools.Encrypt;
-using Belviren.Tools.Resources;
-using Belviren.Tools.ExceptionManagement;
 using System.Management;
 using static Belviren.Tools.Logging.GupLogger;
 using Belviren.Tools.Logging;
@@ -110,7 +107,7 @@ namespace Belviren.Tools.Logging
                      object ok = GupRegistry.GetCurUserKeyVal(getModuleRegGupPath(), "LogLevel", RegistryValueOptions.None);
                      if((ok as int?).HasValue && (int)ok > 0)
                     { 
-                        if( (int)logType < ( int )EGupLogType.LogDebug)
+                        if( (int)GupFastLogger.BaseLevel( logType ) < ( int )EGupLogType.LogDebug)
                         {
                             return true;
                         }

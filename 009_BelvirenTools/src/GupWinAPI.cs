@@ -1,0 +1,194 @@
+/*
+ * The window functions the tools call, written over WinForms and managed threads (no user32 or
+ * kernel32 under Mono): timers are WinForms timers that deliver WM_TIMER to the window's message
+ * procedure, posted messages go through the window thread's synchronization context, thread ids
+ * are managed thread ids.
+ * Only the members 009 itself uses are here so far; other parts add the ones they call.
+ */
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Belviren.Tools
+{
+    public static class GupWinAPI
+    {
+        public static readonly IntPtr HWND_MESSAGE = new IntPtr(-3);
+
+        public const int WM_TIMER = 0x0113;
+
+        private sealed class WindowTimer
+        {
+            internal IntPtr Hwnd;
+            internal IntPtr Id;
+            internal System.Windows.Forms.Timer FormsTimer;
+            internal System.Threading.Timer ThreadTimer;
+
+            internal void Dispose()
+            {
+                FormsTimer?.Dispose();
+                ThreadTimer?.Dispose();
+            }
+        }
+
+        private static readonly object sLock = new object();
+        private static readonly Dictionary<string, WindowTimer> sTimers = new Dictionary<string, WindowTimer>();
+        private static readonly Dictionary<IntPtr, int> sWindowThreads = new Dictionary<IntPtr, int>();
+        private static readonly Dictionary<IntPtr, SynchronizationContext> sWindowContexts = new Dictionary<IntPtr, SynchronizationContext>();
+        private static readonly MethodInfo sWndProc = typeof(NativeWindow).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly MethodInfo sControlWndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        private static string TimerKey(IntPtr hwnd, IntPtr id)
+        {
+            return hwnd.ToInt64() + ":" + id.ToInt64();
+        }
+
+        /// <summary>Calls the message procedure of the window (NativeWindow or control) behind hwnd.</summary>
+        private static bool Deliver(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
+        {
+            Message m = Message.Create(hwnd, msg, wParam, lParam);
+            object[] args = { m };
+            NativeWindow window = NativeWindow.FromHandle(hwnd);
+            if (window != null)
+            {
+                sWndProc.Invoke(window, args);
+                return true;
+            }
+            Control control = Control.FromHandle(hwnd);
+            if (control != null)
+            {
+                sControlWndProc.Invoke(control, args);
+                return true;
+            }
+            return false;
+        }
+
+        private static void RememberWindowThread(IntPtr hwnd)
+        {
+            lock (sLock)
+            {
+                if (!sWindowThreads.ContainsKey(hwnd))
+                {
+                    sWindowThreads[hwnd] = Thread.CurrentThread.ManagedThreadId;
+                    if (SynchronizationContext.Current != null)
+                    {
+                        sWindowContexts[hwnd] = SynchronizationContext.Current;
+                    }
+                }
+            }
+        }
+
+        public static uint GetCurrentThreadId()
+        {
+            return (uint)Thread.CurrentThread.ManagedThreadId;
+        }
+
+        /// <summary>The managed id of the thread that owns the window.</summary>
+        public static uint GetWindowThreadProcessId(IntPtr hwnd, out uint processId)
+        {
+            processId = (uint)Process.GetCurrentProcess().Id;
+            Control control = Control.FromHandle(hwnd);
+            if (control != null && !control.InvokeRequired)
+            {
+                return GetCurrentThreadId();
+            }
+            lock (sLock)
+            {
+                int thread;
+                if (sWindowThreads.TryGetValue(hwnd, out thread))
+                {
+                    return (uint)thread;
+                }
+            }
+            return control != null ? 0u : GetCurrentThreadId();
+        }
+
+        public static bool IsWindow(IntPtr hwnd)
+        {
+            return hwnd != IntPtr.Zero && (NativeWindow.FromHandle(hwnd) != null || Control.FromHandle(hwnd) != null);
+        }
+
+        /// <summary>
+        /// Starts a timer that sends WM_TIMER with wParam = id to the window every interval ms and
+        /// returns id (0 when the window is unknown). Set on a thread with a message loop it ticks on
+        /// that thread, otherwise on a worker thread.
+        /// </summary>
+        public static IntPtr SetTimer(IntPtr hwnd, IntPtr id, uint interval, IntPtr timerProc)
+        {
+            if (!IsWindow(hwnd))
+            {
+                return IntPtr.Zero;
+            }
+            RememberWindowThread(hwnd);
+            KillTimer(hwnd, id);
+            var timer = new WindowTimer { Hwnd = hwnd, Id = id };
+            int ms = (int)Math.Max(1u, Math.Min(interval, int.MaxValue));
+            if (Application.MessageLoop || SynchronizationContext.Current is WindowsFormsSynchronizationContext)
+            {
+                timer.FormsTimer = new System.Windows.Forms.Timer { Interval = ms };
+                timer.FormsTimer.Tick += (s, e) => Deliver(hwnd, WM_TIMER, id, IntPtr.Zero);
+                timer.FormsTimer.Start();
+            }
+            else
+            {
+                timer.ThreadTimer = new System.Threading.Timer(_ => PostMessage(hwnd, WM_TIMER, id, IntPtr.Zero), null, ms, ms);
+            }
+            lock (sLock)
+            {
+                sTimers[TimerKey(hwnd, id)] = timer;
+            }
+            return id;
+        }
+
+        public static bool KillTimer(IntPtr hwnd, IntPtr id)
+        {
+            WindowTimer timer;
+            lock (sLock)
+            {
+                string key = TimerKey(hwnd, id);
+                if (!sTimers.TryGetValue(key, out timer))
+                {
+                    return false;
+                }
+                sTimers.Remove(key);
+            }
+            timer.Dispose();
+            return true;
+        }
+
+        /// <summary>Queues the message for the window's thread (or delivers it at once when that thread has no message queue).</summary>
+        public static bool PostMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
+        {
+            if (!IsWindow(hwnd))
+            {
+                return false;
+            }
+            Control control = Control.FromHandle(hwnd);
+            if (control != null)
+            {
+                control.BeginInvoke(new Action(() => Deliver(hwnd, msg, wParam, lParam)));
+                return true;
+            }
+            SynchronizationContext context;
+            lock (sLock)
+            {
+                sWindowContexts.TryGetValue(hwnd, out context);
+            }
+            if (context != null)
+            {
+                context.Post(_ => Deliver(hwnd, msg, wParam, lParam), null);
+                return true;
+            }
+            return Deliver(hwnd, msg, wParam, lParam);
+        }
+
+        /// <summary>Milliseconds since the system started.</summary>
+        public static ulong GetTickCount64()
+        {
+            return (ulong)(Stopwatch.GetTimestamp() / (Stopwatch.Frequency / 1000));
+        }
+    }
+}
