@@ -17,7 +17,7 @@ namespace Belviren.Tools
         private readonly FensatecTimerEventHandler _timerHook;
         private readonly object _timerData;
         private readonly object _lock = new object();
-        private int _interval;
+        private readonly int _interval;
         private long _nextEvent;
         private Timer _timer;
 
@@ -69,20 +69,18 @@ namespace Belviren.Tools
             }
         }
 
-        /// <summary>Runs the handler after milliseconds, then every milliseconds.</summary>
+        /// <summary>Runs the handler after milliseconds, then every Interval.</summary>
         public void Restart(int milliseconds)
         {
-            _interval = milliseconds;
             Schedule(DateTime.Now.AddMilliseconds(milliseconds));
         }
 
         /// <summary>
         /// Keeps a pending due time that is at most milliseconds away (a due time already passed
-        /// runs at once); otherwise the handler runs after milliseconds. Then every milliseconds.
+        /// runs at once); otherwise the handler runs after milliseconds. Then every Interval.
         /// </summary>
         public void RestartRemaining(int milliseconds)
         {
-            _interval = milliseconds;
             DateTime latest = DateTime.Now.AddMilliseconds(milliseconds);
             long next = NextEvent;
             Schedule(next != 0 && next <= latest.Ticks ? new DateTime(next) : latest);

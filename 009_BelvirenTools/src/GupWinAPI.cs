@@ -41,6 +41,19 @@ namespace Belviren.Tools
         private static readonly MethodInfo sWndProc = typeof(NativeWindow).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
         private static readonly MethodInfo sControlWndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
 
+        /// <summary>The control behind hwnd; null for other windows (Mono throws for NativeWindow handles).</summary>
+        private static Control ControlOf(IntPtr hwnd)
+        {
+            try
+            {
+                return Control.FromHandle(hwnd);
+            }
+            catch (InvalidCastException)
+            {
+                return null;
+            }
+        }
+
         private static string TimerKey(IntPtr hwnd, IntPtr id)
         {
             return hwnd.ToInt64() + ":" + id.ToInt64();
@@ -57,7 +70,7 @@ namespace Belviren.Tools
                 sWndProc.Invoke(window, args);
                 return true;
             }
-            Control control = Control.FromHandle(hwnd);
+            Control control = ControlOf(hwnd);
             if (control != null)
             {
                 sControlWndProc.Invoke(control, args);
@@ -90,7 +103,7 @@ namespace Belviren.Tools
         public static uint GetWindowThreadProcessId(IntPtr hwnd, out uint processId)
         {
             processId = (uint)Process.GetCurrentProcess().Id;
-            Control control = Control.FromHandle(hwnd);
+            Control control = ControlOf(hwnd);
             if (control != null && !control.InvokeRequired)
             {
                 return GetCurrentThreadId();
@@ -108,7 +121,7 @@ namespace Belviren.Tools
 
         public static bool IsWindow(IntPtr hwnd)
         {
-            return hwnd != IntPtr.Zero && (NativeWindow.FromHandle(hwnd) != null || Control.FromHandle(hwnd) != null);
+            return hwnd != IntPtr.Zero && (NativeWindow.FromHandle(hwnd) != null || ControlOf(hwnd) != null);
         }
 
         /// <summary>
@@ -159,28 +172,39 @@ namespace Belviren.Tools
             return true;
         }
 
-        /// <summary>Queues the message for the window's thread (or delivers it at once when that thread has no message queue).</summary>
+        /// <summary>
+        /// Queues the message for the window's thread (or delivers it at once when that thread has
+        /// no message queue); false, as in Win32, when the window or its queue is gone.
+        /// </summary>
         public static bool PostMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
         {
             if (!IsWindow(hwnd))
             {
                 return false;
             }
-            Control control = Control.FromHandle(hwnd);
-            if (control != null)
-            {
-                control.BeginInvoke(new Action(() => Deliver(hwnd, msg, wParam, lParam)));
-                return true;
-            }
             SynchronizationContext context;
             lock (sLock)
             {
                 sWindowContexts.TryGetValue(hwnd, out context);
             }
-            if (context != null)
+            Control control = ControlOf(hwnd);
+            try
             {
-                context.Post(_ => Deliver(hwnd, msg, wParam, lParam), null);
-                return true;
+                if (control != null)
+                {
+                    control.BeginInvoke(new Action(() => Deliver(hwnd, msg, wParam, lParam)));
+                    return true;
+                }
+                if (context != null)
+                {
+                    context.Post(_ => Deliver(hwnd, msg, wParam, lParam), null);
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+                // the queue is gone (e.g. its thread ended)
+                return false;
             }
             return Deliver(hwnd, msg, wParam, lParam);
         }
