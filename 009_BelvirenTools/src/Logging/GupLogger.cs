@@ -152,7 +152,7 @@ namespace Belviren.Tools.Logging
                 {
                     repVal = "~";
                 }
-                e = sMaskingEmail.Replace( e, "$1" + repVal + "$3" );
+                e = sMaskingEmail.Replace( e, repVal );
             }
 
             Regex rmF3 = new Regex( "(?<funcArg3>F3=[^,;]+)", RegexOptions.IgnoreCase );

@@ -48,7 +48,8 @@ namespace Belviren.Tools.RegistryXML
 
         internal static string escape(string text)
         {
-            return SecurityElement.Escape(text ?? string.Empty);
+            // line breaks as character references, so attribute values keep them when read back
+            return SecurityElement.Escape(text ?? string.Empty).Replace("\r", "&#13;").Replace("\n", "&#10;");
         }
     }
 }
