@@ -1221,7 +1221,7 @@ namespace Belviren.GPGWrapper
 
                     if (_inputStrings != null && _inputStrings.Length > 1)
                     {
-                        Encoding enc = Encoding.Default;
+                        Encoding enc = Encoding.Default.CodePage == Encoding.UTF8.CodePage ? new UTF8Encoding(false) : Encoding.Default; // no BOM before gpg's input
                         using (StreamWriter sw = new StreamWriter(_process.StandardInput.BaseStream, enc))
                         {
                             sw.AutoFlush = _process.StandardInput.AutoFlush;
