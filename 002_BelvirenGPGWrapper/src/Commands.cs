@@ -2,7 +2,8 @@ namespace Belviren.GPGWrapper
 {
     /// <summary>
     /// The gpg commands the wrapper executes (see GnuPGWrapper.BuildCommand).
-    /// The values after AddSubKey are named by the queue tasks and have no gpg command line.
+    /// The values after AddSubKey are the queue tasks' names: the first four have no gpg command line,
+    /// the last four name commands above.
     /// </summary>
     public enum Commands
     {
@@ -48,14 +49,14 @@ namespace Belviren.GPGWrapper
         ListConfig,
         ReSignWeakSignedKey,
         AddSubKey,
-        OpaqueSign,
-        DetachSign,
-        VerifyDetached,
-        DecryptVerifyFile,
         VerifySymmetric,
         DecryptAndVerifySymmetricOrPublicKey,
         Delete,
-        Move
+        Move,
+        OpaqueSign = Sign,
+        DetachSign = SignFileDetached,
+        VerifyDetached = VerifyFile,
+        DecryptVerifyFile = DecryptFile
     }
 
     /// <summary>

@@ -231,6 +231,29 @@ namespace Belviren.GpgQueue
             }
         }
 
+        /// <summary>
+        /// Runs the task (the name its callers use for <see cref="Start"/>).
+        /// </summary>
+        public bool ExecuteTask()
+        {
+            return Start();
+        }
+
+        /// <summary>
+        /// Interrupts the running gpg process of the task; with waitForTermination it returns once the task stopped.
+        /// </summary>
+        public bool Stop( bool waitForTermination )
+        {
+            if ( WorkingStatus != QTaskWorkingStatus.Started && WorkingStatus != QTaskWorkingStatus.Running )
+                return true;
+
+            GnuPGWrapper.InterruptExecute();
+            while ( waitForTermination && WorkingStatus != QTaskWorkingStatus.Stopped )
+                System.Threading.Thread.Sleep( 20 );
+
+            return WorkingStatus == QTaskWorkingStatus.Stopped;
+        }
+
         public virtual Task StartAsync()
         {
             return Task.Factory.StartNew( () => Start() );

@@ -128,7 +128,7 @@ namespace Belviren.GpgQueue
                 case GPGWrapper.Commands.Verify:
                 case Commands.VerifyDetached:
                     result.VerifyResult = StatusEvaluatorVerification.EvalStatusInfoAfterVerify(statusEvaluatorModel);
-                    if (result.VerifyResult.SignatureStatus == GPG.GnuPG.SignInfo.CertRevoked)
+                    if (result.VerifyResult.VerificationInfo.HasFlag(GPG.GnuPG.VerificationInfo.SignerKeyRevoked))
                         result.Status = QTaskResultStatus.OkRestricted;
 
                     // a non-detached verification has the signed data as output

@@ -1,6 +1,5 @@
 using Belviren.GPG;
 using Belviren.GPGWrapper;
-using Belviren.Tools.Text;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.GPG;
 
 namespace Belviren.GpgQueue

@@ -1,5 +1,5 @@
 using Belviren.GPG;
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.GPGWrapper;
 
 namespace Belviren.GpgQueue
@@ -44,10 +44,10 @@ namespace Belviren.GpgQueue
             get
             {
                 if (this.DecryptionResult != null)
-                    return !(this.DecryptionResult.EncryptionInfo == EncryptionInfo.Failed);
+                    return !(this.DecryptionResult.EncryptionInfo == EncryptionInfo.EncryptionFailed);
 
                 if (this.VerifyResult != null)
-                    return (!(this.VerifyResult.SignatureStatus == SignInfo.Bad));
+                    return (!(this.VerifyResult.SignatureStatus == SignInfo.SignBad));
 
                 return false;
             }

@@ -37,9 +37,9 @@ namespace Belviren.GpgQueue
                     return false;
                 }
                 //Enctyption Yes? -> OK?
-                bool bEncyrptOk = bEncryptYes && !(EncryptResult.EncryptionInfo == GnuPG.EncryptionInfo.NoInfoAvailable);
+                bool bEncyrptOk = bEncryptYes && !(EncryptResult.EncryptionInfo == GnuPG.EncryptionInfo.NotProcessed);
                 // Sign Yes? -> OK?
-                bool bSignOk = bSignYes && !(SignResult.SignInfo == GnuPG.SignInfo.NoInfoAvailable);
+                bool bSignOk = bSignYes && !(SignResult.SignInfo == GnuPG.SignInfo.NotProccessed);
 
                 return (!bEncryptYes || bEncyrptOk) && (!bSignYes || bSignOk);
             }

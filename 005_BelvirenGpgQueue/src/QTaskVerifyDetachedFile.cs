@@ -79,7 +79,7 @@ namespace Belviren.GpgQueue
             QTaskResultDecryptVerifyFile result = new QTaskResultDecryptVerifyFile(base.EvalWrapperResult(wrapper, wrapperOut, dtStarted) as QTaskResultDecryptVerify);
             if (GetConfig().OpenPGP_Command == Commands.VerifySymmetric || GetConfig().OpenPGP_Command == Commands.DecryptAndVerifySymmetricOrPublicKey)
             {
-                if (result.VerifyResult.SignatureStatus == GnuPG.SignInfo.UnknownSigner_SignatureCorrect)
+                if (result.VerifyResult.SignatureStatus == GnuPG.SignInfo.SignUnknown)
                 {
                     result.Status = QTaskResultStatus.OkRestricted;
                 }

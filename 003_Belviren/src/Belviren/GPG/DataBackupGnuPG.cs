@@ -73,6 +73,8 @@ namespace Belviren.GPG
 			// files to backup
 			Set.FilesToBackup.Add("pubring" + GnuPG.GPG_KEY_RING_FILE_EXTENSION, false);
 			Set.FilesToBackup.Add("secring" + GnuPG.GPG_KEY_RING_FILE_EXTENSION, false);
+			Set.FilesToBackup.Add("pubring.kbx", false);
+			Set.FilesToBackup.Add("private-keys-v1.d" + System.IO.Path.DirectorySeparatorChar, false);
 			Set.FilesToBackup.Add("trustdb.gpg", false);
 			Set.FilesToBackup.Add("options", false);
 			Set.FilesToBackup.Add("gpg.conf", false);

@@ -39,6 +39,11 @@ namespace Belviren.GPG
 			get { return gpgConfigData; }
 		}
 
+		internal static IPropAccessor GetAppPropAccessor()
+		{
+			return gpgConfigData;
+		}
+
 		internal static IConfigKeyRingBackup ConfigData
 		{
 			get { return config; }

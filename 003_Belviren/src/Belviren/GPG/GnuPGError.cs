@@ -402,9 +402,9 @@ namespace Belviren.GPG
         {
             string errCode;
             if (lines.Contains("[GNUPG:] FAILURE"))
-                errCode = lines.Between("[GNUPG:] FAILURE", "[GNUPG:]END_FAILURE");
+                errCode = lines.Between("[GNUPG:] FAILURE", "\n");
             else if (lines.Contains("[GNUPG:] ERROR"))
-                errCode = lines.Between("[GNUPG:] ERROR", "[GNUPG:]END_FAILURE");
+                errCode = lines.Between("[GNUPG:] ERROR", "\n");
             else errCode = string.Empty;
 
             if (string.IsNullOrEmpty(errCode))

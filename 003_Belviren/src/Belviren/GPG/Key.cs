@@ -73,6 +73,19 @@ namespace Belviren.GPG {
         }
 
         /// <summary>
+        /// Record types of gpg's --with-colons listing.
+        /// </summary>
+        public static class RecordType {
+            public const string Sig = "sig";
+            public const string RevSig = "rev";
+        }
+
+        /// <summary>
+        /// Capability letter of a disabled key in gpg's --with-colons listing.
+        /// </summary>
+        protected const string KeyDisabledString = "D";
+
+        /// <summary>
         /// Remaining time until the expiration date.
         /// </summary>
         public TimeSpan ExpiresIn {

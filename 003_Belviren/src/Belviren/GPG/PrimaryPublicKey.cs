@@ -50,7 +50,7 @@ namespace Belviren.GPG
             this.Algorithm = algo;
             SetKeyAll(keyId);
             CreateDate = createDate;
-            ExpireDate = expireDate;
+            SetKeyExpireDate(expireDate);
             OwnerTrust = ownerTrust;
             this.disabled = disabled;
             Validity = validity;
@@ -131,16 +131,16 @@ namespace Belviren.GPG
             SetKeyAll(id);
 
             i = IsKeyserverDataSource ? 4 : 5;
-            CreateDate = Key.Date(data[i], DateTimeKind.Utc);
+            CreateDate = Key.ParseDateString(data[i], DateTimeKind.Utc);
 
             i = IsKeyserverDataSource ? 5 : 6;
             if (string.IsNullOrEmpty(data[i]))  // no keyserver..
             {
-                ExpireDate = DateTime.MaxValue;
+                SetKeyExpireDate(DateTime.MaxValue);
             }
             else
             {
-                ExpireDate = Key.Date(data[i], DateTimeKind.Utc);
+                SetKeyExpireDate(Key.ParseDateString(data[i], DateTimeKind.Utc));
             }
 
             
@@ -224,6 +224,14 @@ namespace Belviren.GPG
         public bool Revoked
         {
             get { return Trust == KeyTrustLevel.Revoked; }
+        }
+
+        /// <summary>
+        /// True if the local secret keyring holds the secret part of this key.
+        /// </summary>
+        public bool HaveSecretKey
+        {
+            get { return GnuPGKeyList.Instance().SecretKeys(Fingerprint, GnuPGKeyCacheObject.EKeyUsage.AllKeys, false).Count > 0; }
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Belviren.GPGWrapper.GnuPG;
 
 namespace Belviren.GPG
 {
@@ -29,14 +28,14 @@ namespace Belviren.GPG
             KeyLength = short.Parse(data[2]);
             Algorithm = (Algorithm)int.Parse(data[3]);
             SetKeyAll(data[4]);
-            CreateDate = ParseShortPgpTimestamp(data[5], DateTimeKind.Utc);
+            CreateDate = ParseDateString(data[5], DateTimeKind.Utc);
             if (String.IsNullOrEmpty(data[6]))
             {
-                SetExpiresOn(DateTime.MaxValue);
+                SetKeyExpireDate(DateTime.MaxValue);
             }
             else
             {
-                SetExpiresOn(ParseShortPgpTimestamp(data[6], DateTimeKind.Utc));
+                SetKeyExpireDate(ParseDateString(data[6], DateTimeKind.Utc));
             }
             KeyCapabilities = ParseCapabilities(data[11]);
         }

@@ -40,8 +40,8 @@ namespace Belviren.GPG
             KeyLength = short.Parse(data[2]);
             Algorithm = (Algorithm)int.Parse(data[3]);
             SetKeyAll(data[4]);
-            CreateDate = ParseShortPgpTimestamp(data[5], DateTimeKind.Utc);
-            SetExpiresOn(ParseShortPgpTimestamp(data[6], DateTimeKind.Utc));
+            CreateDate = ParseDateString(data[5], DateTimeKind.Utc);
+            SetKeyExpireDate(ParseDateString(data[6], DateTimeKind.Utc));
             UserID = new UserID(data[9], Trust);
             KeyCapabilities = ParseCapabilities(data[11]);
             if (data.Length > 16)

@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using Belviren.GPGWrapper.Gnupg_Interfaces;
-using Belviren.GPGWrapper.GnuPG;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
 

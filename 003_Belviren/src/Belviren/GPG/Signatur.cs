@@ -55,8 +55,8 @@ namespace Belviren.GPG
 
 			this.Algorithm = (Algorithm)int.Parse(data[3]);
 			this.SetKeyAll(data[4]);
-			this.CreateDate = Key.ParseDateTime(data[5],DateTimeKind.Utc);
-			this.SetExpireDate(Key.ParseDateTime(data[6],DateTimeKind.Utc));
+			this.CreateDate = Key.ParseDateString(data[5],DateTimeKind.Utc);
+			this.SetKeyExpireDate(Key.ParseDateString(data[6],DateTimeKind.Utc));
 			this.UserID = new UserID(data[9],KeyTrustLevel.Unknown);
 			//Needed for correct byte Convert. If the signature type is X i need to cut the string and not remove the 'X' otherwise we will get "Input string was not in a correct format"
 			data[10] = data[10].Substring(0,2);

@@ -60,7 +60,7 @@ namespace Belviren.GPG {
                 m_bgWorkerBackup.WorkerReportsProgress = false;
                 if (Set != null) {
                     SetBackupTimer(new GupPersistentTimer(Environment.GetAppPropAccessor(), backupName, BackgroundWorkerStartBackup,
-                        (int)Set.BackupInterval.Duration().TotalMilliseconds));
+                        (int)Set.Interval.Duration().TotalMilliseconds));
                 }
             }
         }
@@ -68,19 +68,19 @@ namespace Belviren.GPG {
         /*########################################################################################*/
         protected virtual void InitBackupSet(string backupDestination, string backupName, string appName, Version appVersion) {
             Set = new DataBackupSet {
-                ApplicationName = appName,
-                ApplicationVersion = appVersion
+                AppName = appName,
+                AppVersion = appVersion
             };
-            Set.SetEnabled(false);
+            Set.SetValid(false);
 
-            GupLogger.LogExpressionEX(() => Set.SetBackupName(backupName));
-            Set.BackupInterval = new TimeSpan(1,0,0,0);
-            Set.BackupHistoryInEntries = 60;
+            GupLogger.LogExpressionEX(() => Set.SetAppName(backupName));
+            Set.Interval = new TimeSpan(1,0,0,0);
+            Set.CountToKeep = 60;
             Set.SetDestinationType(DataBackupSet.EDestinationType.Zip);
-            Set.SetDestinationPath(backupDestination);
+            Set.DestinationFolderPath = backupDestination;
 
-            if (!string.IsNullOrEmpty(Set.GetBackupName())) {
-                Set.SetTargetPath(Path.Combine(backupDestination, Set.GetBackupName()));
+            if (!string.IsNullOrEmpty(Set.GetAppName())) {
+                Set.LocalBackupTempFolder = Path.Combine(backupDestination, Set.GetAppName());
             }
         }
 
@@ -93,7 +93,7 @@ namespace Belviren.GPG {
         /*########################################################################################*/
 
         public bool Start(int startBackupInMilliSec=0) {
-            Set.SetEnabled(true);
+            Set.SetValid(true);
             if (Set == null || !Set.IsValid()) {
                 return false; // no data to backup provided
             }
@@ -104,7 +104,7 @@ namespace Belviren.GPG {
                 System.Threading.Thread.Sleep(20);
             }
             bool useStartTimer = (startBackupInMilliSec > 0);
-            int timerValue = useStartTimer ? startBackupInMilliSec : (int)Set.BackupInterval.TotalMilliseconds;
+            int timerValue = useStartTimer ? startBackupInMilliSec : (int)Set.Interval.TotalMilliseconds;
             if (useStartTimer) {
                 BackupTimer.Restart(timerValue);
             }else { 
@@ -139,7 +139,7 @@ namespace Belviren.GPG {
                 return false; // operation failed    
             }
 
-            if (!ExistsPath(Set.GetDestinationPath())) {
+            if (!ExistsPath(Set.DestinationFolderPath)) {
                 GupLogger.LogString("destination Backup Does not exist or is not writeable ... can not back up...",GupLogger.EGupLogType.Warning);
                 return false; // operation failed
             }
@@ -150,12 +150,12 @@ namespace Belviren.GPG {
         /*########################################################################################*/
         private bool GetFilesToAddToArchive(out List<string> filesToArchive) {
             filesToArchive = new List<string>();
-            if (Set.m_backupFiles.Count == 0) {
+            if (Set.FilesToBackup.Count == 0) {
                 GupLogger.LogString("no files selected for backUp ... can not back up...",GupLogger.EGupLogType.Warning);
                 return false;
             }
-            GupLogger.LogString($"Exlicit Operation: Files pending:{Set.m_backupFiles.Count}", GupLogger.EGupLogType.TechInfo);
-            foreach (var file in Set.m_backupFiles.Keys) {
+            GupLogger.LogString($"Exlicit Operation: Files pending:{Set.FilesToBackup.Count}", GupLogger.EGupLogType.TechInfo);
+            foreach (var file in Set.FilesToBackup.Keys) {
                 if (file.Contains("*")) // wild card file pattern not supported
                 {
                     GupLogger.LogString("file pattern could not be resolved:\t" + file, GupLogger.EGupLogType.Warning);
@@ -167,7 +167,7 @@ namespace Belviren.GPG {
                 if (string.IsNullOrEmpty(dirSource)) { GupLogger.LogString("directory name invalid:\t" + exactFile, GupLogger.EGupLogType.Warning); continue; }
                 if (!Directory.Exists(dirSource)) { GupLogger.LogString("directory name does not exist:\t" + dirSource, GupLogger.EGupLogType.TechInfo); continue; }
 
-                var searchOption = Set.m_backupFiles[file] && !fileIsAbsolute ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
+                var searchOption = Set.FilesToBackup[file] && !fileIsAbsolute ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
                 string filePattern = Path.GetFileName(exactFile);
                 if (String.IsNullOrEmpty(filePattern)) { filePattern = "*"; }
                 var resolvedFiles = Directory.GetFiles(dirSource, filePattern, searchOption).ToList();
@@ -177,7 +177,7 @@ namespace Belviren.GPG {
                 }
 
                 foreach (var resolvedFile in resolvedFiles) {
-                    var restoreFiles = resolvedFile.Replace(Set.SourceFolder, string.Empty).TrimStart('\\');
+                    var restoreFiles = resolvedFile.Replace(Set.SourceFolder, string.Empty).TrimStart('\\', Path.DirectorySeparatorChar);
 
                     filesToArchive.Add(restoreFiles);
                 }
@@ -203,7 +203,7 @@ namespace Belviren.GPG {
                 return true;
             }
             m_hashPathReady = new Dictionary<string, bool>();
-            var destZip = Path.Combine(Set.GetDestinationPath(),targetFileName)+".Zip";
+            var destZip = Path.Combine(Set.DestinationFolderPath,targetFileName)+".Zip";
             /* create zip and add all selected targets */
             BackUpLogData.EStatus backUpFailed = BackUpLogData.EStatus.BackupCreationSucceeded;
             if (File.Exists(destZip)) { backUpFailed = BackUpLogData.EStatus.BackupAlreadyExists; }else 
@@ -253,7 +253,7 @@ namespace Belviren.GPG {
                 return true;
             }
             m_hashPathReady = new Dictionary<string, bool>();
-            var targetFolder = Path.Combine(Set.GetDestinationPath(), backupName);
+            var targetFolder = Path.Combine(Set.DestinationFolderPath, backupName);
             BackUpLogData.EStatus backUpFailed = BackUpLogData.EStatus.BackupCreationSucceeded;
             if (Directory.Exists(targetFolder)) { backUpFailed = BackUpLogData.EStatus.BackupAlreadyExists; } else {
                 int copiedFiles = 0;
@@ -290,11 +290,11 @@ namespace Belviren.GPG {
                 //add some additional information in ini file format to the backup archive file
                 tmpInfoFile = new TempFileHelper("BackupInfo.ini", true, false,
                     true);
-                PrivateProfile.WriteIniFileKey(tmpInfoFile.Filename, Set.GetBackupName(), "source path", Set.SourceFolder);
-                PrivateProfile.WriteIniFileKey(tmpInfoFile.Filename, Set.GetBackupName(), "archive time",
+                PrivateProfile.WriteIniFileKey(tmpInfoFile.Filename, Set.GetAppName(), "source path", Set.SourceFolder);
+                PrivateProfile.WriteIniFileKey(tmpInfoFile.Filename, Set.GetAppName(), "archive time",
                     DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss"));
-                PrivateProfile.WriteIniFileKey(tmpInfoFile.Filename, Set.GetBackupName(), "user", System.Environment.UserName);
-                Set.m_backupFiles.Add(tmpInfoFile.Filename, false);
+                PrivateProfile.WriteIniFileKey(tmpInfoFile.Filename, Set.GetAppName(), "user", System.Environment.UserName);
+                Set.FilesToBackup.Add(tmpInfoFile.Filename, false);
 
             }
             catch (Exception exp) {
@@ -310,7 +310,7 @@ namespace Belviren.GPG {
             using (var ena = new GupAutomaticLogger()) {
                 OnBackupStarted();
                 List<string> filesToArchive;
-                string fileOrFolderName = Set.GetCurrentBackupName();
+                string fileOrFolderName = Set.GetSubFolderName();
                 TempFileHelper tmpInfoFile = null;
                 try {
                     if (!CheckSource()) {
@@ -356,7 +356,7 @@ namespace Belviren.GPG {
             if(tmpInfoFile == null) { return; }
             try {
                 // remove from file archive list first
-                Set.m_backupFiles.Remove(tmpInfoFile.Filename);
+                Set.FilesToBackup.Remove(tmpInfoFile.Filename);
                 tmpInfoFile.Dispose();
             }
             catch { }
@@ -420,7 +420,7 @@ namespace Belviren.GPG {
                 try {
                     var backupInstance = new BackUpLogData {
                         Success = status == BackUpLogData.EStatus.BackupCreationSucceeded,
-                        Status = (int)status, Typ = (int)destType,
+                        Status = (int)status, BackupType = (int)destType,
                         Destination = destination
                     };
                     if (status < BackUpLogData.EStatus.BackupCreationFailed) {
@@ -430,7 +430,7 @@ namespace Belviren.GPG {
                         }else if(destType == DataBackupSet.EDestinationType.Zip) {
                             backupInstance.MD5 = GupString.GetMD5FileHashAttributes(destination);
                         }
-                        var serializer = new GupListSerializer<BackUpLogData>($@"{Set.GetTargetPath()}\history.xml");
+                        var serializer = new GupListSerializer<BackUpLogData>($@"{Set.LocalBackupTempFolder}\history.xml");
                         serializer.SerializeObject(backupInstance, true);
                     }
                     AdditLogEntry(backupInstance);
@@ -443,16 +443,16 @@ namespace Belviren.GPG {
         }
         void AdditLogEntry(BackUpLogData logData) {
             try {
-                bool useSecLogger = Set.GetAdditionalLoggerInstance() != null;
+                bool useSecLogger = Set.GetLogger() != null;
                 int padding = 9;
                 var delim = "|";
                 string logEntry = $"{"Status:".PadRight(padding+1,' ')}{(BackUpLogData.EStatus) logData.Status}{delim}" +
-                                  $"{"Type:".PadRight(padding,' ')}{(DataBackupSet.EDestinationType) logData.Typ}{delim}" +
+                                  $"{"Type:".PadRight(padding,' ')}{(DataBackupSet.EDestinationType) logData.BackupType}{delim}" +
                                   $"{"Time:".PadRight(padding,' ')}{new DateTime(logData.TimeStamp):yyyy-MM-dd hh:mm:ss}{delim}" +
                                   $"{(useSecLogger ? $"{"hash:".PadRight(padding, ' ')}{logData.MD5}{delim}" : string.Empty)}" +
                                   $"{"to:".PadRight(padding,' ')}{logData.Destination.ReplaceBetween("write(","at path:")}";
                 if (useSecLogger) {
-                    Set.GetAdditionalLoggerInstance().LogString(logEntry,GupLogger.EGupLogType.Log);
+                    Set.GetLogger().LogString(logEntry,GupLogger.EGupLogType.Log);
                 }
                 else {
                     GupLogger.LogString( logEntry,GupLogger.EGupLogType.Log);
@@ -471,23 +471,23 @@ namespace Belviren.GPG {
         /*########################################################################################*/
         private bool CleanArchive() {
 
-            bool keepHistory = Set.BackupHistoryInEntries == -1; /* old backups remain, skip ":check archive" */
+            bool keepHistory = Set.CountToKeep == -1; /* old backups remain, skip ":check archive" */
             if (keepHistory) { return true; }
             bool result = true;
             try {
-                var serializer = new GupListSerializer<BackUpLogData>($@"{Set.GetTargetPath()}\history.xml");
+                var serializer = new GupListSerializer<BackUpLogData>($@"{Set.LocalBackupTempFolder}\history.xml");
                 try {
                     keepHistory = serializer.DeserializeList();
                 }
                 catch (Exception exp) {
                     GupLogger.LogException(exp);
-                    File.Delete($@"{Set.GetTargetPath()}\history.xml");
+                    File.Delete($@"{Set.LocalBackupTempFolder}\history.xml");
                 }
                 if (keepHistory) {
                     bool success = false;
                     foreach (var entry in new List<BackUpLogData>(serializer.Objects)) {
-                        bool isBackUpFile = entry.Typ == (int)DataBackupSet.EDestinationType.Zip;
-                        bool isBackUpFolder = entry.Typ == (int)DataBackupSet.EDestinationType.Folder;
+                        bool isBackUpFile = entry.BackupType == (int)DataBackupSet.EDestinationType.Zip;
+                        bool isBackUpFolder = entry.BackupType == (int)DataBackupSet.EDestinationType.Folder;
                         if (isBackUpFile && !File.Exists(entry.Destination) || 
                             isBackUpFolder && !Directory.Exists(entry.Destination))
                             {
@@ -504,12 +504,12 @@ namespace Belviren.GPG {
 
                     var stackPtr = 0;
                     var dictStackInChrono = new List<BackUpLogData>(serializer.Objects.OrderBy(b => b.TimeStamp));
-                    while (serializer.Objects.Count() > Set.BackupHistoryInEntries && stackPtr < dictStackInChrono.Count) {
+                    while (serializer.Objects.Count() > Set.CountToKeep && stackPtr < dictStackInChrono.Count) {
                         var obsolat = dictStackInChrono.ElementAt(stackPtr);
                         stackPtr++;
                         bool userInput = false;
-                        var isBackUpFile = obsolat.Typ == (int)DataBackupSet.EDestinationType.Zip;
-                        var isBackUpFolder = obsolat.Typ == (int)DataBackupSet.EDestinationType.Folder;
+                        var isBackUpFile = obsolat.BackupType == (int)DataBackupSet.EDestinationType.Zip;
+                        var isBackUpFolder = obsolat.BackupType == (int)DataBackupSet.EDestinationType.Folder;
                         if (isBackUpFile) {
                             GupFileDirectory.DeleteFile(obsolat.Destination, false, false);
                             userInput = !File.Exists(obsolat.Destination);
