@@ -91,6 +91,13 @@ namespace Belviren.Tools
             return string.Join(separators[0].ToString(), fields.Skip(index).Take(count));
         }
 
+        /// <summary>The fields at the given indices of the line, joined by the first separator; missing ones are left out.</summary>
+        public static string GetLineInfoSplited(string line, char[] separators, int[] indices)
+        {
+            string[] fields = GetLineInfoObjects(line, separators, true, StringSplitOptions.RemoveEmptyEntries);
+            return string.Join(separators[0].ToString(), indices.Where(i => i >= 0 && i < fields.Length).Select(i => fields[i]));
+        }
+
         /// <summary>The text without gpg's status lines.</summary>
         public static string RemoveTechnicalInfoFromMoreInfo(string text)
         {
