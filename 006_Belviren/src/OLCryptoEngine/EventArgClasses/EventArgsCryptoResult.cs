@@ -1,5 +1,5 @@
 using System;
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.GpgQueue;
 
 namespace Belviren.OLCryptoEngine.EventArgClasses

@@ -6,7 +6,7 @@ using Belviren.Tools.Logging;
 using Belviren.GpgQueue;
 using Belviren.GPG;
 
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.Tools;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.OLKernel.ItemProcessor;

@@ -1,6 +1,6 @@
 using Belviren.GPG;
 using Belviren.GPG.Exceptions;
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.GPG.StatusEvaluator;
 using Belviren.OLCryptoEngine.EventArgClasses;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;

@@ -14,7 +14,7 @@ using Belviren.Tools.Logging;
 namespace Belviren.OLKernel.OutlookEventLogic
 {
     using Belviren.OLKernel.Environment;
-    using Belviren.GPG.GnuPG;
+    using static Belviren.GPG.GnuPG;
     using Belviren.OLKernel.MessageInfo;
     using Belviren.Tools.NotifyEventManager;
     using System.Windows.Forms;

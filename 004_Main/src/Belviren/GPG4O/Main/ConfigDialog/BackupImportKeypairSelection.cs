@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 
 namespace Belviren.GPG4O.Main.ConfigDialog;
 
