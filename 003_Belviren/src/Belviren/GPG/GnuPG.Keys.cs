@@ -231,7 +231,7 @@ namespace Belviren.GPG
             using (GnuPGWrapper wrapper = CreateWrapper(Commands.ExportPublicKey, homeDir))
             {
                 wrapper.AsciiArmor = true;
-                wrapper.KeyFilter = key.BestKeyId;
+                wrapper.KeyFilter = key.MaxKeyId(MaxKeyIdType.FingerPrint);
                 wrapper.OutputFile = file;
                 Run(wrapper, null);
             }
@@ -250,7 +250,11 @@ namespace Belviren.GPG
                 ExportToFile(Commands.ExportSecretKey, Path.Combine(directory, KeyringSecretKeysArmoredFile), true, filter);
             else
                 ExportToFile(Commands.ExportSecretKey, Path.Combine(directory, KeyringSecretKeysFile), false, filter);
-            ExportToFile(Commands.ExportOwnertrust, Path.Combine(directory, KeyringOwnertrustFile), false, null);
+            using (GnuPGWrapper wrapper = CreateWrapper(Commands.ExportOwnertrust))
+            {
+                // gpg writes the owner trust to stdout only
+                File.WriteAllText(Path.Combine(directory, KeyringOwnertrustFile), Run(wrapper, null));
+            }
         }
 
         private static void ExportToFile(Commands command, string file, bool armor, List<string> keyIds)
