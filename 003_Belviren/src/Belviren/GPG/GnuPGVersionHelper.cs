@@ -55,5 +55,62 @@ namespace Belviren.GPG
         {
             return CheckVersion(version);
         }
+
+        /// <summary>
+        /// The GnuPG page's name for Instance().
+        /// </summary>
+        public static GnuPGVersionHelper yz()
+        {
+            return instance;
+        }
+
+        /// <summary>
+        /// Finds the gpg program at the path and judges its version (the GnuPG page).
+        /// </summary>
+        public LocateResult zm(string path, out Version version, bool checkLatest)
+        {
+            version = null;
+            if (string.IsNullOrEmpty(path) || !System.IO.File.Exists(path))
+                return LocateResult.NotFound;
+            version = GnuPG.GetVersion(path, null, true);
+            switch (CheckVersion(version))
+            {
+                case GnuPGVersionChecker.EGnuPGVersionState.Current:
+                    return LocateResult.Valid;
+                case GnuPGVersionChecker.EGnuPGVersionState.Outdated:
+                    return LocateResult.Outdated;
+                case GnuPGVersionChecker.EGnuPGVersionState.Deprecated:
+                    return LocateResult.Deprecated;
+                default:
+                    return LocateResult.Invalid;
+            }
+        }
+
+        /// <summary>
+        /// Whether a located gpg can be used.
+        /// </summary>
+        public static bool zn(LocateResult result)
+        {
+            return result == LocateResult.Valid || result == LocateResult.Outdated;
+        }
+
+        /// <summary>
+        /// The newest gpg version, its download and its changelog address come from the maker's
+        /// version list, which is not asked (see above): none is known.
+        /// </summary>
+        public Version zh(Version installed, bool includeInstalled)
+        {
+            return null;
+        }
+
+        public string zk(Version version)
+        {
+            return string.Empty;
+        }
+
+        public string zl(Version version, string language)
+        {
+            return string.Empty;
+        }
     }
 }

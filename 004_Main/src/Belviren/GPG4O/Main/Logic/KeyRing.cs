@@ -1,5 +1,7 @@
 /*
- * File names of the keyring data GnuPG exports into a migration archive's keyring folder.
+ * File names of the secret keys that GnuPG.ExportKeyringData writes into a migration archive's
+ * keyring folder: GnuPG 2.1 and later export them armored into "all.asc", which the import splits
+ * per key; older versions write "secring.gpg".
  */
 namespace Belviren.GPG4O.Main.Logic
 {
@@ -14,6 +16,6 @@ namespace Belviren.GPG4O.Main.Logic
         /// <summary>
         /// Indexed by eKeyRingData.
         /// </summary>
-        public static readonly string[] NamesOfKeyRingData = { "secring.gpg", "secring.asc" };
+        public static readonly string[] NamesOfKeyRingData = { "all.asc", "secring.gpg" };
     }
 }
