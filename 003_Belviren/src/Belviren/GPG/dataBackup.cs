@@ -177,7 +177,7 @@ namespace Belviren.GPG {
                 }
 
                 foreach (var resolvedFile in resolvedFiles) {
-                    var restoreFiles = resolvedFile.Replace(Set.SourceFolder, string.Empty).TrimStart('\\', Path.DirectorySeparatorChar);
+                    var restoreFiles = fileIsAbsolute ? resolvedFile : resolvedFile.Replace(Set.SourceFolder, string.Empty).TrimStart('\\', Path.DirectorySeparatorChar);
 
                     filesToArchive.Add(restoreFiles);
                 }
