@@ -25,6 +25,14 @@ namespace Belviren.GPG4O.Main
 
         private readonly NotificationController notificationController = new NotificationController();
 
+        /// <summary>
+        /// The host windows registered for notifications; while there is one, the notifications are
+        /// shown through the fallback view.
+        /// </summary>
+        private readonly HashSet<object> notificationSources = new HashSet<object>();
+
+        private AlternativeNotificationView notificationView;
+
         private GUIProxy()
         {
         }
@@ -173,12 +181,19 @@ namespace Belviren.GPG4O.Main
 
         public void RegisterObjectForNotification(object viewSource)
         {
-            notificationController.RegisterView(viewSource);
+            if (notificationSources.Add(viewSource) && notificationView == null)
+            {
+                notificationView = new AlternativeNotificationView(notificationController);
+            }
         }
 
         public void UnRegisterObjectForNotification(object viewSource)
         {
-            notificationController.UnRegisterView(viewSource);
+            if (notificationSources.Remove(viewSource) && notificationSources.Count == 0 && notificationView != null)
+            {
+                notificationView.Dispose();
+                notificationView = null;
+            }
         }
 
         public NotificationController NotficationController => notificationController;

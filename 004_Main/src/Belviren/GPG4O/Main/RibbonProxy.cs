@@ -22,7 +22,6 @@ using Belviren.OLCryptoEngine.ItemProcessor;
 using Belviren.OLKernel;
 using Belviren.OLKernel.ObjectLayer;
 using Belviren.OutlookCommon;
-using Belviren.OutlookCommon.Outlook;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
 using Microsoft.Office.Core;

@@ -13,9 +13,7 @@ using Belviren.Tools;
 using Belviren.Tools.Logging;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using Belviren.OLKernel;
-using Belviren.OLKernel.EmailProcessing;
 using Belviren.OLKernel.ObjectLayer;
-using Belviren.OLKernel.OutlookObjects;
 using System;
 
 namespace Belviren.GPG4O.Main.Logic
