@@ -13,6 +13,7 @@ using System.Windows.Forms;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
 
+#if HIDDEN_STRING_DECODER
 internal static class ResourceStringLoader
 {
 	[Flags]
@@ -443,6 +444,16 @@ internal static class ResourceStringLoader
 		}
 	}
 }
+#else
+// Hidden-string accessor: returns its key (the id's decimal text); the decoder above stays out of the build.
+internal static class ResourceStringLoader
+{
+	internal static string GetString(int id)
+	{
+		return id.ToString();
+	}
+}
+#endif
 namespace Belviren.OutlookCommon
 {
 	public static class Environment

@@ -32,6 +32,7 @@ namespace Belviren.OutlookCommon
 
             CalendarPane = 40,
             SendFromLabel = 41,
+            FromAccount = 42,
         };
 
         public WindowFinder()

@@ -41,7 +41,7 @@ namespace Belviren.Tools
 
         public static bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = GupWinAPI.ControlOf(hWnd);
             if (c == null) return false;
             BoundsSpecified what = ((flags & SWP_NOMOVE) == 0 ? BoundsSpecified.Location : BoundsSpecified.None)
                                  | ((flags & SWP_NOSIZE) == 0 ? BoundsSpecified.Size : BoundsSpecified.None);
@@ -52,7 +52,7 @@ namespace Belviren.Tools
         /// <summary>The window's rectangle in screen coordinates.</summary>
         public static bool GetWindowRect(HandleRef hWnd, ref RECTWINAPI rect)
         {
-            Control c = Control.FromHandle(hWnd.Handle);
+            Control c = GupWinAPI.ControlOf(hWnd.Handle);
             if (c == null) return false;
             Rectangle r = c.Parent == null ? c.Bounds : c.Parent.RectangleToScreen(c.Bounds);
             rect = new RECTWINAPI { Left = r.Left, Top = r.Top, Right = r.Right, Bottom = r.Bottom };

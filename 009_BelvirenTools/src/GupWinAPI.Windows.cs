@@ -5,7 +5,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 
@@ -18,17 +17,18 @@ namespace Belviren.Tools
 
         public static IntPtr SendMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = ControlOf(hWnd);
             if (c == null) return IntPtr.Zero;
             if (c is IButtonControl button && (Msg == WM_LBUTTONDOWN || Msg == WM_LBUTTONUP))
             {
                 if (Msg == WM_LBUTTONUP) button.PerformClick();
                 return IntPtr.Zero;
             }
-            object[] args = { Message.Create(hWnd, (int)Msg, wParam, lParam) };
-            typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, args);
-            return ((Message)args[0]).Result;
+            Deliver(hWnd, (int)Msg, wParam, lParam);
+            return IntPtr.Zero;
         }
+
+        public static bool PostMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam) => PostMessage(hWnd, (int)Msg, wParam, lParam);
 
         public static int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount)
         {
@@ -38,13 +38,13 @@ namespace Belviren.Tools
             return text.Length;
         }
 
-        public static bool IsWindowVisible(IntPtr hWnd) => Control.FromHandle(hWnd)?.Visible == true;
+        public static bool IsWindowVisible(IntPtr hWnd) => ControlOf(hWnd)?.Visible == true;
 
-        public static IntPtr GetParent(IntPtr hWnd) => Control.FromHandle(hWnd)?.Parent?.Handle ?? IntPtr.Zero;
+        public static IntPtr GetParent(IntPtr hWnd) => ControlOf(hWnd)?.Parent?.Handle ?? IntPtr.Zero;
 
         public static IntPtr GetWindow(IntPtr hWnd, uint uCmd)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = ControlOf(hWnd);
             if (c == null) return IntPtr.Zero;
             if (uCmd == GW_CHILD) return c.Controls.Count > 0 ? c.Controls[0].Handle : IntPtr.Zero;
             if (uCmd == GW_HWNDNEXT && c.Parent != null)
@@ -57,14 +57,14 @@ namespace Belviren.Tools
 
         public static int GetWindowLong(IntPtr hWnd, int nIndex)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = ControlOf(hWnd);
             return nIndex == WinApi.GWL_ID && c?.Tag is int id ? id : 0;
         }
 
         /// <summary>The next child of <paramref name="hWndParent"/> after <paramref name="hWndChildAfter"/> with this class and text (null matches any).</summary>
         public static IntPtr FindWindowEx(IntPtr hWndParent, IntPtr hWndChildAfter, string lpszClass, string lpszWindow)
         {
-            Control parent = Control.FromHandle(hWndParent);
+            Control parent = ControlOf(hWndParent);
             if (parent == null) return IntPtr.Zero;
             bool started = hWndChildAfter == IntPtr.Zero;
             foreach (Control child in parent.Controls)

@@ -14,7 +14,7 @@ using System.Windows.Forms;
 
 namespace Belviren.Tools
 {
-    public static class GupWinAPI
+    public static partial class GupWinAPI
     {
         public static readonly IntPtr HWND_MESSAGE = new IntPtr(-3);
 
@@ -42,7 +42,7 @@ namespace Belviren.Tools
         private static readonly MethodInfo sControlWndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
 
         /// <summary>The control behind hwnd; null for other windows (Mono throws for NativeWindow handles).</summary>
-        private static Control ControlOf(IntPtr hwnd)
+        public static Control ControlOf(IntPtr hwnd)
         {
             try
             {

@@ -10,9 +10,9 @@ namespace Belviren.Tools
 {
     public static class GupWinApiHelper
     {
-        public static string GetWindowText(IntPtr hWnd) => Control.FromHandle(hWnd)?.Text ?? string.Empty;
+        public static string GetWindowText(IntPtr hWnd) => GupWinAPI.ControlOf(hWnd)?.Text ?? string.Empty;
 
-        public static string GetClassName(IntPtr hWnd) => Control.FromHandle(hWnd)?.Name ?? string.Empty;
+        public static string GetClassName(IntPtr hWnd) => GupWinAPI.ControlOf(hWnd)?.Name ?? string.Empty;
     }
 
     public static class FensatecWinApiHelper
@@ -29,7 +29,7 @@ namespace Belviren.Tools
         /// <summary>Turns a screen rectangle into client coordinates of the window.</summary>
         public static bool ScreenToClient(IntPtr hWnd, ref FensatecWinAPI.RECTWINAPI rect)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = GupWinAPI.ControlOf(hWnd);
             if (c == null) return false;
             Point p = c.PointToClient(new Point(rect.Left, rect.Top));
             rect = new FensatecWinAPI.RECTWINAPI { Left = p.X, Top = p.Y, Right = p.X + rect.Width(), Bottom = p.Y + rect.Height() };
@@ -47,7 +47,7 @@ namespace Belviren.Tools
         /// <summary>The dots per inch of the window's display (96 where there is no window).</summary>
         public static int GetDpiForWindow(IntPtr hWnd)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = GupWinAPI.ControlOf(hWnd);
             if (c == null) return 96;
             using (Graphics g = c.CreateGraphics())
             {

@@ -1,4 +1,4 @@
-// Outlook's stand-in (Office core, stdole and Word types): the members the add-in calls, nothing more.
+// Outlook's stand-in (Office core and Word types; stdole comes from its NuGet package): the members the add-in calls, nothing more.
 namespace Microsoft.Office.Core
 {
     public interface IRibbonExtensibility
@@ -20,15 +20,6 @@ namespace Microsoft.Office.Core
     public interface CommandBars
     {
         void ExecuteMso(string idMso);
-    }
-}
-
-namespace stdole
-{
-    [System.Runtime.InteropServices.ComImport, System.Runtime.InteropServices.Guid("7BF80981-BF32-101A-8BBB-00AA00300CAB")]
-    [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
-    public interface IPictureDisp
-    {
     }
 }
 

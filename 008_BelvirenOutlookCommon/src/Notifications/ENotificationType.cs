@@ -6,5 +6,8 @@ namespace Belviren.OutlookCommon.Notifications
         Question,
         Warning,
         Error,
+        Info,
+        InfoLong,
+        Collocation,
     }
 }

@@ -106,7 +106,13 @@ namespace Belviren.OutlookCommon.Notifications
             No,
             Details,
             Custom,
-            None
+            None,
+            Dispose,
+            Show,
+            Close,
+            ActionUnready,
+            ActionUnready2,
+            ActionUnready3
         }
     }
 }

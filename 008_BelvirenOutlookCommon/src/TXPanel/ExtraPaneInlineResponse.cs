@@ -4,9 +4,7 @@ using Microsoft.Office.Interop.Outlook;
 using System;
 using System.ComponentModel;
 using Belviren.Tools.Logging;
-using Microsoft.Office.Tools;
 using Belviren.Tools;
-using Belviren.Tools.Settings;
 using System.Windows.Forms;
 
 namespace Belviren.OutlookCommon.TXPanel

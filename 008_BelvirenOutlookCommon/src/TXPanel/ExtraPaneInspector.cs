@@ -3,7 +3,6 @@ using Belviren.Tools;
 using Belviren.Tools.Logging;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
-using Microsoft.Office.Tools;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Belviren.Tools;
-using Belviren.Components;
-using Belviren.Tools.Settings;
 using System.Drawing;
 using Belviren.Tools.Logging;
 
