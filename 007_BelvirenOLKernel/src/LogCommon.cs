@@ -4,6 +4,8 @@ namespace Belviren.OLKernel
 {
 	public static class LogCommon
 	{
+		public const string cEvents = "Events";
+
 		public static string FormatLog(string ev, string data, string info = "", long time = -1L)
 		{
 			bool flag = ev.StartsWith(u.fk(713866371)) || ev.StartsWith(u.fk(713866115));

@@ -1,4 +1,3 @@
-using Belviren.OutlookCommon.Interop.Outlook;
 using Microsoft.Office.Interop.Outlook;
 using System.Diagnostics.CodeAnalysis;
 using System.Diagnostics.Contracts;
@@ -20,5 +19,9 @@ namespace Belviren.OLKernel.EventWrapper
             : base(item, evHandler, EventFactory.ERemoveEvent.eDontRemove)
         {
         }
+
+        protected override bool AddEvent() => HookEvent<global::Microsoft.Office.Interop.Outlook.ApplicationEvents_11_Event>("ItemLoad", true);
+
+        protected override bool RemoveEvent() => HookEvent<global::Microsoft.Office.Interop.Outlook.ApplicationEvents_11_Event>("ItemLoad", false);
     }
 }

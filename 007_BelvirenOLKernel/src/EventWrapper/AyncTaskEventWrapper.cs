@@ -21,6 +21,26 @@ public class AyncTaskEventWrapper : TimerEventWrapper
     private CancellationTokenSource cts = new CancellationTokenSource();
 
     /// <summary>
+    /// Starts the task handler on a worker thread; when it ends, the success, cancel or error handler and
+    /// then the finally handler run through the timer on the UI thread.
+    /// </summary>
+    public AyncTaskEventWrapper(object item, string asyncWrapperName,
+                                WrapperEventHandlerBool<ItemEventWrapper> evTaskHandler,
+                                WrapperEventHandler<ItemEventWrapper> evSuccessHandler,
+                                WrapperEventHandler<ItemEventWrapper> evCancelHandler,
+                                WrapperEventHandlerWithItem<ItemEventWrapper> evErrorHandler,
+                                WrapperEventHandler<ItemEventWrapper> evTaskFinallyHandler)
+        : base(item, TaskResultHandler, 0, false)
+    {
+        this.AdditionalName = asyncWrapperName;
+        this._evSuccessHandler = evSuccessHandler;
+        this._evCanceledHandler = evCancelHandler;
+        this._evErrorHandler = evErrorHandler;
+        this._evFinallyHandler = evTaskFinallyHandler;
+        this._task = Task.Factory.StartNew(() => this.TaskWorker(evTaskHandler));
+    }
+
+    /// <summary>
     /// Returns whether the task is completed successfull
     /// </summary>
     public bool Success

@@ -8,5 +8,9 @@ namespace Belviren.OLKernel.EventWrapper
             : base(item, evHandler, EventFactory.ERemoveEvent.eDontRemove)
         {
         }
+
+        protected override bool AddEvent() => HookEvent<global::Microsoft.Office.Interop.Outlook.ExplorerEvents_10_Event>("SelectionChange", true);
+
+        protected override bool RemoveEvent() => HookEvent<global::Microsoft.Office.Interop.Outlook.ExplorerEvents_10_Event>("SelectionChange", false);
     }
 }

@@ -8,5 +8,9 @@ namespace Belviren.OLKernel.EventWrapper
             : base(item, evHandler, EventFactory.ERemoveEvent.eRemove)
         {
         }
+
+        protected override bool AddEvent() => HookEvent<global::Microsoft.Office.Interop.Outlook.InspectorEvents_10_Event>("Activate", true);
+
+        protected override bool RemoveEvent() => HookEvent<global::Microsoft.Office.Interop.Outlook.InspectorEvents_10_Event>("Activate", false);
     }
 }

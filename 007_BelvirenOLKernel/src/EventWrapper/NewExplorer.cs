@@ -6,5 +6,9 @@ namespace Belviren.OLKernel.EventWrapper
             : base(item, evHandler, EventFactory.ERemoveEvent.eDontRemove)
         {
         }
+
+        protected override bool AddEvent() => HookEvent<global::Microsoft.Office.Interop.Outlook.ExplorersEvents_Event>("NewExplorer", true);
+
+        protected override bool RemoveEvent() => HookEvent<global::Microsoft.Office.Interop.Outlook.ExplorersEvents_Event>("NewExplorer", false);
     }
 }

@@ -7,5 +7,8 @@ namespace Belviren.OLKernel.ItemProcessor
         bool Restore ();
 
         bool IsProcessed { get; }
+
+        /// <summary>The item's HTML body before processing.</summary>
+        string HTMLBody { get; }
     }
 }

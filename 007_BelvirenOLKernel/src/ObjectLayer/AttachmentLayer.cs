@@ -112,7 +112,7 @@ namespace Belviren.OLKernel.ObjectLayer
         /// Supported by OL2003/SP3, OL2007, OL2010, OL2013!
         /// </summary>
         /// <see cref="http://msdn.microsoft.com/en-us/library/office/aa171361(v=office.11).aspx"/>
-        public bool IsHidden => ContentId.StartsWith(AttachmentConstants.StrHidden);
+        public bool IsHidden => (ContentId ?? string.Empty).StartsWith(AttachmentConstants.StrHidden);
 
         public void LookupMapis()
         {

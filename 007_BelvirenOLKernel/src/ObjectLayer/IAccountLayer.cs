@@ -4,10 +4,6 @@ namespace Belviren.OLKernel.ObjectLayer
 {
     public interface IAccountLayer
     {
-        Microsoft.Office.Interop.Outlook.AddressEntry GetAddressEntryFromID (string ID);
-
-        Microsoft.Office.Interop.Outlook.Recipient GetRecipientFromID (string EntryID);
-
         Microsoft.Office.Interop.Outlook.OlExchangeConnectionMode ExchangeConnectionMode { get; }
 
         string ExchangeMailboxServerName { get; }

@@ -2,8 +2,6 @@ namespace Belviren.OLKernel.ObjectLayer
 {
     public interface IAddressEntryLayer
     {
-        void Update (object MakePermanent, object Refresh);
-        void UpdateFreeBusy ();
         Microsoft.Office.Interop.Outlook.ContactItem GetContact ();
         Microsoft.Office.Interop.Outlook.ExchangeUser GetExchangeUser ();
         Microsoft.Office.Interop.Outlook.ExchangeDistributionList GetExchangeDistributionList ();

@@ -33,7 +33,7 @@ namespace Belviren.OLKernel.ObjectLayer
         void SaveAsFile (string Path);
 
         [ExcludeFromCache]
-        object GetItemProcessor<T> (bool create = true) where T : ItemProcessor.IItemProcessor;
+        T GetItemProcessor<T> (bool create = true) where T : ItemProcessor.IItemProcessor;
 
         bool IsInlineAttachment { get; set; }
 
@@ -60,6 +60,6 @@ namespace Belviren.OLKernel.ObjectLayer
 
         IEnumerable<IAttachmentLayer> GetAttachments (string displayName);
 
-        IAttachmentLayer AddAttachment (string attachmentfile, Dictionary<string, object> mapiProps);
+        IAttachmentLayer AddAttachment (string attachmentfile, Dictionary<string, object> mapiProps = null);
     }
 }

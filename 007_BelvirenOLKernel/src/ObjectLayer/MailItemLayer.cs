@@ -7,8 +7,7 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 using System.IO;
 using Belviren.OLKernel.ItemProcessor;
 using Belviren.Tools;
-using Belviren.Tools.NotifyEventManager;
-using Belviren.Tools.GuiControls;
+using static Belviren.Tools.NotifyEventManager;
 using System.Windows.Forms;
 using Belviren.OLKernel.EventWrapper;
 using Belviren.OLKernel.EventLogic;
@@ -16,7 +15,7 @@ using Belviren.OutlookCommon;
 using Belviren.Tools.Extensions;
 using System.Runtime.InteropServices;
 using Belviren.Tools.Logging;
-using Environment = Belviren.OLKernel.ObjectLayer.Environment;
+using Environment = Belviren.OLKernel.Environment;
 
 namespace Belviren.OLKernel.ObjectLayer
 {

@@ -230,25 +230,25 @@ namespace Belviren.OLKernel.ObjectLayer
             }
         }
 
-        public object GetItemProcessor<T>(bool create = true) where T : IItemProcessor
+        public T GetItemProcessor<T>(bool create = true) where T : IItemProcessor
         {
             IItemProcessor ret = null;
             foreach(var item in _ItemProcs)
             {
                 if (typeof(T).IsAssignableFrom(item.GetType()))
                 {
-                    return item;
+                    return (T)item;
                 }
             }
 
             if (!create)
             {
-                return ret;
+                return (T)ret;
             }
 
             ret = Activator.CreateInstance(typeof(T), this) as IItemProcessor;
             _ItemProcs.Add(ret);
-            return ret;
+            return (T)ret;
         }
 
         public bool IsValidObj
@@ -297,7 +297,7 @@ namespace Belviren.OLKernel.ObjectLayer
          * The value is read from the item and stored in the cache (CacheMap);
          * once the layer works from the cache, the cached value is returned.
          */
-        public T GetProp<T>(string propName)
+        public T GetProp<T>([CallerMemberName] string propName = null)
         {
             if (!UseCache)
             {
@@ -439,6 +439,12 @@ namespace Belviren.OLKernel.ObjectLayer
             }
 
             return default(TLayer);
+        }
+
+        /// <summary>A layer derived from this one.</summary>
+        protected TLayer CreateLayer<TLayer>() where TLayer : OlAbstractLayer
+        {
+            return CreateLayer<TLayer>(this);
         }
 
         public static TLayer CreateLayer<TLayer>(OlAbstractLayer parent) where TLayer : OlAbstractLayer
