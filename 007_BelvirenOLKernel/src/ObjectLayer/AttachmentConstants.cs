@@ -18,7 +18,8 @@ namespace Belviren.OLKernel.ObjectLayer
         public const string MAPI_ATTACH_MIME_TAG = ProptagPrefix + "0x370E001F";
         public const string MAPI_PR_ATTACH_CONTENT_ID_A = ProptagPrefix + "0x3712001E";
         public const string MAPI_PR_ATTACH_CONTENT_ID_W = ProptagPrefix + "0x3712001F";
-        public const string MAPI_ContentId = MAPI_PR_ATTACH_CONTENT_ID_W;
+        /// <summary>The Content-ID header of the attachment (PS_INTERNET_HEADERS).</summary>
+        public const string MAPI_ContentId = "http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/content-id";
         public const string MAPI_ContentLocation = ProptagPrefix + "0x3713001F";
         public const string MAPI_ATTACH_FLAGS = ProptagPrefix + "0x37140003";
         public const string MAPI_ATTACH_DISPOSITION = ProptagPrefix + "0x3716001F";
