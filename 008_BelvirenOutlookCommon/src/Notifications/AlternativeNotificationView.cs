@@ -14,7 +14,7 @@ namespace Belviren.OutlookCommon.Notifications
 
         #endregion
 
-        internal AlternativeNotificationView(NotificationController controller)
+        public AlternativeNotificationView(NotificationController controller)
         {
             this.controller = controller;
             this.controller.RegisteredNotificationChangedHandler(this.OnRegisteredNotificationChanged);
