@@ -86,5 +86,16 @@ namespace Tests.OLKernel
                 Assert.True(selected.SameEntryId(mail.EntryID));
             }
         }
+
+        [Fact]
+        public void SendWrapperThatCancelsKeepsTheMailUnsent()
+        {
+            EventFactory.GetItemEvent<MailSend>(mail, (ItemEvents10EventWrapper w, ref bool cancel) => cancel = true);
+
+            mail.Send();
+
+            Assert.False(mail.Sent);
+            Assert.NotNull(EventFactory.FindEvent(mail));
+        }
     }
 }
