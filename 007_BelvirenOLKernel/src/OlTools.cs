@@ -213,10 +213,10 @@ namespace Belviren.OLKernel
         /// <summary>The active window when it is of the given kind (e.g. Inspector).</summary>
         public static T CurrentItem<T>() where T : class => ActiveWindow() as T;
 
-        /// <summary>The explorer that shows the item: one whose selection holds it, else the active one.</summary>
+        /// <summary>The explorer itself, or the one whose selection holds the item, else the active one.</summary>
         public static object GetActiveExplorer(object item)
         {
-            if (Application == null) return null;
+            if (item is Explorer || Application == null) return item as Explorer;
             foreach (Explorer explorer in Application.Explorers)
             {
                 if (explorer.Selection.Cast<object>().Any(s => ReferenceEquals(s, item)))

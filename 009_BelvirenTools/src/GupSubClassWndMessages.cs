@@ -1,6 +1,9 @@
 /*
  * Subclasses a window (NativeWindow) and hands chosen messages to hooks first; a hook that returns
- * true swallows the message. Over WinForms the host's windows are forms and controls in this process.
+ * true swallows the message. The host's windows are forms and controls of this process, whose messages
+ * Mono does not route through a NativeWindow: for them the hooks get the messages from the control's
+ * events (FormClosing: WM_CLOSE, or WM_QUERYENDSESSION and WM_ENDSESSION at shutdown; HandleDestroyed:
+ * WM_DESTROY), and a hook that returns true cancels the closing.
  */
 using System;
 using System.Collections.Generic;
@@ -13,7 +16,10 @@ namespace Belviren.Tools
         public delegate bool WndMessageHook(TSelf subClass, ref Message m);
 
         private static readonly List<SubClassWndMessagesBase<TSelf>> subClassed = new List<SubClassWndMessagesBase<TSelf>>();
+        private const int WM_DESTROY = 0x02, WM_CLOSE = 0x10, WM_QUERYENDSESSION = 0x11, WM_ENDSESSION = 0x16;
         private readonly Dictionary<int, WndMessageHook> hooks = new Dictionary<int, WndMessageHook>();
+        private Control control;
+        private IntPtr controlHandle;
 
         protected SubClassWndMessagesBase()
         {
@@ -31,17 +37,64 @@ namespace Belviren.Tools
             hooks[message] = hook;
         }
 
+        public new IntPtr Handle => control != null ? controlHandle : base.Handle;
+
         public new void AssignHandle(IntPtr handle)
         {
             if (handle == IntPtr.Zero) return;
-            base.AssignHandle(handle);
+            control = GupWinAPI.ControlOf(handle);
+            if (control != null)
+            {
+                controlHandle = handle;
+                if (control is Form form) form.FormClosing += OnFormClosing;
+                control.HandleDestroyed += OnHandleDestroyed;
+            }
+            else
+            {
+                base.AssignHandle(handle);
+            }
             subClassed.Add(this);
         }
 
         public override void ReleaseHandle()
         {
             subClassed.Remove(this);
-            if (Handle != IntPtr.Zero) base.ReleaseHandle();
+            if (control != null)
+            {
+                if (control is Form form) form.FormClosing -= OnFormClosing;
+                control.HandleDestroyed -= OnHandleDestroyed;
+                control = null;
+                controlHandle = IntPtr.Zero;
+            }
+            else if (base.Handle != IntPtr.Zero)
+            {
+                base.ReleaseHandle();
+            }
+        }
+
+        private bool Hooked(int message, int wParam = 0)
+        {
+            if (!hooks.TryGetValue(message, out var hook)) return false;
+            Message m = Message.Create(controlHandle, message, new IntPtr(wParam), IntPtr.Zero);
+            return hook((TSelf)this, ref m);
+        }
+
+        private void OnFormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (e.CloseReason == CloseReason.WindowsShutDown)
+            {
+                if (Hooked(WM_QUERYENDSESSION)) e.Cancel = true;
+                else Hooked(WM_ENDSESSION, 1);
+            }
+            else if (Hooked(WM_CLOSE))
+            {
+                e.Cancel = true;
+            }
+        }
+
+        private void OnHandleDestroyed(object sender, EventArgs e)
+        {
+            Hooked(WM_DESTROY);
         }
 
         /// <summary>Ends every subclassing of this window.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Belviren.OLKernel;
 using Belviren.OLKernel.EventWrapper;
 using Belviren.OLKernel.ObjectLayer;
@@ -96,6 +97,25 @@ namespace Tests.OLKernel
 
             Assert.False(mail.Sent);
             Assert.NotNull(EventFactory.FindEvent(mail));
+        }
+
+        [Fact]
+        public void CancellingTheExplorerWindowCloseKeepsItOpen()
+        {
+            using (var form = new Form())
+            {
+                OlExplorer explorer = app.OpenExplorer(inbox);
+                explorer.Window = form;
+                form.Show();
+                int closing = 0;
+                EventFactory.GetOlEvent<WndMessageBeforeCloseExplorer>(explorer,
+                    (WrapperCancelEventHandler<ItemEventWrapper>)((ItemEventWrapper w, ref bool cancel) => { closing++; cancel = true; }));
+
+                form.Close();
+
+                Assert.Equal(1, closing);
+                Assert.False(form.IsDisposed);
+            }
         }
     }
 }
