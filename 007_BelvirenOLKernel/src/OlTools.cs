@@ -62,11 +62,11 @@ namespace Belviren.OLKernel
         /// <summary>Items are loaded by Outlook's own means (no event logic set up on ItemLoad).</summary>
         public static bool LoadItemNative { get; set; }
 
-        /// <summary>Remembers the calling (UI) thread and its context for ExecSynchronized.</summary>
+        /// <summary>Remembers the calling (UI) thread and its context (a WinForms one if it has none yet) for ExecSynchronized.</summary>
         public static void CreateSynchronizationContext()
         {
             uiThreadId = Thread.CurrentThread.ManagedThreadId;
-            uiContext = SynchronizationContext.Current;
+            uiContext = SynchronizationContext.Current ?? new System.Windows.Forms.WindowsFormsSynchronizationContext();
         }
 
         public static void ExecSynchronized(Action action)

@@ -10,10 +10,10 @@ namespace Belviren.Tools
 {
     public static class GupCom
     {
-        /// <summary>A runtime-callable wrapper, or an object implementing an interface of Office's interop namespaces.</summary>
+        /// <summary>A runtime-callable wrapper, or an object implementing an interface of Office's interop assemblies.</summary>
         public static bool IsComObject(object obj)
         {
-            return obj != null && (Marshal.IsComObject(obj) || obj.GetType().GetInterfaces().Any(i => i.IsImport || (i.Namespace ?? string.Empty).StartsWith("Microsoft.Office.")));
+            return obj != null && (Marshal.IsComObject(obj) || obj.GetType().GetInterfaces().Any(i => i.IsImport || (i.Namespace ?? string.Empty).StartsWith("Microsoft.Office.Interop.")));
         }
 
         /// <summary>Releases one reference; returns the remaining count (0 for objects without one).</summary>
