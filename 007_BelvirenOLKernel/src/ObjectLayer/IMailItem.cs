@@ -56,6 +56,9 @@ namespace Belviren.OLKernel.ObjectLayer
         [ExcludeFromCache]
         object MAPIOBJECT { get; }
 
+        [ExcludeFromCache]
+        void SetProperty (System.Type hook, object mapiObject, long tag, string value);
+
         [LayerInterface(typeof(IAttachmentsLayer), true)]
         IAttachmentsLayer Attachments { get; }
 

@@ -413,6 +413,13 @@ namespace Belviren.OLKernel.ObjectLayer
             get { return this.GetProp<object>(RequestMailItemProperty.MAPIOBJECT); }
         }
 
+        /// <summary>Sets a MAPI property of the message behind mapiObject through the hook class's static SetProperty.</summary>
+        public void SetProperty(Type hook, object mapiObject, long tag, string value)
+        {
+            OlTools.ExecSynchronized(() => hook.GetMethod("SetProperty", new[] { typeof(object), typeof(long), typeof(string) })
+                .Invoke(null, new object[] { mapiObject, tag, value }));
+        }
+
 
         public string GetPlainTextForHtmlItems()
         {
