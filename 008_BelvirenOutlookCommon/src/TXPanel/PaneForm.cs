@@ -69,7 +69,7 @@ namespace Belviren.OutlookCommon.TXPanel
                 m_iParentHeight = value;
                 if (m_oExtraPaneInjected != null)
                 {
-                    m_oExtraPaneInjected.Height = iParentHeight;
+                    m_oExtraPaneInjected.Height = GetScaledParentHeight();
                 }
             }
         }
