@@ -12,9 +12,13 @@ using Xunit;
 
 namespace Tests.OLKernel
 {
-    /// <summary>007's object layer and event factory on Outlook's stand-in.</summary>
+    /// <summary>
+    /// 007's object layer and event factory on Outlook's stand-in. Where another test class has started the
+    /// kernel on its own stand-in, that one stays the application; these tests remove only their own wrappers.
+    /// </summary>
     public class ObjectLayerTests : IDisposable
     {
+        private readonly bool started;
         private readonly OlApplication app = new OlApplication();
         private readonly OlFolder inbox;
         private readonly OlMail mail;
@@ -22,8 +26,12 @@ namespace Tests.OLKernel
 
         public ObjectLayerTests()
         {
-            Belviren.OLKernel.Environment.Library.Init(new object[] { app });
-            GupOutlookCommon.Application = app;
+            started = GupOutlookCommon.Application == null;
+            if (started)
+            {
+                Belviren.OLKernel.Environment.Library.Init(new object[] { app });
+                GupOutlookCommon.Application = app;
+            }
             inbox = app.Session.AddAccount("Alice", "alice@example.org").DeliveryStore.Folder(OlDefaultFolders.olFolderInbox);
             mail = (OlMail)app.CreateItem(OlItemType.olMailItem);
             mail.Subject = "Quarterly report";
@@ -35,8 +43,13 @@ namespace Tests.OLKernel
 
         public void Dispose()
         {
-            EventFactory.RemoveAllEvents(w => true);
-            Belviren.OLKernel.Environment.Library.Free();
+            EventFactory.RemoveAllEvents(w => w.Item == mail || (w.Item as OlExplorer)?.CurrentFolder == inbox);
+            if (started)
+            {
+                Belviren.OLKernel.Environment.Library.Free();
+                GupOutlookCommon.Application = null;
+                OlTools.Application = null;
+            }
             File.Delete(file);
         }
 
