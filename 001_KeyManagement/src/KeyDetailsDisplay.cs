@@ -166,6 +166,14 @@ internal sealed class KeyDetailsDisplay : KeyDetailsPage
     }
 
     /// <summary>
+    /// Shows only the given keys, for instance the key a revocation certificate belongs to.
+    /// </summary>
+    internal void SetLockedKeys(List<PrimaryPublicKey> keys)
+    {
+        Keys = keys;
+    }
+
+    /// <summary>
     /// Both grids are cleared first so that repeated calls do not pile up rows. Exactly one key
     /// fills every field and both grids; any other count, including zero, fills only the trust
     /// boxes and the count message.

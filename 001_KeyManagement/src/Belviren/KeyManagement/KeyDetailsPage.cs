@@ -214,6 +214,38 @@ namespace Belviren.KeyManagement
         {
         }
 
+        /// <summary>
+        /// Hands the page the keys it shows, through SetKeys.
+        /// </summary>
+        internal virtual List<PrimaryPublicKey> Keys
+        {
+            set { SetKeys(value); }
+        }
+
+        /// <summary>
+        /// Takes the keys the page works on; by default shows them through UxSetKeySectionInfo.
+        /// </summary>
+        internal virtual void SetKeys(List<PrimaryPublicKey> keys)
+        {
+            UxSetKeySectionInfo(keys);
+        }
+
+        /// <summary>
+        /// Fills the page's controls from the keys; by default through ApplyKeys.
+        /// </summary>
+        internal virtual void UxSetKeySectionInfo(List<PrimaryPublicKey> keys)
+        {
+            ApplyKeys(keys);
+        }
+
+        /// <summary>
+        /// Called by the details dialog after a save with the keys read anew from the keyring.
+        /// </summary>
+        internal virtual void ReloadKey(List<PrimaryPublicKey> keys)
+        {
+            Keys = keys;
+        }
+
         // overrides Dispose(Boolean) and must call MyBase.Dispose(Boolean) to clean up the component list.
         [DebuggerNonUserCode()]
         protected override void Dispose(bool disposing)
