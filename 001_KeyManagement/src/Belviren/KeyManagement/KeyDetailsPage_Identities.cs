@@ -31,7 +31,7 @@ namespace Belviren.KeyManagement
         public KeyDetailsPage_Identities()
         {
             this.InitializeComponent();
-            this.dgvIdentities.Columns[this.colIcon.Index].ImageLayout = DataGridViewImageCellLayout.Normal;
+            ((DataGridViewImageColumn)this.dgvIdentities.Columns[this.colIcon.Index]).ImageLayout = DataGridViewImageCellLayout.Normal;
             this.SetValid(true);
             this.Title = UiResources.ResourceText13();
             this.LastmouseMovePos = new Point(0, 0);
@@ -566,14 +566,14 @@ namespace Belviren.KeyManagement
         /// </summary>
         private void dgv_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
-            if(e.KeyData == Keys.Right)
+            if(e.KeyData == System.Windows.Forms.Keys.Right)
             {
                 if(!this.dgvIdentities.CurrentNode.IsExpanded)
                 {
                     this.dgvIdentities.CurrentNode.Expand();
                 }
             }
-            else if(e.KeyData == Keys.Left)
+            else if(e.KeyData == System.Windows.Forms.Keys.Left)
             {
                 if(this.dgvIdentities.CurrentNode.IsExpanded)
                 {

@@ -22,6 +22,7 @@ using Belviren.GPGWrapper;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
 using System.Linq.Expressions;
+using Environment = System.Environment;
 
 namespace Belviren.KeyManagement
 {

@@ -25,7 +25,6 @@ using Belviren.GPG;
 using Belviren.GUI.Ribbon;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
-using gpg4o;
 using GupGui;
 using Microsoft.Win32;
 

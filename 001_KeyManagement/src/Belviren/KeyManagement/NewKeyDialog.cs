@@ -18,6 +18,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
 using System.Windows.Forms;
+using Environment = System.Environment;
 
 namespace Belviren.KeyManagement {
    /// <summary>
