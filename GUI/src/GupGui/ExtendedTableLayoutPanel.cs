@@ -1,5 +1,6 @@
 /*
- * TableLayoutPanel that tells the heights its rows got in the last layout.
+ * TableLayoutPanel that tells the heights of its rows, laying itself out first when it has not
+ * done so yet (as while its form is still being built).
  */
 using System.Windows.Forms;
 
@@ -9,7 +10,14 @@ namespace GupGui
     {
         public int[] GetHeightsOfRows()
         {
-            return GetRowHeights();
+            int[] heights = GetRowHeights();
+            if (heights.Length < RowCount)
+            {
+                PerformLayout();
+                heights = GetRowHeights();
+            }
+
+            return heights;
         }
     }
 }
