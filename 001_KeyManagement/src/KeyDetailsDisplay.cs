@@ -220,9 +220,9 @@ internal sealed class KeyDetailsDisplay : KeyDetailsPage
             _tbKeyOwnerTrust.Text = Key.TrustLevelToString(key.OwnerTrust) ?? Key.TrustLevelToString(KeyTrustLevel.Unknown);
             _udtbSpacedFingerprint.Text = key.SpacedFingerprint;
 
-            // The lookup uses the key id chosen by MaxKeyId(MaxKeyIdType.Any); the label shows
+            // The lookup uses the key id chosen by MaxKeyId(MaxKeyIdType.FingerPrint); the label shows
             // only when the lookup reports a preferred keyserver.
-            bool bpreferredSet = KeyMngmt.InvokeDefaultKeyForApp(key.MaxKeyId(MaxKeyIdType.Any), out var pkserverUrl);
+            bool bpreferredSet = KeyMngmt.InvokeDefaultKeyForApp(key.MaxKeyId(MaxKeyIdType.FingerPrint), out var pkserverUrl);
             lblPreferredKeyserver.Visible = bpreferredSet;
             if (bpreferredSet)
             {

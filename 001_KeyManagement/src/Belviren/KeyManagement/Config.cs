@@ -569,22 +569,22 @@ namespace Belviren.KeyManagement
     {
       gpgConfig.GpgExecutable = Path.GetFileName((string)this.OpenPGP_PathToExecutable);
 
-      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.eExecutableDir))
+      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.BinDirectory))
         gpgConfig.BinDirectory = Path.GetDirectoryName((string)this.OpenPGP_PathToExecutable);
 
-      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.eEncryptToSelfKey))
+      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.EncryptToMyself))
         gpgConfig.EncryptToMyself = ShouldEncryptToMyself();
 
-      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.eTimeout))
+      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.GpgTimeout))
         gpgConfig.GpgTimeout = (int)this.GPGTimeout;
 
-      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.eGpgHomeDir))
+      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.GpgHomeDir))
         gpgConfig.GpgHomeDir = (string)this.GnuPGHomeDir;
 
-      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.eUserDefaultKey))
+      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.DefaultKey))
         gpgConfig.DefaultKey = GetDefaultKey();
 
-      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.eGpgTrustAllKeys))
+      if (gpgConfig.IsSettingAllowed(GnuPG.EConfigWrapperData.AlwaysTrustKeys))
         gpgConfig.AlwaysTrustKeys = (bool)this.OpenPGP_AlwaysTrustKeys;
 
       return true;

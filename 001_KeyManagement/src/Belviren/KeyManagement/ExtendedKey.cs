@@ -678,15 +678,15 @@ namespace Belviren.KeyManagement
                 System.Drawing.Image img = UiResources.ResourceImage5();
                 switch (OwnerTrust)
                 {
-                    case KeyTrustLevel.Full:
+                    case KeyTrustLevel.FullTrust:
                         img = UiResources.ResourceImage3();
 
                         break;
-                    case KeyTrustLevel.Mid:
+                    case KeyTrustLevel.Marginal:
                         img = UiResources.ResourceImage7();
 
                         break;
-                    case KeyTrustLevel.Not:
+                    case KeyTrustLevel.NoTrust:
                         img = UiResources.ResourceImage6();
 
                         break;
@@ -862,7 +862,7 @@ namespace Belviren.KeyManagement
                 {
                     value = value + 2;
                 }
-                if (this.Trust == KeyTrustLevel.Full || this.Trust == KeyTrustLevel.Ultimate)
+                if (this.Trust == KeyTrustLevel.FullTrust || this.Trust == KeyTrustLevel.Ultimate)
                 {
                     value = value + 1;
                 }

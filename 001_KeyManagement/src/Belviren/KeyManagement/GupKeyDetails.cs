@@ -314,7 +314,7 @@ namespace Belviren.KeyManagement
 			{
 				KeyDetailsDisplay page = new KeyDetailsDisplay(m_shownFrom, key);
 				page.SetStatusText(UiResources.ResourceText22());
-				page.Title = key.MaxKeyId(MaxKeyIdType.Long);
+				page.Title = key.MaxKeyId(MaxKeyIdType.LongID);
 				m_multiViewList.Add(page);
 			}
 
@@ -675,7 +675,7 @@ namespace Belviren.KeyManagement
 			{
 				foreach (PrimaryPublicKey key in m_keys)
 				{
-					if (page.Title == key.MaxKeyId(MaxKeyIdType.Long))
+					if (page.Title == key.MaxKeyId(MaxKeyIdType.LongID))
 					{
 						keyList = new List<PrimaryPublicKey>();
 						keyList.Add(key);
@@ -822,7 +822,7 @@ namespace Belviren.KeyManagement
 				primaryKey = GetPrimaryKey(0);
 
 				if((Key)primaryKey != null)
-					ToggleTabs(primaryKey.MaxKeyId(MaxKeyIdType.Long), m_multiViewListView, true);
+					ToggleTabs(primaryKey.MaxKeyId(MaxKeyIdType.LongID), m_multiViewListView, true);
 			
 				UpdateKeyAfterDelete();
 			}

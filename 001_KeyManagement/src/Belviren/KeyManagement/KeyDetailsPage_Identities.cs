@@ -240,10 +240,10 @@ namespace Belviren.KeyManagement
                 {
                     // Only these signature types get a row; signatures of other types stay out of
                     // the tree.
-                    if(sig.SignatureType == SignatureType.Generic ||
-                        sig.SignatureType == SignatureType.Persona ||
-                        sig.SignatureType == SignatureType.Casual ||
-                        sig.SignatureType == SignatureType.Positive ||
+                    if(sig.SignatureType == SignatureType.CertGeneric ||
+                        sig.SignatureType == SignatureType.CertUnverified ||
+                        sig.SignatureType == SignatureType.CertCasual ||
+                        sig.SignatureType == SignatureType.CertSubstantial ||
                         sig.SignatureType == SignatureType.Revocation)
                     {
                         TreeGridNode child = new TreeGridNode();
@@ -317,10 +317,10 @@ namespace Belviren.KeyManagement
                 missingRoot.Cells[this.colIcon.Index].Value = new Bitmap(78, 24);
                 foreach(Signature sig in filteredSigs)
                 {
-                    if(sig.SignatureType == SignatureType.Generic ||
-                        sig.SignatureType == SignatureType.Persona ||
-                        sig.SignatureType == SignatureType.Casual ||
-                        sig.SignatureType == SignatureType.Positive ||
+                    if(sig.SignatureType == SignatureType.CertGeneric ||
+                        sig.SignatureType == SignatureType.CertUnverified ||
+                        sig.SignatureType == SignatureType.CertCasual ||
+                        sig.SignatureType == SignatureType.CertSubstantial ||
                         sig.SignatureType == SignatureType.Revocation)
                     {
                         TreeGridNode child = new TreeGridNode();

@@ -911,7 +911,7 @@ namespace Belviren.KeyManagement
                             {
                                 // Only primary keys whose affection is not None raise the event;
                                 // subkeys and unchanged keys are skipped.
-                                if (key.Key is PrimaryKey && key.Value != StatusEvaluator.ImportAffectionType.None)
+                                if (key.Key is PrimaryKey && key.Value != StatusEvaluator.ImportAffectionType.NoChanges)
                                 {
                                     // The event goes through KeyMngmt.Instance rather than
                                     // keyMgmt, so it is raised even when the caller passed null.

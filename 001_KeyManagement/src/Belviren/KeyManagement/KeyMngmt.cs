@@ -3136,12 +3136,12 @@ namespace Belviren.KeyManagement
 
         private void rcm_ownertrust_Never_Click(object sender, EventArgs e)
         {
-            SetOwnerTrust(ETrustLevel.Never);
+            SetOwnerTrust(ETrustLevel.NoTrust);
         }
 
         private void rcm_ownertrust_Undefined_Click(object sender, EventArgs e)
         {
-            SetOwnerTrust(ETrustLevel.Undefined);
+            SetOwnerTrust(ETrustLevel.NoAnswer);
         }
 
         private void SetOwnerTrust(ETrustLevel trustLevel)

@@ -523,7 +523,7 @@ namespace Belviren.KeyManagement {
 							KeyGenerationTemplate.SubkeyTemplate subKeySignEncrypt = new KeyGenerationTemplate.SubkeyTemplate();
 							this.m_NewKeyTemplate.Subkeys.Add(subKeySignEncrypt);
 							this.m_NewKeyTemplate.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.DSA;
-							subKeySignEncrypt.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.ElGamal;
+							subKeySignEncrypt.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.ELGE;
 							this.m_NewKeyTemplate.KeyLength = bits;
 							subKeySignEncrypt.KeyLength = bits;
 
@@ -546,7 +546,7 @@ namespace Belviren.KeyManagement {
 							this.m_NewKeyTemplate.Subkeys.Add(subKeyCurveEncrypt);
 
 							this.m_NewKeyTemplate.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.DSA;
-							subKeySign.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.ElGamal;
+							subKeySign.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.ELGE;
 							subKeyCurveEncrypt.Algorithm = Algorithm.ECDSA;
 							subKeyCurveEncrypt.ECCAlgorithm = ECCAlgorithm.Encryption;
 							this.m_NewKeyTemplate.KeyLength = bits;
@@ -601,7 +601,7 @@ namespace Belviren.KeyManagement {
 				// Index 0 maps to an RSA primary key with an RSA subkey, and index 1 maps to a DSA
 				// primary key with an ElGamal subkey; both use the same bit length.
 				this.m_NewKeyTemplate.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.DSA;
-				subKeySignEncrypt.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.ElGamal;
+				subKeySignEncrypt.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.ELGE;
 				this.m_NewKeyTemplate.KeyLength = bits;
 				subKeySignEncrypt.KeyLength = bits;
 				
@@ -631,7 +631,7 @@ namespace Belviren.KeyManagement {
 				this.m_NewKeyTemplate.Subkeys.Add(subKeyCurveEncrypt);
 
 				this.m_NewKeyTemplate.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.DSA;
-				subKeySign.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.ElGamal;
+				subKeySign.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.ELGE;
 				subKeyCurveEncrypt.Algorithm = Algorithm.ECDSA;
 				subKeyCurveEncrypt.ECCAlgorithm = ECCAlgorithm.Encryption;
 				this.m_NewKeyTemplate.KeyLength = bits;

@@ -25,8 +25,8 @@ namespace Belviren.KeyManagement
             AddChoice(layout, "rbUltimate", ETrustLevel.Ultimate, UiResources.ResourceImage4());
             AddChoice(layout, "rbFull", ETrustLevel.Full, UiResources.ResourceImage3());
             AddChoice(layout, "rbMarginal", ETrustLevel.Marginal, UiResources.ResourceImage7());
-            AddChoice(layout, "rbNever", ETrustLevel.Never, UiResources.ResourceImage6());
-            AddChoice(layout, "rbUndefined", ETrustLevel.Undefined, UiResources.ResourceImage5());
+            AddChoice(layout, "rbNever", ETrustLevel.NoTrust, UiResources.ResourceImage6());
+            AddChoice(layout, "rbUndefined", ETrustLevel.NoAnswer, UiResources.ResourceImage5());
             Controls.Add(layout);
             layout.Enabled = !FeaturePolicies.DenySetOwnerTrust;
             SetValid(true);
