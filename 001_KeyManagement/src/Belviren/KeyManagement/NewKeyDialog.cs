@@ -18,6 +18,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
 using System.Windows.Forms;
+using Environment = System.Environment;
 
 namespace Belviren.KeyManagement {
    /// <summary>
@@ -522,7 +523,7 @@ namespace Belviren.KeyManagement {
 							KeyGenerationTemplate.SubkeyTemplate subKeySignEncrypt = new KeyGenerationTemplate.SubkeyTemplate();
 							this.m_NewKeyTemplate.Subkeys.Add(subKeySignEncrypt);
 							this.m_NewKeyTemplate.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.DSA;
-							subKeySignEncrypt.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.ElGamal;
+							subKeySignEncrypt.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.ELGE;
 							this.m_NewKeyTemplate.KeyLength = bits;
 							subKeySignEncrypt.KeyLength = bits;
 
@@ -545,7 +546,7 @@ namespace Belviren.KeyManagement {
 							this.m_NewKeyTemplate.Subkeys.Add(subKeyCurveEncrypt);
 
 							this.m_NewKeyTemplate.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.DSA;
-							subKeySign.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.ElGamal;
+							subKeySign.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.ELGE;
 							subKeyCurveEncrypt.Algorithm = Algorithm.ECDSA;
 							subKeyCurveEncrypt.ECCAlgorithm = ECCAlgorithm.Encryption;
 							this.m_NewKeyTemplate.KeyLength = bits;
@@ -600,7 +601,7 @@ namespace Belviren.KeyManagement {
 				// Index 0 maps to an RSA primary key with an RSA subkey, and index 1 maps to a DSA
 				// primary key with an ElGamal subkey; both use the same bit length.
 				this.m_NewKeyTemplate.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.DSA;
-				subKeySignEncrypt.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.ElGamal;
+				subKeySignEncrypt.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.ELGE;
 				this.m_NewKeyTemplate.KeyLength = bits;
 				subKeySignEncrypt.KeyLength = bits;
 				
@@ -630,7 +631,7 @@ namespace Belviren.KeyManagement {
 				this.m_NewKeyTemplate.Subkeys.Add(subKeyCurveEncrypt);
 
 				this.m_NewKeyTemplate.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.DSA;
-				subKeySign.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.ElGamal;
+				subKeySign.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.ELGE;
 				subKeyCurveEncrypt.Algorithm = Algorithm.ECDSA;
 				subKeyCurveEncrypt.ECCAlgorithm = ECCAlgorithm.Encryption;
 				this.m_NewKeyTemplate.KeyLength = bits;
