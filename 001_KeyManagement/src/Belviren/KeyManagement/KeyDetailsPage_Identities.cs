@@ -31,7 +31,7 @@ namespace Belviren.KeyManagement
         public KeyDetailsPage_Identities()
         {
             this.InitializeComponent();
-            this.dgvIdentities.Columns[this.colIcon.Index].ImageLayout = DataGridViewImageCellLayout.Normal;
+            ((DataGridViewImageColumn)this.dgvIdentities.Columns[this.colIcon.Index]).ImageLayout = DataGridViewImageCellLayout.Normal;
             this.SetValid(true);
             this.Title = UiResources.ResourceText13();
             this.LastmouseMovePos = new Point(0, 0);
@@ -240,10 +240,10 @@ namespace Belviren.KeyManagement
                 {
                     // Only these signature types get a row; signatures of other types stay out of
                     // the tree.
-                    if(sig.SignatureType == SignatureType.Generic ||
-                        sig.SignatureType == SignatureType.Persona ||
-                        sig.SignatureType == SignatureType.Casual ||
-                        sig.SignatureType == SignatureType.Positive ||
+                    if(sig.SignatureType == SignatureType.CertGeneric ||
+                        sig.SignatureType == SignatureType.CertUnverified ||
+                        sig.SignatureType == SignatureType.CertCasual ||
+                        sig.SignatureType == SignatureType.CertSubstantial ||
                         sig.SignatureType == SignatureType.Revocation)
                     {
                         TreeGridNode child = new TreeGridNode();
@@ -317,10 +317,10 @@ namespace Belviren.KeyManagement
                 missingRoot.Cells[this.colIcon.Index].Value = new Bitmap(78, 24);
                 foreach(Signature sig in filteredSigs)
                 {
-                    if(sig.SignatureType == SignatureType.Generic ||
-                        sig.SignatureType == SignatureType.Persona ||
-                        sig.SignatureType == SignatureType.Casual ||
-                        sig.SignatureType == SignatureType.Positive ||
+                    if(sig.SignatureType == SignatureType.CertGeneric ||
+                        sig.SignatureType == SignatureType.CertUnverified ||
+                        sig.SignatureType == SignatureType.CertCasual ||
+                        sig.SignatureType == SignatureType.CertSubstantial ||
                         sig.SignatureType == SignatureType.Revocation)
                     {
                         TreeGridNode child = new TreeGridNode();
@@ -566,14 +566,14 @@ namespace Belviren.KeyManagement
         /// </summary>
         private void dgv_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
-            if(e.KeyData == Keys.Right)
+            if(e.KeyData == System.Windows.Forms.Keys.Right)
             {
                 if(!this.dgvIdentities.CurrentNode.IsExpanded)
                 {
                     this.dgvIdentities.CurrentNode.Expand();
                 }
             }
-            else if(e.KeyData == Keys.Left)
+            else if(e.KeyData == System.Windows.Forms.Keys.Left)
             {
                 if(this.dgvIdentities.CurrentNode.IsExpanded)
                 {
