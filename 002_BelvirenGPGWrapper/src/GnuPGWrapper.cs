@@ -540,6 +540,11 @@ namespace Belviren.GPGWrapper
                 // use batch mode. NEVER use this option for interactive functions like --gen-key or --edit-key.
                 options.Append("--batch ");
             }
+            else
+            {
+                // interactive functions take their answers from --command-fd only: there is no terminal to ask on
+                options.Append("--no-tty ");
+            }
             if (!string.IsNullOrEmpty(Charset))
             {
                 // specify charset

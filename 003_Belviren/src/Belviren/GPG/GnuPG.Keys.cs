@@ -223,6 +223,35 @@ namespace Belviren.GPG
         }
 
         /// <summary>
+        /// Imports keys into the configured home dir; imported is true if a key was imported or updated. Returns the keys concerned.
+        /// </summary>
+        public static List<PrimaryKey> ImportPublicKey(byte[] data, out bool imported)
+        {
+            StatusEvaluator.ImportResult result = ImportPublicKeyRaw(data);
+            StatusEvaluator.GetEvaluatedStringAfterImport(result, out imported);
+            return result == null ? new List<PrimaryKey>() : result.AffectedKeys.Keys.OfType<PrimaryKey>().ToList();
+        }
+
+        /// <summary>
+        /// Imports keys (public or secret) into the configured home dir and returns gpg's import result.
+        /// </summary>
+        public static StatusEvaluator.ImportResult ImportPublicKeyRaw(byte[] data)
+        {
+            using (GnuPGWrapper wrapper = CreateWrapper(Commands.ImportKeyFile))
+            {
+                try
+                {
+                    Run(wrapper, data, true);
+                }
+                finally
+                {
+                    GnuPGKeyList.Instance().SetKeyListsAsDirty();
+                }
+                return StatusEvaluator.EvalStatusInfoImport(wrapper.LastStatusString);
+            }
+        }
+
+        /// <summary>
         /// Exports a public key (ASCII armored) of a home dir (default: the configured one) to a temporary file and returns its path.
         /// </summary>
         public static string ExportPublicKey(Key key, string homeDir = null)

@@ -180,5 +180,32 @@ namespace Belviren.GPG
             Current().SetPublicKeysDirty();
             Current().SetSecretKeysDirty();
         }
+
+        /// <summary>
+        /// Marks the public key list dirty; with reload it is read again at once.
+        /// </summary>
+        public void SetPublicKeyListAsDirty(bool reload)
+        {
+            Current().SetPublicKeysDirty();
+            if (reload)
+                Current().PublicKeys(true);
+        }
+
+        /// <summary>
+        /// Drops the cached key lists of a home dir.
+        /// </summary>
+        public static void RemoveCachedObject(string homeDir)
+        {
+            lock (instanceLock)
+                cache.Remove(homeDir ?? string.Empty);
+        }
+
+        /// <summary>
+        /// The public keys with the given fingerprints (those in the keyring).
+        /// </summary>
+        public void PublicKeys(List<string> fingerprints, out List<PrimaryKey> keys)
+        {
+            keys = Current().PublicKeys(false).Where(k => fingerprints.Any(f => string.Equals(f, k.Fingerprint, StringComparison.OrdinalIgnoreCase))).ToList();
+        }
     }
 }
