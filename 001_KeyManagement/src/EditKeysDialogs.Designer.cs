@@ -379,19 +379,19 @@ internal sealed class KeySigningPage : KeyDetailsPage
 
 	private void OnChangeSignLevel0(object sender, EventArgs e)
 	{
-		this.SetSignLevel(ESignLevel.None);
+		this.SetSignLevel(ESignLevel.NoAnswer);
 		this.SetEdited(this.initialized);
 	}
 
 	private void OnChangeSignLevel2(object sender, EventArgs e)
 	{
-		this.SetSignLevel(ESignLevel.Untrusted);
+		this.SetSignLevel(ESignLevel.NormalChecked);
 		this.SetEdited(this.initialized);
 	}
 
 	private void OnChangeSignLevel3(object sender, EventArgs e)
 	{
-		this.SetSignLevel(ESignLevel.Trusted);
+		this.SetSignLevel(ESignLevel.ExcesiveChecked);
 		this.SetEdited(this.initialized);
 	}
 
@@ -525,7 +525,7 @@ internal sealed class KeySigningPage : KeyDetailsPage
 		this.signLevelRadioButtonLocal.Name = "signLevelRadioButtonLocal";
 		this.signLevelRadioButtonLocal.UseVisualStyleBackColor = true;
 		this.signLevelRadioButtonLocal.CheckedChanged += new System.EventHandler((object sender, EventArgs e) => {
-			this.SetSignLevel(ESignLevel.LocalOnly);
+			this.SetSignLevel(ESignLevel.NotChecked);
 			this.SetEdited(this.initialized);
 		});
 		// 

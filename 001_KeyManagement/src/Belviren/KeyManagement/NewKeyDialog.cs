@@ -517,7 +517,7 @@ namespace Belviren.KeyManagement {
 						};
 
 						// The algorithm mapping matches ParseKeyGenerationInput, except that the
-						// curve branch here always uses Signing for the primary key, with no EDDSA
+						// curve branch here always uses ECDSA for the primary key, with no EDDSA
 						// choice.
 						if (this._CryptoRSAOnlyRadioButton.Checked) {
 							KeyGenerationTemplate.SubkeyTemplate subKeySignEncrypt = new KeyGenerationTemplate.SubkeyTemplate();
@@ -532,11 +532,11 @@ namespace Belviren.KeyManagement {
 							this.m_NewKeyTemplate.Subkeys.Add(subKeyEncrypt);
 
 							this.m_NewKeyTemplate.Algorithm = Algorithm.ECDSA;
-							this.m_NewKeyTemplate.ECCAlgorithm = ECCAlgorithm.Signing;
+							this.m_NewKeyTemplate.ECCAlgorithm = ECCAlgorithm.ECDSA;
 							this.m_NewKeyTemplate.KeyCurve = curveName;
 
 							subKeyEncrypt.Algorithm = Algorithm.ECDSA;
-							subKeyEncrypt.ECCAlgorithm = ECCAlgorithm.Encryption;
+							subKeyEncrypt.ECCAlgorithm = ECCAlgorithm.ECDH;
 							subKeyEncrypt.KeyCurve = curveName;
 
 						} else if (this._CryptoRSAdsaRadioButton.Checked) {
@@ -548,7 +548,7 @@ namespace Belviren.KeyManagement {
 							this.m_NewKeyTemplate.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.DSA;
 							subKeySign.Algorithm = (keyAlgorithm == 0) ? Algorithm.RSA : Algorithm.ELGE;
 							subKeyCurveEncrypt.Algorithm = Algorithm.ECDSA;
-							subKeyCurveEncrypt.ECCAlgorithm = ECCAlgorithm.Encryption;
+							subKeyCurveEncrypt.ECCAlgorithm = ECCAlgorithm.ECDH;
 							this.m_NewKeyTemplate.KeyLength = bits;
 							subKeySign.KeyLength = bits;
 							subKeyCurveEncrypt.KeyCurve = curveName;
@@ -611,17 +611,17 @@ namespace Belviren.KeyManagement {
 
 				this.m_NewKeyTemplate.Algorithm = Algorithm.ECDSA;
 				// The primary curve key is EDDSA when the curve name equals one resolved string
-				// and Signing otherwise. This is the key-type logic that InitializeKeyCurves'
+				// and ECDSA otherwise. This is the key-type logic that InitializeKeyCurves'
 				// comment refers to.
 				if (eccName == StringResolver.GetString(249593435)) {
 					this.m_NewKeyTemplate.ECCAlgorithm = ECCAlgorithm.EDDSA;
 				} else {
-					this.m_NewKeyTemplate.ECCAlgorithm = ECCAlgorithm.Signing;
+					this.m_NewKeyTemplate.ECCAlgorithm = ECCAlgorithm.ECDSA;
 				}
 				this.m_NewKeyTemplate.KeyCurve = eccName;
 
 				subKeyEncrypt.Algorithm = Algorithm.ECDSA;
-				subKeyEncrypt.ECCAlgorithm = ECCAlgorithm.Encryption;
+				subKeyEncrypt.ECCAlgorithm = ECCAlgorithm.ECDH;
 				subKeyEncrypt.KeyCurve = eccName;
 
 			} else if (this._CryptoRSAdsaRadioButton.Checked) {
@@ -633,7 +633,7 @@ namespace Belviren.KeyManagement {
 				this.m_NewKeyTemplate.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.DSA;
 				subKeySign.Algorithm = (keyAlgo == 0) ? Algorithm.RSA : Algorithm.ELGE;
 				subKeyCurveEncrypt.Algorithm = Algorithm.ECDSA;
-				subKeyCurveEncrypt.ECCAlgorithm = ECCAlgorithm.Encryption;
+				subKeyCurveEncrypt.ECCAlgorithm = ECCAlgorithm.ECDH;
 				this.m_NewKeyTemplate.KeyLength = bits;
 				subKeySign.KeyLength = bits;
 				subKeyCurveEncrypt.KeyCurve = eccName;

@@ -73,7 +73,7 @@ namespace Belviren.GPG
         {
             if (string.IsNullOrEmpty(status))
                 return;
-            if (status.Contains("[GNUPG:] BAD_PASSPHRASE"))
+            if (status.Contains("[GNUPG:] BAD_PASSPHRASE") || GnuPGError.CheckError(status, GnuPGError.EGnuPGErr.GPG_ERR_BAD_PASSPHRASE))
                 throw new GnuPGWrongPassphraseException(message);
             if (status.Contains("[GNUPG:] MISSING_PASSPHRASE"))
                 throw new GnuPGMissingPassphraseException(message);

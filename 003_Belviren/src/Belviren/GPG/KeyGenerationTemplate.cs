@@ -81,7 +81,7 @@ namespace Belviren.GPG {
             }
             StringBuilder builder = new StringBuilder();
 
-            if (Algorithm == Algorithm.ECC) {
+            if (!string.IsNullOrEmpty(KeyCurve)) {
                 builder.AppendFormat("Key-Type: {0}\n", ECCAlgorithm);
                 builder.AppendFormat("Key-Curve: {0}\n", GnuPGWrapper.GnuPG_Keygen_KeyCurves[KeyCurve]);
                 builder.AppendFormat("{0}", string.Empty);                
@@ -93,14 +93,14 @@ namespace Belviren.GPG {
 
             if (Subkeys.Count > 0) {
                 SubkeyTemplate subkey = Subkeys[0];
-                if (subkey.Algorithm == Algorithm.ECC) {
+                if (!string.IsNullOrEmpty(subkey.KeyCurve)) {
                     builder.AppendFormat("{0}: {1}\n", "Subkey-Type", subkey.ECCAlgorithm);
-                    builder.AppendFormat("{0}: {1}\n", "Subkey-Curve", GnuPGWrapper.GnuPG_Keygen_KeyCurves[subkey.KeyCurve]);
-                    builder.AppendFormat("{0}", "Subkey-Usage: auth\n");
+                    builder.AppendFormat("{0}: {1}\n", "Subkey-Curve", GnuPGWrapper.GnuPG_AddKey_KeyCurves[subkey.KeyCurve]);
+                    builder.AppendFormat("{0}", "Subkey-Usage: encrypt\n");
                 } else {
                     builder.AppendFormat("{0}: {1}\n", "Subkey-Type", subkey.Algorithm == Algorithm.RSA ? "RSA" : "ELG-E");
                     builder.AppendFormat("{0}: {1}\n", "Subkey-Length", subkey.KeyLength);
-                    builder.AppendFormat("{0}", "Subkey-Usage: auth\n");
+                    builder.AppendFormat("{0}", "Subkey-Usage: encrypt\n");
                 }
             }
 

@@ -23,7 +23,8 @@ namespace Belviren.GPG
             {
                 throw (new ArgumentException("Unexpected or empty data for revoke certificate."));
             }
-            if (!data.StartsWith(":revocation certificate packet:"))
+            // gpg --list-packets: the key revocation signature (class 0x20)
+            if (!data.Contains("sigclass 0x20"))
             {
                 throw (new ArgumentException("Unexpected data for revoke certificate."));
             }
@@ -33,46 +34,46 @@ namespace Belviren.GPG
             }
             SetPathToCert(path);
             data = data.Replace(":revocation certificate packet:", string.Empty);
-			char[] separators = new char[] { '\t' };
+			char[] separators = new char[] { '\n' };
 			foreach (var linedata in GupString.GetLineInfoObjects(data, separators, true, StringSplitOptions.RemoveEmptyEntries))
 			{
 				string line = linedata.Trim();
-				if (line.StartsWith("version ") && line.Contains(", algo "))
+				if (line.StartsWith(":signature packet: algo ") && line.Contains(", keyid "))
 				{
-					var version = line.Substring(line.IndexOf("version "), line.IndexOf(',') - line.IndexOf("version "));
-					Algorithm = (Algorithm)int.Parse(version.Replace("version ", string.Empty).Trim());
-					var certId = line.Substring(line.IndexOf(", algo "), line.LastIndexOf(string.Empty) + 1 - line.IndexOf(", algo "));
-					LongKeyID = certId.Replace(", algo ", string.Empty).Trim();
+					var algo = line.Substring(line.IndexOf("algo "), line.IndexOf(',') - line.IndexOf("algo "));
+					Algorithm = (Algorithm)int.Parse(algo.Replace("algo ", string.Empty).Trim());
+					var certId = line.Substring(line.IndexOf(", keyid "));
+					LongKeyID = certId.Replace(", keyid ", string.Empty).Trim();
 					continue;
 				}
 
-				if (line.Contains("reason for revocation: "))
+				if (line.Contains("(revocation reason "))
 				{
-					int startOfReason = line.IndexOf("reason for revocation: ") + 17;
+					int startOfReason = line.IndexOf("(revocation reason ") + 19;
 					int endOfReasonCategory = line.IndexOf(" ", startOfReason);
-					int endOfDescription = line.IndexOf(".", endOfReasonCategory);
+					int endOfDescription = line.LastIndexOf("))");
 					uint reasonCategory;
 					uint.TryParse(line.Trim().Substring(startOfReason, endOfReasonCategory - startOfReason).Trim().Replace("0x", string.Empty), NumberStyles.HexNumber, CultureInfo.CurrentCulture, out reasonCategory);
 					ReasonCategory = (ERevoReasonCategory)(byte)reasonCategory;
-					Reason = line.Substring(endOfReasonCategory + 1, endOfDescription - (endOfReasonCategory + 1));
+					Reason = line.Substring(endOfReasonCategory + 2, endOfDescription - (endOfReasonCategory + 2));
 					continue;
 				}
 
 				if (line.Contains("issuer key ID "))
 				{
 					int startIssuer = line.IndexOf("issuer key ID ") + 13;
-					int endIssuer = line.IndexOf("DE", startIssuer);
+					int endIssuer = line.IndexOf(")", startIssuer);
 					IssuerLongKeyID = line.Substring(startIssuer, endIssuer - startIssuer).Trim();
 					IssuerShortKeyID = IssuerLongKeyID.Substring(IssuerLongKeyID.Length - 8);
 					continue;
 				}
 
-				if (line.Contains("created "))
+				if (line.StartsWith("version ") && line.Contains("created "))
 				{
-					int dateStart = line.IndexOf("created ") + 11;
-					int dateEnd = line.IndexOf("DE", dateStart);
+					int dateStart = line.IndexOf("created ") + 8;
+					int dateEnd = line.IndexOf(",", dateStart);
 					string dateAndTime = line.Substring(dateStart, dateEnd - dateStart).Trim();
-					CreateDate = DateTime.Parse(dateAndTime);
+					CreateDate = DateTimeOffset.FromUnixTimeSeconds(long.Parse(dateAndTime)).LocalDateTime;
 				}
 			}
 		}

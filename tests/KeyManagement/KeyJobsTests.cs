@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using Belviren.GPG;
+using Tests.Gpg;
+using Xunit;
+
+namespace Tests.KeyManagement
+{
+    // The key manager's jobs as its dialogs call the GnuPG facade.
+    [Collection("GnuPG configuration")]
+    public class KeyJobsTests
+    {
+        private static PrimaryPublicKey ReloadKey(string fingerprint)
+        {
+            return (PrimaryPublicKey)GnuPGKeyList.Instance().PublicKeys(fingerprint, GnuPGKeyCacheObject.EKeyUsage.AllKeys, false).First();
+        }
+
+        [Fact]
+        public void GenerateKeyPair_CurveTemplateOfNewKeyDialog()
+        {
+            using (var home = new TempGpgHome())
+            {
+                TestGpgConfig.Use(home);
+                // as NewKeyDialog builds it for a curve key
+                var template = new KeyGenerationTemplate
+                {
+                    Name = "Carol",
+                    MailAddress = "carol@example.org",
+                    Passphrase = "secret",
+                    Comment = string.Empty,
+                    Algorithm = Algorithm.ECDSA,
+                    ECCAlgorithm = ECCAlgorithm.ECDSA,
+                    KeyCurve = "NIST P-256"
+                };
+                template.Subkeys.Add(new KeyGenerationTemplate.SubkeyTemplate { Algorithm = Algorithm.ECDSA, ECCAlgorithm = ECCAlgorithm.ECDH, KeyCurve = "NIST P-256" });
+
+                Assert.True(GnuPG.GenerateKeyPair(ref template));
+
+                PrimaryKey secretKey = Assert.Single(GnuPGKeyList.Instance().SecretKeys("carol@example.org"));
+                Assert.Equal(secretKey.Fingerprint, template.BestKeyId);
+                Assert.True(ReloadKey(template.BestKeyId).CanBeUsedForEncryption);
+            }
+        }
+
+        [Fact]
+        public void SignPublicKey_CertifiesAtChosenLevel()
+        {
+            using (var home = new TempGpgHome())
+            {
+                string signer = home.GenerateKey("Alice <alice@example.org>");
+                string signee = home.GenerateKey("Bob <bob@example.org>");
+                TestGpgConfig.Use(home);
+
+                // as the key signing page calls it
+                GnuPG.SignPublicKey(signee, signer, false, ESignLevel.NormalChecked);
+
+                PrimaryPublicKey signed = (PrimaryPublicKey)Assert.Single(GnuPG.ListSignatures(new[] { signee }));
+                Signature certification = Assert.Single(signed.UserID.Signatures, s => signer.EndsWith(s.LongKeyID));
+                Assert.Equal(SignatureType.CertCasual, certification.SignatureType);
+            }
+        }
+
+        [Fact]
+        public void SetExpireDate_AddUserID()
+        {
+            using (var home = new TempGpgHome())
+            {
+                string fpr = home.GenerateKey("Alice <alice@example.org>");
+                TestGpgConfig.Use(home);
+                DateTime expiry = DateTime.Today.AddDays(100);
+
+                GnuPG.SetExpireDate(ReloadKey(fpr), expiry);
+                GnuPG.AddUserID(fpr, "Alice Work", "alice@work.example.org", null);
+
+                PrimaryPublicKey key = ReloadKey(fpr);
+                Assert.Equal(expiry, key.ExpireDate.ToLocalTime().Date);
+                // gpg lists the newest user id first
+                Assert.Contains(new[] { key.UserID }.Concat(key.AdditionalUserIDs), u => u.MailAddress == "alice@work.example.org");
+                Assert.Single(key.AdditionalUserIDs);
+            }
+        }
+
+        [Fact]
+        public void RevocationCertificate_CreateAndApply()
+        {
+            using (var home = new TempGpgHome())
+            {
+                string fpr = home.GenerateKey("Alice <alice@example.org>");
+                TestGpgConfig.Use(home);
+
+                // as RevocationCertificateForm creates it (reason index 3: no longer used) and the key manager applies it
+                string certFile = GnuPG.CreateRevocationCertificate(ReloadKey(fpr), "retired", 3);
+                RevokeCert cert = RevokeCert.GetRevokeCert(certFile);
+                Assert.NotNull(cert);
+                Assert.Equal(ReloadKey(fpr).LongKeyID, cert.LongKeyID);
+                Assert.Equal(ERevoReasonCategory.KeyNoLongerUsed, cert.ReasonCategory);
+                Assert.False(ReloadKey(fpr).Revoked);
+
+                GnuPG.ImportRevCert(cert.PathToCert, out string message);
+
+                Assert.True(ReloadKey(fpr).Revoked);
+            }
+        }
+    }
+}
