@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Belviren.GPG;
+using Belviren.KeyManagement;
 using Tests.Gpg;
 using Xunit;
 
@@ -14,6 +15,22 @@ namespace Tests.KeyManagement
         private static PrimaryPublicKey ReloadKey(string fingerprint)
         {
             return (PrimaryPublicKey)GnuPGKeyList.Instance().PublicKeys(fingerprint, GnuPGKeyCacheObject.EKeyUsage.AllKeys, false).First();
+        }
+
+        [Fact]
+        public void DisableAndEnableKey_KeyMgmtLogic()
+        {
+            using (var home = new TempGpgHome())
+            {
+                string fpr = home.GenerateKey("Alice <alice@example.org>");
+                TestGpgConfig.Use(home);
+
+                Assert.True(KeyMgmtLogic.DisableSelectedKeys(null, new[] { new ExtendedKey(ReloadKey(fpr)) }, null));
+                Assert.True(ReloadKey(fpr).Disabled);
+
+                Assert.True(KeyMgmtLogic.EnableSelectedKeys(null, new[] { new ExtendedKey(ReloadKey(fpr)) }));
+                Assert.False(ReloadKey(fpr).Disabled);
+            }
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Belviren.GPG;
 using Tests.Gpg;
 using Xunit;
@@ -23,6 +24,7 @@ namespace Tests.KeyManagement
             using (var server = new KeyServer.HkpServer(port, keyFolder))
             using (var alice = new TempGpgHome())
             using (var bob = new TempGpgHome())
+            using (var searchHome = new TempGpgHome())
             {
                 server.Start();
                 TestGpgConfig.Instance.PreferedKeyServer.TemporaryValue = "hkp://127.0.0.1:" + port;
@@ -34,14 +36,19 @@ namespace Tests.KeyManagement
                 // as KeyMgmtLogic.UploadKeysToKeyserver sends it
                 Assert.True(GnuPG.ExportPublicKeysToServer(longKeyId, out string sent, keyServer));
 
-                // as the key manager's key server search (KeyFetcher) finds and fetches it into another home dir
+                // the key manager's key server search: KeyFetcher finds the key and fetches it into a temporary home dir
                 TestGpgConfig.Use(bob);
-                PrimaryKey found = Assert.Single(GnuPG.ListPublicKeysFormServer("alice@example.org", keyServer));
+                var fetcher = new KeyFetcher();
+                var finished = new ManualResetEvent(false);
+                fetcher.AddCompleted((sender, e) => finished.Set());
+                Assert.True(fetcher.StartFetch("alice@example.org", keyServer, searchHome.Dir));
+                Assert.True(finished.WaitOne(60 * 1000));
+                PrimaryKey found = Assert.Single(GnuPG.ListPublicKeys(searchHome.Dir));
                 Assert.Equal(fpr, found.Fingerprint);
-                Assert.Equal("alice@example.org", found.MailAddress);
-                PrimaryKey received = Assert.Single(GnuPG.ImportPublicKeysFromServer(found.BestKeyId, keyServer, bob.Dir));
-                Assert.Equal(fpr, received.Fingerprint);
-                Assert.Contains(GnuPG.ListPublicKeys(bob.Dir), k => k.Fingerprint == fpr);
+
+                // then imports it from the key server into the keyring
+                GnuPG.ImportPublicKeysFromServer(found.BestKeyId, out string message, keyServer);
+                Assert.Contains(GnuPG.ListPublicKeys(), k => k.Fingerprint == fpr);
             }
             Directory.Delete(keyFolder, true);
         }

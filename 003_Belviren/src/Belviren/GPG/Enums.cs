@@ -95,7 +95,11 @@ namespace Belviren.GPG
     {
         Unknown = 0,
         Invalid = 1,
-        Valid = 2
+        Valid = 2,
+        // the names the key manager (001) uses; the key model gives marginal validity as Unknown
+        Marginal = 3,
+        Full = Valid,
+        Revoked = Invalid
     }
 
     public enum MaxKeyIdType : int

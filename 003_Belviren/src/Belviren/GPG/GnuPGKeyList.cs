@@ -10,13 +10,26 @@ namespace Belviren.GPG
     public class GnuPGKeyCacheObject
     {
         /// <summary>
-        /// Which keys a query wants; AllKeys for every key.
+        /// Which keys a query wants; AllKeys for every key, a capability flag for keys with any of the flagged capabilities.
         /// </summary>
         [Flags]
         public enum EKeyUsage
         {
             AllKeys = 0,
-            ValidPublicKeysForVerification = 0x01
+            ValidPublicKeysForVerification = 0x01,
+            Encryption = 0x02,
+            Sign = 0x04,
+            Certify = 0x08,
+            Authentication = 0x10,
+            SCEA = Sign | Certify | Encryption | Authentication,
+            // the names the key manager (001) uses
+            All = AllKeys,
+            ANY = AllKeys,
+            AllKeyTypes = AllKeys,
+            AllKeyUsages = AllKeys,
+            Usable = ValidPublicKeysForVerification,
+            Encrypting = Encryption,
+            Signing = Sign
         }
 
         private readonly object lockObject = new object();
@@ -65,6 +78,16 @@ namespace Belviren.GPG
         // true if a key is wanted for the usage
         internal static bool Matches(PrimaryKey key, EKeyUsage usage)
         {
+            if ((usage & EKeyUsage.SCEA) != 0)
+            {
+                KeyCapabilities wanted = 0;
+                if ((usage & EKeyUsage.Encryption) != 0) wanted |= KeyCapabilities.Encrypt;
+                if ((usage & EKeyUsage.Sign) != 0) wanted |= KeyCapabilities.Sign;
+                if ((usage & EKeyUsage.Certify) != 0) wanted |= KeyCapabilities.Certify;
+                if ((usage & EKeyUsage.Authentication) != 0) wanted |= KeyCapabilities.Authenticate;
+                if ((key.KeyCapabilities & wanted) == 0)
+                    return false;
+            }
             if ((usage & EKeyUsage.ValidPublicKeysForVerification) == EKeyUsage.ValidPublicKeysForVerification)
             {
                 PrimaryPublicKey publicKey = key as PrimaryPublicKey;
