@@ -33,6 +33,9 @@ namespace Tests.KeyManagement
                 TestGpgConfig.Use(alice);
                 string longKeyId = GnuPG.ListPublicKeys().Single().LongKeyID;
 
+                // before the upload the server finds nothing: an empty result, as the search dialogs expect
+                Assert.Empty(GnuPG.ListPublicKeysFormServer("alice@example.org", keyServer));
+
                 // as KeyMgmtLogic.UploadKeysToKeyserver sends it
                 Assert.True(GnuPG.ExportPublicKeysToServer(longKeyId, out string sent, keyServer));
 

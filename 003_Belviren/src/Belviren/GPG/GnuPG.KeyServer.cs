@@ -20,8 +20,17 @@ namespace Belviren.GPG
                 wrapper.KeyServer = keyServer;
                 wrapper.KeyFilter = search;
                 string output;
-                // the search lists the keys found (gpg's --with-colons form of the server's index), then asks which to import: none
-                wrapper.Execute(out output, 0, string.Empty, "q");
+                try
+                {
+                    // the search lists the keys found (gpg's --with-colons form of the server's index), then asks which to import: none
+                    wrapper.Execute(out output, 0, string.Empty, "q");
+                }
+                catch (GnuPGException ex)
+                {
+                    // nothing found (or the server not reached)
+                    GupLogger.LogException(ex);
+                    return keys;
+                }
                 PrimaryPublicKey current = null;
                 foreach (string line in output.Split('\n'))
                 {
