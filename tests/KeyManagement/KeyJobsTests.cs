@@ -67,14 +67,18 @@ namespace Tests.KeyManagement
             {
                 string signer = home.GenerateKey("Alice <alice@example.org>");
                 string signee = home.GenerateKey("Bob <bob@example.org>");
+                home.Run("--batch --quick-add-uid " + signee + " \"Bob Work <bob@work.example.org>\"");
                 TestGpgConfig.Use(home);
 
                 // as the key signing page calls it
                 GnuPG.SignPublicKey(signee, signer, false, ESignLevel.NormalChecked);
 
                 PrimaryPublicKey signed = (PrimaryPublicKey)Assert.Single(GnuPG.ListSignatures(new[] { signee }));
-                Signature certification = Assert.Single(signed.UserID.Signatures, s => signer.EndsWith(s.LongKeyID));
-                Assert.Equal(SignatureType.CertCasual, certification.SignatureType);
+                foreach (UserID userId in new[] { signed.UserID }.Concat(signed.AdditionalUserIDs))
+                {
+                    Signature certification = Assert.Single(userId.Signatures, s => signer.EndsWith(s.LongKeyID));
+                    Assert.Equal(SignatureType.CertCasual, certification.SignatureType);
+                }
             }
         }
 

@@ -101,7 +101,9 @@ namespace Belviren.GPG
             using (GnuPGWrapper wrapper = CreateEditWrapper(localOnly ? Commands.LocalSignKey : Commands.SignKey, keyId))
             {
                 wrapper.Originator = signerKeyId;
-                RunEdit(wrapper, ((int)signLevel).ToString(CultureInfo.InvariantCulture), "y");
+                // gpg first asks whether to sign all user ids if the key has several (for one user id the "y" is no
+                // certification level, so gpg asks for the level again), then the level, then for the signature
+                RunEdit(wrapper, "y", ((int)signLevel).ToString(CultureInfo.InvariantCulture), "y");
             }
         }
 
