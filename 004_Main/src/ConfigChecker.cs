@@ -22,7 +22,6 @@ using Belviren.GPG4O.Main.Config;
 using Belviren.GPG4O.Main.ConfigDialog;
 using Timer = System.Windows.Forms.Timer;
 using Environment = Belviren.GPG4O.Main.Environment;
-using Tools = Belviren.GPG4O.Main.Tools;
 
 internal static class ConfigChecker
 {
@@ -392,7 +391,7 @@ internal static class ConfigChecker
             return false;
         }
         var keyOperationSpecification1 = GnuPGKeyList.Instance().SecretKeys(accountSettingsMapper.DefaultKey,
-            GnuPGKeyCacheObject.EKeyUsage.Encrypt | GnuPGKeyCacheObject.EKeyUsage.Sign | GnuPGKeyCacheObject.EKeyUsage.Decrypt);
+            GnuPGKeyCacheObject.EKeyUsage.Encryption | GnuPGKeyCacheObject.EKeyUsage.Sign);
         // Check for number of found secret keys
         if (keyOperationSpecification1.Count == 0)
         {
@@ -407,7 +406,7 @@ internal static class ConfigChecker
         // An ambiguous lookup, for example two secret keys for one id, is treated like a missing
         // key: DefaultKeyMissing is flagged and the key is blanked.
         var keyOperationSpecification2 = GnuPGKeyList.Instance().PublicKeys(accountSettingsMapper.DefaultKey,
-            GnuPGKeyCacheObject.EKeyUsage.Encrypt | GnuPGKeyCacheObject.EKeyUsage.Sign | GnuPGKeyCacheObject.EKeyUsage.Decrypt);
+            GnuPGKeyCacheObject.EKeyUsage.Encryption | GnuPGKeyCacheObject.EKeyUsage.Sign);
         // Check for number of found public keys
         if (keyOperationSpecification1.Count > 1 || keyOperationSpecification2.Count > 1)
         {

@@ -19,8 +19,8 @@ internal static class GpgStatusColors
 	{
 		Color color = Color.Empty;
 
-		if (gpgResultDecrypt == EncryptionInfo.NoResult
-			&& gpgResultVerify == SignInfo.NoResult)
+		if (gpgResultDecrypt == EncryptionInfo.NotProcessed
+			&& gpgResultVerify == SignInfo.NotProccessed)
 		{
 			color = GUI.GpgStateColorUnknown;
 		}
@@ -28,25 +28,20 @@ internal static class GpgStatusColors
 		{
 			switch (gpgResultDecrypt)
 			{
-				case EncryptionInfo.HasSucceeded:
+				case EncryptionInfo.EncryptionOK:
 					color = GUI.GpgStateColorSuccess;
 					break;
-				case EncryptionInfo.HasFailed:
+				case EncryptionInfo.EncryptionFailed:
 					color = GUI.GpgStateColorFailed;
 					break;
-				case EncryptionInfo.Unknown:
-					color = GUI.GpgStateColorUnknown;
-					break;
-				case EncryptionInfo.WasDecrypted:
-				case EncryptionInfo.Is_NotMime:
-				case EncryptionInfo.NoUserInfo:
+				case EncryptionInfo.EncryptionOKOnlyBody:
 					color = GUI.GpgStateColorSuccessPartial;
 					break;
 			}
 
 			switch (gpgResultVerify)
 			{
-				case SignInfo.HasSignature_Ok:
+				case SignInfo.SignOK:
 					{
 						if (color == Color.Empty)
 						{
@@ -62,19 +57,17 @@ internal static class GpgStatusColors
 						}
 						break;
 					}
-				case SignInfo.HasSignature_Unknown:
+				case SignInfo.SignUnknown:
 					{
 						if (color != GUI.GpgStateColorFailed)
 							color = GUI.GpgStateColorUnknown;
 						break;
 					}
 
-				case SignInfo.HasSignature_Invalid: { color = GUI.GpgStateColorWarning; break; }
-				case SignInfo.HasSignature_Failed: { color = GUI.GpgStateColorFailed; break; }
-				case SignInfo.Unknown: { color = GUI.GpgStateColorUnknown; break; }
-				case SignInfo.NoSignature:
-				case SignInfo.NoUserInfo:
-				case SignInfo.Is_NotMime:
+				case SignInfo.SignElse: { color = GUI.GpgStateColorWarning; break; }
+				case SignInfo.SignBad: { color = GUI.GpgStateColorFailed; break; }
+				case SignInfo.NotSigned:
+				case SignInfo.SignOkOnlyBody:
 					color = GUI.GpgStateColorSuccessPartial; break;
 			}
 		}

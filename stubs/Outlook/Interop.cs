@@ -10,6 +10,7 @@ namespace Microsoft.Office.Interop.Outlook
     public enum OlAttachmentType { olByValue = 1, olByReference = 4, olEmbeddeditem = 5, olOLE = 6 }
     public enum OlUserPropertyType { olText = 1, olNumber = 3, olYesNo = 6, olInteger = 20 }
     public enum OlExchangeConnectionMode { olNoExchange = 0, olOffline = 100, olOnline = 800 }
+    public enum OlAutoDiscoverConnectionMode { olAutoDiscoverConnectionUnknown = 0 }
     public enum OlAddressEntryUserType { olExchangeUserAddressEntry = 0, olExchangeRemoteUserAddressEntry = 5, olSmtpAddressEntry = 30 }
     public enum OlAccountType { olExchange = 0, olImap = 1, olPop3 = 2, olHttp = 3, olEas = 4, olOtherAccount = 5 }
     public enum OlDisplayType { olUser = 0, olDistList = 1 }
@@ -112,6 +113,7 @@ namespace Microsoft.Office.Interop.Outlook
         Recipient CurrentUser { get; }
         Store DeliveryStore { get; }
         OlExchangeConnectionMode ExchangeConnectionMode { get; }
+        OlAutoDiscoverConnectionMode AutoDiscoverConnectionMode { get; }
         string ExchangeMailboxServerName { get; }
         string ExchangeMailboxServerVersion { get; }
     }
@@ -154,7 +156,7 @@ namespace Microsoft.Office.Interop.Outlook
     public interface _Explorer
     {
         MAPIFolder CurrentFolder { get; }
-        object CurrentView { get; }
+        dynamic CurrentView { get; }
         Selection Selection { get; }
         AttachmentSelection AttachmentSelection { get; }
         void AddToSelection(object Item);
@@ -208,6 +210,7 @@ namespace Microsoft.Office.Interop.Outlook
         PropertyAccessor PropertyAccessor { get; }
         Inspector GetInspector { get; }
         object Parent { get; }
+        Account SendUsingAccount { get; set; }
         void Close(OlInspectorClose SaveMode);
         void Delete();
         void Display(object Modal);

@@ -211,6 +211,7 @@ namespace OutlookStandIn
         public OlStore DeliveryStore { get; }
         Store Account.DeliveryStore => DeliveryStore;
         public OlExchangeConnectionMode ExchangeConnectionMode => OlExchangeConnectionMode.olNoExchange;
+        public OlAutoDiscoverConnectionMode AutoDiscoverConnectionMode => OlAutoDiscoverConnectionMode.olAutoDiscoverConnectionUnknown;
         public string ExchangeMailboxServerName => string.Empty;
         public string ExchangeMailboxServerVersion => string.Empty;
     }
@@ -325,7 +326,7 @@ namespace OutlookStandIn
         public IntPtr Handle => Window?.Handle ?? IntPtr.Zero;
 
         public MAPIFolder CurrentFolder { get; set; }
-        public object CurrentView { get; } = new OlView();
+        public dynamic CurrentView { get; } = new OlView();
         public Selection Selection => new OlSelection(selection);
         public AttachmentSelection AttachmentSelection => new OlAttachmentSelection(attachmentSelection);
 

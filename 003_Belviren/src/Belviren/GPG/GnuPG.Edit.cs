@@ -269,6 +269,33 @@ namespace Belviren.GPG
             }
         }
 
+        /// <summary>
+        /// Generates a key pair as the first-run wizard describes it: the pair's algorithms, name and
+        /// mail address, the passphrase, and the expiry in days (argument, "0" for none); additional
+        /// is the comment. The pair gets the new key's fingerprint.
+        /// </summary>
+        public static bool GenerateKeyPair(ref KeyPair keyPair, string passphrase, string argument = "0", string additional = "")
+        {
+            KeyGenerationTemplate template = new KeyGenerationTemplate
+            {
+                Algorithm = keyPair.Algorithm,
+                Name = keyPair.UserID != null ? keyPair.UserID.Value : string.Empty,
+                MailAddress = keyPair.MailAdress,
+                Comment = additional,
+                Passphrase = passphrase
+            };
+            if (keyPair.KeyLength > 0)
+                template.KeyLength = keyPair.KeyLength;
+            template.Subkeys.Add(new KeyGenerationTemplate.SubkeyTemplate { Algorithm = keyPair.SubKeyAlgorithm });
+            int days;
+            if (int.TryParse(argument, out days) && days > 0)
+                template.ExpireDate = DateTime.Now.Date.AddDays(days);
+            bool generated = GenerateKeyPair(ref template);
+            if (generated)
+                keyPair.SetKeyAll(template.BestKeyId);
+            return generated;
+        }
+
         public static string ExportSecretKey(PrimaryKey key)
         {
             return ExportSecretKey(key.Fingerprint);

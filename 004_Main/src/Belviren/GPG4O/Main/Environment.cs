@@ -16,7 +16,6 @@ using Belviren.Tools;
 using Belviren.Tools.Logging;
 using Belviren.OutlookCommon;
 using Belviren.OLCryptoEngine;
-using Belviren.OLCryptoEngine.KeyMan;
 using Belviren.OLKernel.EventWrapper;
 using Belviren.GPG4O.Main.GUI;
 using Belviren.GPG4O.Main.Logic;

@@ -134,7 +134,7 @@ namespace Belviren.GPG4O.Main
             }
             var key = e.Key;
             // Looks the key up by its long ID, both among secret keys and in account settings.
-            string keyId = key.MaxKeyId(MaxKeyIdType.Long);
+            string keyId = key.MaxKeyId(MaxKeyIdType.LongID);
             // True when at least one secret key with this ID matches the OR-combined usage mask.
             bool bIsDefaultForPrimaryAccountRs = GnuPGKeyList.Instance().SecretKeys(keyId, (GnuPGKeyCacheObject.EKeyUsage)(0x02 | 0x04 | 0x08 | 0x10 | 0x20 | 0x40), false).Count > 0;
             bool bIsDefaultForSecondaryAccountRs = GetAccountSettingsDisplayNameByKeyId(keyId, out var otherConfigName);

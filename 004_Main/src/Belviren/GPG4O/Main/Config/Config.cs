@@ -348,7 +348,7 @@ namespace Belviren.GPG4O.Main.Config
 				{
 					if (keyValuePair.Value.DefaultKey != null && keyValuePair.Value.IsGnupgActive)
 					{
-						List<PrimaryKey> list = GnuPGKeyList.Instance().PublicKeys(keyValuePair.Value.DefaultKey, GnuPGKeyCacheObject.EKeyUsage.EncryptSign, false);
+						List<PrimaryKey> list = GnuPGKeyList.Instance().PublicKeys(keyValuePair.Value.DefaultKey, GnuPGKeyCacheObject.EKeyUsage.Encryption | GnuPGKeyCacheObject.EKeyUsage.Sign, false);
 						if (list != null && list.Count > 0 && !this.personalKeys.Contains(list[0]))
 						{
 							this.personalKeys.AddRange(list);

@@ -223,7 +223,7 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
                     this.configPageKeySelect.LoadPrivateKeys();
                     // Takes the first sign-and-encrypt key returned for the new key ID. An empty
                     // result would throw on the index.
-                    PrimaryKey pk0 = Belviren.GPG.GnuPGKeyList.Instance().PublicKeys(dlg.NewKey_KeyID, Belviren.GPG.GnuPGKeyCacheObject.EKeyUsage.SignEncryptable, false)[0];
+                    PrimaryKey pk0 = Belviren.GPG.GnuPGKeyList.Instance().PublicKeys(dlg.NewKey_KeyID, Belviren.GPG.GnuPGKeyCacheObject.EKeyUsage.Sign | Belviren.GPG.GnuPGKeyCacheObject.EKeyUsage.Encryption, false)[0];
                     this.SelectedPrivateKey = pk0.LongKeyID;
                     // Advancing without validation moves from key creation straight to the finish
                     // page and skips the generation path in buttonNextEvent.

@@ -17,7 +17,6 @@ using Belviren.GpgQueue;
 using Belviren.GPG4O.Main.Logic;
 using Belviren.GPG4O.Main.Dialogs;
 using Belviren.OLCryptoEngine.ItemProcessor;
-using Belviren.OLCryptoEngine.EventArgClasses;
 using Belviren.OLKernel.ObjectLayer;
 using Belviren.OutlookCommon;
 using Belviren.OutlookCommon.TXPanel;
@@ -145,7 +144,7 @@ namespace Belviren.GPG4O.Main.Forms
         {
             if (_mailReadTimer != null) return;
             if (a?.DecryptionResult != null
-                && a.DecryptionResult.SecretKeyStatus == Belviren.GPG.StatusEvaluator.ESecretKeyStatus.MISSING)
+                && a.DecryptionResult.SecretKeyStatus == Belviren.GPG.StatusEvaluator.ESecretKeyStatus.KeyIsMissing)
             {
                 _mailReadTimer = new GuiTimer(false, 350);
                 _mailReadTimer.Tick += (obj, eventArgs) =>
@@ -178,7 +177,7 @@ namespace Belviren.GPG4O.Main.Forms
             // Default state for notifications without a result, such as the first draw from the
             // MailItemLayer setter.
             if (args == null)
-                args = new EventArgsCryptoResult(Belviren.GPG.GnuPG.EncryptionInfo.ENCRYPTINFOUNENCRYPTED, Belviren.GPG.GnuPG.SignInfo.SIGNINFOUNSIGNED, String.Empty, null);
+                args = new EventArgsCryptoResult(Belviren.GPG.GnuPG.EncryptionInfo.NotProcessed, Belviren.GPG.GnuPG.SignInfo.NotSigned, String.Empty, null);
 
             if (args is EventArgsCryptoResult)
             {
@@ -193,7 +192,7 @@ namespace Belviren.GPG4O.Main.Forms
                     {
                         var dr = (acFixed).DecryptionResult;
                         // A passphrase error turns preview mode off, so the following
-                        // CalcOutlookLine forces the DECRYPTABLE state and offers decryption again
+                        // CalcOutlookLine forces the NotProcessed state and offers decryption again
                         // instead of showing a failed result. Exceptions from this check are
                         // swallowed so the strip is still drawn.
                         if (dr != null && Environment.Config.PreviewModeActive.Value && dr.IsPassphraseError)
@@ -228,19 +227,19 @@ namespace Belviren.GPG4O.Main.Forms
         {
             string t = AppResources.Text_ReadingPaneBaseText();
 
-            if (si == SignInfo.SIGNINFOUNSIGNED && ei == EncryptionInfo.ENCRYPTINFOUNENCRYPTED)
+            if (si == SignInfo.NotSigned && ei == EncryptionInfo.NotProcessed)
             {
                 t = AppResources.Text_UnsignedAndUnencrypted();
             }
-            else if (si == SignInfo.SIGNINFOINVALID_DECSIGNKEYISSUERNOTVALID && ei == EncryptionInfo.ENCRYPTINFOKEYNOTDECRYPTABLE)
+            else if (si == SignInfo.SignBad && ei == EncryptionInfo.EncryptionFailed)
             {
                 t = AppResources.Text_EncSignBadKey();
             }
-            else if (si == SignInfo.SIGNINFOINVALID_DECSIGNKEYISSUERNOTVALID)
+            else if (si == SignInfo.SignBad)
             {
                 t = AppResources.Text_EncBadKey();
             }
-            else if (ei == EncryptionInfo.ENCRYPTINFOKEYNOTDECRYPTABLE)
+            else if (ei == EncryptionInfo.EncryptionFailed)
             {
                 t = AppResources.Text_SignBadKey();
             }
@@ -284,7 +283,7 @@ namespace Belviren.GPG4O.Main.Forms
 
         /// <summary>
         /// Shows the "have been encrypted" balloon again on hover. CalcOutlookLine wires this only
-        /// in the DECRYPTABLE branch, and it stays silent in preview mode so the tooltip set there
+        /// in the NotProcessed branch, and it stays silent in preview mode so the tooltip set there
         /// is kept.
         /// </summary>
         private void _btn_Encrypt_MouseHover(object sender, EventArgs e)
@@ -446,14 +445,14 @@ namespace Belviren.GPG4O.Main.Forms
                     return;
                 }
 
-                var unenc_and_unsigned = (si == SignInfo.SIGNINFOUNSIGNED && ei == EncryptionInfo.ENCRYPTINFOUNENCRYPTED);
-                // Outside preview mode the real encryption state is replaced with DECRYPTABLE, so
-                // the strip offers decryption; e.g. DECRYPTED with preview off is shown as
-                // DECRYPTABLE. unenc_and_unsigned was taken from the real state before this
-                // override.
+                var unenc_and_unsigned = (si == SignInfo.NotSigned && ei == EncryptionInfo.NotProcessed);
+                // Outside preview mode the real encryption state is replaced with NotProcessed (not
+                // decrypted yet), so the strip offers decryption; e.g. EncryptionOK with preview
+                // off is shown as NotProcessed. unenc_and_unsigned was taken from the real state
+                // before this override.
                 var forcedPreViewMode = !Config.Config.Instance.PreviewModeActive;
                 if (forcedPreViewMode)
-                    ei = EncryptionInfo.ENCRYPTINFODECRYPTABLE;
+                    ei = EncryptionInfo.NotProcessed;
 
                 // The picture and the label are mutually exclusive: the picture only for a plain
                 // mail in preview mode, the label otherwise.
@@ -484,14 +483,12 @@ namespace Belviren.GPG4O.Main.Forms
                 ShowMessageBalloon(ref _messageBalloonOutline, null, string.Empty,
                                    string.Empty); // hide outline balloon of import info
 
-                // States not listed here, such as NONE or UNENCRYPTED, leave the encrypt button
-                // hidden. DECRYPTED shares the toggle handler, so the same button restores the
-                // stored message.
+                // Every state shows the encrypt button. EncryptionOK shares the toggle handler, so
+                // the same button restores the stored message.
                 switch (ei)
                 {
-                    case EncryptionInfo.ENCRYPTINFOKEYNOTDECRYPTABLE:
-                    case EncryptionInfo.ENCRYPTINFOINVALID:
-                    case EncryptionInfo.ENCRYPTINFODECRYPTED:
+                    case EncryptionInfo.EncryptionFailed:
+                    case EncryptionInfo.EncryptionOK:
                         _btn_Encrypt.Visible = true;
                         _btn_Encrypt.BackgroundImage   = AppResources.R_PayloadDecryptable();
                         _btn_Encrypt.Click += _btn_Temp_Click;
@@ -500,7 +497,7 @@ namespace Belviren.GPG4O.Main.Forms
 
                     // The mail can still be decrypted, so besides the toggle the hide-attachments
                     // button is offered.
-                    case EncryptionInfo.ENCRYPTINFOKEYNOTDECRYPTABLE_BUTMAILCANBEDECRYPTED:
+                    case EncryptionInfo.EncryptionOKOnlyBody:
                         _btn_Encrypt.Visible = true;
                         _btn_Encrypt.BackgroundImage = AppResources.R_PayloadDecryptable();
                         _btn_Encrypt.Click += _btn_Temp_Click;
@@ -511,20 +508,14 @@ namespace Belviren.GPG4O.Main.Forms
                         _btn_saveAs.Click += _btn_Encrypt_Click;
                         toolTip1.SetToolTip(_btn_saveAs, AppResources.WhatYouShouldKnowAboutThisDocument());
                         break;
-                    case EncryptionInfo.ENCRYPTINFOKEYNOTDECRYPTABLE_CHECKIFMAILCANBEDECRYPTED:
-                        _btn_Encrypt.Visible = true;
-                        _btn_Encrypt.BackgroundImage = AppResources.R_PayloadDecryptableWarning();
-                        _btn_Encrypt.Click += _btn_DoDecs_Click;
-                        toolTip1.SetToolTip(_btn_Encrypt, Belviren.GPG.GnuPG.EncryptionInfoString(ei) + AppResources.ClickToCheck());
-                        break;
 
 
-                    case EncryptionInfo.ENCRYPTINFODECRYPTABLE:
+                    case EncryptionInfo.NotProcessed:
                         _btn_Encrypt.Visible = true;
                         _btn_Encrypt.BackgroundImage  = AppResources.R_PayloadUnencryptedNegative();
                         _btn_Encrypt.Click += _btn_Temp_Click;
                         _btn_Encrypt.MouseHover += _btn_Encrypt_MouseHover;
-                        // In preview mode the DECRYPTABLE state may open the MDC question; the
+                        // In preview mode the NotProcessed state may open the MDC question; the
                         // root policy alt flag suppresses it.
                         if (Config.Config.Instance.PreviewModeActive)
                         {
@@ -550,44 +541,31 @@ namespace Belviren.GPG4O.Main.Forms
                 // hidden.
                 switch (si) // (S)ignatureinfo
                 {
-                    case SignInfo.SIGNINFOINVALID_DECSIGNKEYISSUERNOTVALID:
-                    case SignInfo.SIGNINFOVALID_KEYEXPIRED:
-                    case SignInfo.SIGNINFOVALID_SIGEXPIRED:
+                    case SignInfo.SignBad:
+                    case SignInfo.SignElse:
                         _btn_Sign.Visible = true;
                         _btn_Sign.BackgroundImage    = AppResources.R_SignatureVerifiedButExpired();
                         _btn_Sign.Click += _btn_saveDecrypted_Click;
                         toolTip1.SetToolTip(_btn_Sign, Belviren.GPG.GnuPG.SignInfoString(si));
                         break;
 
-                    case SignInfo.SIGNINFOVALID_FULL:
+                    case SignInfo.SignOK:
                         _btn_Sign.Visible = true;
                         _btn_Sign.BackgroundImage        = AppResources.R_SignatureVerified();
                         _btn_Sign.Click += _btn_Temp_Click;
                         toolTip1.SetToolTip(_btn_Sign, Belviren.GPG.GnuPG.SignInfoString(si));
                         break;
 
-                    case SignInfo.SIGNINFOVALID_TRUSTUNDEFINED:
-                        _btn_Sign.Visible = true;
-                        _btn_Sign.BackgroundImage        = AppResources.R_SignatureVerified();
-                        _btn_Sign.Click += _btn_Temp_Click;
-                        toolTip1.SetToolTip(_btn_Sign, Belviren.GPG.GnuPG.SignInfoString(si));
-                        break;
-                    case SignInfo.SIGNINFONOTVERIFIED:
+                    case SignInfo.SignUnknown:
                         _btn_Sign.Visible = true;
                         _btn_Sign.BackgroundImage      = AppResources.R_SignatureUnsigned();
                         _btn_Sign.Click += _btn_Temp_Click;
                         toolTip1.SetToolTip(_btn_Sign, Belviren.GPG.GnuPG.SignInfoString(si));
                         break;
 
-                    case SignInfo.SIGNINFOVALID_DECSIGNKEYISSUERINVALID:
-                        _btn_Sign.Visible = true;
-                        _btn_Sign.BackgroundImage        = AppResources.R_SignatureVerified();
-                        _btn_Sign.Click += _btn_DoDecs_Click;
-                        toolTip1.SetToolTip(_btn_Sign, Belviren.GPG.GnuPG.SignInfoString(si));
-                        break;
-                    // Same hide-attachments wiring as in the encryption switch, here for a valid
-                    // signature whose key is missing.
-                    case SignInfo.SIGNINFOVALIDBUTKEYMISSING_DECSIGNKEYISSUERNOTVALID:
+                    // Same hide-attachments wiring as in the encryption switch, here for a signature
+                    // that covers the body only.
+                    case SignInfo.SignOkOnlyBody:
                         _btn_Sign.Visible = true;
                         _btn_Sign.BackgroundImage        = AppResources.R_SignatureVerifiedButExpired();
                         _btn_Sign.Click += _btn_saveDecrypted_Click;
@@ -612,10 +590,10 @@ namespace Belviren.GPG4O.Main.Forms
                     _textBox1.BackColor = cb;
                 }
 
-                // Depends on the declaration order of SignInfo: values after SIGNINFONOTVERIFIED
-                // count as a verified result. With a decrypted-type state either, the button opens
+                // Depends on the declaration order of SignInfo: values after NotSigned carry a
+                // signature. With a decrypted-type state either, the button opens
                 // printing; otherwise a non-plain mail gets the log button.
-                if (!unenc_and_unsigned && (si > SignInfo.SIGNINFONOTVERIFIED || DecryptedResult(ei)))
+                if (!unenc_and_unsigned && (si > SignInfo.NotSigned || DecryptedResult(ei)))
                 {
                     _btn_Print.Visible = true;
                     _btn_Print.BackgroundImageLayout = ImageLayout.Stretch;
@@ -691,14 +669,11 @@ namespace Belviren.GPG4O.Main.Forms
         }
 
         /// <summary>
-        /// True for every state except NONE, DECRYPTABLE and UNENCRYPTED, including failures such
-        /// as KEYNOTDECRYPTABLE or INVALID.
+        /// True for every state except NotProcessed, including the failure EncryptionFailed.
         /// </summary>
         private static bool DecryptedResult(EncryptionInfo ei)
         {
-            return ei != EncryptionInfo.ENCRYPTINFONONE
-                && ei != EncryptionInfo.ENCRYPTINFODECRYPTABLE
-                && ei != EncryptionInfo.ENCRYPTINFOUNENCRYPTED;
+            return ei != EncryptionInfo.NotProcessed;
         }
 
         private void _btn_DoDecs_Click(object sender, EventArgs e)

@@ -371,7 +371,7 @@ namespace Belviren.GPG4O.Main.Logic
 
                 // Every public key is registered in the rule set in the order given by
                 // Key.Compare, which keeps the debug log of migrated keys ordered.
-                List<PrimaryKey> lstPuKeyDbKeyStore = GnuPGKeyList.Instance().PublicKeys(string.Empty, GnuPGKeyCacheObject.EKeyUsage.all);
+                List<PrimaryKey> lstPuKeyDbKeyStore = GnuPGKeyList.Instance().PublicKeys(string.Empty, GnuPGKeyCacheObject.EKeyUsage.AllKeys);
                 lstPuKeyDbKeyStore.Sort(Key.Compare);
 
                 GupLogger.LogString("Keys migrated into ruleset:", GupLogger.EGupLogType.DEBUG);
@@ -475,7 +475,7 @@ namespace Belviren.GPG4O.Main.Logic
 
                     if (GnuPG.Is21Version())
                     {
-                        BackupExportKeypairSelection selectKeyPairDlg = new BackupExportKeypairSelection(GnuPGKeyList.Instance().SecretKeys(string.Empty, GnuPGKeyCacheObject.EKeyUsage.all));
+                        BackupExportKeypairSelection selectKeyPairDlg = new BackupExportKeypairSelection(GnuPGKeyList.Instance().SecretKeys(string.Empty, GnuPGKeyCacheObject.EKeyUsage.AllKeys));
                         if (selectKeyPairDlg.ShowDialog() == DialogResult.OK)
                         {
                             // Pressing OK with no key selected turns public keyring selection off
