@@ -57,9 +57,10 @@ namespace Belviren.Tools.Logging
             Spare = 1,
             Normal = 2,
             Detailed = 3,
-            Error = 4,
-            Warning = 5,
-            Information = 6,
+            // the options page's names for the same levels, in the order of its log level box
+            Error = Spare,
+            Warning = Normal,
+            Information = Detailed,
         }
 
         public const EGupLogType cDefaultLogType = EGupLogType.LogFunc;
