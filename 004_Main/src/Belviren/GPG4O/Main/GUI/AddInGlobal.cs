@@ -29,8 +29,8 @@ namespace Belviren.GPG4O.Main.GUI
         private HomeDirBackup homeDirBackup;
 
         /// <summary>
-        /// True once StartupGPG4O has run through; until then the ribbon stays hidden and the
-        /// crypto engine treats the add-in as disabled.
+        /// True once StartupGPG4O has run its steps (a failing step is logged); until then the
+        /// ribbon stays hidden and the crypto engine treats the add-in as disabled.
         /// </summary>
         public bool AddInInitialized { get; private set; }
 
@@ -40,7 +40,7 @@ namespace Belviren.GPG4O.Main.GUI
         public bool ModalInspectorStarted { get; set; }
 
         /// <summary>
-        /// True once StartupGPG4O has ended, whether or not it succeeded.
+        /// True once StartupGPG4O has ended.
         /// </summary>
         public bool StartupCompleted()
         {
@@ -73,25 +73,25 @@ namespace Belviren.GPG4O.Main.GUI
             using (new GupAutomaticLogger())
             {
                 EnsureAddinGlobals();
-                bool succeeded = Run(() => Rulemanager.Instance.LoadRules(Tools.GetAppDataDirectory()));
-                succeeded &= Run(RunFirstStartWizard);
-                succeeded &= Run(() =>
+                Run(() => Rulemanager.Instance.LoadRules(Tools.GetAppDataDirectory()));
+                Run(RunFirstStartWizard);
+                Run(() =>
                 {
                     ConfigChecker.AddReportHandler(OnInvalidConfiguration);
                     ConfigChecker.RunChecks(true);
                 });
-                succeeded &= Run(() => Updater.Instance.Start());
-                succeeded &= Run(HomeDirBackupNotification.ShowActivationPrompt);
-                succeeded &= Run(() =>
+                Run(() => Updater.Instance.Start());
+                Run(HomeDirBackupNotification.ShowActivationPrompt);
+                Run(() =>
                 {
                     if (Environment.ConfigRestriction.RestrictGPG4OMisconfiguration(true))
                     {
                         PolicyWarningNotification.ShowWarningNotification();
                     }
                 });
-                succeeded &= Run(() => LicenseInformationFacade.DoHintLicenseType());
+                Run(() => LicenseInformationFacade.DoHintLicenseType());
 
-                AddInInitialized = succeeded;
+                AddInInitialized = true;
                 startupCompleted = true;
             }
         }
@@ -110,17 +110,15 @@ namespace Belviren.GPG4O.Main.GUI
             }
         }
 
-        private static bool Run(Action step)
+        private static void Run(Action step)
         {
             try
             {
                 step();
-                return true;
             }
             catch (Exception ex)
             {
                 GupLogger.LogException(ex);
-                return false;
             }
         }
 
