@@ -2,8 +2,9 @@
  * The update task behind the update window (ProgressDialog). A command is queued with lt and runs
  * after its delay from the task's timer (mb on the tick); the work runs on the worker thread and
  * reports states, which the window shows through the handlers registered with lg (running), lo
- * (reset), li (question), lk (auto-confirm) and lm (done). lz passes the current state, with the
- * user's answer, to its handler again; an answer given to the done state makes the task idle.
+ * (reset), li (question), lk (auto-confirm) and lm (done), the last state when the work ends. lz
+ * passes the current state, with the user's answer, to its handler again; an answer given to the
+ * done state makes the task idle.
  * Updates are part of the licence: without a licence that covers updates the task ends at the
  * licence step and the update server is not asked.
  */
@@ -202,10 +203,16 @@ internal sealed class BackgroundTask : BackgroundWorker
 
     protected override void OnRunWorkerCompleted(RunWorkerCompletedEventArgs e)
     {
-        if (e.Error == null && e.Result is TaskState state)
+        if (e.Error != null)
+        {
+            Belviren.Tools.Logging.GupLogger.LogException(e.Error);
+            current = new TaskState(Step.Done, AppResources.ProductName(), e.Error.Message, StatusIcon.Error);
+        }
+        else if (e.Result is TaskState state)
         {
             current = state;
         }
+        Raise();
         base.OnRunWorkerCompleted(e);
     }
 }
