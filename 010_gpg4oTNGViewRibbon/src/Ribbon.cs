@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using Microsoft.Office.Core;
 using gpg4oTNG.Resourcer;
 using Belviren.GPG4O.Main;
-using Belviren.GPG4O.Main.Environment;
+using static Belviren.GPG4O.Main.Environment;
 using Belviren.Tools;
 using Belviren.Tools.Drawing;
 using Belviren.Tools.Logging;
@@ -45,7 +45,7 @@ namespace gpg4oTNG.View.Ribbon
 				if (ribbonId != "Microsoft.Outlook.Explorer" && ribbonId != "Microsoft.Outlook.Mail.Compose")
 				{
 					var xmlStart = stringRibbon.IndexOf("<!--KeyManagement_StartTag-->");
-					var xmlEnd = stringRibbon.IndexOf("<!--KeyManagement_EndTag-->", xmlStart) + 17;
+					var xmlEnd = stringRibbon.IndexOf("<!--KeyManagement_EndTag-->", xmlStart) + 27;
 					stringRibbon = stringRibbon.Remove(xmlStart, xmlEnd - xmlStart);
 				}
 				#endregion Delete configured function elements
@@ -254,7 +254,7 @@ LoadManual();
 				productName = gpg4o_rs.Caption_min + " (" + gpg4o_rs.OutlookRestart + ")";
 
 			if ((bool)Config.ShowBuildInRibbon)
-				productName = productName + " " + Tools.gpg4oVersion().Revision.ToString("d");
+				productName = productName + " " + Gpg4oVersion().Revision.ToString("d");
 
 			return productName;
 		}
