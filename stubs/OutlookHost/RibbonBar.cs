@@ -27,6 +27,7 @@ namespace OutlookHost
             m_Context = context;
             Dock = DockStyle.Top;
             GripStyle = ToolStripGripStyle.Hidden;
+            LayoutStyle = ToolStripLayoutStyle.Flow;
             string xml = ribbon.GetCustomUI(ribbonId);
             if (string.IsNullOrEmpty(xml))
             {
@@ -36,6 +37,13 @@ namespace OutlookHost
             foreach (XElement tab in root.Descendants(root.Name.Namespace + "tab"))
             {
                 bool onAttachmentsTab = tab.Parent.Name.LocalName == "tabSet";
+                var title = new ToolStripLabel { Font = new System.Drawing.Font(Font, System.Drawing.FontStyle.Underline) };
+                Items.Add(title);
+                m_Refresh.Add(() =>
+                {
+                    title.Text = tab.Attribute("idMso") != null ? (string)tab.Attribute("idMso") : Label(tab, onAttachmentsTab);
+                    title.Visible = (!onAttachmentsTab || m_Context(true) != null) && IsTrue(tab, "getVisible", onAttachmentsTab);
+                });
                 foreach (XElement group in tab.Elements(root.Name.Namespace + "group"))
                 {
                     AddGroup(tab, group, onAttachmentsTab);

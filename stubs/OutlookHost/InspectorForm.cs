@@ -1,0 +1,176 @@
+/*
+ * Part of the Outlook host stand-in: a mail's own window (inspector). A mail not yet sent opens
+ * for composing (To, Subject, Body, attachments, Send), a received or sent one for reading. Field
+ * edits are written to the stand-in mail item, the add-in's changes to the item are shown, and
+ * closing the window closes the inspector (the add-in may refuse).
+ */
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Outlook;
+using OutlookStandIn;
+
+namespace OutlookHost
+{
+    internal sealed class InspectorForm : Form
+    {
+        private readonly OlApplication m_App;
+        private readonly OlInspector m_Inspector;
+        private readonly OlMail m_Mail;
+        private readonly TextBox m_To = new TextBox { Dock = DockStyle.Fill };
+        private readonly TextBox m_Subject = new TextBox { Dock = DockStyle.Fill };
+        private readonly ListView m_Attachments = new ListView { Dock = DockStyle.Fill, View = System.Windows.Forms.View.List, HideSelection = false };
+        private readonly TextBox m_Body = new TextBox { Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Both, AcceptsReturn = true, AcceptsTab = true };
+        private RibbonBar m_RibbonBar;
+        private bool m_Writing;
+
+        public InspectorForm(OlApplication application, OlInspector inspector, IRibbonExtensibility ribbon)
+        {
+            m_App = application;
+            m_Inspector = inspector;
+            m_Mail = (OlMail)inspector.CurrentItem;
+            inspector.Window = this;
+            bool compose = !m_Mail.Sent;
+            Size = new Size(760, 560);
+
+            var fields = new TableLayoutPanel { Dock = DockStyle.Top, ColumnCount = 3, Height = 120 };
+            fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 80));
+            fields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
+            fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 90));
+            fields.Controls.Add(new Label { Text = "To", Dock = DockStyle.Fill }, 0, 0);
+            fields.Controls.Add(m_To, 1, 0);
+            fields.Controls.Add(new Label { Text = "Subject", Dock = DockStyle.Fill }, 0, 1);
+            fields.Controls.Add(m_Subject, 1, 1);
+            fields.Controls.Add(new Label { Text = "Attachments", Dock = DockStyle.Fill }, 0, 2);
+            fields.Controls.Add(m_Attachments, 1, 2);
+            fields.RowStyles.Add(new RowStyle(SizeType.Absolute, 28));
+            fields.RowStyles.Add(new RowStyle(SizeType.Absolute, 28));
+            fields.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
+            if (compose)
+            {
+                var send = new Button { Text = "Send", Dock = DockStyle.Fill };
+                send.Click += (s, e) => Send();
+                var attach = new Button { Text = "Attach...", Dock = DockStyle.Top };
+                attach.Click += (s, e) => Attach();
+                fields.Controls.Add(send, 2, 0);
+                fields.Controls.Add(attach, 2, 2);
+            }
+            m_To.ReadOnly = m_Subject.ReadOnly = m_Body.ReadOnly = !compose;
+            Controls.Add(m_Body);
+            Controls.Add(fields);
+            if (ribbon != null)
+            {
+                m_RibbonBar = new RibbonBar(ribbon, compose ? "Microsoft.Outlook.Mail.Compose" : "Microsoft.Outlook.Mail.Read",
+                                            attachments => attachments ? Selected() : (object)inspector);
+                Controls.Add(m_RibbonBar);
+            }
+
+            m_To.Leave += (s, e) => Write();
+            m_Subject.Leave += (s, e) => Write();
+            m_Body.Leave += (s, e) => Write();
+            m_Attachments.SelectedIndexChanged += (s, e) => m_RibbonBar?.Invalidate();
+            ((MailItem)m_Mail).PropertyChange += OnPropertyChange;
+            Activated += (s, e) => m_App.Activate(inspector);
+            ShowItem();
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (IsOpen())
+            {
+                Write();
+                m_Inspector.Close(OlInspectorClose.olDiscard);
+                e.Cancel = IsOpen();
+            }
+            base.OnFormClosing(e);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            ((MailItem)m_Mail).PropertyChange -= OnPropertyChange;
+            m_Inspector.Window = null;
+            base.OnFormClosed(e);
+        }
+
+        private bool IsOpen()
+        {
+            return m_App.Inspectors.Cast<object>().Contains(m_Inspector);
+        }
+
+        private object Selected()
+        {
+            Attachment[] selected = m_Attachments.SelectedItems.Cast<ListViewItem>().Select(i => (Attachment)i.Tag).ToArray();
+            return selected.Length > 0 ? new OlAttachmentSelection(selected) : null;
+        }
+
+        private void Send()
+        {
+            Write();
+            m_Mail.Send();
+            if (m_Mail.Sent)
+            {
+                Close();
+            }
+        }
+
+        private void Attach()
+        {
+            using (var dialog = new OpenFileDialog { Multiselect = true })
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    foreach (string file in dialog.FileNames)
+                    {
+                        m_Mail.Attachments.Add(file, OlAttachmentType.olByValue);
+                    }
+                    ShowItem();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the edited fields to the mail item, as Outlook does when a field is left.
+        /// </summary>
+        private void Write()
+        {
+            if (m_Mail.Sent)
+            {
+                return;
+            }
+            m_Writing = true;
+            try
+            {
+                if (m_Mail.To != m_To.Text) m_Mail.To = m_To.Text;
+                if (m_Mail.Subject != m_Subject.Text) m_Mail.Subject = m_Subject.Text;
+                if (m_Mail.Body.Replace("\r\n", "\n") != m_Body.Text.Replace("\r\n", "\n")) m_Mail.Body = m_Body.Text;
+            }
+            finally
+            {
+                m_Writing = false;
+            }
+        }
+
+        private void OnPropertyChange(string name)
+        {
+            if (!m_Writing && IsHandleCreated)
+            {
+                BeginInvoke(new Action(ShowItem));
+            }
+        }
+
+        private void ShowItem()
+        {
+            Text = (m_Mail.Subject.Length > 0 ? m_Mail.Subject : "Untitled") + (m_Mail.Sent ? " - Message" : " - Compose");
+            m_To.Text = m_Mail.To;
+            m_Subject.Text = m_Mail.Subject;
+            m_Body.Text = m_Mail.Body.Replace("\r\n", "\n").Replace("\n", "\r\n");
+            m_Attachments.Items.Clear();
+            foreach (OlAttachment attachment in m_Mail.Attachments)
+            {
+                m_Attachments.Items.Add(new ListViewItem(attachment.DisplayName) { Tag = attachment });
+            }
+        }
+    }
+}
