@@ -47,23 +47,28 @@ namespace OutlookHost
             m_Items.Columns.Add("Received", 120);
             var newMail = new Button { Dock = DockStyle.Top, Text = "New mail" };
             newMail.Click += (s, e) => NewMail();
-            var split = new SplitContainer { Dock = DockStyle.Fill };
-            Load += (s, e) => split.SplitterDistance = 400;
-            split.Panel1.Controls.Add(m_Items);
-            split.Panel1.Controls.Add(m_Folders);
-            split.Panel1.Controls.Add(newMail);
+            var list = new Panel { Dock = DockStyle.Left, Width = 400 };
+            list.Controls.Add(m_Items);
+            list.Controls.Add(m_Folders);
+            list.Controls.Add(newMail);
 
-            // reading area: AWFC_OlBodyRenderWindow > NetUIDockWindow (the pane's place) > NetUIDockWindow (body)
+            // reading area, a child of the window as in Outlook: AWFC_OlBodyRenderWindow > NetUIDockWindow
+            // (the pane's place) > NetUIDockWindow (body) > NetUISign (header, separator 4332, body 4159)
             var readingArea = new Panel { Dock = DockStyle.Fill, Name = "AWFC_OlBodyRenderWindow" };
             var dock = new Panel { Dock = DockStyle.Fill, Name = "NetUIDockWindow" };
             var body = new Panel { Dock = DockStyle.Fill, Name = "NetUIDockWindow" };
-            body.Controls.Add(m_Body);
-            body.Controls.Add(m_Attachments);
-            body.Controls.Add(m_Header);
+            var sign = new Panel { Dock = DockStyle.Fill, Name = "NetUISign" };
+            m_Body.Tag = 4159;
+            sign.Controls.Add(m_Body);
+            sign.Controls.Add(m_Attachments);
+            sign.Controls.Add(new Label { Dock = DockStyle.Top, Height = 2, BorderStyle = BorderStyle.Fixed3D, Tag = 4332 });
+            sign.Controls.Add(m_Header);
+            body.Controls.Add(sign);
             dock.Controls.Add(body);
             readingArea.Controls.Add(dock);
-            split.Panel2.Controls.Add(readingArea);
-            Controls.Add(split);
+            Controls.Add(readingArea);
+            Controls.Add(new Splitter { Dock = DockStyle.Left });
+            Controls.Add(list);
 
             Explorer = application.OpenExplorer(account.DeliveryStore.Folder(OlDefaultFolders.olFolderInbox));
             Explorer.Window = this;

@@ -35,16 +35,21 @@ namespace OutlookHost
             bool compose = !m_Mail.Sent;
             Size = new Size(760, 560);
 
-            var fields = new TableLayoutPanel { Dock = DockStyle.Top, ColumnCount = 3, Height = 120 };
+            var fields = new TableLayoutPanel { Dock = DockStyle.Top, ColumnCount = 3, Height = 144 };
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 80));
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 90));
-            fields.Controls.Add(new Label { Text = "To", Dock = DockStyle.Fill }, 0, 0);
-            fields.Controls.Add(m_To, 1, 0);
-            fields.Controls.Add(new Label { Text = "Subject", Dock = DockStyle.Fill }, 0, 1);
-            fields.Controls.Add(m_Subject, 1, 1);
-            fields.Controls.Add(new Label { Text = "Attachments", Dock = DockStyle.Fill }, 0, 2);
-            fields.Controls.Add(m_Attachments, 1, 2);
+            // the sender's field as Outlook's "From" label (NetUILabel, control id 4263)
+            var account = (m_Mail.SendUsingAccount ?? (application.Session.Accounts.Count > 0 ? application.Session.Accounts[1] : null));
+            fields.Controls.Add(new Label { Text = "From", Dock = DockStyle.Fill }, 0, 0);
+            fields.Controls.Add(new Label { Text = compose ? account?.SmtpAddress : m_Mail.SenderEmailAddress, Dock = DockStyle.Fill, Name = "NetUILabel", Tag = 4263 }, 1, 0);
+            fields.Controls.Add(new Label { Text = "To", Dock = DockStyle.Fill }, 0, 1);
+            fields.Controls.Add(m_To, 1, 1);
+            fields.Controls.Add(new Label { Text = "Subject", Dock = DockStyle.Fill }, 0, 2);
+            fields.Controls.Add(m_Subject, 1, 2);
+            fields.Controls.Add(new Label { Text = "Attachments", Dock = DockStyle.Fill }, 0, 3);
+            fields.Controls.Add(m_Attachments, 1, 3);
+            fields.RowStyles.Add(new RowStyle(SizeType.Absolute, 24));
             fields.RowStyles.Add(new RowStyle(SizeType.Absolute, 28));
             fields.RowStyles.Add(new RowStyle(SizeType.Absolute, 28));
             fields.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
@@ -54,12 +59,15 @@ namespace OutlookHost
                 send.Click += (s, e) => Send();
                 var attach = new Button { Text = "Attach...", Dock = DockStyle.Top };
                 attach.Click += (s, e) => Attach();
-                fields.Controls.Add(send, 2, 0);
-                fields.Controls.Add(attach, 2, 2);
+                fields.Controls.Add(send, 2, 1);
+                fields.Controls.Add(attach, 2, 3);
             }
             m_To.ReadOnly = m_Subject.ReadOnly = m_Body.ReadOnly = !compose;
-            Controls.Add(m_Body);
-            Controls.Add(fields);
+            // the mail's area is the window's child with Outlook's control id 103, where the add-in's pane goes
+            var content = new Panel { Dock = DockStyle.Fill, Tag = 103 };
+            content.Controls.Add(m_Body);
+            content.Controls.Add(fields);
+            Controls.Add(content);
             if (ribbon != null)
             {
                 m_RibbonBar = new RibbonBar(ribbon, compose ? "Microsoft.Outlook.Mail.Compose" : "Microsoft.Outlook.Mail.Read",

@@ -2,7 +2,8 @@
  * Part of the Outlook host stand-in: the ribbon. It builds a tool strip from the customUI XML that
  * the add-in's ribbon object returns from GetCustomUI and calls the callbacks the XML names
  * (onLoad, getLabel, getVisible, getEnabled, onAction) on that object by name, as Outlook does.
- * Invalidate asks every callback again. Images (loadImage) are not shown.
+ * Invalidate asks every callback again. Images (loadImage) are not shown. Its window text is that
+ * of Outlook's ribbon dock, which the add-in looks for when it places its pane.
  */
 using System;
 using System.Collections.Generic;
@@ -26,6 +27,7 @@ namespace OutlookHost
             m_Callbacks = ribbon;
             m_Context = context;
             Dock = DockStyle.Top;
+            Text = "NetUIDocking";
             GripStyle = ToolStripGripStyle.Hidden;
             LayoutStyle = ToolStripLayoutStyle.Flow;
             string xml = ribbon.GetCustomUI(ribbonId);
