@@ -62,11 +62,11 @@ namespace Belviren.OLKernel
         /// <summary>Items are loaded by Outlook's own means (no event logic set up on ItemLoad).</summary>
         public static bool LoadItemNative { get; set; }
 
-        /// <summary>Remembers the calling (UI) thread and its context for ExecSynchronized.</summary>
+        /// <summary>Remembers the calling (UI) thread and its context (a WinForms one if it has none yet) for ExecSynchronized.</summary>
         public static void CreateSynchronizationContext()
         {
             uiThreadId = Thread.CurrentThread.ManagedThreadId;
-            uiContext = SynchronizationContext.Current;
+            uiContext = SynchronizationContext.Current ?? new System.Windows.Forms.WindowsFormsSynchronizationContext();
         }
 
         public static void ExecSynchronized(Action action)
@@ -213,10 +213,10 @@ namespace Belviren.OLKernel
         /// <summary>The active window when it is of the given kind (e.g. Inspector).</summary>
         public static T CurrentItem<T>() where T : class => ActiveWindow() as T;
 
-        /// <summary>The explorer that shows the item: one whose selection holds it, else the active one.</summary>
+        /// <summary>The explorer itself, or the one whose selection holds the item, else the active one.</summary>
         public static object GetActiveExplorer(object item)
         {
-            if (Application == null) return null;
+            if (item is Explorer || Application == null) return item as Explorer;
             foreach (Explorer explorer in Application.Explorers)
             {
                 if (explorer.Selection.Cast<object>().Any(s => ReferenceEquals(s, item)))
