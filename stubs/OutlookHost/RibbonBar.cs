@@ -56,10 +56,13 @@ namespace OutlookHost
             {
                 Call(onLoad, this);
             }
-            Refresh();
+            Invalidate();
         }
 
-        public void Invalidate()
+        /// <summary>
+        /// IRibbonUI: asks every callback again (on the window's thread).
+        /// </summary>
+        public new void Invalidate()
         {
             if (IsDisposed)
             {
@@ -74,11 +77,6 @@ namespace OutlookHost
             {
                 refresh();
             }
-        }
-
-        public void InvalidateControl(string controlId)
-        {
-            Invalidate();
         }
 
         private void AddGroup(XElement tab, XElement group, bool onAttachmentsTab)
