@@ -23,7 +23,6 @@ namespace Belviren.OLCryptoEngine
   using Belviren.Tools;
   using Belviren.OLCryptoEngine.EventLogic;
   using Belviren.OLCryptoEngine.ItemProcessor;
-  using EventArgClasses;
   using Belviren.OLCryptoEngine.FeaturesInterface;
 
   /// <summary>

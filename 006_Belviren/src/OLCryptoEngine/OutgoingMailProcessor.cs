@@ -123,7 +123,7 @@ namespace Belviren.OLCryptoEngine
 
         void VerifyMailAndThrowsCryptoProcessorException()
         {
-            CryptoVerifyProcessor lVerifyProcessor = _miLayer.GetItemProcessor<CryptoVerifyProcessor>(dispose: true) as CryptoVerifyProcessor;
+            CryptoVerifyProcessor lVerifyProcessor = _miLayer.GetItemProcessor<CryptoVerifyProcessor>(create: true) as CryptoVerifyProcessor;
             if (lVerifyProcessor != null)
             {
                 bool lValidateSucceeded = lVerifyProcessor.VerifyMail(_sendOptions);
@@ -142,13 +142,13 @@ namespace Belviren.OLCryptoEngine
                 return;
             }
 
-            _miLayer.GetItemProcessor<BodyInsertProcessor>(dispose: true).InsertTextAtBegin(lNagText + "\r\n", BodyInsertProcessor.ETextInsertType.EInsertStart);
-            _miLayer.GetItemProcessor<BodyInsertProcessor>(dispose: true).InsertTextAtBegin("\r\n" + lNagText, BodyInsertProcessor.ETextInsertType.EInsertEnd);
+            _miLayer.GetItemProcessor<BodyInsertProcessor>(create: true).InsertTextToMail(lNagText + "\r\n", BodyInsertProcessor.ETextInsertType.EInsertStart);
+            _miLayer.GetItemProcessor<BodyInsertProcessor>(create: true).InsertTextToMail("\r\n" + lNagText, BodyInsertProcessor.ETextInsertType.EInsertEnd);
         }
       
         void CheckIfMailHasBeenProcessedAndCheckFormatAndSendOption(out ICryptoProcessorMail lICryptoProcessorMail)
         {
-            lICryptoProcessorMail = (ICryptoProcessorMail)_miLayer.GetItemProcessor<CryptoProcessorMail>(dispose: true);
+            lICryptoProcessorMail = (ICryptoProcessorMail)_miLayer.GetItemProcessor<CryptoProcessorMail>(create: true);
             if (lICryptoProcessorMail.IsPGPProcessed)
             {
                 throw new CryptoProcessorException(ECryptoProcessorError.MailAlreadyProcessed, StringLookup.ee(1212688611), null);
@@ -245,7 +245,7 @@ namespace Belviren.OLCryptoEngine
             {
                 _miLayer.Attachments.RemoveAttachments(delegate (IAttachmentLayer lAttachment)
                 {
-                    return lAttachment.GetItemProcessor<CryptoProcessorAttachment>(dispose: true).IsOwnPublicKey;
+                    return lAttachment.GetItemProcessor<CryptoProcessorAttachment>(create: true).IsOwnPublicKey;
                 });
             }
         }
@@ -278,7 +278,7 @@ namespace Belviren.OLCryptoEngine
                     
 
                     //Eigenen Public Key als Anhang einfügen
-                    CryptoProcessorMail lCryptoProcessorMail = _miLayer.GetItemProcessor<CryptoProcessorMail>(dispose: true) as CryptoProcessorMail;
+                    CryptoProcessorMail lCryptoProcessorMail = _miLayer.GetItemProcessor<CryptoProcessorMail>(create: true) as CryptoProcessorMail;
                     if (lCryptoProcessorMail == null || lCryptoProcessorMail.AddAttachment(EAttachmentTyp.eOwnPublicKey, lTmpPublicKeyFile, null) == null)
                         throw new Exception(StringConstants.STR_SENDOPTIONS_WANTED_PUBLICKEY_FAILED);
                 }

@@ -154,7 +154,7 @@ namespace Belviren.OLCryptoEngine
                 && (signIndex > -1))
             {
                 mailItemLayer.Attachments.ElementAt(index).GetItemProcessor<CryptoProcessorAttachment>(true)
-                    .SetAttachmentType(EAttachmentTyp.eCryptoTransport);
+                    .SetAttType(EAttachmentTyp.eCryptoTransport);
             }
 
             return (index != signIndex)

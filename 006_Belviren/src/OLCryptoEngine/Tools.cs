@@ -7,7 +7,7 @@ using Belviren.Tools.Logging;
 
 namespace Belviren.OLCryptoEngine
 {
-    public static class Tools
+    public static partial class Tools
     {
         private const uint WM_LBUTTONDOWN = 0x0201;
         private const uint WM_LBUTTONUP = 0x0202;

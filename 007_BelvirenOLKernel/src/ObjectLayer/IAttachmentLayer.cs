@@ -33,7 +33,7 @@ namespace Belviren.OLKernel.ObjectLayer
         void SaveAsFile (string Path);
 
         [ExcludeFromCache]
-        object GetItemProcessor<T> (bool create = true) where T : ItemProcessor.IItemProcessor;
+        T GetItemProcessor<T> (bool create = true) where T : ItemProcessor.IItemProcessor;
 
         bool IsInlineAttachment { get; set; }
 

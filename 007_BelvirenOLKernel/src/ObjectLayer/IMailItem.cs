@@ -115,7 +115,7 @@ namespace Belviren.OLKernel.ObjectLayer
         bool Save (bool throwExceptions = true);
 
         [ExcludeFromCache]
-        object GetItemProcessor<T> (bool create = true) where T : ItemProcessor.IItemProcessor;
+        T GetItemProcessor<T> (bool create = true) where T : ItemProcessor.IItemProcessor;
 
         [ExcludeFromCache]
         void InitUniqueId ();
@@ -198,7 +198,7 @@ namespace Belviren.OLKernel.ObjectLayer
         bool IsDistributionList { get; }
 
         [ExcludeFromCache]
-        object GetItemProcessor<T> (bool create = true) where T : ItemProcessor.IItemProcessor;
+        T GetItemProcessor<T> (bool create = true) where T : ItemProcessor.IItemProcessor;
 
         [ExcludeFromCache]
         IAddressEntryLayer AddressEntry { get; }

@@ -230,25 +230,25 @@ namespace Belviren.OLKernel.ObjectLayer
             }
         }
 
-        public object GetItemProcessor<T>(bool create = true) where T : IItemProcessor
+        public T GetItemProcessor<T>(bool create = true) where T : IItemProcessor
         {
             IItemProcessor ret = null;
             foreach(var item in _ItemProcs)
             {
                 if (typeof(T).IsAssignableFrom(item.GetType()))
                 {
-                    return item;
+                    return (T)item;
                 }
             }
 
             if (!create)
             {
-                return ret;
+                return (T)ret;
             }
 
             ret = Activator.CreateInstance(typeof(T), this) as IItemProcessor;
             _ItemProcs.Add(ret);
-            return ret;
+            return (T)ret;
         }
 
         public bool IsValidObj

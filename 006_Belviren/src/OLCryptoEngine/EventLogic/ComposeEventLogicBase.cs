@@ -7,7 +7,7 @@ using Belviren.OLKernel;
 using Belviren.OLKernel.ObjectLayer;
 using Belviren.OLKernel.EventWrapper;
 
-using Belviren.OLCryptoEngine.Environment;
+using static Belviren.OLCryptoEngine.Environment;
 
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 

@@ -7,7 +7,7 @@ using Belviren.OutlookCommon;
 using Microsoft.Office.Interop.Outlook;
 
 using System;
-using Belviren.OLCryptoEngine.Environment;
+using static Belviren.OLCryptoEngine.Environment;
 
 using Explorer = Microsoft.Office.Interop.Outlook.Explorer;
 

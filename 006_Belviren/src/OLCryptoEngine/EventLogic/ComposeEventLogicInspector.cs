@@ -6,7 +6,7 @@ using Belviren.OLKernel.ObjectLayer;
 using Belviren.OutlookCommon;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
-using Belviren.OLCryptoEngine.Environment;
+using static Belviren.OLCryptoEngine.Environment;
 using Belviren.OLCryptoEngine.ItemProcessor;
 using System.Windows.Forms;
 

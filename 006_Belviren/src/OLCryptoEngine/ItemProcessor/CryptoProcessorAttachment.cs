@@ -6,7 +6,7 @@ using Belviren.Tools.Logging;
 using Belviren.GpgQueue;
 using Belviren.GPG;
 
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.Tools;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.OLKernel.ItemProcessor;
@@ -14,7 +14,7 @@ using Belviren.OLKernel.ObjectLayer;
 
 namespace Belviren.OLCryptoEngine.ItemProcessor
 {
-    public class CryptoProcessorAttachment : IItemInfoProcessor
+    public partial class CryptoProcessorAttachment : IItemInfoProcessor
     {
         #region Attributes
         private IAttachmentLayer m_DetachedSignatureLayer;
@@ -133,7 +133,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
         public void SetAttType(EAttachmentTyp attType)
         {
-            if (attType != EAttachmentTyp.eUnkown)
+            if (attType != EAttachmentTyp.eUnknown)
             {
                 SetCryptoData(attType == EAttachmentTyp.eCryptoData);
                 SetCryptoTransport(attType == EAttachmentTyp.eCryptoTransport);

@@ -10,7 +10,7 @@ using Belviren.GPG.Properties;
 using Belviren.OLKernel;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
-using Belviren.GPG.StatusEvaluator;
+using static Belviren.GPG.StatusEvaluator;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.OLKernel.ObjectLayer;
 using System.Text.RegularExpressions;

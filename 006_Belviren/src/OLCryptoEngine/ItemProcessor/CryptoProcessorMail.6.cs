@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Belviren.GPG;
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.GpgQueue;
 using Belviren.OLKernel.ItemProcessor;
 using Belviren.OLKernel.ObjectLayer;

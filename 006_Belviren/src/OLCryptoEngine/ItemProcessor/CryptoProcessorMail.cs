@@ -1,8 +1,7 @@
 using Belviren.GPG;
 using Belviren.GPG.Exceptions;
-using Belviren.GPG.GnuPG;
-using Belviren.GPG.StatusEvaluator;
-using Belviren.OLCryptoEngine.EventArgClasses;
+using static Belviren.GPG.GnuPG;
+using static Belviren.GPG.StatusEvaluator;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.OLKernel.ItemProcessor;
 using Belviren.OLKernel.ObjectLayer;

@@ -1,4 +1,4 @@
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.GpgQueue;
 using System;
 

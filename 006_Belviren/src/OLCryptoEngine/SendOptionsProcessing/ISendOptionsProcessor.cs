@@ -1,3 +1,5 @@
+using Belviren.OLKernel.ObjectLayer;
+
 namespace Belviren.OLCryptoEngine.SendOptionsProcessing
 {
     public interface ISendOptionsProcessor
@@ -6,5 +8,7 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
 
         void SendOptionsInitParentSettings(SendOptions so);
         SendOptions CalculateActualSendOptions();
+
+        void OnSendDataChanged(IMailItemLayer mi);
     }
 }

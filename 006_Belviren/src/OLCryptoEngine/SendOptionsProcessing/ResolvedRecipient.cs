@@ -462,7 +462,7 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
                         RemoveKeysByType(EResolvedBy.Direct);
                     }
                 }
-                List<string> ruleKeys = matchingRulesForReceipt.GetKeys();
+                List<string> ruleKeys = matchingRulesForReceipt.GetKeys().ToList();
                 // Added without clearing, so relabelled keys stay next to the rule keys.
                 this.SetRecipientResolved(ruleKeys, EResolvedBy.Rule, false);
             }

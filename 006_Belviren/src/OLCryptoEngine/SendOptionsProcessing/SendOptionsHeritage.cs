@@ -1,6 +1,6 @@
 using System.Linq;
 using Belviren.GPG;
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.Tools;
 using Belviren.OLKernel.ObjectLayer;
 using Belviren.OLCryptoEngine.ItemProcessor;

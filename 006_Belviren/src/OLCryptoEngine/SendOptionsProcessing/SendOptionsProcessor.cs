@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
-using Belviren.GPG.GnuPG;
+using static Belviren.GPG.GnuPG;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
 using Belviren.OLKernel.ObjectLayer;

@@ -127,7 +127,7 @@ namespace Belviren.OLKernel.OutlookEventLogic
           if( Environment.FeaturesCryptoEngine.CanImportKeyPair )
           {
             IEnumerable<IAttachmentLayer> keypairAttachments = Layer.Attachments.Attachments.Where( 
-                att => att.GetItemProcessor<CryptoProcessorAttachment>( true ).IsSecretOrKeyPairKey );
+                att => att.GetItemProcessor<CryptoProcessorAttachment>( true ).IsSecretKey );
             MarkNewAttachmentKeysAndContacts( keypairAttachments, files );
           }
 
@@ -779,7 +779,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
         {
             if (item.ValidComObj)
             {
-                OpenEvent(item.Item);
+                RegisterAdditionalEvents(item.Item);
             }
         }
     }
