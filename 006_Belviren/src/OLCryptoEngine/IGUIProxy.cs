@@ -29,7 +29,7 @@ namespace Belviren.OLCryptoEngine
         // For communication between GUI and OLCryptoEngine
         void RegisterObjectForNotification(object viewSource);
         void UnRegisterObjectForNotification(object viewSource);
-        OutlookNotfificationController NotficationController { get; }
+        NotificationController NotficationController { get; }
 
         // Shenanigans with key import dialog
         bool KmgmtDoKeyImport(IEnumerable<string> keyFileNames);

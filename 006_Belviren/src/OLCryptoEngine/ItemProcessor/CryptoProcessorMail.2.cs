@@ -6,24 +6,16 @@ using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 
 using Belviren.GPG;
-using Belviren.GPG.Packets;
 using Belviren.GpgQueue;
 using Belviren.Tools;
-using Belviren.Tools.GUI;
 using Belviren.Tools.Logging;
 using Belviren.OutlookCommon;
 using Belviren.OLCryptoEngine.GPGDetails;
-using Belviren.OLCryptoEngine.VersionProcessing.VersionTransport;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.OLKernel.ItemProcessor;
-using Belviren.OLKernel.ObjectSupport.XMLOpParser;
-using Belviren.OLKernel.ObjectSupport;
-using Belviren.OLKernel.PropertyManager;
 using Belviren.OLKernel.ObjectLayer;
 using Belviren.OLKernel;
-using Belviren.OLCryptoEngine.ItemProcessor.XMLImportOperation;
 
-using L = Belviren.OLCryptoEngine.Resources.Language.Language;
 
 using MimeKit;
 namespace Belviren.OLCryptoEngine.ItemProcessor

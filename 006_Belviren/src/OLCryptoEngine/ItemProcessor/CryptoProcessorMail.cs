@@ -1,5 +1,4 @@
 using Belviren.GPG;
-using Belviren.GPG.Exceptions;
 using static Belviren.GPG.GnuPG;
 using static Belviren.GPG.StatusEvaluator;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;

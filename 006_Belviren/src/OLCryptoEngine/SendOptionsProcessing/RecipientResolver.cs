@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Belviren.GPG;
-using Belviren.OL.Common.SendOptions.GUP;
 using Belviren.Tools;
 using Belviren.OLKernel;
 
