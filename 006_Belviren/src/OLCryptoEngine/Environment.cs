@@ -254,7 +254,7 @@ namespace Belviren.OLCryptoEngine
                   // Closing with olDiscard drops unsaved inspector changes.
                   if (closeInspector)
                   {
-                    using (var auto = new GupComAutoRelease(item.GetInspector))
+                    using (var auto = new GupComAutoRelease(item.Inspector))
                     {
                       auto.Item.Close(Microsoft.Office.Interop.Outlook.OlInspectorClose.olDiscard);
                     }

@@ -81,7 +81,7 @@ namespace Belviren.OLCryptoEngine
             //Öberprüft, welche Einstellung in Outlook zu sehen ist und setzt die dementsprechende BelviRen SmimeOption
             //wenn keine S/Mime Einstellungen im Optionsdialog gefunden wurde, bereinigt die Funktion nur die letzte SmimeOption. 
 
-            if (_sendOptions.PgpStyleOpt.Val != SendOptions.PgpStyle.OlSmime && !_sendOptions.HasActiveSmimeFlag && _miLayer.SmimeState == ESmimeState.None)
+            if (_sendOptions.PgpStyleOpt.Val != SendOptions.PgpStyle.OlSmime && !_sendOptions.HasActiveSmimeFlag && _miLayer.SmimeState == ESmimeState.NoSMime)
                 return false;
             return CheckOptionAndInitialReSetSmimeStates();
 
@@ -94,9 +94,9 @@ namespace Belviren.OLCryptoEngine
 
             if (_sendOptions.PgpStyleOpt.Val != SendOptions.PgpStyle.OlSmime || (!isRegularEncrypt && !isRegularSign))
             {
-                if (_miLayer.SmimeState != ESmimeState.None)
+                if (_miLayer.SmimeState != ESmimeState.NoSMime)
                 {
-                    _miLayer.SmimeState = ESmimeState.None;
+                    _miLayer.SmimeState = ESmimeState.NoSMime;
                 }
                 return false;
             }
@@ -104,15 +104,15 @@ namespace Belviren.OLCryptoEngine
             //Überprüft welche Kombination von Encrypt und Sign jeweils aktiv sind und setzt die passende SmimeOption
             if (isRegularEncrypt && isRegularSign)
             {
-                _miLayer.SmimeState = ESmimeState.EncryptSign;
+                _miLayer.SmimeState = ESmimeState.EncryptedSigned;
             }
             else if (isRegularEncrypt)
             {
-                _miLayer.SmimeState = ESmimeState.Encrypt;
+                _miLayer.SmimeState = ESmimeState.Encrypted;
             }
             else
             {
-                _miLayer.SmimeState = ESmimeState.Sign;
+                _miLayer.SmimeState = ESmimeState.Signed;
             }
 
 
@@ -183,7 +183,7 @@ namespace Belviren.OLCryptoEngine
                     throw new CryptoProcessorException(ECryptoProcessorError.SMimeConflict, StringLookup.ee(1212688611), null);
                 }
             }
-            else if (_miLayer.SmimeState != ESmimeState.None)
+            else if (_miLayer.SmimeState != ESmimeState.NoSMime)
             {
                 throw new CryptoProcessorException(ECryptoProcessorError.SMimeConflict, StringLookup.ee(1212688611), null);
             }
