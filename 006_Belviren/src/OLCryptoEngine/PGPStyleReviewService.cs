@@ -86,7 +86,7 @@ namespace Belviren.OLCryptoEngine
                     else if ((!result.EncSigInfo.IsEncrypted)
                              && HasOneOrMoreEncryptedAttachments)
                     {
-                        result.MailType = PgpMailType.PgpMime;
+                        result.MailType = PgpMailType.MIME;
                     }
                     else
                     {
@@ -97,7 +97,7 @@ namespace Belviren.OLCryptoEngine
                 {
                     if (HasOneOrMoreEncryptedAttachments)
                     {
-                        result.MailType = PgpMailType.PgpMime;
+                        result.MailType = PgpMailType.MIME;
                     }
                     else if (HasExcactlyOneSignatureAttachment)
                     {
@@ -110,7 +110,7 @@ namespace Belviren.OLCryptoEngine
                 }
 
                 // second level of PGP decode
-                if (result.MailType == PgpMailType.PgpMime)
+                if (result.MailType == PgpMailType.MIME)
                 {
                     result.EncSigInfo = new PgpEncryptionSignatureInfo
                                         {

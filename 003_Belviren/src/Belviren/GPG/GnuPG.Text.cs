@@ -20,7 +20,9 @@ namespace Belviren.GPG
             SignBad,
             SignUnknown,
             SignElse,
-            SignOkOnlyBody
+            SignOkOnlyBody,
+            /// <summary>The verified input holds encrypted data (006).</summary>
+            EncryptedInInput
         }
 
         /// <summary>
@@ -31,7 +33,9 @@ namespace Belviren.GPG
             NotProcessed,
             EncryptionOK,
             EncryptionFailed,
-            EncryptionOKOnlyBody
+            EncryptionOKOnlyBody,
+            /// <summary>Decrypted, but the integrity check (MDC) is missing or wrong (006).</summary>
+            MdcMissingOrWrong
         }
 
         /// <summary>
@@ -45,7 +49,11 @@ namespace Belviren.GPG
             SignatureExpired = 2,
             SignerKeyExpired = 4,
             SignerKeyRevoked = 8,
-            ProtectedHeaderError = 16
+            ProtectedHeaderError = 16,
+            /// <summary>Decrypted without a valid integrity check (006).</summary>
+            DecMissingMdc = 32,
+            /// <summary>Sender or recipients in the encrypted headers differ from the mail's (006).</summary>
+            INFO_CHASED = 64
         }
 
         /// <summary>
@@ -69,7 +77,11 @@ namespace Belviren.GPG
             Inline,
             Partitioned,
             MIME,
-            AttachmentsOnly
+            AttachmentsOnly,
+            /// <summary>PGP/MIME signed: the signature is an attachment beside the body (006).</summary>
+            PgpMimeAndOutlookSignature,
+            /// <summary>Inline or partitioned PGP body in an attachment (006).</summary>
+            PGP_InlineOrPartitionedMSG
         }
 
         public enum PgpSignatureType

@@ -16,7 +16,9 @@ namespace Belviren.GPG
         public enum EKeyUsage
         {
             AllKeys = 0,
-            ValidPublicKeysForVerification = 0x01
+            ValidPublicKeysForVerification = 0x01,
+            /// <summary>Keys that can encrypt (006).</summary>
+            Encryption = 0x02
         }
 
         private readonly object lockObject = new object();
@@ -70,6 +72,8 @@ namespace Belviren.GPG
                 PrimaryPublicKey publicKey = key as PrimaryPublicKey;
                 return publicKey != null && !publicKey.Revoked && !publicKey.Disabled;
             }
+            if ((usage & EKeyUsage.Encryption) == EKeyUsage.Encryption)
+                return (key as PrimaryPublicKey)?.CanBeUsedForEncryption == true;
             return true;
         }
     }

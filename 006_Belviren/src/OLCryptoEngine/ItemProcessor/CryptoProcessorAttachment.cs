@@ -21,8 +21,8 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
         private IAttachmentLayer m_attLayer = null;
         private TempFileHelper m_DecFilename = null;
-        private SignInfo m_sigInfo = SignInfo.Invalid;
-        private EncryptionInfo m_encInfo = EncryptionInfo.Invalid;
+        private SignInfo m_sigInfo = SignInfo.NotProccessed;
+        private EncryptionInfo m_encInfo = EncryptionInfo.NotProcessed;
         private string m_MoreInfo = String.Empty;
 
         bool m_IsOwnPublicKey = false;
@@ -271,7 +271,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                         SetSigInfo(CryptoResult.DecryptionResult.VerifyResult.SignatureStatus);
                         SetMoreInfo(CryptoResult.MoreInfo);
 
-                        if (CryptoResult.DecryptionResult.EncryptionInfo == EncryptionInfo.Success)
+                        if (CryptoResult.DecryptionResult.EncryptionInfo == EncryptionInfo.EncryptionOK)
                         {
                             m_DecFilename = new TempFileHelper(task.Result.Filename, true, true, false);
                         }
@@ -298,7 +298,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                         }
                         catch (Exception ex)
                         {
-                            SetEncInfo(EncryptionInfo.Failed);
+                            SetEncInfo(EncryptionInfo.EncryptionFailed);
                             GupLogger.LogException(ex);
                         }
                     }
@@ -385,7 +385,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     SetSigInfo(CryptoResult.DecryptionResult.VerifyResult.SignatureStatus);
                     SetMoreInfo(CryptoResult.MoreInfo);
 
-                    if (SigInfo == SignInfo.Success)
+                    if (SigInfo == SignInfo.SignOK)
                     {
                         m_DecFilename = new TempFileHelper(task.Result.Filename, true, true, false);
                     }

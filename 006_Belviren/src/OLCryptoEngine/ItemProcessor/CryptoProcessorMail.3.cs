@@ -252,9 +252,9 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     }
 
                     var hashAlgorithm = new PGPFile(signature).HashAlgorithm;
-                    if (hashAlgorithm == Belviren.GPG.SignatureAlgorithm.ALG_UNKNOWN_OUTLOOK_BUG)
+                    if (hashAlgorithm == Belviren.GPG.SignatureAlgorithm.Unknown)
                     {
-                        hashAlgorithm = Belviren.GPG.SignatureAlgorithm.ALG_SHA256;
+                        hashAlgorithm = Belviren.GPG.SignatureAlgorithm.SHA256;
                     }
 
 

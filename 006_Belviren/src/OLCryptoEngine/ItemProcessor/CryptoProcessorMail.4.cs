@@ -93,7 +93,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             cp.DecryptAttachment(ignoreNullMdc);
             string decryptedFile = cp.DecryptedFile;
             FinalCryptoResult = cp.CryptoResult;
-            var ret = cp.EncInfo == EncryptionInfo.Ok && File.Exists(decryptedFile);
+            var ret = cp.EncInfo == EncryptionInfo.EncryptionOK && File.Exists(decryptedFile);
 
             if (_miLayer.Attachments.Count() == 2)
                 return ret;
@@ -112,10 +112,10 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
             string s = Resources.UnexpectedAttachmentsPgpMime;
             string blank = GupString.AddAdditionalUserInfo(mV.MoreInfo, s);
-            var ei = mV.DecryptionResult?.EncryptionInfo ?? EncryptionInfo.None;
-            EncryptionInfo mdcDefect = ei == EncryptionInfo.Ok ? EncryptionInfo.MdcMissingOrWrong : ei;
+            var ei = mV.DecryptionResult?.EncryptionInfo ?? EncryptionInfo.NotProcessed;
+            EncryptionInfo mdcDefect = ei == EncryptionInfo.EncryptionOK ? EncryptionInfo.MdcMissingOrWrong : ei;
             var s2 = mV.VerifyResult.SignatureStatus;
-            var x2 = s2 == SignInfo.Ok ? SignInfo.SignaturesFailed : s2;
+            var x2 = s2 == SignInfo.SignOK ? SignInfo.SignBad : s2;
             ReportDecryptionResult(DecryptedType, mdcDefect, x2, blank);
         }
 
@@ -138,7 +138,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             var preFinalResult = FinalCryptoResult as QTaskResultDecryptVerify;
             if (preFinalResult == null) return;
 
-            if (preFinalResult.VerifyResult.SignatureStatus != SignInfo.Missing) return;
+            if (preFinalResult.VerifyResult.SignatureStatus != SignInfo.NotSigned) return;
 
             bool addedSignatureAttachment = false;
             MimeEntityWrapperModel signature = mimeKitWrapper.SignatureThrowsSingleOrDefault;
@@ -160,7 +160,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
                 // Take result of detached signature verification
                 var mV = cp?.CryptoResult;
-                if (mV == null || mV.VerifyResult.SignatureStatus == SignInfo.Missing) return;
+                if (mV == null || mV.VerifyResult.SignatureStatus == SignInfo.NotSigned) return;
 
                 MergeVerifyResult(preFinalResult, cp);
             }
@@ -206,7 +206,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 DecryptedBody = cp.GetDecryptedTextFile();
                 FinalCryptoResult = cp.CryptoResult;
 
-                if (cp.EncInfo != EncryptionInfo.Ok)
+                if (cp.EncInfo != EncryptionInfo.EncryptionOK)
                     return false;
                 if (!(DecryptedBody.Contains(Strings.STR_PGPASCII_HDR7) || DecryptedBody.Contains(Strings.STR_PGPASCII_HDR7_2)))
                     return false;
@@ -237,20 +237,20 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             CheckAttachmentsDecryptable(out hasEncAttachments, out hasSignedAttachments, out mdcError, ignoreNullMdc);
 
             var textS = _miLayer.Attachments.Any(x => x.IsAttachmentPGP);
-            si = hasSignedAttachments ? SignInfo.OkPartially : textS ? SignInfo.Bad : SignInfo.Missing;
+            si = hasSignedAttachments ? SignInfo.SignOkOnlyBody : textS ? SignInfo.SignBad : SignInfo.NotSigned;
 
-            ei = hasEncAttachments ? EncryptionInfo.OkPartially : EncryptionInfo.Missing;
+            ei = hasEncAttachments ? EncryptionInfo.EncryptionOKOnlyBody : EncryptionInfo.NotProcessed;
 
-            var text = ei == EncryptionInfo.OkPartially 
+            var text = ei == EncryptionInfo.EncryptionOKOnlyBody 
                 ? Resources.encryption_attachmentsEncrypted 
                 : Resources.STR_ENCINFO_ENCRYPTIONFAILED;
-            string s = SignInfo.OkPartially == si ? Resources.Verify_SignatureOkOnlyAttachments :
-                si == SignInfo.Bad ? Resources.STR_SIGNINFO_SIGNBAD :
+            string s = SignInfo.SignOkOnlyBody == si ? Resources.Verify_SignatureOkOnlyAttachments :
+                si == SignInfo.SignBad ? Resources.STR_SIGNINFO_SIGNBAD :
                 string.Empty;
             string mailHint = GupString.AddAdditionalUserInfo(text, s);
             FinalCryptoResult = new QTaskResultDecryptVerify()
             {
-                MoreInfo = mdcError && ei == EncryptionInfo.Missing ? Resources.Decrypt_MdcMissingOrWrong : mailHint,
+                MoreInfo = mdcError && ei == EncryptionInfo.NotProcessed ? Resources.Decrypt_MdcMissingOrWrong : mailHint,
                 DecryptionResult = new DecryptionResult()
                 {
                     EncryptionInfo = ei,
@@ -298,7 +298,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 {
                     FinalCryptoResult = null;
 
-                    ReportDecryptionResult(DecryptedType, EncryptionInfo.Error, SignInfo.Error, 
+                    ReportDecryptionResult(DecryptedType, EncryptionInfo.EncryptionFailed, SignInfo.SignElse, 
                         Resources.info_MailPartiallyEncrypted);
                     return false;
                 }
@@ -355,12 +355,12 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
             if (!encryptionSucceeded)
             {
-                if (mV.DecryptionResult.EncryptionInfo == EncryptionInfo.Ok)
-                    mV.DecryptionResult.EncryptionInfo = EncryptionInfo.OkBodyOnly;
+                if (mV.DecryptionResult.EncryptionInfo == EncryptionInfo.EncryptionOK)
+                    mV.DecryptionResult.EncryptionInfo = EncryptionInfo.EncryptionOKOnlyBody;
             }
             if (!signatureSucceeded)
-                if (mV.DecryptionResult.VerifyResult.SignatureStatus == SignInfo.Ok)
-                    mV.DecryptionResult.VerifyResult.SignatureStatus = SignInfo.Unknown;
+                if (mV.DecryptionResult.VerifyResult.SignatureStatus == SignInfo.SignOK)
+                    mV.DecryptionResult.VerifyResult.SignatureStatus = SignInfo.SignUnknown;
         }
 
         private bool VerifyDetachedSignature()
@@ -451,7 +451,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     if (!AreBlocksEmpty(new[] { clearPart, srcAfterTo }))
                     {
                         FinalCryptoResult = null;
-                        ReportDecryptionResult(DecryptedType, EncryptionInfo.None, SignInfo.Error, Resources.info_MailPartiallySigned);
+                        ReportDecryptionResult(DecryptedType, EncryptionInfo.NotProcessed, SignInfo.SignElse, Resources.info_MailPartiallySigned);
                         return false;
                     }
                 }

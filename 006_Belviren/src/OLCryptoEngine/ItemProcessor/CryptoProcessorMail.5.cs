@@ -242,7 +242,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 if (!attachment.IsHidden)
                 {
                     CryptoProcessorAttachment cpa = attachment.GetItemProcessor<CryptoProcessorAttachment>(true) as CryptoProcessorAttachment;
-                    if (cpa != null && cpa.IsPgpEncrypted && !cpa.IsCryptoTransport && cpa.EncInfo == CGnuPG.EncryptionInfo.INFO_NOT_ENCRYPTED)
+                    if (cpa != null && cpa.IsPgpEncrypted && !cpa.IsCryptoTransport && cpa.EncInfo == CGnuPG.EncryptionInfo.NotProcessed)
                     {
                         attachmentList.Add(cpa);
                     }
@@ -393,7 +393,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     else
                     {
                         attachmentProcessor.DecryptAttachment(tryToFind);
-                        if (attachmentProcessor.EncInfo == CGnuPG.EncryptionInfo.INFO_FAILED_DECRYPT)
+                        if (attachmentProcessor.EncInfo == CGnuPG.EncryptionInfo.EncryptionFailed)
                         {
                             allAttachmentsDecrypted = false;
                             allAttachmentsSignaturesOK = false;
@@ -402,7 +402,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                         {
                             allAttachmentsMdcOK = true;
                         }
-                        if (((IQTaskResultDecryptVerify)attachmentProcessor.CryptoResult).VerifyResult.SignatureStatus != CGnuPG.SignInfo.INFO_OK)
+                        if (((IQTaskResultDecryptVerify)attachmentProcessor.CryptoResult).VerifyResult.SignatureStatus != CGnuPG.SignInfo.SignOK)
                         {
                             allAttachmentsSignaturesOK = false;
                         }
@@ -453,9 +453,9 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 }
                 if (detachedSigAttachments.Count() != attachmentsWithSigAttachment.Count())
                 {
-                    if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.INFO_OK)
+                    if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.SignOK)
                     {
-                        cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.INFO_BAD_SIGNATURE;
+                        cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.SignBad;
                     }
                     return;
                 }
@@ -463,9 +463,9 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 {
                     if (!VerifyAttachmentSignature(attachment, null))
                     {
-                        if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.INFO_OK)
+                        if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.SignOK)
                         {
-                            cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.INFO_BAD_SIGNATURE;
+                            cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.SignBad;
                         }
                         return;
                     }
@@ -476,9 +476,9 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     {
                         if (!VerifyAttachmentSignature(attachment, detachedSigAttachment))
                         {
-                            if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.INFO_OK)
+                            if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.SignOK)
                             {
-                                cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.INFO_BAD_SIGNATURE;
+                                cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.SignBad;
                             }
                             return;
                         }

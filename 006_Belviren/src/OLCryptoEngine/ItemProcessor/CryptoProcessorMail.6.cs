@@ -178,7 +178,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 }
             }
 
-            ReportDecryptionResult(string.Empty, EncryptionInfo.NotTested, SignInfo.NotTested, string.Empty);
+            ReportDecryptionResult(string.Empty, EncryptionInfo.NotProcessed, SignInfo.NotProccessed, string.Empty);
             return (_miLayer.IsChangedByItemProcessor == false);
         }
 

@@ -103,7 +103,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     if (forceException)
                         throw;
                     var cpe = e as CryptoProcessorException;
-                    ReportDecryptionResult(DecryptedType, EncryptionInfo.Error, SignInfo.Error,
+                    ReportDecryptionResult(DecryptedType, EncryptionInfo.EncryptionFailed, SignInfo.SignElse,
                         cpe != null ? Environment.ConfigCryptoEngine.GetCryptoErrorString(cpe.CryptoProcessorError) : e.Message);
                     return false;
                 }
@@ -119,7 +119,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             PgpMailInfo info = MailInfo;
             switch (info.MailType)
             {
-                case PgpMailType.PgpMime:
+                case PgpMailType.MIME:
                     return DecryptPgpMime(ignoreMdcError);
 
                 case PgpMailType.PgpMimeAndOutlookSignature:
@@ -215,11 +215,11 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             var result = FinalCryptoResult as IQTaskResultDecryptVerify;
             if (result == null)
             {
-                ReportDecryptionResult(DecryptedType, EncryptionInfo.Error, SignInfo.Error, string.Empty);
+                ReportDecryptionResult(DecryptedType, EncryptionInfo.EncryptionFailed, SignInfo.SignElse, string.Empty);
                 return;
             }
-            EncryptionInfo encInfo = result.DecryptionResult?.EncryptionInfo ?? EncryptionInfo.None;
-            SignInfo signInfo = result.VerifyResult?.SignatureStatus ?? SignInfo.Missing;
+            EncryptionInfo encInfo = result.DecryptionResult?.EncryptionInfo ?? EncryptionInfo.NotProcessed;
+            SignInfo signInfo = result.VerifyResult?.SignatureStatus ?? SignInfo.NotSigned;
             ReportDecryptionResult(DecryptedType, encInfo, signInfo, result.MoreInfo);
         }
 

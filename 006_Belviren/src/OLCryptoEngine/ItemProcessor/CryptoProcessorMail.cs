@@ -125,7 +125,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         /// <summary>
         /// Raises the OnDecryptStatusChanged for caller.
         /// </summary>
-        protected void FireOnDecryptStatusChangedNotifer(EncryptionInfo encInfo = EncryptionInfo.UNKNOWN, SignInfo signInfo = SignInfo.UNKNOWN, string moreInfo = "", GpgQueue.IQTaskResult cryptoResult = null)
+        protected void FireOnDecryptStatusChangedNotifer(EncryptionInfo encInfo = EncryptionInfo.NotProcessed, SignInfo signInfo = SignInfo.NotProccessed, string moreInfo = "", GpgQueue.IQTaskResult cryptoResult = null)
         {
             if (this.NotifyEventMailDecrypted != null)
             {
@@ -423,8 +423,8 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
                 var message = EncryptionResult.GetEvaluatedStringAfterEncrypt(encRes);
 
-                if (encRes.EncryptionInfo == EncryptionInfo.FAILURE ||
-                    encRes.SignResult.SignInfo == SignInfo.FAILURE)
+                if (encRes.EncryptionInfo == EncryptionInfo.EncryptionFailed ||
+                    encRes.SignResult.SignInfo == SignInfo.SignBad)
                 {
                     throw new CryptoProcessorException(ECryptoProcessorError.UnknownErrorEncryptionSigning,
                         message,

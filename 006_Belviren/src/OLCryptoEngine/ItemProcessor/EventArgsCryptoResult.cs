@@ -7,8 +7,8 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
     public class EventArgsCryptoResult : EventArgs
     {
         public EventArgsCryptoResult(
-            EncryptionInfo encInfo = EncryptionInfo.UNKNOWN,
-            SignInfo signInfo = SignInfo.UNKNOWN,
+            EncryptionInfo encInfo = EncryptionInfo.NotProcessed,
+            SignInfo signInfo = SignInfo.NotProccessed,
             string moreInfo = "",
             IQTaskResult cryptoResult = null)
         {

@@ -541,11 +541,11 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
                 bool isEmailAddress = GupString.IsValidEmail(key);
                 if (isEmailAddress)
                 {
-                    primaryKeys = GnuPGKeyList.Instance().PublicKeysForOneEmail(key, GnuPGKeyCacheObject.EKeyUsage.Encrypt);
+                    primaryKeys = GnuPGKeyList.Instance().PublicKeysForOneEmail(key, GnuPGKeyCacheObject.EKeyUsage.Encryption);
                 }
                 else if (!String.IsNullOrEmpty(key)) // do not try to resolve by a empty id!
                 {
-                    primaryKeys = GnuPGKeyList.Instance().PublicKeys(key, GnuPGKeyCacheObject.EKeyUsage.Encrypt);
+                    primaryKeys = GnuPGKeyList.Instance().PublicKeys(key, GnuPGKeyCacheObject.EKeyUsage.Encryption);
                 }
                 if ((primaryKeys != null) && (primaryKeys.Count > 0))
                 {
@@ -833,7 +833,7 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
             {
                 // The lookup runs only while GpgKey is unset, so a KeyResolveInfo that already
                 // carries its key skips it.
-                List<PrimaryKey> allAvailableKeys = GnuPGKeyList.Instance().PublicKeys(GnuPGKeyCacheObject.EKeyUsage.Encrypt);
+                List<PrimaryKey> allAvailableKeys = GnuPGKeyList.Instance().PublicKeys(GnuPGKeyCacheObject.EKeyUsage.Encryption);
                 allAvailableKeys.Sort(Key.Compare);
 
                 string keyHash = encToKey.Key.ToUpper();

@@ -43,8 +43,8 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
 
         private static SendOptions GetSendOptionsPGP(PgpMailInfo info)
         {
-            bool pgpEncrypted = info.EncryptionInfoResult == EncryptionInfo.Encryptable;
-            bool pgpSigned = info.SignatureInfoResult == SignInfo.Signable;
+            bool pgpEncrypted = info.EncryptionInfoResult == EncryptionInfo.EncryptionOK;
+            bool pgpSigned = info.SignatureInfoResult == SignInfo.SignOK;
             var pgpStyle = DeterminePgpStyleFromMailInfo(info);
             return CreateOlSendOptionsPersistent(pgpStyle, pgpEncrypted, pgpSigned);
         }
