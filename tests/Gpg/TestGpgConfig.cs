@@ -7,7 +7,7 @@ namespace Tests.Gpg
 {
     // The GnuPG settings the libraries read (the add-in's Config in the program), pointed at a test's gpg and home dir.
     // Initialises the GnuPG and queue libraries once; each test then sets its home dir.
-    internal sealed class TestGpgConfig : IConfigGnuPG
+    internal sealed partial class TestGpgConfig : IConfigGnuPG
     {
         private const string KeyPath = @"Software\SecurityTests";
         private const string PolicyPath = @"Software\Policies\SecurityTests";

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Belviren.OLKernel.ObjectLayer;
 using Belviren.GPG.CheckGpg;
 
 namespace Belviren.OLCryptoEngine.ItemProcessor
@@ -25,9 +27,13 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         public bool IsPgpMimeSignatureAttachment => IsPgpSignatureFile;
 
         /// <summary>
-        /// PGP encrypted data sent as an attachment.
+        /// The encrypted data of a PGP/MIME message: beside it the mail holds the PGP/MIME version
+        /// part (application/pgp-encrypted).
         /// </summary>
-        public bool MIMEEncryptedAttachment => IsPgpEncrypted;
+        public bool MIMEEncryptedAttachment =>
+            IsPgpEncrypted && (IsPgpMimeEncryptedAttachment
+                || AttachmentLayer.CorrespondingMailItem?.Attachments.Any(a => a != AttachmentLayer
+                    && string.Equals(((OlAbstractLayer)a).GetMapiProperty(MAPI_TAGS.PR_ATTACH_MIME_TAG, null) as string, "application/pgp-encrypted", StringComparison.OrdinalIgnoreCase)) == true);
 
         /// <summary>
         /// The HTML part of a partitioned inline PGP message.

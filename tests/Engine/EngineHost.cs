@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using Belviren.OLCryptoEngine.ItemProcessor;
+using Belviren.OLKernel.ObjectLayer;
+using Microsoft.Office.Interop.Outlook;
+using OutlookStandIn;
+using Tests.Gpg;
+
+namespace Tests.Engine
+{
+    // The engine (006) started on the Outlook stand-in as the add-in starts it, once for all engine tests:
+    // one account, an explorer on its inbox. Mails arrive as Outlook shows them and are read by selecting them.
+    internal sealed class EngineHost
+    {
+        private const string PropTag = "http://schemas.microsoft.com/mapi/proptag/";
+
+        private static readonly Lazy<EngineHost> instance = new Lazy<EngineHost>(() => new EngineHost());
+
+        public static EngineHost Instance => instance.Value;
+
+        public OlApplication Application { get; } = new OlApplication();
+
+        public OlFolder Inbox { get; }
+
+        public OlExplorer Explorer { get; }
+
+        public TestGuiProxy GuiProxy { get; } = new TestGuiProxy();
+
+        private EngineHost()
+        {
+            OlAccount account = Application.Session.AddAccount("Rita Reader", "rita@example.org");
+            Inbox = account.DeliveryStore.Folder(OlDefaultFolders.olFolderInbox);
+            Explorer = Application.OpenExplorer(Inbox);
+            Belviren.OLCryptoEngine.Environment.Library.Init(new object[]
+            {
+                Application, GuiProxy, TestGpgConfig.Instance, new TestFeatures(), new TestKeyDataNotification()
+            });
+        }
+
+        // A received mail as Outlook shows it: body, every other MIME part an attachment, the raw MIME kept.
+        public OlMail Receive(string subject, string body, string rawMime, params (string Name, string MimeType, byte[] Data)[] attachments)
+        {
+            var mail = (OlMail)Application.CreateItem(OlItemType.olMailItem);
+            mail.Subject = subject;
+            mail.SenderEmailAddress = "sam@example.org";
+            mail.SenderName = "Sam Sender";
+            mail.To = "Rita Reader <rita@example.org>";
+            mail.Body = body;
+            string dir = Path.Combine(Application.TempFolder, "in", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (var a in attachments)
+            {
+                string file = Path.Combine(dir, a.Name);
+                File.WriteAllBytes(file, a.Data);
+                mail.Attachments.Add(file, OlAttachmentType.olByValue, null, a.Name).PropertyAccessor.SetProperty(PropTag + "0x370E001E", a.MimeType);
+            }
+            mail.PropertyAccessor.SetProperty(PropTag + "0x66590102", Encoding.UTF8.GetBytes(rawMime));
+            mail.MarkReceived(DateTime.Now, DateTime.Now);
+            Inbox.Add(mail);
+            return mail;
+        }
+
+        // The user selects the mail: Outlook loads and reads it; the engine works until it reported a result.
+        public CryptoProcessorMail Read(OlMail mail)
+        {
+            Explorer.Select(mail);
+            var layer = OlAbstractLayer.Find<IMailItemLayer>(mail);
+            CryptoProcessorMail processor = null;
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 20000)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                processor = processor ?? layer?.GetItemProcessor<CryptoProcessorMail>(false);
+                if (processor != null && processor.MailInfo.SignatureInfoResult != Belviren.GPG.GnuPG.SignInfo.NotProccessed)
+                    break;
+                System.Threading.Thread.Sleep(20);
+            }
+            return processor;
+        }
+    }
+}

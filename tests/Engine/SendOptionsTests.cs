@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using Belviren.GPG;
+using Belviren.OLCryptoEngine.SendOptionsProcessing;
+using Belviren.OLKernel.ObjectLayer;
+using Microsoft.Office.Interop.Outlook;
+using OutlookStandIn;
+using Tests.Gpg;
+using Xunit;
+
+namespace Tests.Engine
+{
+    // The send options of a mail being written, as the engine computes them when it is sent.
+    [Collection("GnuPG configuration")]
+    public class SendOptionsTests
+    {
+        [Fact]
+        public void RuleForOneRecipient_EncryptsToItsKey_AndTheRecipientWithoutKeyIsMissing()
+        {
+            using (var home = new TempGpgHome())
+            {
+                home.GenerateKey("Rita Reader <rita@example.org>");
+                string bob = home.GenerateKey("Bob <bob@example.org>");
+                TestGpgConfig.Use(home);
+                string bobKeyId = bob.Substring(bob.Length - 16);
+                var rule = new Rule
+                {
+                    Name = "encrypt to Bob",
+                    Encrypt = SendOptions.Encrypt.Yes,
+                    Sign = SendOptions.Sign.No,
+                    PGPStyle = SendOptions.PgpStyle.PgpMime,
+                    Conditions = { new Condition(Condition.ConditionField.To, Condition.ConditionLike.Equals, "bob@example.org") },
+                    LongKeyIDs = { bobKeyId }
+                };
+                Rulemanager.Instance.Rules.Add(rule);
+                try
+                {
+                    var mail = (OlMail)EngineHost.Instance.Application.CreateItem(OlItemType.olMailItem);
+                    mail.To = "Bob <bob@example.org>; Carol <carol@example.org>";
+                    EngineHost.Instance.Application.Display(mail);
+                    var layer = OlAbstractLayer.Find<IMailItemLayer>(mail);
+
+                    SendOptions options = layer.GetItemProcessor<SendOptionsProcessor>(true).CalculateActualSendOptions();
+
+                    Assert.Equal(SendOptions.Encrypt.Yes, options.EncryptOpt.Val);
+                    Assert.Equal(SendOptions.PgpStyle.PgpMime, options.PgpStyleOpt.Val);
+                    Assert.Equal("encrypt to Bob", options.UsedRuleNames);
+                    Assert.Equal(SendOptions.KeyStatus.KeysMissing, options.KeyStatusOpt.Val);
+                    Assert.Equal(1, options.MissingOrAmbiguousKeyCount);
+                    Assert.Equal(new List<string> { bobKeyId }, options.EncryptionKeys);
+                }
+                finally
+                {
+                    Rulemanager.Instance.Rules.Remove(rule);
+                }
+            }
+        }
+
+        [Fact]
+        public void RulesFile_KeepsTheRules()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            var rule = new Rule { Name = "sign for Bob", Sign = SendOptions.Sign.Yes, PGPStyle = SendOptions.PgpStyle.PgpInline, UseDefaultKey = true };
+            rule.Conditions.Add(new Condition(Condition.ConditionField.Subject, Condition.ConditionLike.StartsWith, "[sec]"));
+            Rulemanager.Instance.Rules.Add(rule);
+            try
+            {
+                Rulemanager.Instance.SaveRules(file);
+                Rulemanager.Instance.LoadRules(file);
+
+                Rule loaded = Assert.Single(Rulemanager.Instance.Rules);
+                Assert.Equal(SendOptions.Sign.Yes, loaded.Sign);
+                Assert.Equal(SendOptions.PgpStyle.PgpInline, loaded.PGPStyle);
+                Assert.True(loaded.UseDefaultKey);
+                Assert.Single(Rulemanager.Instance.GetMatchingRules(new[] { "bob@example.org" }, "rita@example.org", "[sec] plan"));
+                Assert.Empty(Rulemanager.Instance.GetMatchingRules(new[] { "bob@example.org" }, "rita@example.org", "plan"));
+            }
+            finally
+            {
+                Rulemanager.Instance.Rules.Clear();
+                System.IO.File.Delete(file);
+            }
+        }
+    }
+}
