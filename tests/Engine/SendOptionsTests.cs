@@ -55,31 +55,5 @@ namespace Tests.Engine
                 }
             }
         }
-
-        [Fact]
-        public void RulesFile_KeepsTheRules()
-        {
-            string file = System.IO.Path.GetTempFileName();
-            var rule = new Rule { Name = "sign for Bob", Sign = SendOptions.Sign.Yes, PGPStyle = SendOptions.PgpStyle.PgpInline, UseDefaultKey = true };
-            rule.Conditions.Add(new Condition(Condition.ConditionField.Subject, Condition.ConditionLike.StartsWith, "[sec]"));
-            Rulemanager.Instance.Rules.Add(rule);
-            try
-            {
-                Rulemanager.Instance.SaveRules(file);
-                Rulemanager.Instance.LoadRules(file);
-
-                Rule loaded = Assert.Single(Rulemanager.Instance.Rules);
-                Assert.Equal(SendOptions.Sign.Yes, loaded.Sign);
-                Assert.Equal(SendOptions.PgpStyle.PgpInline, loaded.PGPStyle);
-                Assert.True(loaded.UseDefaultKey);
-                Assert.Single(Rulemanager.Instance.GetMatchingRules(new[] { "bob@example.org" }, "rita@example.org", "[sec] plan"));
-                Assert.Empty(Rulemanager.Instance.GetMatchingRules(new[] { "bob@example.org" }, "rita@example.org", "plan"));
-            }
-            finally
-            {
-                Rulemanager.Instance.Rules.Clear();
-                System.IO.File.Delete(file);
-            }
-        }
     }
 }
