@@ -21,5 +21,6 @@ namespace Belviren.OLCryptoEngine
         public const string STR_PGPASCII_HDR7 = "-----BEGIN PGP SIGNED MESSAGE-----";
         public const string STR_PGPASCII_HDR7_2 = "-----BEGIN PGP MESSAGE-----";
         public const string cNoKey = ResolvedRecipient.cNoKey;
+        public static readonly string cNewLine = System.Environment.NewLine;
     }
 }

@@ -194,7 +194,7 @@ namespace Belviren.OLCryptoEngine
     public static void BeforeCloseExplorerHandler(ItemEventWrapper wrapper, ref bool cancel)
     {
       ExplorersClosedHandler(wrapper.ComItem as Microsoft.Office.Interop.Outlook.Explorer, false);
-      EventFactory.RemoveEvent(wrapper, EventFactory.ERemoveEvent.Delayed);
+      EventFactory.RemoveEvent(wrapper, EventFactory.ERemoveEvent.eRemove);
     }
 
     public static void RemoveFromSelection(object item)

@@ -39,7 +39,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     var mimeMsg = BuildMimeMessage(System.Text.Encoding.GetEncoding(_miLayer.InternetCodepage), isHtml);
                     mimeMsg.WriteTo(stream);
 
-                    var patch = QTaskFactory.ExecQTask(sendOptions, stream, true, null);
+                    dynamic patch = QTaskFactory.ExecQTask(sendOptions, stream, true, null);
 
                     using (patch)
                     {
@@ -97,7 +97,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 var htmlJunk = _miLayer.BodyFormat == OlBodyFormat.olFormatHTML ? _miLayer.HTMLBody : string.Empty;
 
 
-                var patch = QTaskFactory.ExecQTask(sendOptions, utfE8.GetBytes(data), true, null);
+                dynamic patch = QTaskFactory.ExecQTask(sendOptions, utfE8.GetBytes(data), true, null);
 
                 string body;
                 using (patch)

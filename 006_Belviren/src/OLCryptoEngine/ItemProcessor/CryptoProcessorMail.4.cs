@@ -148,7 +148,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 AddEntityAsAttachment(mimeKitWrapper.SignatureThrowsSingleOrDefault, mimeParts);
             }
 
-            var att = _miLayer.Attachments.FirstOrDefault(x => string.IsNullOrWhiteSpace(x.GetPgpMimeFilenameSign()));
+            var att = _miLayer.Attachments.FirstOrDefault(x => !string.IsNullOrWhiteSpace(x.GetPgpMimeFilenameSign()));
             if (att == null) return;
 
             try

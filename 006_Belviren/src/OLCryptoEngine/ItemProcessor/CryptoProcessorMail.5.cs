@@ -261,8 +261,8 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             var originalTos = _miLayer.Recipients.Where(f => f.IsTypeTo).ToList();
             var originalCcs = _miLayer.Recipients.Where(f => f.IsTypeCc).ToList();
             bool checkFrom = !string.IsNullOrEmpty(mk.From) && !string.Equals(mk.From, _miLayer.SenderMailAddress, StringComparison.OrdinalIgnoreCase);
-            bool checkTo = mk.To.Any() && (originalTos.Count() != mk.To.Count() || !originalTos.All(f => mk.To.Contains(f.EmailAddress.Email, StringComparer.OrdinalIgnoreCase)));
-            bool checkCc = mk.Cc.Any() && (originalCcs.Count() != mk.Cc.Count() || !originalCcs.All(f => mk.Cc.Contains(f.EmailAddress.Email, StringComparer.OrdinalIgnoreCase)));
+            bool checkTo = mk.To.Any() && (originalTos.Count() != mk.To.Count() || !originalTos.All(f => mk.To.Contains(f.EmailAddress, StringComparer.OrdinalIgnoreCase)));
+            bool checkCc = mk.Cc.Any() && (originalCcs.Count() != mk.Cc.Count() || !originalCcs.All(f => mk.Cc.Contains(f.EmailAddress, StringComparer.OrdinalIgnoreCase)));
             if (checkFrom || checkTo || checkCc)
             {
                 finalresult.VerifyResult.VerificationInfo |= CGnuPG.VerificationInfo.INFO_CHASED;
@@ -446,7 +446,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             {
                 var attachmentToProcess = _miLayer.Attachments.Where(f => !f.FileName.ToLower().EndsWith(XConstCrypto.detachedSigExtenstion)).ToArray();
                 var detachedSigAttachments = _miLayer.Attachments.Where(f => f.FileName.ToLower().EndsWith(XConstCrypto.detachedSigExtenstion)).ToArray();
-                var attachmentsWithSigAttachment = _miLayer.Attachments.Where(f => _miLayer.Attachments.Contains(f.FileName + XConstCrypto.detachedSigExtenstion)).ToArray();
+                var attachmentsWithSigAttachment = _miLayer.Attachments.Where(f => _miLayer.Attachments.GetAttachments(f.FileName + XConstCrypto.detachedSigExtenstion).Any()).ToArray();
                 if (!(FinalCryptoResult is QTaskResultDecryptVerify cryptoResult))
                 {
                     throw new CryptoProcessorException(ECryptoProcessorError.UnknownErrorVerify, "__verifyDetachedSignature", null);

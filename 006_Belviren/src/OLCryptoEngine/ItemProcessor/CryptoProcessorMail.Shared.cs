@@ -35,6 +35,9 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         /// <summary>Decrypted MIME of a PGP/MIME mail, shown by the next construction.</summary>
         private string decryptedMimeFile;
 
+        /// <summary>HTML body of the decrypted view as shown, to tell whether Outlook dropped it.</summary>
+        public string HTMLBody { get; private set; }
+
         /// <summary>Result of the last decryption or verification.</summary>
         public IQTaskResult FinalCryptoResult { get; set; }
 
@@ -202,6 +205,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     ApplyFallbackBody();
                 }
                 _miLayer.NeedRefreshBody = true;
+                HTMLBody = _miLayer.IsBodyFormatHtml ? _miLayer.HTMLBody : null;
             }
             finally
             {

@@ -395,7 +395,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 string invalidPublicKeysStringForTrust = string.Empty;
                 foreach (var de in encRes.InvalidRecipients)
                 {
-                    if (de.Value == InvalidRecipientReason.InvalidTrustLevel)
+                    if (de.Value == InvalidRecipientReason.KeyNotTrusted)
                     {
                         GupString.AddLine(ref invalidPublicKeysStringForTrust, de.Key);
                     }
@@ -421,7 +421,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                         invalidPublicKeysStringForTrust);
                 }
 
-                var message = EncryptionResult.GetEvaluatedStringAfterEncrypt(encRes);
+                var message = StatusEvaluator.GetEvaluatedStringAfterEncrypt(encRes);
 
                 if (encRes.EncryptionInfo == EncryptionInfo.EncryptionFailed ||
                     encRes.SignResult.SignInfo == SignInfo.SignBad)

@@ -833,7 +833,7 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
             {
                 // The lookup runs only while GpgKey is unset, so a KeyResolveInfo that already
                 // carries its key skips it.
-                List<PrimaryKey> allAvailableKeys = GnuPGKeyList.Instance().PublicKeys(GnuPGKeyCacheObject.EKeyUsage.Encryption);
+                List<PrimaryKey> allAvailableKeys = GnuPGKeyList.Instance().PublicKeys(string.Empty, GnuPGKeyCacheObject.EKeyUsage.Encryption);
                 allAvailableKeys.Sort(Key.Compare);
 
                 string keyHash = encToKey.Key.ToUpper();

@@ -750,7 +750,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
       var withInspector = Layer.InspectorVisible;
       Layer.DiscardChanges( false );
 
-      if( !FensatecOutlookCommon.IsOL2010 )
+      if( !GupOutlookCommon.IsOL2010 )
       {
         Environment.RemoveFromSelection( entryId, true, withInspector );
       }
