@@ -55,7 +55,9 @@ namespace Tests.Engine
             {
                 string file = Path.Combine(dir, a.Name);
                 File.WriteAllBytes(file, a.Data);
-                mail.Attachments.Add(file, OlAttachmentType.olByValue, null, a.Name).PropertyAccessor.SetProperty(PropTag + "0x370E001E", a.MimeType);
+                Attachment attachment = mail.Attachments.Add(file, OlAttachmentType.olByValue, null, a.Name);
+                attachment.PropertyAccessor.SetProperty(PropTag + "0x370E001E", a.MimeType);
+                attachment.PropertyAccessor.SetProperty(PropTag + "0x370E001F", a.MimeType);
             }
             mail.PropertyAccessor.SetProperty(PropTag + "0x66590102", Encoding.UTF8.GetBytes(rawMime));
             mail.MarkReceived(DateTime.Now, DateTime.Now);

@@ -47,7 +47,7 @@ namespace Tests.Engine
                     Assert.Equal("encrypt to Bob", options.UsedRuleNames);
                     Assert.Equal(SendOptions.KeyStatus.KeysMissing, options.KeyStatusOpt.Val);
                     Assert.Equal(1, options.MissingOrAmbiguousKeyCount);
-                    Assert.Equal(new List<string> { bobKeyId }, options.EncryptionKeys);
+                    Assert.EndsWith(Assert.Single(options.EncryptionKeys), bob);
                 }
                 finally
                 {

@@ -60,6 +60,6 @@ namespace Belviren.OLKernel.ObjectLayer
 
         IEnumerable<IAttachmentLayer> GetAttachments (string displayName);
 
-        IAttachmentLayer AddAttachment (string attachmentfile, Dictionary<string, object> mapiProps);
+        IAttachmentLayer AddAttachment (string attachmentfile, Dictionary<string, object> mapiProps = null);
     }
 }

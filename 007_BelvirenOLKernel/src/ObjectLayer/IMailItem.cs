@@ -56,6 +56,9 @@ namespace Belviren.OLKernel.ObjectLayer
         [ExcludeFromCache]
         object MAPIOBJECT { get; }
 
+        [ExcludeFromCache]
+        void SetProperty (System.Type hook, object mapiObject, long tag, string value);
+
         [LayerInterface(typeof(IAttachmentsLayer), true)]
         IAttachmentsLayer Attachments { get; }
 
@@ -193,6 +196,10 @@ namespace Belviren.OLKernel.ObjectLayer
         bool Resolved { get; }
 
         int Type { get; set; }
+
+        bool IsTypeTo { get; }
+
+        bool IsTypeCc { get; }
 
         [ExcludeFromCache]
         bool IsDistributionList { get; }

@@ -7,8 +7,7 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 using System.IO;
 using Belviren.OLKernel.ItemProcessor;
 using Belviren.Tools;
-using Belviren.Tools.NotifyEventManager;
-using Belviren.Tools.GuiControls;
+using static Belviren.Tools.NotifyEventManager;
 using System.Windows.Forms;
 using Belviren.OLKernel.EventWrapper;
 using Belviren.OLKernel.EventLogic;
@@ -16,7 +15,7 @@ using Belviren.OutlookCommon;
 using Belviren.Tools.Extensions;
 using System.Runtime.InteropServices;
 using Belviren.Tools.Logging;
-using Environment = Belviren.OLKernel.ObjectLayer.Environment;
+using Environment = Belviren.OLKernel.Environment;
 
 namespace Belviren.OLKernel.ObjectLayer
 {
@@ -412,6 +411,13 @@ namespace Belviren.OLKernel.ObjectLayer
         public object MAPIOBJECT
         {
             get { return this.GetProp<object>(RequestMailItemProperty.MAPIOBJECT); }
+        }
+
+        /// <summary>Sets a MAPI property of the message behind mapiObject through the hook class's static SetProperty.</summary>
+        public void SetProperty(Type hook, object mapiObject, long tag, string value)
+        {
+            OlTools.ExecSynchronized(() => hook.GetMethod("SetProperty", new[] { typeof(object), typeof(long), typeof(string) })
+                .Invoke(null, new object[] { mapiObject, tag, value }));
         }
 
 

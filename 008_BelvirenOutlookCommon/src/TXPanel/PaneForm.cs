@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Belviren.Tools;
-using Belviren.Components;
-using Belviren.Tools.Settings;
 using System.Drawing;
 using Belviren.Tools.Logging;
 
@@ -71,7 +69,7 @@ namespace Belviren.OutlookCommon.TXPanel
                 m_iParentHeight = value;
                 if (m_oExtraPaneInjected != null)
                 {
-                    m_oExtraPaneInjected.Height = iParentHeight;
+                    m_oExtraPaneInjected.Height = GetScaledParentHeight();
                 }
             }
         }

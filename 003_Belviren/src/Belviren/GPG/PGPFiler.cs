@@ -241,11 +241,13 @@ namespace Belviren.GPG
         private void ProccessLine(string data, string packet)
         {
             if (packet.Contains("encrypted data packet"))
+                State |= EPgpType.Encrypted;
+            if (packet.Contains("public key packet"))
                 State |= EPgpType.PublicKeyFile;
             if (packet.Contains("secret key packet"))
                 State |= EPgpType.SecretKeyFile;
             if (packet.Contains("signature packet"))
-                State |= EPgpType.Signed;
+                State |= packet.Contains("literal data packet") || packet.Contains("encrypted data packet") || packet.Contains("key packet") ? EPgpType.Signed : EPgpType.SignatureFile;
             if (packet.Contains("key revocation signature"))
                 State |= EPgpType.Compressed;
             if (packet.Contains("-----BEGIN PGP SIGNED MESSAGE-----"))
