@@ -23,7 +23,6 @@ namespace Belviren.OLCryptoEngine
   using Belviren.Tools;
   using Belviren.OLCryptoEngine.EventLogic;
   using Belviren.OLCryptoEngine.ItemProcessor;
-  using EventArgClasses;
   using Belviren.OLCryptoEngine.FeaturesInterface;
 
   /// <summary>
@@ -195,7 +194,7 @@ namespace Belviren.OLCryptoEngine
     public static void BeforeCloseExplorerHandler(ItemEventWrapper wrapper, ref bool cancel)
     {
       ExplorersClosedHandler(wrapper.ComItem as Microsoft.Office.Interop.Outlook.Explorer, false);
-      EventFactory.RemoveEvent(wrapper, EventFactory.ERemoveEvent.Delayed);
+      EventFactory.RemoveEvent(wrapper, EventFactory.ERemoveEvent.eRemove);
     }
 
     public static void RemoveFromSelection(object item)
@@ -255,7 +254,7 @@ namespace Belviren.OLCryptoEngine
                   // Closing with olDiscard drops unsaved inspector changes.
                   if (closeInspector)
                   {
-                    using (var auto = new GupComAutoRelease(item.GetInspector))
+                    using (var auto = new GupComAutoRelease(item.Inspector))
                     {
                       auto.Item.Close(Microsoft.Office.Interop.Outlook.OlInspectorClose.olDiscard);
                     }

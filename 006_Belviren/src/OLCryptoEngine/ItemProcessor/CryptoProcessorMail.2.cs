@@ -6,24 +6,16 @@ using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 
 using Belviren.GPG;
-using Belviren.GPG.Packets;
 using Belviren.GpgQueue;
 using Belviren.Tools;
-using Belviren.Tools.GUI;
 using Belviren.Tools.Logging;
 using Belviren.OutlookCommon;
 using Belviren.OLCryptoEngine.GPGDetails;
-using Belviren.OLCryptoEngine.VersionProcessing.VersionTransport;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.OLKernel.ItemProcessor;
-using Belviren.OLKernel.ObjectSupport.XMLOpParser;
-using Belviren.OLKernel.ObjectSupport;
-using Belviren.OLKernel.PropertyManager;
 using Belviren.OLKernel.ObjectLayer;
 using Belviren.OLKernel;
-using Belviren.OLCryptoEngine.ItemProcessor.XMLImportOperation;
 
-using L = Belviren.OLCryptoEngine.Resources.Language.Language;
 
 using MimeKit;
 namespace Belviren.OLCryptoEngine.ItemProcessor
@@ -47,7 +39,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     var mimeMsg = BuildMimeMessage(System.Text.Encoding.GetEncoding(_miLayer.InternetCodepage), isHtml);
                     mimeMsg.WriteTo(stream);
 
-                    var patch = QTaskFactory.ExecQTask(sendOptions, stream, true, null);
+                    dynamic patch = QTaskFactory.ExecQTask(sendOptions, stream, true, null);
 
                     using (patch)
                     {
@@ -105,7 +97,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 var htmlJunk = _miLayer.BodyFormat == OlBodyFormat.olFormatHTML ? _miLayer.HTMLBody : string.Empty;
 
 
-                var patch = QTaskFactory.ExecQTask(sendOptions, utfE8.GetBytes(data), true, null);
+                dynamic patch = QTaskFactory.ExecQTask(sendOptions, utfE8.GetBytes(data), true, null);
 
                 string body;
                 using (patch)

@@ -242,7 +242,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 if (!attachment.IsHidden)
                 {
                     CryptoProcessorAttachment cpa = attachment.GetItemProcessor<CryptoProcessorAttachment>(true) as CryptoProcessorAttachment;
-                    if (cpa != null && cpa.IsPgpEncrypted && !cpa.IsCryptoTransport && cpa.EncInfo == CGnuPG.EncryptionInfo.INFO_NOT_ENCRYPTED)
+                    if (cpa != null && cpa.IsPgpEncrypted && !cpa.IsCryptoTransport && cpa.EncInfo == CGnuPG.EncryptionInfo.NotProcessed)
                     {
                         attachmentList.Add(cpa);
                     }
@@ -261,8 +261,8 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             var originalTos = _miLayer.Recipients.Where(f => f.IsTypeTo).ToList();
             var originalCcs = _miLayer.Recipients.Where(f => f.IsTypeCc).ToList();
             bool checkFrom = !string.IsNullOrEmpty(mk.From) && !string.Equals(mk.From, _miLayer.SenderMailAddress, StringComparison.OrdinalIgnoreCase);
-            bool checkTo = mk.To.Any() && (originalTos.Count() != mk.To.Count() || !originalTos.All(f => mk.To.Contains(f.EmailAddress.Email, StringComparer.OrdinalIgnoreCase)));
-            bool checkCc = mk.Cc.Any() && (originalCcs.Count() != mk.Cc.Count() || !originalCcs.All(f => mk.Cc.Contains(f.EmailAddress.Email, StringComparer.OrdinalIgnoreCase)));
+            bool checkTo = mk.To.Any() && (originalTos.Count() != mk.To.Count() || !originalTos.All(f => mk.To.Contains(f.EmailAddress, StringComparer.OrdinalIgnoreCase)));
+            bool checkCc = mk.Cc.Any() && (originalCcs.Count() != mk.Cc.Count() || !originalCcs.All(f => mk.Cc.Contains(f.EmailAddress, StringComparer.OrdinalIgnoreCase)));
             if (checkFrom || checkTo || checkCc)
             {
                 finalresult.VerifyResult.VerificationInfo |= CGnuPG.VerificationInfo.INFO_CHASED;
@@ -393,7 +393,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     else
                     {
                         attachmentProcessor.DecryptAttachment(tryToFind);
-                        if (attachmentProcessor.EncInfo == CGnuPG.EncryptionInfo.INFO_FAILED_DECRYPT)
+                        if (attachmentProcessor.EncInfo == CGnuPG.EncryptionInfo.EncryptionFailed)
                         {
                             allAttachmentsDecrypted = false;
                             allAttachmentsSignaturesOK = false;
@@ -402,7 +402,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                         {
                             allAttachmentsMdcOK = true;
                         }
-                        if (((IQTaskResultDecryptVerify)attachmentProcessor.CryptoResult).VerifyResult.SignatureStatus != CGnuPG.SignInfo.INFO_OK)
+                        if (((IQTaskResultDecryptVerify)attachmentProcessor.CryptoResult).VerifyResult.SignatureStatus != CGnuPG.SignInfo.SignOK)
                         {
                             allAttachmentsSignaturesOK = false;
                         }
@@ -446,16 +446,16 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             {
                 var attachmentToProcess = _miLayer.Attachments.Where(f => !f.FileName.ToLower().EndsWith(XConstCrypto.detachedSigExtenstion)).ToArray();
                 var detachedSigAttachments = _miLayer.Attachments.Where(f => f.FileName.ToLower().EndsWith(XConstCrypto.detachedSigExtenstion)).ToArray();
-                var attachmentsWithSigAttachment = _miLayer.Attachments.Where(f => _miLayer.Attachments.Contains(f.FileName + XConstCrypto.detachedSigExtenstion)).ToArray();
+                var attachmentsWithSigAttachment = _miLayer.Attachments.Where(f => _miLayer.Attachments.GetAttachments(f.FileName + XConstCrypto.detachedSigExtenstion).Any()).ToArray();
                 if (!(FinalCryptoResult is QTaskResultDecryptVerify cryptoResult))
                 {
                     throw new CryptoProcessorException(ECryptoProcessorError.UnknownErrorVerify, "__verifyDetachedSignature", null);
                 }
                 if (detachedSigAttachments.Count() != attachmentsWithSigAttachment.Count())
                 {
-                    if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.INFO_OK)
+                    if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.SignOK)
                     {
-                        cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.INFO_BAD_SIGNATURE;
+                        cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.SignBad;
                     }
                     return;
                 }
@@ -463,9 +463,9 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 {
                     if (!VerifyAttachmentSignature(attachment, null))
                     {
-                        if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.INFO_OK)
+                        if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.SignOK)
                         {
-                            cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.INFO_BAD_SIGNATURE;
+                            cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.SignBad;
                         }
                         return;
                     }
@@ -476,9 +476,9 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     {
                         if (!VerifyAttachmentSignature(attachment, detachedSigAttachment))
                         {
-                            if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.INFO_OK)
+                            if (cryptoResult.VerifyResult.SignatureStatus == CGnuPG.SignInfo.SignOK)
                             {
-                                cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.INFO_BAD_SIGNATURE;
+                                cryptoResult.VerifyResult.SignatureStatus = CGnuPG.SignInfo.SignBad;
                             }
                             return;
                         }

@@ -1,8 +1,6 @@
 using Belviren.GPG;
-using Belviren.GPG.Exceptions;
 using static Belviren.GPG.GnuPG;
-using Belviren.GPG.StatusEvaluator;
-using Belviren.OLCryptoEngine.EventArgClasses;
+using static Belviren.GPG.StatusEvaluator;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.OLKernel.ItemProcessor;
 using Belviren.OLKernel.ObjectLayer;
@@ -127,7 +125,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         /// <summary>
         /// Raises the OnDecryptStatusChanged for caller.
         /// </summary>
-        protected void FireOnDecryptStatusChangedNotifer(EncryptionInfo encInfo = EncryptionInfo.UNKNOWN, SignInfo signInfo = SignInfo.UNKNOWN, string moreInfo = "", GpgQueue.IQTaskResult cryptoResult = null)
+        protected void FireOnDecryptStatusChangedNotifer(EncryptionInfo encInfo = EncryptionInfo.NotProcessed, SignInfo signInfo = SignInfo.NotProccessed, string moreInfo = "", GpgQueue.IQTaskResult cryptoResult = null)
         {
             if (this.NotifyEventMailDecrypted != null)
             {
@@ -397,7 +395,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 string invalidPublicKeysStringForTrust = string.Empty;
                 foreach (var de in encRes.InvalidRecipients)
                 {
-                    if (de.Value == InvalidRecipientReason.InvalidTrustLevel)
+                    if (de.Value == InvalidRecipientReason.KeyNotTrusted)
                     {
                         GupString.AddLine(ref invalidPublicKeysStringForTrust, de.Key);
                     }
@@ -423,10 +421,10 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                         invalidPublicKeysStringForTrust);
                 }
 
-                var message = EncryptionResult.GetEvaluatedStringAfterEncrypt(encRes);
+                var message = StatusEvaluator.GetEvaluatedStringAfterEncrypt(encRes);
 
-                if (encRes.EncryptionInfo == EncryptionInfo.FAILURE ||
-                    encRes.SignResult.SignInfo == SignInfo.FAILURE)
+                if (encRes.EncryptionInfo == EncryptionInfo.EncryptionFailed ||
+                    encRes.SignResult.SignInfo == SignInfo.SignBad)
                 {
                     throw new CryptoProcessorException(ECryptoProcessorError.UnknownErrorEncryptionSigning,
                         message,

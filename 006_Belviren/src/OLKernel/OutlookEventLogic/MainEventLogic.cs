@@ -127,7 +127,7 @@ namespace Belviren.OLKernel.OutlookEventLogic
           if( Environment.FeaturesCryptoEngine.CanImportKeyPair )
           {
             IEnumerable<IAttachmentLayer> keypairAttachments = Layer.Attachments.Attachments.Where( 
-                att => att.GetItemProcessor<CryptoProcessorAttachment>( true ).IsSecretOrKeyPairKey );
+                att => att.GetItemProcessor<CryptoProcessorAttachment>( true ).IsSecretKey );
             MarkNewAttachmentKeysAndContacts( keypairAttachments, files );
           }
 
@@ -750,7 +750,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
       var withInspector = Layer.InspectorVisible;
       Layer.DiscardChanges( false );
 
-      if( !FensatecOutlookCommon.IsOL2010 )
+      if( !GupOutlookCommon.IsOL2010 )
       {
         Environment.RemoveFromSelection( entryId, true, withInspector );
       }
@@ -779,7 +779,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
         {
             if (item.ValidComObj)
             {
-                OpenEvent(item.Item);
+                RegisterAdditionalEvents(item.Item);
             }
         }
     }
