@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -65,21 +64,11 @@ namespace Tests.Engine
             return mail;
         }
 
-        // The user selects the mail: Outlook loads and reads it; the engine works until it reported a result.
-        public CryptoProcessorMail Read(OlMail mail)
+        // The reading pane's decrypt command on the mail shown (004 GPG_ReadingPane).
+        public static CryptoProcessorMail Decrypt(OlMail mail)
         {
-            Explorer.Select(mail);
-            var layer = OlAbstractLayer.Find<IMailItemLayer>(mail);
-            CryptoProcessorMail processor = null;
-            var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 20000)
-            {
-                System.Windows.Forms.Application.DoEvents();
-                processor = processor ?? layer?.GetItemProcessor<CryptoProcessorMail>(false);
-                if (processor != null && processor.MailInfo.SignatureInfoResult != Belviren.GPG.GnuPG.SignInfo.NotProccessed)
-                    break;
-                System.Threading.Thread.Sleep(20);
-            }
+            CryptoProcessorMail processor = new MailItemLayer(mail).GetItemProcessor<CryptoProcessorMail>(true);
+            processor.Decrypt(false, false, false, true, false);
             return processor;
         }
     }

@@ -114,6 +114,29 @@ namespace Belviren.OLKernel.ObjectLayer
         /// <see cref="http://msdn.microsoft.com/en-us/library/office/aa171361(v=office.11).aspx"/>
         public bool IsHidden => (ContentId ?? string.Empty).StartsWith(AttachmentConstants.StrHidden);
 
+        /// <summary>The attachment holds OpenPGP data: ASCII armour, or a .pgp/.gpg file.</summary>
+        public bool IsAttachmentPGP =>
+            GupString.FindStringInArray(Data, 0, "-----BEGIN PGP ") >= 0
+            || FileName.EndsWith(".pgp", StringComparison.OrdinalIgnoreCase) || FileName.EndsWith(".gpg", StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>The encrypted part of a PGP/MIME message as Outlook names it.</summary>
+        public bool IsAttachmentMsPGP =>
+            IsAttachmentPGP && (string.Equals(FileName, "encrypted.asc", StringComparison.OrdinalIgnoreCase) || string.Equals(FileName, "msg.asc", StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>Holds an OpenPGP encrypted message (also inside a PGP/MIME message).</summary>
+        public bool IsEncryptedAttachment => GupString.FindStringInArray(Data, 0, "-----BEGIN PGP MESSAGE-----") >= 0;
+
+        public bool IsMarkedInlineDecryptNeeded { get; set; }
+
+        /// <summary>The file name of a PGP/MIME signature part, otherwise empty.</summary>
+        public string GetPgpMimeFilenameSign()
+        {
+            string mimeTag = GetMapiProperty(AttachmentConstants.MAPI_ATTACH_MIME_TAG, null) as string ?? string.Empty;
+            bool signature = mimeTag.Equals("application/pgp-signature", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(FileName, "signature.asc", StringComparison.OrdinalIgnoreCase);
+            return signature ? FileName : string.Empty;
+        }
+
         public void LookupMapis()
         {
             foreach (var key in new List<string>(dictMapis.Keys)) { dictMapis[key] = GetMapiProperty(key); }

@@ -45,6 +45,17 @@ namespace Belviren.OLKernel.ObjectLayer
 
         [ExcludeFromCache]
         bool IsHidden { get; }
+
+        [ExcludeFromCache]
+        bool IsAttachmentPGP { get; }
+
+        [ExcludeFromCache]
+        bool IsAttachmentMsPGP { get; }
+
+        [ExcludeFromCache]
+        bool IsMarkedInlineDecryptNeeded { get; set; }
+
+        string GetPgpMimeFilenameSign ();
     }
 
     public interface IAttachmentsLayer : IEnumerable<IAttachmentLayer>
