@@ -813,9 +813,23 @@ namespace OutlookStandIn
 
         public void SaveAsFile(string Path) => File.Copy(FilePath, Path, true);
 
+        // a handler of the write event that asks for the file again gets it without a second event
+        private bool writing;
+
         public string GetTemporaryFilePath()
         {
-            if (mail.RaiseAttachmentWrite(this)) throw new COMException("The operation was cancelled.");
+            if (!writing)
+            {
+                writing = true;
+                try
+                {
+                    if (mail.RaiseAttachmentWrite(this)) throw new COMException("The operation was cancelled.");
+                }
+                finally
+                {
+                    writing = false;
+                }
+            }
             string dir = Path.Combine(mail.Application.TempFolder, "OLK", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string file = Path.Combine(dir, FileName);
