@@ -1,8 +1,8 @@
 /*
  * The window functions the tools call, written over WinForms and managed threads (no user32 or
  * kernel32 under Mono): timers are WinForms timers that deliver WM_TIMER to the window's message
- * procedure, posted messages go through the window thread's synchronization context, thread ids
- * are managed thread ids.
+ * procedure, posted messages go through the window thread's synchronization context (or Mono's
+ * message queue of the thread that created the window), thread ids are managed thread ids.
  * Only the members 009 itself uses are here so far; other parts add the ones they call.
  */
 using System;
@@ -54,6 +54,16 @@ namespace Belviren.Tools
             }
         }
 
+        private static readonly Assembly sForms = typeof(Control).Assembly;
+
+        /// <summary>The thread that created the window (Mono keeps a message queue per window thread); null when unknown.</summary>
+        private static Thread OwnerThread(IntPtr hwnd)
+        {
+            object window = sForms.GetType("System.Windows.Forms.Hwnd")?.GetMethod("ObjectFromHandle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(null, new object[] { hwnd });
+            object queue = window?.GetType().GetProperty("Queue", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(window);
+            return queue?.GetType().GetProperty("Thread", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(queue) as Thread;
+        }
+
         private static string TimerKey(IntPtr hwnd, IntPtr id)
         {
             return hwnd.ToInt64() + ":" + id.ToInt64();
@@ -81,6 +91,11 @@ namespace Belviren.Tools
 
         private static void RememberWindowThread(IntPtr hwnd)
         {
+            Thread owner = OwnerThread(hwnd);
+            if (owner != null && owner != Thread.CurrentThread)
+            {
+                return;
+            }
             lock (sLock)
             {
                 if (!sWindowThreads.ContainsKey(hwnd))
@@ -205,6 +220,13 @@ namespace Belviren.Tools
             {
                 // the queue is gone (e.g. its thread ended)
                 return false;
+            }
+            Thread owner = OwnerThread(hwnd);
+            if (owner != null && owner != Thread.CurrentThread && owner.IsAlive)
+            {
+                Type msgType = sForms.GetType("System.Windows.Forms.Msg");
+                return (bool)sForms.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), msgType, typeof(IntPtr), typeof(IntPtr) }, null)
+                    .Invoke(null, new object[] { hwnd, Enum.ToObject(msgType, msg), wParam, lParam });
             }
             return Deliver(hwnd, msg, wParam, lParam);
         }

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
+using Belviren.OLCryptoEngine.EventLogic;
 using Belviren.OLCryptoEngine.ItemProcessor;
 using Belviren.OLKernel.ObjectLayer;
 using Microsoft.Office.Interop.Outlook;
@@ -11,7 +13,8 @@ using Tests.Gpg;
 namespace Tests.Engine
 {
     // The engine (006) started on the Outlook stand-in as the add-in starts it, once for all engine tests:
-    // one account, an explorer on its inbox. Mails arrive as Outlook shows them and are read by selecting them.
+    // one account, an explorer on its inbox, on a UI thread with a message loop as in the host. Mails arrive
+    // as Outlook shows them and are read by selecting them.
     internal sealed class EngineHost
     {
         private const string PropTag = "http://schemas.microsoft.com/mapi/proptag/";
@@ -28,15 +31,49 @@ namespace Tests.Engine
 
         public TestGuiProxy GuiProxy { get; } = new TestGuiProxy();
 
+        private Control ui;
+
         private EngineHost()
         {
             OlAccount account = Application.Session.AddAccount("Rita Reader", "rita@example.org");
             Inbox = account.DeliveryStore.Folder(OlDefaultFolders.olFolderInbox);
             Explorer = Application.OpenExplorer(Inbox);
-            Belviren.OLCryptoEngine.Environment.Library.Init(new object[]
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() =>
             {
-                Application, GuiProxy, TestGpgConfig.Instance, new TestFeatures(), new TestKeyDataNotification()
+                ui = new Control();
+                ui.CreateControl();
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                ready.Set();
+                System.Windows.Forms.Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.Wait();
+            Init();
+        }
+
+        public void Init() => OnUi(() => Belviren.OLCryptoEngine.Environment.Library.Init(new object[]
+        {
+            Application, GuiProxy, TestGpgConfig.Instance, new TestFeatures(), new TestKeyDataNotification()
+        }));
+
+        public T OnUi<T>(Func<T> func) => (T)ui.Invoke(func);
+
+        public void OnUi(Action action) => ui.Invoke(action);
+
+        // The user selects the mail in the explorer; returns its processor once the engine has processed it.
+        public CryptoProcessorMail Read(OlMail mail)
+        {
+            var processed = new ManualResetEventSlim();
+            IMailItemLayer layer = null;
+            OnUi(() =>
+            {
+                LoadUnloadEventLogic.MailItemProcecessedHandler = (s, e) => { layer = s as IMailItemLayer; processed.Set(); };
+                Explorer.Select(mail);
             });
+            if (!processed.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("the mail was not processed");
+            return layer?.GetItemProcessor<CryptoProcessorMail>(false);
         }
 
         // A received mail as Outlook shows it: body, every other MIME part an attachment, the raw MIME kept.
@@ -62,14 +99,6 @@ namespace Tests.Engine
             mail.MarkReceived(DateTime.Now, DateTime.Now);
             Inbox.Add(mail);
             return mail;
-        }
-
-        // The reading pane's decrypt command on the mail shown (004 GPG_ReadingPane).
-        public static CryptoProcessorMail Decrypt(OlMail mail)
-        {
-            CryptoProcessorMail processor = new MailItemLayer(mail).GetItemProcessor<CryptoProcessorMail>(true);
-            processor.Decrypt(false, false, false, true, false);
-            return processor;
         }
     }
 }

@@ -50,7 +50,7 @@ namespace Tests.Engine
                     ("ATT00001.dat", "application/pgp-encrypted", Encoding.ASCII.GetBytes("Version: 1\r\n")),
                     ("encrypted.asc", "application/octet-stream", Encoding.ASCII.GetBytes(encrypted)));
 
-                CryptoProcessorMail processor = EngineHost.Decrypt(mail);
+                CryptoProcessorMail processor = EngineHost.Instance.Read(mail);
 
                 Assert.Equal(GnuPG.PgpMailType.MIME, processor.MailInfo.MailType);
                 var result = Assert.IsAssignableFrom<IQTaskResultDecryptVerifyFile>(processor.FinalCryptoResult);
@@ -59,7 +59,7 @@ namespace Tests.Engine
             }
         }
 
-        [Fact(Skip = "passes alone; after the other engine tests it waits forever on the synchronization context an earlier test thread created (007 OlTools)")]
+        [Fact]
         public void InlineSignedMail_VerifiesAndATamperedOneDoesNot()
         {
             using (var home = new TempGpgHome())
@@ -68,14 +68,14 @@ namespace Tests.Engine
                 string signed = Gpg(home, "Hello Rita\r\n", "-u " + keys.Sam + " --clearsign");
 
                 OlMail good = EngineHost.Instance.Receive("signed", signed, signed);
-                CryptoProcessorMail processor = EngineHost.Decrypt(good);
+                CryptoProcessorMail processor = EngineHost.Instance.Read(good);
                 Assert.Equal(GnuPG.SignInfo.SignOK, ((IQTaskResultDecryptVerify)processor.FinalCryptoResult).VerifyResult.SignatureStatus);
                 Assert.True(processor.IsProcessed);
                 Assert.DoesNotContain("BEGIN PGP", good.Body);
 
                 string tampered = signed.Replace("Hello Rita", "Hello Eve!");
                 OlMail bad = EngineHost.Instance.Receive("tampered", tampered, tampered);
-                processor = EngineHost.Decrypt(bad);
+                processor = EngineHost.Instance.Read(bad);
                 Assert.Equal(GnuPG.SignInfo.SignBad, ((IQTaskResultDecryptVerify)processor.FinalCryptoResult).VerifyResult.SignatureStatus);
             }
         }
@@ -92,13 +92,16 @@ namespace Tests.Engine
 
                 // as the ribbon's "save decrypted attachment" reaches it; DecryptedFile keeps the file only when
                 // the decryption's result is EncryptionOK, which depends on a hidden string (see above)
-                using (var attachment = new AttachmentLayer(mail.Attachments[1]))
+                EngineHost.Instance.OnUi(() =>
                 {
-                    var processor = attachment.GetItemProcessor<CryptoProcessorAttachment>();
-                    Assert.True(processor.IsPgpEncrypted);
-                    processor.DecryptAttachment();
-                    Assert.Equal("minutes of the meeting", File.ReadAllText(processor.CryptoResult.Filename));
-                }
+                    using (var attachment = new AttachmentLayer(mail.Attachments[1]))
+                    {
+                        var processor = attachment.GetItemProcessor<CryptoProcessorAttachment>();
+                        Assert.True(processor.IsPgpEncrypted);
+                        processor.DecryptAttachment();
+                        Assert.Equal("minutes of the meeting", File.ReadAllText(processor.CryptoResult.Filename));
+                    }
+                });
             }
         }
     }

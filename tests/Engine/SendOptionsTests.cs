@@ -38,7 +38,7 @@ namespace Tests.Engine
                     var mail = (OlMail)EngineHost.Instance.Application.CreateItem(OlItemType.olMailItem);
                     mail.To = "Bob <bob@example.org>; Carol <carol@example.org>";
                     // as the send logic asks for them when the mail is sent
-                    SendOptions options = new MailItemLayer(mail).GetItemProcessor<SendOptionsProcessor>(true).CalculateActualSendOptions();
+                    SendOptions options = EngineHost.Instance.OnUi(() => new MailItemLayer(mail).GetItemProcessor<SendOptionsProcessor>(true).CalculateActualSendOptions());
 
                     Assert.Equal(SendOptions.Encrypt.Yes, options.EncryptOpt.Val);
                     Assert.Equal(SendOptions.PgpStyle.PgpMime, options.PgpStyleOpt.Val);

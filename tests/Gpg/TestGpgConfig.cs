@@ -52,7 +52,7 @@ namespace Tests.Gpg
         public IntConfigProperty AgentPassphraseCachingTime { get; } = Int("AgentPassphraseCachingTime", 0);
         public BoolConfigProperty CopyGpgConfFile { get; } = Bool("CopyGpgConfFile");
         public BoolConfigProperty UseTimeoutExpirationKeyCache { get; } = Bool("UseTimeoutExpirationKeyCache");
-        public BoolConfigProperty UseAsyncronDecryption { get; } = Bool("UseAsyncronDecryption");
+        public BoolConfigProperty UseAsyncronDecryption { get; } = Bool("UseAsyncronDecryption", true);
 
         public string RegPathToKeyservers => KeyPath + @"\Keyservers";
         public string RegPathToKeyserversPolicies => PolicyPath + @"\Keyservers";

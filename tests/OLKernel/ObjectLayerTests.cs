@@ -26,6 +26,8 @@ namespace Tests.OLKernel
 
         public ObjectLayerTests()
         {
+            // the engine's UI thread first: Mono's WinForms synchronization contexts all post to the thread that made the first one
+            _ = Tests.Engine.EngineHost.Instance;
             started = GupOutlookCommon.Application == null;
             if (started)
             {

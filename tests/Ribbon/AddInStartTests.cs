@@ -45,7 +45,7 @@ namespace Tests.Ribbon
                 // the other tests run the libraries on their own settings
                 Belviren.GPG.Environment.Library.Init(new object[] { Tests.Gpg.TestGpgConfig.Instance });
                 Belviren.GpgQueue.Environment.Library.Init(new object[] { Tests.Gpg.TestGpgConfig.Instance });
-                Belviren.OLCryptoEngine.Environment.Library.Init(new object[] { Tests.Engine.EngineHost.Instance.Application, Tests.Engine.EngineHost.Instance.GuiProxy, Tests.Gpg.TestGpgConfig.Instance, new Tests.Engine.TestFeatures(), new Tests.Engine.TestKeyDataNotification() });
+                Tests.Engine.EngineHost.Instance.Init();
             }
         }
     }

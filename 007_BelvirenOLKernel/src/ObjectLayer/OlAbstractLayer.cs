@@ -502,9 +502,6 @@ namespace Belviren.OLKernel.ObjectLayer
                         {
                             cachedCopy.LockAttachments();
                         }
-
-
-                        cachedCopy.CreateCachedCopy();
                     }
                 }
                 catch (System.Exception e)
@@ -555,12 +552,12 @@ namespace Belviren.OLKernel.ObjectLayer
                                 {
                                     foreach (dynamic listItem in (System.Collections.IEnumerable)val)
                                     {
-                                        listItem.AddProperty();
+                                        listItem.CreateCachedCopy();
                                     }
                                 }
                                 else
                                 {
-                                    val.AddProperty();
+                                    val.CreateCachedCopy();
                                 }
                             }
 

@@ -205,7 +205,7 @@ namespace Belviren.OLKernel.OutlookEventLogic
                       var timerWrapper = GetWrapper<MailRead>();
                       if( timerWrapper != null )
                       {
-                          LogEvent.LogString( (IBasicLogger)timerWrapper, "MailReadTimer", reason, string.Empty,
+                          LogEvent.LogString( (IBasicLogger)Layer, "MailReadTimer", reason, string.Empty,
                                               System.Environment.TickCount - tickStart, FensatecLogger.EFensatecLogType.Warning );
                           MailItemOpen_Initialize(timerWrapper as ItemEvents10EventWrapper);
                       }
