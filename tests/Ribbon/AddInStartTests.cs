@@ -1,5 +1,7 @@
 using System.Linq;
 using System.Xml.Linq;
+using System.Reflection;
+using Belviren.GPG4O.Main;
 using gpg4oTNG;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
@@ -14,7 +16,7 @@ namespace Tests.Ribbon
         /// <summary>
         /// ThisAddIn started on the stand-in application completes the add-in's init; the ribbon XML
         /// GetCustomUI returns parses for every window and names a public method of the ribbon for each
-        /// callback; stopping the add-in runs the engine's free path.
+        /// callback; stopping the add-in frees the engine, which lets go of the explorer's notifications.
         /// </summary>
         [Fact]
         public void AddInStartsWithAWellFormedRibbonAndStops()
@@ -22,6 +24,8 @@ namespace Tests.Ribbon
             var application = new OlApplication();
             OlAccount account = application.Session.AddAccount("Rita", "rita@example.org");
             application.OpenExplorer(account.DeliveryStore.Folder(OlDefaultFolders.olFolderInbox));
+            // the engine the other tests started stops, so that the add-in starts its own
+            Belviren.OLCryptoEngine.Environment.Library.Free();
             var addIn = new ThisAddIn(application);
             IRibbonExtensibility ribbon = addIn.CreateRibbonExtensibilityObject();
             addIn.Startup();
@@ -38,7 +42,10 @@ namespace Tests.Ribbon
                     Assert.True(ribbon.GetType().GetMethod(callback.Value) != null, callback.Value);
                 }
             }
+            var notificationView = typeof(GUIProxy).GetField("notificationView", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.NotNull(notificationView.GetValue(GUIProxy.Instance));
             addIn.Shutdown();
+            Assert.Null(notificationView.GetValue(GUIProxy.Instance));
             }
             finally
             {
