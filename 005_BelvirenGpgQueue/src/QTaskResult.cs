@@ -162,6 +162,14 @@ namespace Belviren.GpgQueue
         }
 
         /// <summary>
+        /// Gets the failure of the task as an exception: its message is the GnuPG status or the caught exception's message.
+        /// </summary>
+        public Exception GetException()
+        {
+            return new Belviren.GPGWrapper.GnuPGException(this.GnupgStatusString);
+        }
+
+        /// <summary>
         /// Gets or sets a value indicating whether the OutputData stream, if available should be closed on dispose operation.
         /// </summary>
         /// <value><c>true</c> if [close output stream on dispose]; otherwise, <c>false</c>.</value>

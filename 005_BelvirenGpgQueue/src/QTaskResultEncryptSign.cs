@@ -1,4 +1,7 @@
+using System.IO;
+using System.Text;
 using Belviren.GPG;
+using MimeKit;
 
 namespace Belviren.GpgQueue
 {
@@ -69,6 +72,21 @@ namespace Belviren.GpgQueue
             {
                 SignResultInner = value;
             }
+        }
+
+        /// <summary>
+        /// The PGP/MIME message (RFC 3156) around the encrypted output: multipart/encrypted with the version part and the encrypted data.
+        /// </summary>
+        public MimeMessage GetMimeMessage()
+        {
+            var version = new MimePart("application", "pgp-encrypted") { Content = new MimeContent(new MemoryStream(Encoding.ASCII.GetBytes("Version: 1\r\n"))) };
+            var data = new MimePart("application", "octet-stream") { FileName = "encrypted.asc", Content = new MimeContent(OutputData) };
+            var encrypted = new Multipart("encrypted") { version, data };
+            encrypted.ContentType.Parameters.Add("protocol", "application/pgp-encrypted");
+            var message = new MimeMessage();
+            message.Headers.Clear(); // the mail's own headers stay Outlook's
+            message.Body = encrypted;
+            return message;
         }
 
         public string MoreInfo

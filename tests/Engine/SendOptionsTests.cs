@@ -14,25 +14,31 @@ namespace Tests.Engine
     [Collection("GnuPG configuration")]
     public class SendOptionsTests
     {
+        // keys for Rita (the account) and Bob in the home, and a rule: mails to bob@example.org are encrypted to Bob's key as PGP/MIME
+        internal static Rule AddEncryptToBobRule(TempGpgHome home, out string bobFingerprint)
+        {
+            home.GenerateKey("Rita Reader <rita@example.org>");
+            bobFingerprint = home.GenerateKey("Bob <bob@example.org>");
+            TestGpgConfig.Use(home);
+            var rule = new Rule
+            {
+                Name = "encrypt to Bob",
+                Encrypt = SendOptions.Encrypt.Yes,
+                Sign = SendOptions.Sign.No,
+                PGPStyle = SendOptions.PgpStyle.PgpMime,
+                Conditions = { new Condition(Condition.ConditionField.To, Condition.ConditionLike.Equals, "bob@example.org") },
+                LongKeyIDs = { bobFingerprint.Substring(bobFingerprint.Length - 16) }
+            };
+            Rulemanager.Instance.Rules.Add(rule);
+            return rule;
+        }
+
         [Fact]
         public void RuleForOneRecipient_EncryptsToItsKey_AndTheRecipientWithoutKeyIsMissing()
         {
             using (var home = new TempGpgHome())
             {
-                home.GenerateKey("Rita Reader <rita@example.org>");
-                string bob = home.GenerateKey("Bob <bob@example.org>");
-                TestGpgConfig.Use(home);
-                string bobKeyId = bob.Substring(bob.Length - 16);
-                var rule = new Rule
-                {
-                    Name = "encrypt to Bob",
-                    Encrypt = SendOptions.Encrypt.Yes,
-                    Sign = SendOptions.Sign.No,
-                    PGPStyle = SendOptions.PgpStyle.PgpMime,
-                    Conditions = { new Condition(Condition.ConditionField.To, Condition.ConditionLike.Equals, "bob@example.org") },
-                    LongKeyIDs = { bobKeyId }
-                };
-                Rulemanager.Instance.Rules.Add(rule);
+                Rule rule = AddEncryptToBobRule(home, out string bob);
                 try
                 {
                     var mail = (OlMail)EngineHost.Instance.Application.CreateItem(OlItemType.olMailItem);

@@ -45,7 +45,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     {
                         if (patch == null)
                             return false;
-                        if (patch.IsFaulted)
+                        if (!patch.TaskSucceeded)
                         {
                             GpgException.HandleException(patch.GetException(), true);
                             return false;
@@ -104,12 +104,12 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 {
                     if (patch == null)
                         return false;
-                    if (patch.IsFaulted)
+                    if (!patch.TaskSucceeded)
                     {
                         GpgException.HandleException(patch.GetException(), true);
                         return false;
                     }
-                    body = patch.GetBytes().GetString(utfE8);
+                    body = patch.ToString(utfE8);
                 }
 
                 #region putting htmlJunk as extra encrypted attachment

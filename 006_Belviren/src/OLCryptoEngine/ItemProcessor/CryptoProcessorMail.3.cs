@@ -243,12 +243,12 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     string signature;
                     using (obj)
                     {
-                        if (!obj.HasEncryptSignResult)
+                        if (!obj.TaskSucceeded)
                         {
                             return false;
                         }
 
-                        signature = File.ReadAllText(obj.ResultFile);
+                        signature = File.ReadAllText(obj.Filename);
                     }
 
                     var hashAlgorithm = new PGPFile(signature).HashAlgorithm;
