@@ -54,14 +54,21 @@ namespace Belviren.Tools
             }
         }
 
+        private const BindingFlags AnyMember = BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly Assembly sForms = typeof(Control).Assembly;
+        private static readonly Type sHwnd = sForms.GetType("System.Windows.Forms.Hwnd");
+        private static readonly MethodInfo sHwndFromHandle = sHwnd?.GetMethod("ObjectFromHandle", BindingFlags.Static | AnyMember);
+        private static readonly PropertyInfo sHwndQueue = sHwnd?.GetProperty("Queue", BindingFlags.Instance | AnyMember);
+        private static readonly PropertyInfo sQueueThread = sForms.GetType("System.Windows.Forms.XEventQueue")?.GetProperty("Thread", BindingFlags.Instance | AnyMember);
+        private static readonly Type sMsgType = sForms.GetType("System.Windows.Forms.Msg");
+        private static readonly MethodInfo sXplatPostMessage = sForms.GetType("System.Windows.Forms.XplatUI")?.GetMethod("PostMessage", BindingFlags.Static | AnyMember, null, new[] { typeof(IntPtr), sMsgType, typeof(IntPtr), typeof(IntPtr) }, null);
 
         /// <summary>The thread that created the window (Mono keeps a message queue per window thread); null when unknown.</summary>
         private static Thread OwnerThread(IntPtr hwnd)
         {
-            object window = sForms.GetType("System.Windows.Forms.Hwnd")?.GetMethod("ObjectFromHandle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(null, new object[] { hwnd });
-            object queue = window?.GetType().GetProperty("Queue", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(window);
-            return queue?.GetType().GetProperty("Thread", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(queue) as Thread;
+            object window = sHwndFromHandle?.Invoke(null, new object[] { hwnd });
+            object queue = window == null ? null : sHwndQueue?.GetValue(window);
+            return queue == null ? null : sQueueThread?.GetValue(queue) as Thread;
         }
 
         private static string TimerKey(IntPtr hwnd, IntPtr id)
@@ -224,9 +231,7 @@ namespace Belviren.Tools
             Thread owner = OwnerThread(hwnd);
             if (owner != null && owner != Thread.CurrentThread && owner.IsAlive)
             {
-                Type msgType = sForms.GetType("System.Windows.Forms.Msg");
-                return (bool)sForms.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), msgType, typeof(IntPtr), typeof(IntPtr) }, null)
-                    .Invoke(null, new object[] { hwnd, Enum.ToObject(msgType, msg), wParam, lParam });
+                return (bool)sXplatPostMessage.Invoke(null, new object[] { hwnd, Enum.ToObject(sMsgType, msg), wParam, lParam });
             }
             return Deliver(hwnd, msg, wParam, lParam);
         }
