@@ -21,7 +21,7 @@ namespace Tests.Engine
             File.WriteAllText(inFile, input);
             File.Delete(outFile);
             home.Run("--batch --yes --pinentry-mode loopback --passphrase \"\" --trust-model always --armor --output \"" + outFile + "\" " + args + " \"" + inFile + "\"");
-            return File.ReadAllText(outFile);
+            return File.ReadAllText(outFile).Replace("\n", "\r\n"); // mail lines end in CRLF
         }
 
         private static (string Rita, string Sam) Keys(TempGpgHome home)

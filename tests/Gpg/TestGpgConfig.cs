@@ -41,7 +41,7 @@ namespace Tests.Gpg
         public BoolConfigProperty GpgUseBlockingWait { get; } = Bool("GpgUseBlockingWait");
 
         public string GnuPGComment => string.Empty;
-        public BoolConfigProperty UseInternalPacketParser { get; } = Bool("UseInternalPacketParser");
+        public BoolConfigProperty UseInternalPacketParser { get; } = Bool("UseInternalPacketParser", true);
         public BoolConfigProperty UseGPGFileExtension { get; } = Bool("UseGPGFileExtension");
         public BoolConfigProperty HideAttachmentFileName { get; } = Bool("HideAttachmentFileName");
         public BoolConfigProperty OpenPGP_HideGnuPGHeaders { get; } = Bool("OpenPGP_HideGnuPGHeaders");

@@ -182,12 +182,12 @@ namespace PGPWhitespaceFixer
             string crc = string.Empty;
 
             int indexOfEqual = content.LastIndexOf("\r\n=", StringComparison.Ordinal);
-            if (indexOfEqual < 0 || indexOfEqual >= (content.Length - 4))
+            if (indexOfEqual < 0 || indexOfEqual + 2 >= (content.Length - 4))
             {
                 return crc;
             }
 
-            crc = content.Substring(indexOfEqual, 5);
+            crc = content.Substring(indexOfEqual + 2, 5);
             content = content.Substring(0, indexOfEqual);
 
             return crc;
