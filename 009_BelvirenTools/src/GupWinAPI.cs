@@ -76,24 +76,29 @@ namespace Belviren.Tools
             return hwnd.ToInt64() + ":" + id.ToInt64();
         }
 
-        /// <summary>Calls the message procedure of the window (NativeWindow or control) behind hwnd.</summary>
+        /// <summary>
+        /// Calls the message procedure of the window (NativeWindow or control) behind hwnd. As in
+        /// WinForms' window callback, an exception from it goes to Application.OnThreadException.
+        /// </summary>
         private static bool Deliver(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
         {
             Message m = Message.Create(hwnd, msg, wParam, lParam);
             object[] args = { m };
             NativeWindow window = NativeWindow.FromHandle(hwnd);
-            if (window != null)
+            Control control = window == null ? ControlOf(hwnd) : null;
+            if (window == null && control == null)
             {
-                sWndProc.Invoke(window, args);
-                return true;
+                return false;
             }
-            Control control = ControlOf(hwnd);
-            if (control != null)
+            try
             {
-                sControlWndProc.Invoke(control, args);
-                return true;
+                (window != null ? sWndProc : sControlWndProc).Invoke((object)window ?? control, args);
             }
-            return false;
+            catch (TargetInvocationException ex)
+            {
+                Application.OnThreadException(ex.InnerException);
+            }
+            return true;
         }
 
         private static void RememberWindowThread(IntPtr hwnd)

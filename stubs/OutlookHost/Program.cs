@@ -37,6 +37,8 @@ namespace OutlookHost
                 }
             }
             System.Windows.Forms.Application.EnableVisualStyles();
+            // As in Outlook, an exception from the add-in's window procedures is reported and the host goes on.
+            System.Windows.Forms.Application.ThreadException += (s, e) => Console.Error.WriteLine("add-in: " + e.Exception);
 
             var application = new OlApplication();
             var mails = new List<OlMail>();
