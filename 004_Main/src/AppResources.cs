@@ -40,7 +40,7 @@ internal static class AppResources
     public static string Infinity => nameof(Infinity);
     public static Image InfoBanner => Blank();
     public static string InfoFormSeperator => nameof(InfoFormSeperator);
-    public static string KeyFile => nameof(KeyFile);
+    public static string KeyFile => nameof(KeyFile) + "|*.lic"; // a file-dialog filter: its name, then the licence file pattern
     public static string LanguagePageDescription => nameof(LanguagePageDescription);
     public static string LanguagePageTitle => nameof(LanguagePageTitle);
     public static string LicenseAsString_MinVersion => nameof(LicenseAsString_MinVersion);

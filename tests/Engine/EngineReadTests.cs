@@ -1,7 +1,10 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Belviren.GPG;
+using Belviren.GPG4O.Main;
+using Belviren.GPG4O.Main.Models;
 using Belviren.GpgQueue;
 using Belviren.OLCryptoEngine.ItemProcessor;
 using Belviren.OLKernel.ObjectLayer;
@@ -32,6 +35,19 @@ namespace Tests.Engine
             return (rita, sam);
         }
 
+        // A PGP/MIME mail encrypted to Rita and signed by Sam, as Outlook shows it.
+        private static OlMail ReceivePgpMime(TempGpgHome home, (string Rita, string Sam) keys)
+        {
+            string inner = "Content-Type: text/plain; charset=utf-8\r\n\r\nHello Rita, the meeting is at noon.\r\n";
+            string encrypted = Gpg(home, inner, "-r " + keys.Rita + " -u " + keys.Sam + " --sign --encrypt");
+            string raw = "Content-Type: multipart/encrypted; protocol=\"application/pgp-encrypted\"; boundary=\"b\"\r\n\r\n"
+                + "--b\r\nContent-Type: application/pgp-encrypted\r\n\r\nVersion: 1\r\n\r\n"
+                + "--b\r\nContent-Type: application/octet-stream; name=\"encrypted.asc\"\r\n\r\n" + encrypted + "\r\n--b--\r\n";
+            return EngineHost.Instance.Receive("PGP/MIME", string.Empty, raw,
+                ("ATT00001.dat", "application/pgp-encrypted", Encoding.ASCII.GetBytes("Version: 1\r\n")),
+                ("encrypted.asc", "application/octet-stream", Encoding.ASCII.GetBytes(encrypted)));
+        }
+
         // The decryption's result stays NotProcessed: 003 reads DECRYPTION_OKAY through a hidden string
         // (ObfuscatedStrings -2086723759), so the decrypted view is not built; the decrypted MIME and the
         // signature's result are on the mail's processor.
@@ -40,15 +56,7 @@ namespace Tests.Engine
         {
             using (var home = new TempGpgHome())
             {
-                var keys = Keys(home);
-                string inner = "Content-Type: text/plain; charset=utf-8\r\n\r\nHello Rita, the meeting is at noon.\r\n";
-                string encrypted = Gpg(home, inner, "-r " + keys.Rita + " -u " + keys.Sam + " --sign --encrypt");
-                string raw = "Content-Type: multipart/encrypted; protocol=\"application/pgp-encrypted\"; boundary=\"b\"\r\n\r\n"
-                    + "--b\r\nContent-Type: application/pgp-encrypted\r\n\r\nVersion: 1\r\n\r\n"
-                    + "--b\r\nContent-Type: application/octet-stream; name=\"encrypted.asc\"\r\n\r\n" + encrypted + "\r\n--b--\r\n";
-                OlMail mail = EngineHost.Instance.Receive("PGP/MIME", string.Empty, raw,
-                    ("ATT00001.dat", "application/pgp-encrypted", Encoding.ASCII.GetBytes("Version: 1\r\n")),
-                    ("encrypted.asc", "application/octet-stream", Encoding.ASCII.GetBytes(encrypted)));
+                OlMail mail = ReceivePgpMime(home, Keys(home));
 
                 CryptoProcessorMail processor = EngineHost.Instance.Read(mail);
 
@@ -77,6 +85,61 @@ namespace Tests.Engine
                 OlMail bad = EngineHost.Instance.Receive("tampered", tampered, tampered);
                 processor = EngineHost.Instance.Read(bad);
                 Assert.Equal(GnuPG.SignInfo.SignBad, ((IQTaskResultDecryptVerify)processor.FinalCryptoResult).VerifyResult.SignatureStatus);
+            }
+        }
+
+        // The ribbon's folder decryption as its dialog runs it: a mail whose decrypted copy is not written counts
+        // among the failed ones (here the encrypted mail, as decryption success is a hidden string).
+        [Fact]
+        public void DecryptFolderExport_CountsMatchTheFilesWritten()
+        {
+            using (var home = new TempGpgHome())
+            {
+                OlMail encrypted = ReceivePgpMime(home, Keys(home));
+                OlMail plain = EngineHost.Instance.Receive("plain", "Hello Rita", string.Empty);
+                var folder = new OlFolder((OlStore)EngineHost.Instance.Inbox.Store, "Export");
+                folder.Add(encrypted);
+                folder.Add(plain);
+                string dir = Path.Combine(home.Dir, "export");
+                Directory.CreateDirectory(dir);
+                var model = new BulkMailExporterModel { OfficeFolderToExport = folder, PathForExport = dir, IncludeNonEncryptedMails = true };
+
+                EngineHost.Instance.OnUi(() => MailBulkExporter.Export(model, CancellationToken.None));
+
+                Assert.Equal(Directory.GetFiles(dir).Length, model.ResultModel.ExportedMails);
+                Assert.Equal(1, model.ResultModel.ExportedMails);
+                Assert.Single(model.ResultModel.MailsExitedWithError);
+            }
+        }
+
+        [Fact]
+        public void InlineSignedMail_ReadingPaneShowsItsSignatureState()
+        {
+            using (var home = new TempGpgHome())
+            {
+                var keys = Keys(home);
+                string signed = Gpg(home, "Hello Rita\r\n", "-u " + keys.Sam + " --clearsign");
+                OlMail mail = EngineHost.Instance.Receive("signed", signed, signed);
+                CryptoProcessorMail processor = EngineHost.Instance.Read(mail);
+                Belviren.GPG4O.Main.Config.Config.ResetConfig("Test" + System.Guid.NewGuid().ToString("N"));
+                try
+                {
+                    EngineHost.Instance.OnUi(() =>
+                    {
+                        // the strip as the engine has the add-in's GUIProxy place it over the read mail, then fed the verification's result
+                        using (var pane = new Belviren.GPG4O.Main.Forms.GPG_ReadingPane(OlAbstractLayer.Find<IMailItemLayer>(mail, false)))
+                        {
+                            var result = (IQTaskResultDecryptVerify)processor.FinalCryptoResult;
+                            pane.Notify(processor, new EventArgsCryptoResult(GnuPG.EncryptionInfo.NotProcessed, result.VerifyResult.SignatureStatus, string.Empty, result));
+                            Assert.Equal(AppResources.Text_ReadingPaneBaseText(), pane.Text);
+                        }
+                    });
+                }
+                finally
+                {
+                    Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(Belviren.GPG4O.Main.Config.Config.Instance.RegPathToCurrentConfig, false);
+                    Belviren.GPG4O.Main.Config.Config.ResetConfig(null);
+                }
             }
         }
 

@@ -57,6 +57,11 @@ namespace Tests.KeyManagement
                 PrimaryKey secretKey = Assert.Single(GnuPGKeyList.Instance().SecretKeys("carol@example.org"));
                 Assert.Equal(secretKey.Fingerprint, template.BestKeyId);
                 Assert.True(ReloadKey(template.BestKeyId).CanBeUsedForEncryption);
+
+                // gpg refuses a curve algorithm without its curve: false, as the dialog's failure branch expects
+                var refused = new KeyGenerationTemplate { Name = "Dave", MailAddress = "dave@example.org", Passphrase = "secret", Algorithm = Algorithm.ECDSA };
+                refused.Subkeys.Add(new KeyGenerationTemplate.SubkeyTemplate { Algorithm = Algorithm.RSA });
+                Assert.False(GnuPG.GenerateKeyPair(ref refused));
             }
         }
 

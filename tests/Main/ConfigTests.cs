@@ -49,5 +49,24 @@ namespace Tests.Main
                 }
             }
         }
+
+        [Fact]
+        public void LanguageTakesSupportedEntriesOnly()
+        {
+            Config.ResetConfig("Test" + Guid.NewGuid().ToString("N"));
+            Config config = Config.Instance;
+            try
+            {
+                // as the wizard's Finish stores the chosen language
+                config.Language.Value = "de-de";
+                Assert.Equal("de-DE", config.Language.Value);
+                Assert.Throws<NotSupportedException>(() => config.Language.Value = "fr-FR");
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(config.RegPathToCurrentConfig, false);
+                Config.ResetConfig(null);
+            }
+        }
     }
 }

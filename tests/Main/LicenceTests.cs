@@ -31,7 +31,8 @@ namespace Tests.Main
             {
                 File.WriteAllText(file, "-----BEGIN PGP SIGNED MESSAGE-----\nHash: SHA256\n\nLicense: Full\nExpires: 2099-12-31\n-----BEGIN PGP SIGNATURE-----\n\niQEzBAEBCAAdFiEE\n-----END PGP SIGNATURE-----\n");
 
-                Assert.False(LicenseInformationFacade.ImportLicenseFile(file, false));
+                // silent: the refusal's message box would wait for a click
+                Assert.False(LicenseInformationFacade.ImportLicenseFile(file, true));
                 Assert.False(FeatureManager.Instance.CanEncryptSign);
                 Assert.True(LicenseManager.IsDemoVersion());
             }

@@ -250,6 +250,7 @@ namespace Belviren.GPG
 
         /// <summary>
         /// Generates a key pair from the template (gpg's batch parameters); sets the template's BestKeyId to the new key's fingerprint.
+        /// False when gpg fails (e.g. no passphrase could be entered), as the key dialogs expect.
         /// </summary>
         public static bool GenerateKeyPair(ref KeyGenerationTemplate template)
         {
@@ -258,6 +259,11 @@ namespace Belviren.GPG
                 try
                 {
                     Run(wrapper, Encoding.UTF8.GetBytes(template.ToString()));
+                }
+                catch (GnuPGException ex)
+                {
+                    Belviren.Tools.Logging.GupLogger.LogException(ex, ExceptionIsNonCritical: true);
+                    return false;
                 }
                 finally
                 {

@@ -1,6 +1,7 @@
 /*
  * Saves one PGP mail for an export: as it is (encrypted), decrypted, or both, as the model asks.
- * File names are built from the mail's receive time and subject.
+ * File names are built from the mail's receive time and subject. A decrypted copy that could not
+ * be written is a failure.
  */
 using System;
 using System.IO;
@@ -27,7 +28,8 @@ namespace Belviren.GPG4O.Main
                 if (model.ExportPgpMailsAsDecryptedFiles)
                 {
                     ICryptoProcessorMail cryptoProcessor = model.MiLayer.GetItemProcessor<CryptoProcessorMail>(true);
-                    cryptoProcessor.SaveAsDecryptedIncludingNonPgpParts(model.FullFilePathDecryptedFile, model.OverrideExisting, OlSaveAsType.olMSG, model.IgnoreMdcError);
+                    if (cryptoProcessor.SaveAsDecryptedIncludingNonPgpParts(model.FullFilePathDecryptedFile, model.OverrideExisting, OlSaveAsType.olMSG, model.IgnoreMdcError) == null)
+                        throw new IOException("The decrypted mail was not written: " + model.FullFilePathDecryptedFile);
                 }
             }
             catch (Exception ex)

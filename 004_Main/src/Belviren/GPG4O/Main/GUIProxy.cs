@@ -66,9 +66,12 @@ namespace Belviren.GPG4O.Main
 
         public object CreateExtraPaneInspectorNotification(object inspector, object data) => null;
 
+        /// <summary>
+        /// Closing the pane form removes its container from the window too.
+        /// </summary>
         public void HideExtraPane(object extraPane)
         {
-            (extraPane as Form)?.Dispose();
+            (extraPane as Form)?.Close();
         }
 
         #endregion

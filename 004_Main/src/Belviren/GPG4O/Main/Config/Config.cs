@@ -587,8 +587,8 @@ namespace Belviren.GPG4O.Main.Config
 		/// <summary>
 		/// Probes the cache with no default first; only on a miss does it build the property with
 		/// its delegates and register it by calling GetPropObj again with that object. The setter
-		/// rejects with NotSupportedException any value it finds no match for among
-		/// SupportedLanguages, and the getter passes the stored value through
+		/// stores the SupportedLanguages entry that matches the value regardless of case and
+		/// rejects any other value with NotSupportedException, and the getter passes the stored value through
 		/// CorrectConfigLanguage.
 		/// </summary>
 		public StringConfigProperty Language
@@ -603,12 +603,11 @@ namespace Belviren.GPG4O.Main.Config
 					{
 						HandleSettingValue = delegate (string a)
 						{
-							string lowered = a.ToLower();
 							foreach (string supportedLanguage in Config.SupportedLanguages)
 							{
-								if (supportedLanguage == lowered)
+								if (string.Equals(supportedLanguage, a, StringComparison.OrdinalIgnoreCase))
 								{
-									return lowered;
+									return supportedLanguage;
 								}
 							}
 							throw new NotSupportedException(StringTable.Get(951938404));

@@ -659,7 +659,7 @@ namespace Belviren.GPG4O.Main.Forms
         /// </summary>
         private bool IsMdcMissingOrWrong(CryptoProcessorMail cpmail)
         {
-            return (cpmail.FinalCryptoResult as QTaskResultDecryptVerify)?.DecryptionResult.MdcMissingOrWrong ?? false;
+            return (cpmail.FinalCryptoResult as QTaskResultDecryptVerify)?.DecryptionResult?.MdcMissingOrWrong ?? false;
         }
 
         private bool AskDecryptWithoutMdc()

@@ -189,11 +189,13 @@ public sealed class LicenseManager
 
     /// <summary>
     /// A licence file is taken only when its signature verifies against the maker's licence key,
-    /// which the project does not have: every file is refused.
+    /// which the project does not have: every file is refused, and unless silent the user is told.
     /// </summary>
     public static bool ChangeActiveToKeyfile(string keyFile, bool silent)
     {
         GupLogger.LogString("Licence file refused, its signature cannot be verified: " + keyFile, GupLogger.EGupLogType.Info);
+        if (!silent)
+            System.Windows.Forms.MessageBox.Show(AppResources.LicenseInvalid, AppResources.AppName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
         return false;
     }
 
