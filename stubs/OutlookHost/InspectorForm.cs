@@ -55,7 +55,8 @@ namespace OutlookHost
             fields.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
             if (compose)
             {
-                var send = new Button { Text = "Send", Dock = DockStyle.Fill };
+                // Send as the add-in finds Outlook's own button after processing a mail: control id 4256, class "Speichern"
+                var send = new Button { Text = "Send", Dock = DockStyle.Fill, Name = "Speichern", Tag = 4256 };
                 send.Click += (s, e) => Send();
                 var attach = new Button { Text = "Attach...", Dock = DockStyle.Top };
                 attach.Click += (s, e) => Attach();

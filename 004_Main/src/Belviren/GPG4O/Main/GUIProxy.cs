@@ -56,12 +56,24 @@ namespace Belviren.GPG4O.Main
         }
 
         /// <summary>
-        /// The add-in has no send-options or notification pane of its own: no pane is placed.
+        /// The send-options strip above a mail being composed in its own window.
         /// </summary>
-        public object CreateExtraPaneSendOptionsInspector(object inspector, object data) => null;
+        public object CreateExtraPaneSendOptionsInspector(object inspector, object data)
+        {
+            return new ExtraPaneInspector().Show<GPG_SendOptionsPane>(inspector, data);
+        }
 
-        public object CreateExtraPaneSendOptionsInlineResponse(object explorer, object data) => null;
+        /// <summary>
+        /// The send-options strip above an inline reply in the explorer's reading area.
+        /// </summary>
+        public object CreateExtraPaneSendOptionsInlineResponse(object explorer, object data)
+        {
+            return new ExtraPaneInlineResponse().Show<GPG_SendOptionsPane>(explorer, data);
+        }
 
+        /// <summary>
+        /// The add-in has no notification pane of its own: no pane is placed.
+        /// </summary>
         public object CreateExtraPaneExplorerNotification(object explorer, object data) => null;
 
         public object CreateExtraPaneInspectorNotification(object inspector, object data) => null;
