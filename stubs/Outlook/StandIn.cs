@@ -480,7 +480,8 @@ namespace OutlookStandIn
             props["SenderEmailAddress"] = string.Empty;
             props["SenderName"] = string.Empty;
             props["SentOnBehalfOfName"] = string.Empty;
-            props["ConversationIndex"] = string.Empty;
+            // as Outlook gives every item: a reserved byte, five bytes of the time, a GUID (hex)
+            props["ConversationIndex"] = "01" + DateTime.UtcNow.ToFileTimeUtc().ToString("X16").Substring(0, 10) + BitConverter.ToString(recordKey).Replace("-", string.Empty);
             Recipients = new OlRecipients(this);
             Attachments = new OlAttachments(this);
             UserProperties = new OlUserProperties();
