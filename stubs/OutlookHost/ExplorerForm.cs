@@ -1,7 +1,7 @@
 /*
  * Part of the Outlook host stand-in: the explorer window. It shows a folder's mails (inbox, sent
- * items, drafts), the reading area with the selected mail's header, attachments and body, and the
- * add-in's ribbon; selecting mails and attachments goes through the stand-in explorer, which raises
+ * items, drafts), the reading area with the selected mail's header, attachments and body, Reply,
+ * Reply all and Forward on it, and the add-in's ribbon; selecting mails and attachments goes through the stand-in explorer, which raises
  * Outlook's events. The reading area's panels are named after the Outlook window classes the
  * add-in looks for when it places its pane.
  */
@@ -51,6 +51,7 @@ namespace OutlookHost
             list.Controls.Add(m_Items);
             list.Controls.Add(m_Folders);
             list.Controls.Add(newMail);
+            list.Controls.Add(ResponseButtons(application, () => m_Shown));
 
             // reading area, a child of the window as in Outlook: AWFC_OlBodyRenderWindow > NetUIDockWindow
             // (the pane's place) > NetUIDockWindow (body) > NetUISign (header, separator 4332, body 4159)
@@ -129,8 +130,24 @@ namespace OutlookHost
         }
 
         /// <summary>
-        /// Gives a window to every inspector the add-in opened, and shows mails that arrived in
-        /// the shown folder (sent items after a send).
+        /// Reply, Reply all and Forward on a mail: the stand-in mail item's own methods, which raise
+        /// Outlook's events; the new mail is displayed and gets its compose window from WatchWindows.
+        /// </summary>
+        internal static Control ResponseButtons(OlApplication application, Func<OlMail> mail)
+        {
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 30 };
+            foreach (var (text, respond) in new (string, Func<OlMail, object>)[] { ("Reply", m => m.Reply()), ("Reply all", m => m.Reply(true)), ("Forward", m => m.Forward()) })
+            {
+                var button = new Button { Text = text, AutoSize = true };
+                button.Click += (s, e) => { if (mail() != null && respond(mail()) is OlMail response) application.Display(response); };
+                buttons.Controls.Add(button);
+            }
+            return buttons;
+        }
+
+        /// <summary>
+        /// Gives a window to every inspector without one (opened by the add-in, or a reply or
+        /// forward), and shows mails that arrived in the shown folder (sent items after a send).
         /// </summary>
         private void WatchWindows()
         {

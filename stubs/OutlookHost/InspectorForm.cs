@@ -1,6 +1,7 @@
 /*
  * Part of the Outlook host stand-in: a mail's own window (inspector). A mail not yet sent opens
- * for composing (To, Subject, Body, attachments, Send), a received or sent one for reading. Field
+ * for composing (To, Subject, Body, attachments, Send), a received or sent one for reading (with
+ * Reply, Reply all, Forward). Field
  * edits are written to the stand-in mail item, the add-in's changes to the item are shown, and
  * closing the window closes the inspector (the add-in may refuse).
  */
@@ -68,6 +69,10 @@ namespace OutlookHost
             var content = new Panel { Dock = DockStyle.Fill, Tag = 103 };
             content.Controls.Add(m_Body);
             content.Controls.Add(fields);
+            if (!compose)
+            {
+                content.Controls.Add(ExplorerForm.ResponseButtons(application, () => m_Mail));
+            }
             Controls.Add(content);
             if (ribbon != null)
             {
