@@ -20,6 +20,8 @@ namespace Belviren.OutlookCommon.TXPanel
         protected PaneForm()
         {
             PaneFormLogger.Counter++;
+            // A child window starts at its parent's top left (Mono cascades a default location).
+            StartPosition = FormStartPosition.Manual;
             m_oExtraPaneInjected = null;
             m_hParent = IntPtr.Zero;
             m_iDpiReference = GupDpiAPI.GetDpiForWindow(Handle);
