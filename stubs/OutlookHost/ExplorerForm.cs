@@ -1,9 +1,9 @@
 /*
  * Part of the Outlook host stand-in: the explorer window. It shows a folder's mails (inbox, sent
  * items, drafts), the reading area with the selected mail's header, attachments and body, Reply,
- * Reply all and Forward on it, and the add-in's ribbon; selecting mails and attachments goes through the stand-in explorer, which raises
- * Outlook's events. The reading area's panels are named after the Outlook window classes the
- * add-in looks for when it places its pane.
+ * Reply all and Forward on it, and the add-in's ribbon; selecting mails and attachments goes
+ * through the stand-in explorer, which raises Outlook's events. The reading area's panels are
+ * named after the Outlook window classes the add-in looks for when it places its pane.
  */
 using System;
 using System.Collections.Generic;
@@ -172,10 +172,8 @@ namespace OutlookHost
             }
             m_Items.EndUpdate();
             m_ShownCount = Explorer.CurrentFolder.Items.Count;
-            if (m_Items.SelectedItems.Count == 0)
-            {
-                ShowMail(null);
-            }
+            // the rebuilt list has nothing selected: as in Outlook, the explorer's selection changes with it
+            SelectMail();
         }
 
         private void SelectMail()

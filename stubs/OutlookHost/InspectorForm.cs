@@ -1,9 +1,9 @@
 /*
  * Part of the Outlook host stand-in: a mail's own window (inspector). A mail not yet sent opens
  * for composing (To, Subject, Body, attachments, Send), a received or sent one for reading (with
- * Reply, Reply all, Forward). Field
- * edits are written to the stand-in mail item, the add-in's changes to the item are shown, and
- * closing the window closes the inspector (the add-in may refuse).
+ * Reply, Reply all, Forward). Field edits are written to the stand-in mail item, the add-in's
+ * changes to the item are shown, and closing the window closes the inspector (the add-in may
+ * refuse).
  */
 using System;
 using System.Drawing;
