@@ -68,7 +68,7 @@ namespace Tests.Engine
         }
 
         [Fact]
-        public void InlineSignedMail_VerifiesAndATamperedOneDoesNot()
+        public void InlineSignedMail_VerifiesOnItsReadingPane_ATamperedOneDoesNot()
         {
             using (var home = new TempGpgHome())
             {
@@ -80,6 +80,25 @@ namespace Tests.Engine
                 Assert.Equal(GnuPG.SignInfo.SignOK, ((IQTaskResultDecryptVerify)processor.FinalCryptoResult).VerifyResult.SignatureStatus);
                 Assert.True(processor.IsProcessed);
                 Assert.DoesNotContain("BEGIN PGP", good.Body);
+                Belviren.GPG4O.Main.Config.Config.ResetConfig("Test" + System.Guid.NewGuid().ToString("N"));
+                try
+                {
+                    EngineHost.Instance.OnUi(() =>
+                    {
+                        // the strip as the engine has the add-in's GUIProxy place it over the read mail, then fed the verification's result
+                        using (var pane = new Belviren.GPG4O.Main.Forms.GPG_ReadingPane(OlAbstractLayer.Find<IMailItemLayer>(good, false)))
+                        {
+                            var result = (IQTaskResultDecryptVerify)processor.FinalCryptoResult;
+                            pane.Notify(processor, new EventArgsCryptoResult(GnuPG.EncryptionInfo.NotProcessed, result.VerifyResult.SignatureStatus, string.Empty, result));
+                            Assert.Equal(AppResources.Text_ReadingPaneBaseText(), pane.Text);
+                        }
+                    });
+                }
+                finally
+                {
+                    Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(Belviren.GPG4O.Main.Config.Config.Instance.RegPathToCurrentConfig, false);
+                    Belviren.GPG4O.Main.Config.Config.ResetConfig(null);
+                }
 
                 string tampered = signed.Replace("Hello Rita", "Hello Eve!");
                 OlMail bad = EngineHost.Instance.Receive("tampered", tampered, tampered);
@@ -109,37 +128,6 @@ namespace Tests.Engine
                 Assert.Equal(Directory.GetFiles(dir).Length, model.ResultModel.ExportedMails);
                 Assert.Equal(1, model.ResultModel.ExportedMails);
                 Assert.Single(model.ResultModel.MailsExitedWithError);
-            }
-        }
-
-        [Fact]
-        public void InlineSignedMail_ReadingPaneShowsItsSignatureState()
-        {
-            using (var home = new TempGpgHome())
-            {
-                var keys = Keys(home);
-                string signed = Gpg(home, "Hello Rita\r\n", "-u " + keys.Sam + " --clearsign");
-                OlMail mail = EngineHost.Instance.Receive("signed", signed, signed);
-                CryptoProcessorMail processor = EngineHost.Instance.Read(mail);
-                Belviren.GPG4O.Main.Config.Config.ResetConfig("Test" + System.Guid.NewGuid().ToString("N"));
-                try
-                {
-                    EngineHost.Instance.OnUi(() =>
-                    {
-                        // the strip as the engine has the add-in's GUIProxy place it over the read mail, then fed the verification's result
-                        using (var pane = new Belviren.GPG4O.Main.Forms.GPG_ReadingPane(OlAbstractLayer.Find<IMailItemLayer>(mail, false)))
-                        {
-                            var result = (IQTaskResultDecryptVerify)processor.FinalCryptoResult;
-                            pane.Notify(processor, new EventArgsCryptoResult(GnuPG.EncryptionInfo.NotProcessed, result.VerifyResult.SignatureStatus, string.Empty, result));
-                            Assert.Equal(AppResources.Text_ReadingPaneBaseText(), pane.Text);
-                        }
-                    });
-                }
-                finally
-                {
-                    Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(Belviren.GPG4O.Main.Config.Config.Instance.RegPathToCurrentConfig, false);
-                    Belviren.GPG4O.Main.Config.Config.ResetConfig(null);
-                }
             }
         }
 
