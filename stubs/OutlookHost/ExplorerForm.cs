@@ -139,7 +139,7 @@ namespace OutlookHost
             foreach (var (text, respond) in new (string, Func<OlMail, object>)[] { ("Reply", m => m.Reply()), ("Reply all", m => m.Reply(true)), ("Forward", m => m.Forward()) })
             {
                 var button = new Button { Text = text, AutoSize = true };
-                button.Click += (s, e) => { if (mail() != null && respond(mail()) is OlMail response) application.Display(response); };
+                button.Click += (s, e) => { if (mail() is OlMail shown && respond(shown) is OlMail response) application.Display(response); };
                 buttons.Controls.Add(button);
             }
             return buttons;

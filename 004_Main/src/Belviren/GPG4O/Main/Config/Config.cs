@@ -588,8 +588,8 @@ namespace Belviren.GPG4O.Main.Config
 		/// Probes the cache with no default first; only on a miss does it build the property with
 		/// its delegates and register it by calling GetPropObj again with that object. The setter
 		/// stores the SupportedLanguages entry that matches the value regardless of case and
-		/// rejects any other value with NotSupportedException, and the getter passes the stored value through
-		/// CorrectConfigLanguage.
+		/// rejects any other value with NotSupportedException, and the getter passes the stored
+		/// value through CorrectConfigLanguage.
 		/// </summary>
 		public StringConfigProperty Language
 		{
