@@ -1,4 +1,6 @@
 using System.IO;
+using System.Windows.Forms;
+using Belviren.GPG4O.Main.RuleEditor;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Xunit;
 
@@ -17,10 +19,15 @@ namespace Tests.Main
                 rules.LoadRules(dir);
                 Rule rule = new Rule { Name = "partners", Encrypt = SendOptions.Encrypt.Yes, Sign = SendOptions.Sign.No };
                 rule.Conditions.Add(new Condition(Condition.ConditionField.To, Condition.ConditionLike.EndsWith, "@partner.example"));
-                // As the rule editor's grid adds a rule and the overview saves on closing.
-                rule.ListIndex = rules.Rules.Count;
-                rules.Rules.Add(rule);
-                rules.Rules.updateRuleIndex();
+                // As the overview's grid adds a rule (a row of the grid) and the overview saves on closing.
+                using (var form = new Form())
+                {
+                    var grid = new RuleDataGrid();
+                    form.Controls.Add(grid);
+                    form.CreateControl();
+                    grid.AddRule(rule);
+                    Assert.Equal(1, grid.Count);
+                }
                 rules.SaveRules(null);
 
                 rules.LoadRules(dir);

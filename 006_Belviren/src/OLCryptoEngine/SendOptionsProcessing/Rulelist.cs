@@ -1,15 +1,16 @@
-using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
 
 namespace Belviren.OLCryptoEngine.SendOptionsProcessing
 {
     /// <summary>
-    /// The sending rules in their order.
+    /// The sending rules in their order; a grid bound to it follows its changes.
     /// </summary>
-    public class Rulelist : List<Rule>
+    public class Rulelist : BindingList<Rule>
     {
         public Rule Find(string name)
         {
-            return Find(r => r.Name == name);
+            return this.FirstOrDefault(r => r.Name == name);
         }
 
         public void updateRuleIndex()

@@ -375,8 +375,10 @@ namespace Belviren.GPG4O.Main.RuleEditor
         /// <param name="e">Emtpy event arguments</param>        
         private void dataGrid_SelectionChanged(Object sender, EventArgs e)
         {
-            // Nothing is computed when no handler is attached.
-            if (SelectionChange == null)
+            // Nothing is computed when no handler is attached. Mono's grid also changes its selection
+            // while it takes out a removed rule's row, before the row is gone; the rows then don't
+            // match the list, and the caller selects a row again once they do.
+            if (SelectionChange == null || dataGridView.RowCount != Rulemanager.Instance.Rules.Count)
             {
                 return;
             }
@@ -858,6 +860,8 @@ namespace Belviren.GPG4O.Main.RuleEditor
             if (disposing && (components != null))
             {
                 components.Dispose();
+                // Mono's grid keeps following the shared rule list after it is disposed, unless unbound.
+                dataGridView.DataSource = null;
             }
             base.Dispose(disposing);
         }
