@@ -77,6 +77,7 @@ namespace OutlookStandIn
     public class OlApplication : Microsoft.Office.Interop.Outlook.Application
     {
         private object activeWindow;
+        private readonly List<object> loaded = new List<object>();
 
         public OlApplication(string profileName = "Outlook")
         {
@@ -113,8 +114,24 @@ namespace OutlookStandIn
 
         public object CreateItem(OlItemType ItemType) => new OlMail(this);
 
-        /// <summary>Host: Outlook loads an item (before showing it).</summary>
-        public void LoadItem(object item) => ItemLoad?.Invoke(item);
+        /// <summary>Host: Outlook loads an item (before showing it), once while a window shows it.</summary>
+        public void LoadItem(object item)
+        {
+            if (loaded.Contains(item)) return;
+            loaded.Add(item);
+            ItemLoad?.Invoke(item);
+        }
+
+        /// <summary>Outlook releases (Unload) each loaded item that no explorer selects and no inspector shows.</summary>
+        internal void ReleaseItems()
+        {
+            foreach (var item in loaded.Where(i => !Explorers.List.OfType<OlExplorer>().Any(e => e.Selects(i))
+                && !Inspectors.List.Any(n => n.CurrentItem == i)).ToList())
+            {
+                loaded.Remove(item);
+                (item as OlMail)?.RaiseUnload();
+            }
+        }
 
         /// <summary>Host: opens an explorer on a folder.</summary>
         public OlExplorer OpenExplorer(OlFolder folder)
@@ -133,7 +150,7 @@ namespace OutlookStandIn
             if (!Inspectors.List.Contains(inspector))
             {
                 LoadItem(item);
-                if (item.RaiseOpen()) return null;
+                if (item.RaiseOpen()) { ReleaseItems(); return null; }
                 Inspectors.List.Add(inspector);
             }
             Activate(inspector);
@@ -152,6 +169,7 @@ namespace OutlookStandIn
             Inspectors.List.Remove(window as Inspector);
             Explorers.List.Remove(window as Explorer);
             if (activeWindow == window) activeWindow = Inspectors.List.LastOrDefault() ?? (object)Explorers.List.LastOrDefault();
+            ReleaseItems();
         }
 
         internal void RaiseSent(OlMail mail) => ItemSent?.Invoke(mail);
@@ -348,12 +366,14 @@ namespace OutlookStandIn
         {
             selection.Remove(Item);
             ChangedSelection();
+            application.ReleaseItems();
         }
 
         public void ClearSelection()
         {
             selection.Clear();
             ChangedSelection();
+            application.ReleaseItems();
         }
 
         /// <summary>Host: the user selects these items (ItemLoad, SelectionChange, then Read of a single mail).</summary>
@@ -364,7 +384,10 @@ namespace OutlookStandIn
             selection.AddRange(items);
             ChangedSelection();
             if (items.Length == 1) (items[0] as OlMail)?.RaiseRead();
+            application.ReleaseItems();
         }
+
+        internal bool Selects(object item) => selection.Contains(item);
 
         /// <summary>Host: the user selects attachments of the shown mail.</summary>
         public void SelectAttachments(params Attachment[] attachments)
