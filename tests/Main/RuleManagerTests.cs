@@ -19,7 +19,9 @@ namespace Tests.Main
                 rules.LoadRules(dir);
                 Rule rule = new Rule { Name = "partners", Encrypt = SendOptions.Encrypt.Yes, Sign = SendOptions.Sign.No };
                 rule.Conditions.Add(new Condition(Condition.ConditionField.To, Condition.ConditionLike.EndsWith, "@partner.example"));
-                // As the overview's grid adds a rule (a row of the grid) and the overview saves on closing.
+                // As the overview's grid adds a rule (a row of the grid) and the overview saves on closing; the engine's UI
+                // thread first: Mono's WinForms synchronization contexts all post to the thread that made the first one
+                _ = Tests.Engine.EngineHost.Instance;
                 using (var form = new Form())
                 {
                     var grid = new RuleDataGrid();
