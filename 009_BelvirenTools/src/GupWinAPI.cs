@@ -143,6 +143,11 @@ namespace Belviren.Tools
                     return (uint)thread;
                 }
             }
+            Thread owner = OwnerThread(hwnd);
+            if (owner != null)
+            {
+                return (uint)owner.ManagedThreadId;
+            }
             return control != null ? 0u : GetCurrentThreadId();
         }
 
@@ -234,9 +239,9 @@ namespace Belviren.Tools
                 return false;
             }
             Thread owner = OwnerThread(hwnd);
-            if (owner != null && owner != Thread.CurrentThread && owner.IsAlive)
+            if (owner != null && owner != Thread.CurrentThread)
             {
-                return (bool)sXplatPostMessage.Invoke(null, new object[] { hwnd, Enum.ToObject(sMsgType, msg), wParam, lParam });
+                return owner.IsAlive && (bool)sXplatPostMessage.Invoke(null, new object[] { hwnd, Enum.ToObject(sMsgType, msg), wParam, lParam });
             }
             return Deliver(hwnd, msg, wParam, lParam);
         }

@@ -155,7 +155,8 @@ namespace Belviren.Tools.Logging
             System.Diagnostics.Trace.WriteLine(line);
             lock (_lock)
             {
-                if (_writer != null)
+                // At process exit the runtime may already have finalized the file stream.
+                if (_writer != null && _writer.BaseStream.CanWrite)
                 {
                     _writer.WriteLine(line);
                 }
