@@ -78,8 +78,16 @@ namespace Belviren.GPG4O.Main.RuleEditor
             // in InitializeComponent, so row indexes match list indexes.
             dataGridView.DataSource = Rulemanager.Instance.Rules;
             dataGridView.Refresh();
+            // Mono's grid raises DataBindingComplete only when the list is reset, not when a rule is
+            // added or removed, so the no-data label follows the list itself.
+            Rulemanager.Instance.Rules.ListChanged += OnRulesListChanged;
             // Column 0 is shown only when at least one rule is defect.
             updateDefectRuleColumnVisibility();
+        }
+
+        private void OnRulesListChanged(object sender, ListChangedEventArgs e)
+        {
+            lblNoDataText.Visible = Rulemanager.Instance.Rules.Count <= 0;
         }
 
         /// <summary>
@@ -862,6 +870,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
                 components.Dispose();
                 // Mono's grid keeps following the shared rule list after it is disposed, unless unbound.
                 dataGridView.DataSource = null;
+                Rulemanager.Instance.Rules.ListChanged -= OnRulesListChanged;
             }
             base.Dispose(disposing);
         }
