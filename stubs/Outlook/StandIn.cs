@@ -122,7 +122,8 @@ namespace OutlookStandIn
             ItemLoad?.Invoke(item);
         }
 
-        /// <summary>Outlook releases (Unload) each loaded item that no explorer selects and no inspector shows.</summary>
+        /// <summary>Outlook releases (Unload) each loaded item that no explorer selects and no inspector shows;
+        /// the store keeps no unsaved changes.</summary>
         internal void ReleaseItems()
         {
             foreach (var item in loaded.Where(i => !Explorers.List.OfType<OlExplorer>().Any(e => e.Selects(i))
@@ -130,6 +131,7 @@ namespace OutlookStandIn
             {
                 loaded.Remove(item);
                 (item as OlMail)?.RaiseUnload();
+                (item as OlMail)?.Discard();
             }
         }
 
@@ -450,9 +452,18 @@ namespace OutlookStandIn
 
         public void Display(object Modal) => application.Display(item);
 
+        private bool closing;
+
+        /// <summary>Close is raised once per closing, also when a handler closes the item itself.</summary>
         public void Close(OlInspectorClose SaveMode)
         {
-            if (item.RaiseClose()) return;
+            if (!closing)
+            {
+                closing = true;
+                bool cancel = item.RaiseClose();
+                closing = false;
+                if (cancel || item.Inspector != this) return;
+            }
             if (SaveMode == OlInspectorClose.olSave) item.Save();
             else if (SaveMode == OlInspectorClose.olDiscard) item.Discard();
             item.Inspector = null;
@@ -673,8 +684,7 @@ namespace OutlookStandIn
             bool c = false;
             write?.Invoke(ref c);
             if (c) return;
-            savedProps = new Dictionary<string, object>(props);
-            savedMapi = ((OlPropertyAccessor)PropertyAccessor).Copy();
+            Keep();
             if (Parent == null && application.Session.Accounts.Count > 0)
                 ((OlAccount)application.Session.Accounts[1]).DeliveryStore.Folder(OlDefaultFolders.olFolderDrafts).Add(this);
             AssignEntryId();
@@ -696,11 +706,12 @@ namespace OutlookStandIn
             if (c) return;
             Sent = true;
             SentOn = DateTime.Now;
-            if (Inspector != null) { Inspector.Window = null; application.Closed(Inspector); Inspector = null; }
             var account = (SendUsingAccount ?? (application.Session.Accounts.Count > 0 ? application.Session.Accounts[1] : null)) as OlAccount;
             if (string.IsNullOrEmpty(SenderEmailAddress) && account != null) { SenderEmailAddress = account.SmtpAddress; SenderName = account.DisplayName; }
             account?.DeliveryStore.Folder(OlDefaultFolders.olFolderSentMail).Add(this);
+            Keep();
             Saved = true;
+            if (Inspector != null) { Inspector.Window = null; application.Closed(Inspector); Inspector = null; }
             application.RaiseSent(this);
         }
 
@@ -710,9 +721,15 @@ namespace OutlookStandIn
             Sent = true;
             SentOn = sentOn;
             ReceivedTime = receivedTime;
+            Keep();
+            Saved = true;
+        }
+
+        /// <summary>The store's copy of the item: what Discard goes back to.</summary>
+        private void Keep()
+        {
             savedProps = new Dictionary<string, object>(props);
             savedMapi = ((OlPropertyAccessor)PropertyAccessor).Copy();
-            Saved = true;
         }
 
         internal void AssignEntryId()

@@ -79,14 +79,21 @@ namespace OutlookHost
             {
                 Console.Error.WriteLine("The add-in did not start: " + ex);
             }
+            // The loop ends through a context without a main form: Mono posts its quit message to the main
+            // form's window, and drops it when that window's X events are handled first.
+            var context = new ApplicationContext();
             explorer.FormClosed += (s, e) =>
             {
                 if (started)
                 {
                     addIn.Shutdown();
                 }
+                context.ExitThread();
             };
-            System.Windows.Forms.Application.Run(explorer);
+            explorer.Show();
+            System.Windows.Forms.Application.Run(context);
+            // Outlook ends its process when it closes, also when an add-in has left threads running.
+            System.Environment.Exit(0);
         }
 
         /// <summary>
