@@ -130,8 +130,11 @@ namespace OutlookStandIn
                 && !Inspectors.List.Any(n => n.CurrentItem == i)).ToList())
             {
                 loaded.Remove(item);
-                (item as OlMail)?.RaiseUnload();
-                (item as OlMail)?.Discard();
+                if (item is OlMail mail)
+                {
+                    mail.RaiseUnload();
+                    mail.Discard();
+                }
             }
         }
 
