@@ -79,21 +79,25 @@ namespace OutlookHost
             {
                 Console.Error.WriteLine("The add-in did not start: " + ex);
             }
-            // The loop ends through a context without a main form: Mono posts its quit message to the main
-            // form's window, and drops it when that window's X events are handled first.
-            var context = new ApplicationContext();
+            // Outlook closes the windows of its process and ends it when it quits, also when an add-in has left
+            // threads running. The add-in's forms still open on this thread are closed first, so that the runtime
+            // does not finalize them and their images in no set order. The process ends here rather than after the
+            // loop: Mono posts its quit message through the thread's current context, which a dialog that threw
+            // while it was being shown (the key preview, see README) leaves behind, and the message is then lost.
             explorer.FormClosed += (s, e) =>
             {
                 if (started)
                 {
                     addIn.Shutdown();
                 }
-                context.ExitThread();
+                foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f != explorer && !f.InvokeRequired).ToList())
+                {
+                    form.Close();
+                }
+                System.Environment.Exit(0);
             };
             explorer.Show();
-            System.Windows.Forms.Application.Run(context);
-            // Outlook ends its process when it closes, also when an add-in has left threads running.
-            System.Environment.Exit(0);
+            System.Windows.Forms.Application.Run();
         }
 
         /// <summary>
