@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Belviren.KeyManagement;
 using Belviren.Tools;
 using Microsoft.Win32;
 using Xunit;
@@ -43,6 +45,22 @@ namespace Tests.Tools
             var timeout = new IntConfigProperty(ConfPath, PolicyPath, "Timeout", 15000);
             Assert.True(timeout.IsReadOnly);
             Assert.Equal(200, timeout.Value);
+        }
+
+        [Fact]
+        public void KeyManagerColumnStateIsReadBack()
+        {
+            // as the key manager stores its grid columns and column menu items on close
+            new ColumnSettingsConfigProperty(ConfPath, PolicyPath, "Columns").Value = new List<ColumnSetting>
+            {
+                new ColumnSetting("Key", 2, 120, true),
+                new ColumnSetting("ShowExpired", true)
+            };
+
+            List<ColumnSetting> columns = new ColumnSettingsConfigProperty(ConfPath, PolicyPath, "Columns").Value;
+            Assert.Equal(2, columns.Count);
+            Assert.Equal(120, columns[0].GetWidth());
+            Assert.True(columns[1].GetIsChecked());
         }
     }
 }

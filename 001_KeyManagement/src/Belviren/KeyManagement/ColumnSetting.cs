@@ -24,6 +24,11 @@ namespace Belviren.KeyManagement
         /// <param name="serializedInput">string to be deserialized</param>
         public ColumnSetting(string serializedInput)
         {
+            // ToString ends its output with a semicolon; drop it so the last field is "Checked=x"
+            if (serializedInput.EndsWith(";", StringComparison.Ordinal))
+            {
+                serializedInput = serializedInput.Remove(serializedInput.Length - 1);
+            }
             // Find the last semicolon to drop the terminating "Checked=x"
             int lastSemicolonIdx = serializedInput.LastIndexOf(';');
             // Fields are read by their place from the end, not by key, so the segments must come
