@@ -47,6 +47,7 @@ namespace Belviren.KeyManagement
 		public GetPassphraseDialog()
 		{
 			InitializeComponent();
+			mLastExpiration = textBoxExpire.Text;
 		}
 
 		/// <summary>
