@@ -48,14 +48,17 @@ namespace Belviren.KeyManagement
         /// valid one.
         /// </summary>
         private ImageList mStatusImages = new ImageList();
+        private readonly List<Bitmap> mStatusBitmaps = new List<Bitmap>();
 
         protected KeyDetailsPage()
         {
             InitializeComponent();
-            mStatusImages.Images.Add(new Bitmap(UiResources.ResourceImage41()));
+            mStatusBitmaps.Add(new Bitmap(UiResources.ResourceImage41()));
+            mStatusImages.Images.Add(mStatusBitmaps[0]);
             // Slot 1 is a blank 1×1 bitmap, so a valid page shows next to nothing but still
             // returns a non-null Image.
-            mStatusImages.Images.Add(new Bitmap(1, 1));
+            mStatusBitmaps.Add(new Bitmap(1, 1));
+            mStatusImages.Images.Add(mStatusBitmaps[1]);
         }
 
         internal void AddValidChanged(ValidChangedHandler handler)
@@ -254,6 +257,14 @@ namespace Belviren.KeyManagement
             // control release its own resources.
             if (disposing && components != null)
                 components.Dispose();
+            if (disposing)
+            {
+                mStatusImages.Dispose();
+                foreach (Bitmap bitmap in mStatusBitmaps)
+                {
+                    bitmap.Dispose();
+                }
+            }
             base.Dispose(disposing);
         }
 
