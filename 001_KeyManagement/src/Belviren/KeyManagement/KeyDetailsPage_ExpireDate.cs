@@ -155,7 +155,7 @@ namespace Belviren.KeyManagement
             }
             catch (Exception ex)
             {
-                GupLogger.LogException(ex, rethrowException: true, tryZip: false);
+                GupLogger.LogException(ex, rethrowException: false, tryZip: false);
                 MessageBox.Show(this, UiResources.ResourceText54(), UiResources.WarningCaption(),
                                 MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
