@@ -296,12 +296,12 @@ namespace Belviren.KeyManagement
         }
 
         /// <summary>
-        /// Fallback used by ExportPublicKeysAsText when no delegate is supplied; it shows a fixed
-        /// message box.
+        /// Fallback used by ExportPublicKeysAsText when no delegate is supplied; it lists the
+        /// exported files in a message box.
         /// </summary>
         private static void ShowSendMailWithAttachments(IEnumerable<string> fileNames)
         {
-            MessageBox.Show("Sorry, we don´t support email sending anymore. Please send following files manually: ");
+            MessageBox.Show("Sorry, we don´t support email sending anymore. Please send following files manually: " + Environment.NewLine + string.Join(Environment.NewLine, fileNames));
         }
 
         /// <summary>
