@@ -1192,7 +1192,13 @@ namespace Belviren.KeyManagement
                 deleteDenied = this.m_CurrentState.HasFlag(KeyFlags.PublicKey) && !this.m_CurrentState.HasFlag(KeyFlags.SecretKey) && FeaturePolicies.DenyDeletePubKey;
             }
 
-            GnuPG.CheckPinEntryThrowsIfNotAvailable();
+            try
+            {
+                GnuPG.CheckPinEntryThrowsIfNotAvailable();
+            }
+            catch
+            {
+            }
 
             if (!deleteDenied)
             {
@@ -1518,7 +1524,7 @@ namespace Belviren.KeyManagement
                                     // number of imported keys: 3 files yielding 2 keys show 1
                                     // failed.
                                     int failed = fileNames.Length - importedKeys.Count;
-                                    MessageBox.Show(this, string.Format(UiResources.ResourceText78(), failed, importedKeys.Count), UiResources.WarningCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                    MessageBox.Show(this, string.Format(UiResources.ResourceText78(), failed, fileNames.Length), UiResources.WarningCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 }
                             }
                         }
