@@ -404,13 +404,13 @@ namespace Belviren.KeyManagement
 					}
 
 					// There's some inconsistency between GPG and .NET support for URI schemes, as well as the default HKP port, so...
-					if (uriString.StartsWith("http://", StringComparison.InvariantCultureIgnoreCase))
+					if (uriString.StartsWith("hkp://", StringComparison.InvariantCultureIgnoreCase))
 					{
-						uriString = uriString.ToLower().Replace("http://", "hkp://");
+						uriString = uriString.ToLower().Replace("hkp://", "http://");
 					}
-					else if (uriString.StartsWith("https://", StringComparison.InvariantCultureIgnoreCase))
+					else if (uriString.StartsWith("hkps://", StringComparison.InvariantCultureIgnoreCase))
 					{
-						uriString = uriString.ToLower().Replace("https://", "hkps://");
+						uriString = uriString.ToLower().Replace("hkps://", "https://");
 					}
 					if (keyServerAddressBuilder.Port == -1)
 					{ 
@@ -432,9 +432,12 @@ namespace Belviren.KeyManagement
 					ping.Timeout = 500;
 					ping.Accept = "text/plain"; // We're expecting plaintext
 					ping.UserAgent = "Belviren Utility Pack";
-					if (((HttpWebResponse)ping.GetResponse()).StatusCode == HttpStatusCode.OK)
+					using (HttpWebResponse response = (HttpWebResponse)ping.GetResponse())
 					{
-						return true;
+						if (response.StatusCode == HttpStatusCode.OK)
+						{
+							return true;
+						}
 					}
 				}
 				catch (Exception ex)
