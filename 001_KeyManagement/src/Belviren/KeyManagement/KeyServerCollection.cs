@@ -2,7 +2,7 @@
  * Keeps the process-wide list of keyservers, keyed by lowercased URI, and mirrors changes to the
  * registry through each KeyServer. Loading prefers policy: if the policy key holds keyserver
  * values, those servers are loaded read-only and the user list is never read. Otherwise the user's
- * HKCU subkeys are read, and if none yield an entry the built-in defaults are added and written
+ * HKCU subkeys are read, and if there are none the built-in defaults are added and written
  * out. Add, Remove and Clear change both the dictionary and the registry, while the generic
  * IDictionary add and set are blocked. The auto import and export helpers treat the first server
  * carrying the Automatic flag as the one in use.
@@ -141,7 +141,7 @@ namespace Belviren.KeyManagement
 				return;
 			}
 
-			// Reached only when the user key is missing or yields no new entry. Clear deletes the
+			// Reached only when the user key is missing or has no subkeys. Clear deletes the
 			// registry keys of any current entries before the defaults are written back through
 			// Add.
 			Clear();
@@ -162,17 +162,22 @@ namespace Belviren.KeyManagement
 		private bool ReadKeyServersFromHkcu(string path)
 		{
 			// Each subkey name under the user path is taken as a server URI.
-			RegistryKey baseKey = Registry.CurrentUser.OpenSubKey(path);
-			if (baseKey == null)
+			using (RegistryKey baseKey = Registry.CurrentUser.OpenSubKey(path))
 			{
-				return false;
+				if (baseKey == null)
+				{
+					return false;
+				}
+				string[] subKeyNames = baseKey.GetSubKeyNames();
+				ReadKeyServers(subKeyNames, false);
+				return subKeyNames.Length > 0;
 			}
-			return ReadKeyServers(baseKey.GetSubKeyNames(), false);
 		}
 
 		private bool ReadKeyServersFromPolicy(string path)
 		{
-			RegistryKey baseKey = Registry.CurrentUser.OpenSubKey(path);
+			using (RegistryKey baseKey = Registry.CurrentUser.OpenSubKey(path))
+			{
 			if (baseKey == null)
 			{
 				return false;
@@ -180,13 +185,16 @@ namespace Belviren.KeyManagement
 
 			// Only the values subkey matters here: its value names are the server URIs. Finding
 			// the subkey at all makes the list read-only, even when it holds no values.
-			var keyservers = baseKey.OpenSubKey(Config.Instance.RegKeyservervaluesSubpath);
-			if (keyservers == null)
+			using (var keyservers = baseKey.OpenSubKey(Config.Instance.RegKeyservervaluesSubpath))
 			{
-				return false;
+				if (keyservers == null)
+				{
+					return false;
+				}
+				ReadKeyServers(keyservers.GetValueNames(), true);
+				return true;
 			}
-			ReadKeyServers(keyservers.GetValueNames(), true);
-			return true;
+			}
 		}
 
 		// Removes a KeyServer and deletes its registry entry.
@@ -289,7 +297,7 @@ namespace Belviren.KeyManagement
 
 		bool ICollection<KeyValuePair<string, KeyServer>>.IsReadOnly
 		{
-			get { return false; }
+			get { return IsReadOnly; }
 		}
 
 		bool IDictionary<string, KeyServer>.ContainsKey(string keyServerUri)
