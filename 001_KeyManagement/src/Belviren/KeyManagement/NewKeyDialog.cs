@@ -211,7 +211,7 @@ namespace Belviren.KeyManagement {
 			// Fills the whole rectangle with a red-to-dark-green gradient, then paints the
 			// background colour from m_StrengthWidth rightward, leaving only the left part
 			// coloured. For example, a width of 70 keeps the gradient visible over x 0 to 69.
-			using (LinearGradientBrush gradientBrush = new LinearGradientBrush(this.ClientRectangle, Color.Black, Color.Black, 0f, false)) {
+			using (LinearGradientBrush gradientBrush = new LinearGradientBrush(this._PasswordScorePanel.ClientRectangle, Color.Black, Color.Black, 0f, false)) {
 				ColorBlend colorBlend = new ColorBlend();
 				colorBlend.Positions = new float[] { 0f, 0.25f, 0.5f, 0.75f, 1f };
 				colorBlend.Colors = new Color[] { Color.Red, Color.Orange, Color.YellowGreen, Color.Green, Color.DarkGreen };
@@ -253,7 +253,7 @@ namespace Belviren.KeyManagement {
 					if (!File.Exists(inputFile)) {
 						return;
 					}
-					this.ModifyUiBeforeKeyGeneration(false);
+					this.ModifyUiBeforeKeyGeneration(true);
 					// One resolved string in the file is replaced by another before splitting on
 					// '\n'. Empty lines are dropped, and each remaining line goes to
 					// GenerateLotOfKeys.
@@ -785,9 +785,14 @@ namespace Belviren.KeyManagement {
 
 #pragma warning disable CA1031 // CA1031: These are non-critical exceptions since they only back up the created keys. Handled exceptions are logged
 		private bool ExportRevocationCert() {
-			// Unlike the secret-key export, this call sits outside the try, so its exceptions
-			// leave the method and reach CreateKeyCallback through Invoke.
-			string revocationCertFileFull = GnuPG.CreateRevocationCertificate(this.m_NewKeyTemplate.BestKeyId, StringResolver.GetString(249593462));
+			// Like the secret-key export, an exception from this call is logged and leaves the
+			// path empty, so the method returns false.
+			string revocationCertFileFull = string.Empty;
+			try {
+				revocationCertFileFull = GnuPG.CreateRevocationCertificate(this.m_NewKeyTemplate.BestKeyId, StringResolver.GetString(249593462));
+			} catch (Exception exc) {
+				GupLogger.LogException(exc, ExceptionIsNonCritical: true);
+			}
 			if (string.IsNullOrEmpty(revocationCertFileFull)) {
 				return false;
 			}
