@@ -172,8 +172,8 @@ internal sealed class KeySigningPage : KeyDetailsPage
 	public KeySigningPage()
 	{
 		this.InitializeComponent();
-		this.UpdateControls();
 		this.signLevelLabelText = this.labelSignRadioButtons.Text;
+		this.UpdateControls();
 	}
 
 	internal KeySigningPage(PrimaryPublicKey primaryPublicKey) : this()
@@ -360,6 +360,7 @@ internal sealed class KeySigningPage : KeyDetailsPage
 		}
 		finally
 		{
+			this.comboBoxSignKeyChoice.SelectedIndexChanged -= new System.EventHandler(this.OnSigningKeySelected);
 			this.comboBoxSignKeyChoice.SelectedIndexChanged += new System.EventHandler(this.OnSigningKeySelected);
 		}
 
