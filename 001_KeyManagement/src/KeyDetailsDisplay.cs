@@ -36,6 +36,10 @@ internal sealed class KeyDetailsDisplay : KeyDetailsPage
     /// before UxSetKeySectionInfo runs, as both filling constructors do.
     /// </summary>
     private EDetailsShownFrom _detailsShownFrom;
+    /// <summary>
+    /// Format template of the preferred keyserver label, taken from the label's designer text.
+    /// </summary>
+    private string _preferredKeyserverFormat;
 
     private IContainer components;
     private TableLayoutPanel _tlpJobDescrAdvOptions;
@@ -226,9 +230,13 @@ internal sealed class KeyDetailsDisplay : KeyDetailsPage
             lblPreferredKeyserver.Visible = bpreferredSet;
             if (bpreferredSet)
             {
-                // The label's current text is the format template, and the keyserver URL fills its
-                // first placeholder.
-                lblPreferredKeyserver.Text = string.Format(lblPreferredKeyserver.Text, pkserverUrl);
+                // The label's designer text is kept as the format template, and the keyserver URL
+                // fills its first placeholder.
+                if (_preferredKeyserverFormat == null)
+                {
+                    _preferredKeyserverFormat = lblPreferredKeyserver.Text;
+                }
+                lblPreferredKeyserver.Text = string.Format(_preferredKeyserverFormat, pkserverUrl);
             }
 
             // When AdditionalUserIDs is null, the user id grid stays empty with no placeholder
