@@ -106,8 +106,16 @@ internal sealed class RevocationCertificateForm : Form
             {
                 // File.Move throws when the target exists, so a file the user chose to overwrite
                 // is deleted first. Deleting a missing file does nothing.
-                File.Delete(saveFileDialog1.FileName);
-                File.Move(tempFile, saveFileDialog1.FileName);
+                try
+                {
+                    File.Delete(saveFileDialog1.FileName);
+                    File.Move(tempFile, saveFileDialog1.FileName);
+                }
+                catch
+                {
+                    File.Delete(tempFile);
+                    throw;
+                }
 
                 this.DialogResult = DialogResult.OK;
             }
