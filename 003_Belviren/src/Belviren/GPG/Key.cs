@@ -489,6 +489,7 @@ namespace Belviren.GPG {
             if (this.UserID == null) {
                 this.UserID = uid;
             } else {
+                if (this.AdditionalUserIDs == null) { this.AdditionalUserIDs = new List<UserID>(); }
                 this.AdditionalUserIDs.Add(uid);
             }
         }
@@ -745,8 +746,7 @@ namespace Belviren.GPG {
         /// </summary>
         /// <returns></returns>
         public override int GetHashCode() {
-            return (ShortKeyID + Fingerprint + UserID.Value).GetHashCode() ^
-                (Algorithm.ToString() + KeyLength.ToString() + ExpireDate.ToString("yyyyMMddHHmmss")).GetHashCode();
+            return (ShortKeyID ?? string.Empty).ToUpper().GetHashCode();
         }
 
         /// <summary>
