@@ -128,5 +128,14 @@ namespace Tests.KeyManagement
                 Assert.True(ReloadKey(fpr).Revoked);
             }
         }
+
+        [Fact]
+        public void KeyGenerationTemplate_ExpiryInDays()
+        {
+            // an expiry date today gives one day, not "0", which gpg reads as never expiring
+            Assert.Equal("1", new KeyGenerationTemplate { ExpireDate = DateTime.Now.Date }.GetExpireDate());
+            // the new-key dialog's date (with its time of day) a year ahead expires on that day
+            Assert.Equal("365", new KeyGenerationTemplate { ExpireDate = DateTime.Now.Date.AddDays(365).AddHours(12) }.GetExpireDate());
+        }
     }
 }

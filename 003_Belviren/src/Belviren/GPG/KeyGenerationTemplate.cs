@@ -124,7 +124,11 @@ namespace Belviren.GPG {
             } else {
                 DateTime dtNow = DateTime.Now.Date;
                 TimeSpan timeSpanExpire = this.ExpireDate.Value - dtNow;
-                return timeSpanExpire.Days.ToString(CultureInfo.InvariantCulture);
+                int days = timeSpanExpire.Days;
+                if (days == 0) {
+                    days = 1;
+                }
+                return days.ToString(CultureInfo.InvariantCulture);
             }
         }
 
