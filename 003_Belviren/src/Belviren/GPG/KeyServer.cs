@@ -472,7 +472,7 @@ namespace Belviren.GPG
                     {
                         serverUri = serverUri.ToLower().Replace("hkp:", "http:");
                     }
-                    if (uri.Port == -1)
+                    if ((uri.Port == -1) && serverUri.StartsWith("http:", true, CultureInfo.InvariantCulture))
                     {
                         // use Port 80 as a default port
                         uri = new Uri(serverUri + ":80");
