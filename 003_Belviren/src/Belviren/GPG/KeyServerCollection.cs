@@ -280,11 +280,11 @@ namespace Belviren.GPG
         }
 
         /// <summary>
-        /// Always false, even when policy entries make the collection read-only through IsReadOnly.
+        /// Same as IsReadOnly, so it is true while policy entries make the collection read-only.
         /// </summary>
         bool ICollection<KeyValuePair<string, KeyServer>>.IsReadOnly
         {
-            get { return false; }
+            get { return this.IsReadOnly; }
         }
 
         /// <summary>
