@@ -118,7 +118,7 @@ namespace Belviren.GPG
         {
             serverConfig = serverConfig.ToLower();
             int defaultPort;
-            if (serverConfig.StartsWith("hkp://") || !serverConfig.Contains("://"))
+            if (serverConfig.StartsWith("http://") || !serverConfig.Contains("://"))
                 defaultPort = 80;
             else if (serverConfig.StartsWith("https://"))
                 defaultPort = 443;
