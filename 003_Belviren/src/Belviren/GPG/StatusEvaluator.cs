@@ -1055,7 +1055,14 @@ namespace Belviren.GPG
 			{
 				GupString.AddLine(ref result2, StatusEvaluator.fSignRequests[3], false);
 			}
-			StatusEvaluator.AddPassphraseResult(result, ref result2, StatusEvaluator.EResultType.Sign);
+			if (result.SecretKeyStatus == StatusEvaluator.ESecretKeyStatus.KeyIsMissing)
+			{
+				GupString.AddLine(ref result2, StatusEvaluator.fSignResults[3], false);
+			}
+			else
+			{
+				StatusEvaluator.AddPassphraseResult(result, ref result2, StatusEvaluator.EResultType.Sign);
+			}
 			if (string.IsNullOrEmpty(result2))
 			{
 				GupString.AddLine(ref result2, Properties.Resources.STR_DEFAULT_EVALSTATUSINFO_RETURN_STR, false);
