@@ -22,6 +22,12 @@ internal sealed class FileChangeMonitor : IExpiryCondition
             // The first missing folder aborts construction, with its path as the message.
             if (!Directory.Exists(path))
             {
+                foreach (FileSystemWatcher created in watchers)
+                {
+                    created.EnableRaisingEvents = false;
+                    created.Dispose();
+                }
+                watchers.Clear();
                 throw new DirectoryNotFoundException(path);
             }
             // filter is the file-name pattern and filters selects which kinds of change raise
