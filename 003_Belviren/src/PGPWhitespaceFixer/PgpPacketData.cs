@@ -176,7 +176,7 @@ namespace PGPWhitespaceFixer
                 switch (m_pgpPacketContent.RawContent[0])
                 {
                     case 3: // Old packet format
-                        return m_pgpPacketContent.RawContent[6];
+                        return m_pgpPacketContent.RawContent[16];
 
                     case 4: // New PGP Packet Format
                         return m_pgpPacketContent.RawContent[3];
@@ -240,6 +240,15 @@ namespace PGPWhitespaceFixer
 
         private static void ParsePartialPacketLength(byte[] data, int offset, out bool isPartialChunk, out int packetLengthRepresentationSize, out int packetChunkLength)
         {
+            if (offset >= data.Length || (data[offset] >= 192 && data[offset] < 224 && offset + 1 >= data.Length) || (data[offset] == 255 && offset + 4 >= data.Length))
+            {
+                // Length field is truncated; report a length that does not pass validation
+                packetChunkLength = -1;
+                packetLengthRepresentationSize = 1;
+                isPartialChunk = false;
+                return;
+            }
+
             if (data[offset] < 192)
             {
                 // 1 Octet Body Length
@@ -299,6 +308,12 @@ namespace PGPWhitespaceFixer
             byte lengthType = (byte)(data[packetStart] & 0x3);
             int claimedLength;
             int headerSize;
+
+            if (lengthType < 3 && packetStart + (1 << lengthType) >= data.Length)
+            {
+                packetLength = 0;
+                return ParserError.Fail(packetStart, "Invalid packet length");
+            }
 
             switch (lengthType)
             {
