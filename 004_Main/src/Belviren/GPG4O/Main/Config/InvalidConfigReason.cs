@@ -27,6 +27,6 @@ namespace Belviren.GPG4O.Main.Config
 		VersionUnknown = 1024,
 		VersionUnusable = 2048,
 		VersionObsolete = 4096,
-		NoOutlookAccountActivated = 4097
+		NoOutlookAccountActivated = 8192
 	}
 }
