@@ -482,9 +482,16 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
                     // EndInvoke on the same instance. The callback runs off the UI thread, so it
                     // uses Invoke to reach the handler.
                     progressFunctionExecutor.BeginInvoke(ref generationKeyPair, this.configPageKeyCreate.GetPasswordText(), StringTable.jp(951928894), string.Empty, new System.AsyncCallback((IAsyncResult result) => {
-                        this.Invoke(new AsyncCompletionCallback(this.SmtpKeyCreation_Completed_Invoked), new object[] {
-                            result
-                        });
+                        if (this.IsDisposed || !this.IsHandleCreated) {
+                            return;
+                        }
+                        try {
+                            this.Invoke(new AsyncCompletionCallback(this.SmtpKeyCreation_Completed_Invoked), new object[] {
+                                result
+                            });
+                        } catch (ObjectDisposedException) {
+                        } catch (InvalidOperationException) {
+                        }
                     }), progressFunctionExecutor);
                     // Leaves the page unchanged. The completion handler advances once generation
                     // ends.
@@ -533,12 +540,17 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
                 this.configPageKeyCreate.ClearEntries();
             } else {
                 MessageBox.Show(this, AppResources.afq(), AppResources.are(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                this.configPageKeyCreate.SetBusy(false);
+                this._dirtyState = false;
+                buttonNext.Enabled = buttonBack.Enabled = buttonCancel.Enabled = true;
+                this.updateButtons(null);
+                return;
             }
 
             // Reset Buttons:
             this._dirtyState = false;
             buttonNext.Enabled = buttonBack.Enabled = buttonCancel.Enabled = true;
-            // Runs after both success and failure and advances from the key-create page without
+            // Runs after success and advances from the key-create page without
             // validation.
             this.buttonNextEvent(false);
         }
