@@ -382,8 +382,10 @@ namespace Belviren.GPG4O.Main.ConfigDialog
 
                     GnuPG.ExportKeyringData(gnupgBackupFolder, selectAll, selectedKeys);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    GupLogger.LogException(ex);
+                    throw;
                 }
 
                 // Saved at the archive root under the name that import reads.
