@@ -362,7 +362,7 @@ namespace Belviren.GPG4O.Main.ConfigDialog
 
         /// <summary>
         /// Besides layout, wires TextChanged on the three boxes, Click on both buttons and
-        /// VisibleChanged on the page. The bar's Paint handler fills the page's client rectangle
+        /// VisibleChanged on the page. The bar's Paint handler fills the bar's client rectangle
         /// with a red to dark green gradient, then paints from x = strengthBarWidth rightward in
         /// the background color, leaving only the left strengthBarWidth pixels colored.
         /// </summary>
@@ -485,7 +485,7 @@ namespace Belviren.GPG4O.Main.ConfigDialog
 
 
                 var gradient = new System.Drawing.Drawing2D.LinearGradientBrush(
-                    ClientRectangle,
+                    pnlStrengthBar.ClientRectangle,
                     Color.Black,
                     Color.Black,
                     0f,
@@ -504,13 +504,17 @@ namespace Belviren.GPG4O.Main.ConfigDialog
 
                 gradient.InterpolationColors = colorblend;
 
-                e.Graphics.FillRectangle(gradient, ClientRectangle);
+                e.Graphics.FillRectangle(gradient, pnlStrengthBar.ClientRectangle);
+                gradient.Dispose();
 
                 var rest = ClientRectangle;
 
                 rest.Location = new Point(strengthBarWidth, rest.Y);
 
-                e.Graphics.FillRectangle(new SolidBrush(BackColor), rest);
+                using (var restBrush = new SolidBrush(BackColor))
+                {
+                    e.Graphics.FillRectangle(restBrush, rest);
+                }
 
             });
 
