@@ -227,8 +227,10 @@ namespace Belviren.GPG4O.Main.Forms
             {
                 if (e.KeyCode == Keys.R)
                 {
-                    CheckStringResource cr = new CheckStringResource();
-                    cr.ShowDialog(this);
+                    using (CheckStringResource cr = new CheckStringResource())
+                    {
+                        cr.ShowDialog(this);
+                    }
                     Close();
                 }
             }
