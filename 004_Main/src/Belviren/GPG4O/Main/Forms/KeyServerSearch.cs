@@ -407,7 +407,7 @@ namespace Belviren.GPG4O.Main.Forms
             componentResourceManager.ApplyResources(keyServerLabel, StringTable.jp(951933711));
             keyServerLabel.Name = StringTable.jp(951933711);
             componentResourceManager.ApplyResources(editKeyServersButton, StringTable.jp(951933726));
-            editKeyServersButton.DialogResult = DialogResult.Cancel;
+            editKeyServersButton.DialogResult = DialogResult.None;
             editKeyServersButton.Name = StringTable.jp(951933726);
             editKeyServersButton.UseVisualStyleBackColor = true;
             editKeyServersButton.Click += new EventHandler(EditKeyServersButton_Click);
