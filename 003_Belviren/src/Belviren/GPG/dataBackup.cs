@@ -363,10 +363,10 @@ namespace Belviren.GPG {
         }
 
         private void BgWorkerBackupBackup_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
-            var failed = !e.Cancelled && e.Result != null;
+            var failed = !e.Cancelled && (e.Error != null || e.Result != null);
             if (failed) {
-                if (e.Result is Exception) {
-                    GupLogger.LogException(e.Result as Exception);
+                if (e.Error != null || e.Result is Exception) {
+                    GupLogger.LogException(e.Error ?? e.Result as Exception);
                 } else {
                     GupLogger.LogString(e.Result.ToString(),GupLogger.EGupLogType.Warning);
                 }

@@ -210,7 +210,7 @@ namespace Belviren.GPG4O.Main.Logic
 
                 // The notification is shown only for runs that were not cancelled and produced a
                 // non-null result.
-                if (e != null && !e.Cancelled && e.Result != null)
+                if (e != null && !e.Cancelled && e.Error == null && e.Result != null)
                 {
                     ExplorerNotification.GeneralNotification notification = new ExplorerNotification.GeneralNotification(AppResources.HomedirBackupFinished(), null, null, string.Empty, true, ENotificationType.Info);
                     GUIProxy.Instance.NotficationController.Add(notification, NotificationAction.EActionType.Close);

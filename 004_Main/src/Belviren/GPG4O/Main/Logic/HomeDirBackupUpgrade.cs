@@ -66,7 +66,7 @@ namespace Belviren.GPG4O.Main.Logic
                 // on success.
                 dataBackup.Dispose();
 
-                if (e != null && !e.Cancelled && e.Result != null)
+                if (e != null && !e.Cancelled && e.Error == null && e.Result != null)
                 {
                     //to prevent doing backups after doing an import delete the DataBackup destination direcotry because we only need that backup once.
                     GupFileDirectory.DeleteDirectory(BackupDestination);
