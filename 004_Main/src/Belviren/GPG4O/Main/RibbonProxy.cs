@@ -491,13 +491,14 @@ namespace Belviren.GPG4O.Main
 
         /// <summary>
         /// With anyMatch, returns true at the first attachment where dlg succeeds. Without it,
-        /// returns the AND of all results, so true, false, true gives false. result starts true, so
-        /// a null selection, an empty one or only invalid items returns true. Exceptions from one
+        /// returns the AND of all results, so true, false, true gives false. result starts true only
+        /// without anyMatch, so there a null selection, an empty one or only invalid items returns
+        /// true; with anyMatch they return false. Exceptions from one
         /// attachment are logged and leave result unchanged.
         /// </summary>
         private bool HandleAttachmentInSelection(IRibbonControl control, bool anyMatch, AttachmentPredicate dlg, bool allowMultipleSelection = true)
         {
-            bool result = true;
+            bool result = !anyMatch;
             AttachmentSelection attachmentSelection = GetAttachmentSelection(control);
             using (GupComAutoRelease attachmentSelectionAr = new GupComAutoRelease(attachmentSelection, false))
             {
