@@ -103,6 +103,10 @@ namespace Belviren.GPG4O.Main.RuleEditor
         {
 
             var currentPosition = getSelectedIndex();
+            if (currentPosition < 0)
+            {
+                return;
+            }
             Int32 newPosition;
             // Rows are numbered from the top, so moving up means a smaller index. For the row at
             // index 2, up gives 1 and down gives 3.
@@ -772,14 +776,14 @@ namespace Belviren.GPG4O.Main.RuleEditor
             {
                 case 0: // DefectRule
                     {
-                        // Null and false both show the no text, and true shows the yes text.
+                        // Null and false both show the no image, and true shows the yes image.
                         if (e.Value != null && (bool)e.Value == true)
                         {
-                            e.Value = AppResources.getYes();
+                            e.Value = oNehmenIsValidImageList.Images["Yes"];
                         }
                         else
                         {
-                            e.Value = AppResources.getNo();
+                            e.Value = oNehmenIsValidImageList.Images["No"];
                         }
 
                         break;
