@@ -658,9 +658,8 @@ namespace Belviren.GPG4O.Main.RuleEditor
                 }
             }
 
-            // Unchecking the sender row, when no other row is left checked, counts as an edit once
-            // the form has painted.
-            if (e.Item.Text == AppResources.Get_SCHLUESSEL_ABSENDERSCHLUESSEL() && _formPainted && !e.Item.Checked && listView2.CheckedItems.Count == 0)
+            // Checking or unchecking any row counts as an edit once the form has painted.
+            if (_formPainted)
             {
                 _discardingAlreadyChosenIfUserSaysNo = true;
             }
