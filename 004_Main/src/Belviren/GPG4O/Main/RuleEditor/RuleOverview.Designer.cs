@@ -53,12 +53,14 @@ namespace Belviren.GPG4O.Main.RuleEditor
 					{
 						MessageBox.Show(new ParentWin32Window(), AppResources.aoh(), AppResources.are(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					}
-					RuleOverview overview = new RuleOverview(!rulesAllowed);
-					overview.DenyRuleCreation = (bool)PolicyConfig.GetSecondaryPolicyFlagOne();
-					overview.DenyRuleModification = (bool)PolicyConfig.GetSecondaryPolicyFlagTwo();
-					overview.DenyRuleDeletion = (bool)PolicyConfig.GetSecondaryPolicyFlagThree();
-					Rulemanager.Instance.RefreshKeysFromKeyRing();
-					overview.ShowDialog(new ParentWin32Window());
+					using (RuleOverview overview = new RuleOverview(!rulesAllowed))
+					{
+						overview.DenyRuleCreation = (bool)PolicyConfig.GetSecondaryPolicyFlagOne();
+						overview.DenyRuleModification = (bool)PolicyConfig.GetSecondaryPolicyFlagTwo();
+						overview.DenyRuleDeletion = (bool)PolicyConfig.GetSecondaryPolicyFlagThree();
+						Rulemanager.Instance.RefreshKeysFromKeyRing();
+						overview.ShowDialog(new ParentWin32Window());
+					}
 				}
 				catch (Exception ex)
 				{
@@ -277,19 +279,21 @@ namespace Belviren.GPG4O.Main.RuleEditor
 				{
 					return;
 				}
-				RuleEdit e = new RuleEdit(Rulemanager.Instance.gpgKeys, Rulemanager.Instance.Rules, selectedRule);
-				Rule oldRule = Rulemanager.Instance.Rules.Find(selectedRule.Name);
-				int index = this.dataGrid.getSelectedIndex();
-				if (e.ShowDialog(this) != DialogResult.OK)
+				using (RuleEdit e = new RuleEdit(Rulemanager.Instance.gpgKeys, Rulemanager.Instance.Rules, selectedRule))
 				{
-					return;
+					Rule oldRule = Rulemanager.Instance.Rules.Find(selectedRule.Name);
+					int index = this.dataGrid.getSelectedIndex();
+					if (e.ShowDialog(this) != DialogResult.OK)
+					{
+						return;
+					}
+					Rule ruleEditResult = e.GetRule();
+					ruleEditResult.ListIndex = oldRule.ListIndex;
+					Rulemanager.Instance.Rules[oldRule.ListIndex].UpdateRule(ruleEditResult);
+					this.dataGrid.SetSelection(index);
+					this.dataGrid.RefreshList();
+					determineActiveRules();
 				}
-				Rule ruleEditResult = e.GetRule();
-				ruleEditResult.ListIndex = oldRule.ListIndex;
-				Rulemanager.Instance.Rules[oldRule.ListIndex].UpdateRule(ruleEditResult);
-				this.dataGrid.SetSelection(index);
-				this.dataGrid.RefreshList();
-				determineActiveRules();
 			}
 			catch (Exception ex)
 			{
@@ -306,17 +310,19 @@ namespace Belviren.GPG4O.Main.RuleEditor
 				{
 					return;
 				}
-				RuleEdit e = new RuleEdit(Rulemanager.Instance.gpgKeys, Rulemanager.Instance.Rules, null);
-				if (e.ShowDialog(this) != DialogResult.OK)
+				using (RuleEdit e = new RuleEdit(Rulemanager.Instance.gpgKeys, Rulemanager.Instance.Rules, null))
 				{
-					return;
+					if (e.ShowDialog(this) != DialogResult.OK)
+					{
+						return;
+					}
+					Rule rule = e.GetRule();
+					int index = this.dataGrid.AddRule(rule);
+					rule.ListIndex = index;
+					this.dataGrid.setRuleAtBegin(index, rule);
+					this.dataGrid.SetSelection(0);
+					determineActiveRules();
 				}
-				Rule rule = e.GetRule();
-				int index = this.dataGrid.AddRule(rule);
-				rule.ListIndex = index;
-				this.dataGrid.setRuleAtBegin(index, rule);
-				this.dataGrid.SetSelection(0);
-				determineActiveRules();
 			}
 			catch (Exception ex)
 			{
