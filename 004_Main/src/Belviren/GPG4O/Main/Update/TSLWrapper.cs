@@ -234,14 +234,20 @@ public class ImageComboBox : ComboBox
                 }
                 // The text is always shifted by the image width, even when ImageIndex is -1, so
                 // texts line up in one column; with 16-pixel images the text starts at Left + 16.
-                e.Graphics.DrawString(oItem.Text, oItem.Font, new SolidBrush(oItem.ForeColor), e.Bounds.Left + this.m_oImageList.ImageSize.Width, e.Bounds.Top);
+                using (SolidBrush oBrush = new SolidBrush(oItem.ForeColor))
+                {
+                    e.Graphics.DrawString(oItem.Text, oItem.Font, oBrush, e.Bounds.Left + this.m_oImageList.ImageSize.Width, e.Bounds.Top);
+                }
             }
         }
         else
         {
             // Other objects are drawn by ToString at the left edge, using the event's font and
             // colour.
-            e.Graphics.DrawString(this.Items[e.Index].ToString(), e.Font, new SolidBrush(e.ForeColor), e.Bounds.Left, e.Bounds.Top);
+            using (SolidBrush oBrush = new SolidBrush(e.ForeColor))
+            {
+                e.Graphics.DrawString(this.Items[e.Index].ToString(), e.Font, oBrush, e.Bounds.Left, e.Bounds.Top);
+            }
         }
     }
 }
