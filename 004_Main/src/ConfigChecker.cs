@@ -181,11 +181,11 @@ internal static class ConfigChecker
                 {
                     // Check if gnupg version is usable and if we should check for updates
                     if (((_configCheckReason & InvalidConfigReason.VersionUnusable) != InvalidConfigReason.VersionUnusable)
-                        | ((_configCheckReason & InvalidConfigReason.VersionObsolete) != InvalidConfigReason.VersionObsolete)
-                        | ((_configCheckReason & InvalidConfigReason.VersionUnknown) != InvalidConfigReason.VersionUnknown))
+                        && ((_configCheckReason & InvalidConfigReason.VersionObsolete) != InvalidConfigReason.VersionObsolete)
+                        && ((_configCheckReason & InvalidConfigReason.VersionUnknown) != InvalidConfigReason.VersionUnknown))
                     {
-                        // Reached when at least one of the three version flags is not yet
-                        // recorded; whatever IsGpgMEVersionCorrect returns is added as is.
+                        // Reached only when none of the three version flags is recorded yet;
+                        // whatever IsGpgMEVersionCorrect returns is added as is.
                         retSt |= IsGpgMEVersionCorrect();
                     }
                     // Check if account settings are correct
@@ -419,7 +419,7 @@ internal static class ConfigChecker
         }
         // A match of another key type makes the cast yield null, which is handled as a missing
         // key.
-        var keyWithEmail = keyOperationSpecification2.First() as PrimaryPublicKey;
+        var keyWithEmail = keyOperationSpecification2.FirstOrDefault() as PrimaryPublicKey;
 
         if (keyWithEmail == null)
         {
@@ -490,7 +490,7 @@ internal static class ConfigChecker
                     {
                         GupDpiHelper.SetThreadDPIContexWnd(winwnd.Handle);
                     }
-                    GupConfig configWindow = new GupConfig(AppResources.ConfigTabGeneral);
+                    using (GupConfig configWindow = new GupConfig(AppResources.ConfigTabGeneral))
                     if (configWindow.ShowDialog(winwnd) == DialogResult.OK)
                     {
                         MergeReasons(e.GetSecondaryReason(), InvalidConfigReason.DefaultKeyMissing);
@@ -512,7 +512,7 @@ internal static class ConfigChecker
                     {
                         GupDpiHelper.SetThreadDPIContexWnd(winwnd.Handle);
                     }
-                    GupConfig configWindow = new GupConfig(AppResources.ConfigTabGeneral);
+                    using (GupConfig configWindow = new GupConfig(AppResources.ConfigTabGeneral))
                     if (configWindow.ShowDialog(winwnd) == DialogResult.OK)
                     {
                         MergeReasons(e.GetSecondaryReason(), InvalidConfigReason.DefaultKeyRevoked);
@@ -534,7 +534,7 @@ internal static class ConfigChecker
                     {
                         GupDpiHelper.SetThreadDPIContexWnd(winwnd.Handle);
                     }
-                    GupConfig configWindow = new GupConfig(AppResources.ConfigTabGeneral);
+                    using (GupConfig configWindow = new GupConfig(AppResources.ConfigTabGeneral))
                     if (configWindow.ShowDialog(winwnd) == DialogResult.OK)
                     {
                         MergeReasons(e.GetSecondaryReason(), InvalidConfigReason.DefaultKeyDisabled);
