@@ -438,6 +438,7 @@ internal sealed class GnuPgConfigPage : ConfigPage
             }
             finally
             {
+                process.Dispose();
                 if (File.Exists(executable) && !failed)
                 {
                     gui_FolderBrowserGnuPGPath.Text = executable;
