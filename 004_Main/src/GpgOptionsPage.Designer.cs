@@ -63,9 +63,9 @@ sealed partial class GpgOptionsPage
         this.tableInnerLayout.Controls.Add(this.checkBoxEnsureExchSignature, 0, 8);
         this.tableInnerLayout.Controls.Add(this.guiHeadingLogging, 0, 9);
         this.tableInnerLayout.Controls.Add(this.labelLoglevel, 0, 10);
-        this.tableInnerLayout.Controls.Add(this.textBoxBasicKeyServer, 0, 11);
+        this.tableInnerLayout.Controls.Add(this.textBoxBasicKeyServer, 0, 13);
         this.tableInnerLayout.Controls.Add(this.guiHeadingBarJustACertMode, 0, 12);
-        this.tableInnerLayout.Controls.Add(this.comboBoxLoglevel, 0, 13);
+        this.tableInnerLayout.Controls.Add(this.comboBoxLoglevel, 0, 11);
         this.tableInnerLayout.Controls.Add(this.GpgDatagrid, 0, 15);
         this.tableInnerLayout.Name = "tableInnerLayout";
         // 
