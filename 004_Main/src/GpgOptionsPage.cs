@@ -348,7 +348,11 @@ internal sealed partial class GpgOptionsPage
         {
             // When the key is missing, the null-conditional makes regKeyNames null and the grid
             // stays empty.
-            var regKeyNames = (Microsoft.Win32.Registry.CurrentUser.OpenSubKey(path))?.GetSubKeyNames();
+            string[] regKeyNames;
+            using (var regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(path))
+            {
+                regKeyNames = regKey?.GetSubKeyNames();
+            }
             if (regKeyNames != null)
             {
                 foreach (var key in regKeyNames)
