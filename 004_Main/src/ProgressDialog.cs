@@ -386,7 +386,7 @@ internal sealed class ProgressDialog : Form
     /// </summary>
     private void HandleRunning(object sender, ref BackgroundTask.TaskState state)
     {
-        SetButtons(ButtonFlags.VisibleEnabled, ButtonFlags.None, ButtonFlags.None);
+        SetButtons(ButtonFlags.VisibleEnabled, ButtonFlags.None, ButtonFlags.Unchanged);
         UpdateStatus(state.mq(), state.mo(), state.ms(), true, false);
 
         bool cancelled = m_dialogResult == DialogResult.No;
