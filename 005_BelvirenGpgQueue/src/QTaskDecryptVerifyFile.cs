@@ -98,7 +98,7 @@ namespace Belviren.GpgQueue
                 if (!File.Exists(this.InputFilename))
                     throw new InvalidOperationException("File doesn't exist.");
 
-                this.InputData = new FileStream(this.InputFilename, FileMode.Open);
+                this.InputData = new FileStream(this.InputFilename, FileMode.Open, FileAccess.Read);
                 fileAsInput = true;
             }
 
