@@ -115,7 +115,8 @@ namespace Belviren.GpgQueue
 
                 try
                 {
-                    this.outputData.Position = 0;
+                    if (this.outputData.CanSeek)
+                        this.outputData.Position = 0;
                 }
                 catch
                 {
