@@ -220,7 +220,7 @@ namespace Belviren.OLCryptoEngine
 
     /// <summary>
     /// Finds the first explorer whose selection holds the item with this entry ID, then calls
-    /// AddToSelection on it and returns, so later explorers are left untouched.
+    /// RemoveFromSelection on it and returns, so later explorers are left untouched.
     /// </summary>
     public static void RemoveFromSelection(string entryId, bool reSelectAfterUnload = false, bool closeInspector = false, EventHandler processAfterReselction = null)
     {
@@ -245,7 +245,7 @@ namespace Belviren.OLCryptoEngine
                   (item as Belviren.OLKernel.ObjectLayer.MailItemLayer).Unload = path =>
                   {
                     using (GupComAutoRelease autoExplorersEnum = new GupComAutoRelease(GupOutlookCommon.Application.Explorers))
-                    using (GupComAutoRelease autoExp = new GupComAutoRelease((autoExplorers.Item as Microsoft.Office.Interop.Outlook.Explorers)[i]))
+                    using (GupComAutoRelease autoExp = new GupComAutoRelease((autoExplorersEnum.Item as Microsoft.Office.Interop.Outlook.Explorers)[i]))
                     {
                       EventLogic.LoadUnloadEventLogic.MailItemProcecessedHandler = processAfterReselction;
                       OlTools.SelectItemByEntryId(autoExp.Item as Microsoft.Office.Interop.Outlook.Explorer, entryId);
@@ -261,7 +261,7 @@ namespace Belviren.OLCryptoEngine
                   }
                 }
               }
-              ((Microsoft.Office.Interop.Outlook.Explorer)autoExplorer.Item).AddToSelection(autoItem.Item);
+              ((Microsoft.Office.Interop.Outlook.Explorer)autoExplorer.Item).RemoveFromSelection(autoItem.Item);
               return;
             }
           }
