@@ -35,6 +35,6 @@ namespace Microsoft.Office.Interop.Word
         string Text { get; set; }
         void InsertBefore(string Text);
         void InsertAfter(string Text);
-        void Cut();
+        void Delete();
     }
 }

@@ -490,7 +490,7 @@ namespace OutlookStandIn
         public string Text { get => mail.Body; set => mail.Body = value; }
         public void InsertBefore(string Text) => mail.Body = Text + mail.Body;
         public void InsertAfter(string Text) => mail.Body = mail.Body + Text;
-        public void Cut() => mail.Body = string.Empty;
+        public void Delete() => mail.Body = string.Empty;
     }
 
     public class OlMail : MailItem

@@ -102,7 +102,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                                         }
                                         else if (eType == ETextInsertType.EReplaceAll)
                                         {
-                                            range.Cut();
+                                            range.Delete();
                                             range.InsertAfter(textToInsert);
                                         }
                                     }
