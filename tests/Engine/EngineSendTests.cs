@@ -1,3 +1,4 @@
+using System.IO;
 using Belviren.OLCryptoEngine.ItemProcessor;
 using Belviren.OLCryptoEngine.SendOptionsProcessing;
 using Belviren.OLKernel.ObjectLayer;
@@ -37,6 +38,39 @@ namespace Tests.Engine
                     Assert.False(sent);
                     Assert.Equal(0, mail.Attachments.Count);
                     Assert.Equal("Hello Bob, the meeting is at noon.", mail.Body);
+                }
+                finally
+                {
+                    Rulemanager.Instance.Rules.Remove(rule);
+                }
+            }
+        }
+
+        // BuildMimeMessage looked up a "filename" parameter in each attachment's Content-Type, which MimeKit
+        // names "name", and used the missing result: sending a PGP/MIME mail with an attachment threw.
+        [Fact]
+        public void PgpMimeEncrypt_MailWithAttachment_RunsWithoutThrowing()
+        {
+            using (var home = new TempGpgHome())
+            {
+                Rule rule = SendOptionsTests.AddEncryptToBobRule(home, out _);
+                try
+                {
+                    var mail = (OlMail)EngineHost.Instance.Application.CreateItem(OlItemType.olMailItem);
+                    mail.To = "Bob <bob@example.org>";
+                    mail.Body = "Hello Bob, the minutes are attached.";
+                    string file = Path.Combine(home.Dir, "minutes.txt");
+                    File.WriteAllText(file, "minutes of the meeting");
+                    mail.Attachments.Add(file, OlAttachmentType.olByValue, null, "minutes.txt");
+                    // as OutgoingMailProcessor calls it when the mail is sent; refused afterwards as above
+                    bool sent = EngineHost.Instance.OnUi(() =>
+                    {
+                        var layer = new MailItemLayer(mail);
+                        SendOptions options = layer.GetItemProcessor<SendOptionsProcessor>(true).CalculateActualSendOptions();
+                        return layer.GetItemProcessor<CryptoProcessorMail>(true).Encrypt(options);
+                    });
+                    Assert.False(sent);
+                    Assert.Equal(1, mail.Attachments.Count);
                 }
                 finally
                 {

@@ -101,10 +101,14 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                         }
                         bodypart.ContentId = contentId;
                     }
-                    bodypart.ContentType.Parameters.TryGetValue(XBodyPartHeadersParser.ParameterNameFilenameRFC2231, out MimeKit.Parameter filenameParameter);
-                    filenameParameter.EncodingMethod = MimeKit.ParameterEncodingMethod.Rfc2047;
-                    bodypart.ContentDisposition.Parameters.TryGetValue(XBodyPartHeadersParser.ParameterNameFilenameRFC2231, out MimeKit.Parameter dispositionFileNameParameter);
-                    dispositionFileNameParameter.EncodingMethod = MimeKit.ParameterEncodingMethod.Rfc2047;
+                    if (bodypart.ContentType.Parameters.TryGetValue(XBodyPartHeadersParser.ParameterNameFilenameRFC2231, out MimeKit.Parameter filenameParameter))
+                    {
+                        filenameParameter.EncodingMethod = MimeKit.ParameterEncodingMethod.Rfc2047;
+                    }
+                    if (bodypart.ContentDisposition.Parameters.TryGetValue(XBodyPartHeadersParser.ParameterNameFilenameRFC2231, out MimeKit.Parameter dispositionFileNameParameter))
+                    {
+                        dispositionFileNameParameter.EncodingMethod = MimeKit.ParameterEncodingMethod.Rfc2047;
+                    }
                 }
                 // set message body 
                 mm.Body = builder.ToMessageBody();
