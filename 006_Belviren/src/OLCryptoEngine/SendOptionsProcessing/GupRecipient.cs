@@ -34,7 +34,7 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
                     if (innerRecipients.Count() > 0)
                     {
                         distListLevel++;
-                        DistributionEntries.AddRange(GupRecipient.ConvertFromLayer(innerRecipients));
+                        DistributionEntries.AddRange(innerRecipients.Where(r => !string.IsNullOrEmpty(r.EntryID)).Select(r => new GupRecipient(r, distListLevel)));
                     }
                 }
 
