@@ -59,5 +59,30 @@ namespace Tests.Engine
                 }
             }
         }
+
+        // a recipient without a key followed by one with two keys (ambiguous): the missing key stays the mail's key status
+        [Fact]
+        public void MissingKey_IsNotHiddenByALaterAmbiguousOne()
+        {
+            using (var home = new TempGpgHome())
+            {
+                home.GenerateKey("Dave <dave@example.org>");
+                home.GenerateKey("Dave Second <dave@example.org>");
+                Rule rule = AddEncryptToBobRule(home, out _);
+                try
+                {
+                    var mail = (OlMail)EngineHost.Instance.Application.CreateItem(OlItemType.olMailItem);
+                    mail.To = "Bob <bob@example.org>; Carol <carol@example.org>; Dave <dave@example.org>";
+                    SendOptions options = EngineHost.Instance.OnUi(() => new MailItemLayer(mail).GetItemProcessor<SendOptionsProcessor>(true).CalculateActualSendOptions());
+
+                    Assert.Equal(SendOptions.KeyStatus.KeysMissing, options.KeyStatusOpt.Val);
+                    Assert.Equal(2, options.MissingOrAmbiguousKeyCount);
+                }
+                finally
+                {
+                    Rulemanager.Instance.Rules.Remove(rule);
+                }
+            }
+        }
     }
 }

@@ -156,7 +156,10 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
 						break;
 
 					case ResolvedRecipient.KeyState.KeyAmbiguous:
-						keyStatus = SendOptions.KeyStatus.KeysAmbiguous;
+						if (keyStatus != SendOptions.KeyStatus.KeysMissing)
+						{
+							keyStatus = SendOptions.KeyStatus.KeysAmbiguous;
+						}
 						break;
 				}
 			}
