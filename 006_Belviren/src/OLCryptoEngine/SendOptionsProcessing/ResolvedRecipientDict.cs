@@ -25,6 +25,8 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
         /// </summary>
         public static bool operator == (ResolvedRecipientDict a, ResolvedRecipientDict b)
         {
+            if (ReferenceEquals(a, b)) return true;
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null)) return false;
             bool same = false;
             if (a.Count == b.Count)
             {
