@@ -163,7 +163,7 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
 
         public void OnSendFromChanged(string fromEmailAdr)
         {
-            if (!this.FromEmailAdr.Equals(fromEmailAdr))
+            if (!string.Equals(this.FromEmailAdr, fromEmailAdr))
             {
                 this.SetEmailAdr(fromEmailAdr);
                 Invalidate();
@@ -368,7 +368,7 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
 
             // Update user decisions
             var soChanged = UpdateSendOptions(_soActual, _soUserAccountSettings);
-            if (soChanged) { _soWorkerTodo |= RefreshFlags.CheckForNewSendOptionsAndInvoke; }
+            if (soChanged) { lock (_soWorkerTodoLock) { _soWorkerTodo |= RefreshFlags.CheckForNewSendOptionsAndInvoke; } }
         }
 
         private void WfInitActual(RefreshFlags todoRn)
