@@ -209,6 +209,7 @@ namespace Belviren.OLKernel.OutlookEventLogic
                     if (!ret)
                     {
                         GupLogger.LogString("Mail encryptet ist false", GupLogger.EGupLogType.eWarning);
+                        if (!silent)
                         MessageBox.Show(new ParentWin32Window()
                             , Resources.ProcessEmail_ErrorProcessingFailed
                             , Resources.ProductNameShort
@@ -222,6 +223,7 @@ namespace Belviren.OLKernel.OutlookEventLogic
                     if (!(this.Layer.GetItemProcessor<CryptoVerifyProcessor>(true) as CryptoVerifyProcessor).VerifyMail(sendOptions))
                     {
                         GupLogger.LogString("verify is false", GupLogger.EGupLogType.eWarning);
+                        if (!silent)
                         MessageBox.Show(new ParentWin32Window()
                             , Resources.ProcessEmail_ErrorVerificationFailed
                             , Resources.ProductNameShort
