@@ -66,7 +66,7 @@ namespace Belviren.OLKernel.EventWrapper
             if ((items != null) && (items.Length > 0))
             {
                 ItemEventWrapper wrapper =
-                    EventFactory.FindEvent(items[0] as MailItem);
+                    EventFactory.FindEvent(items[0]);
 
                 return IsWrapperForSameItem(wrapper);
             }
