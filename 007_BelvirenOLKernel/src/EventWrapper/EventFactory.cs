@@ -61,7 +61,7 @@ namespace Belviren.OLKernel.EventWrapper
             }
             return defData;
         }
-        public static bool HasEventData(ItemEventWrapper evWrapper, string key) => (GetEventData(evWrapper, key, null) != null);
+        public static bool HasEventData(ItemEventWrapper evWrapper, string key) => (eventDataCollection.ContainsKey(evWrapper.WrapperId) && eventDataCollection[evWrapper.WrapperId].ContainsKey(key) && eventDataCollection[evWrapper.WrapperId][key] != null);
 
         public static bool RemoveEventData(string wrapperId, string key)
         {
@@ -150,6 +150,7 @@ namespace Belviren.OLKernel.EventWrapper
                         RemoveEventData(wrapperId, key);
                     }
 
+                    eventDataCollection.Remove(wrapperId);
                     eventCollection.Remove(wrapperId);
                 }
                 return 1;
