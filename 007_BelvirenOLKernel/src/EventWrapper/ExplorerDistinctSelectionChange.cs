@@ -28,7 +28,7 @@ namespace Belviren.OLKernel.EventWrapper
             delayInMilliSeconds = delayedTime;
             // Initialisiere den Timer
             delayTimer = new Timer();
-            delayTimer.Interval = delayInMilliSeconds;
+            delayTimer.Interval = Math.Max(1, delayInMilliSeconds);
             delayTimer.Tick += OnTimedEvent;
         }
 
