@@ -16,9 +16,13 @@ namespace Belviren.OLKernel.EventWrapper
         {
             if (!IsDisposed)
             { 
-                ExplorerSinkHelper.Dispose();
+                base.Dispose();
+                if (sharedSinkHelper != null)
+                {
+                    sharedSinkHelper.Dispose();
+                    sharedSinkHelper = null;
+                }
             }
-            base.Dispose();
         }
 
         protected void InitGlobalSinkHelper(MailInlineResponseGlobal evWrapper)
@@ -51,7 +55,10 @@ namespace Belviren.OLKernel.EventWrapper
 
         protected override bool RemoveEvent()
         {
-            ExplorerSinkHelper.InlineResponse -= new System.EventHandler(miEventHandlerWithArgs);
+            if (sharedSinkHelper != null)
+            {
+                sharedSinkHelper.InlineResponse -= new System.EventHandler(miEventHandlerWithArgs);
+            }
             return true;
         }
     }
