@@ -50,6 +50,7 @@ namespace Belviren.OLKernel
                 catch (Exception e)
                 {
                     GupLogger.LogException(e);
+                    throw;
                 }
                 return m;
             }
