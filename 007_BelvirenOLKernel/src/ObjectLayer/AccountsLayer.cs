@@ -62,9 +62,10 @@ namespace Belviren.OLKernel.ObjectLayer
                         var acc = accounts.Item as Accounts;
                         for (int i = 1; i <= acc.Count; i++)
                         {
-                            using (new FensatecComAutoRelease(acc[i]))
+                            var account = acc[i];
+                            using (new FensatecComAutoRelease(account))
                             {
-                                list.Add(new AccountLayer(this, AccountLayer.BuildUniqueId(acc[i])));
+                                list.Add(new AccountLayer(this, AccountLayer.BuildUniqueId(account)));
                             }
                         }
                     }
