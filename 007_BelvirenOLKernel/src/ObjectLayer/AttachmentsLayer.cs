@@ -21,6 +21,7 @@ namespace Belviren.OLKernel.ObjectLayer
         #region initialisation
 
         private Dictionary<string,  AttachmentLayer> _Attachments;
+        private readonly List<AttachmentLayer> _ReplacedAttachments = new List<AttachmentLayer>();
 
         public AttachmentsLayer(OlAbstractLayer parent):base(parent)
         {
@@ -64,6 +65,10 @@ namespace Belviren.OLKernel.ObjectLayer
 
         public void ClearAttachmentList()
         {
+            foreach (AttachmentLayer item in _ReplacedAttachments)
+                item.Dispose();
+            _ReplacedAttachments.Clear();
+
             if (_Attachments != null)
             {
                 foreach (AttachmentLayer item in _Attachments.Values)
@@ -216,6 +221,9 @@ namespace Belviren.OLKernel.ObjectLayer
                             // gehe davon aus, das ein Logdetail eine Art dump ist....
                             // problem trat mit 9.2.21228.3-32-Bit auf.
                         }
+                        AttachmentLayer oldLayer;
+                        if (_Attachments.TryGetValue(attLayer.AttachmentId, out oldLayer) && !ReferenceEquals(oldLayer, attLayer))
+                            _ReplacedAttachments.Add(oldLayer);
                         _Attachments[attLayer.AttachmentId] = attLayer;
                         return attLayer;
                     }
@@ -455,6 +463,9 @@ namespace Belviren.OLKernel.ObjectLayer
                 return att;
 
             displayName = displayName.ToLower();
+
+            if (_Attachments == null)
+                ReadAttachmentsFromItem();
 
             //im Originalstring wird auch kleingeschrieben. Deshalb bei diesem Vergleich vorher auch klein.
             // so ist nicht zu unterscheiden, ob es mit einem großgeschriebenen string gefunden wird...
