@@ -921,7 +921,7 @@ namespace Belviren.OLKernel.ObjectLayer
             const long SUPRESSPRINT = 4;
 
             // create property reference
-            string proptag = string.Format("PropertyTag&h{0}", PROPTAG);
+            string proptag = string.Format("[DispID={0}]", PROPTAG);
             // Get Type of UserProperty for Reflexion test
             System.Type propType = userProperty.GetType();
             // Call the GetProperty method with the Reflexion helper
@@ -1020,7 +1020,8 @@ namespace Belviren.OLKernel.ObjectLayer
                              prop = (upreleaser.Item as Microsoft.Office.Interop.Outlook.UserProperties).Find(name, true);
                              if (prop != null)
                              {
-                                 return (T)prop.Value;
+                                 object propValue = prop.Value;
+                                 return propValue is T ? (T)propValue : (T)Convert.ChangeType(propValue, typeof(T));
                              }
                          }
                          return defvalue;
@@ -1245,13 +1246,14 @@ namespace Belviren.OLKernel.ObjectLayer
                     }
                     else
                     {
+                        Outlook.OlBodyFormat originalFormat = this.BodyFormat;
                         try
                         {
                             this.BodyFormat = Outlook.OlBodyFormat.olFormatHTML;
                         }
                         finally
                         {
-                            this.BodyFormat = Outlook.OlBodyFormat.olFormatPlain;
+                            this.BodyFormat = originalFormat;
                         }
                     }
                 }
