@@ -201,7 +201,7 @@ namespace Belviren.OutlookCommon
             {
                 try
                 {
-                    return string.Format( @"HKEY_CURRENT_USER\Software\Microsoft\{0}\Outlook\Preferences", OutlookVersion.ToString( 2 ) );
+                    return string.Format( @"HKEY_CURRENT_USER\Software\Microsoft\Office\{0}\Outlook\Preferences", OutlookVersion.ToString( 2 ) );
                 }
                 catch (Exception ex)
                 {
@@ -217,7 +217,7 @@ namespace Belviren.OutlookCommon
             {
                 try
                 {
-                    return string.Format( @"HKEY_CURRENT_USER\Software\Microsoft\{0}\Outlook\options\msHtml\International", OutlookVersion.ToString( 2 ) );
+                    return string.Format( @"HKEY_CURRENT_USER\Software\Microsoft\Office\{0}\Outlook\options\msHtml\International", OutlookVersion.ToString( 2 ) );
                 }
                 catch (Exception ex)
                 {
