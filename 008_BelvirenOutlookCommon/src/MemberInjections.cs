@@ -628,7 +628,7 @@ internal sealed class ExtraPaneHost : UserControl
 		{
 			disposed = true;
 			parentPane.Hide();
-			base.Dispose();
+			base.Dispose(disposing);
 		}
 	}
 }
