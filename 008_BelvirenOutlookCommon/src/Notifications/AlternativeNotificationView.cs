@@ -112,6 +112,7 @@ namespace Belviren.OutlookCommon.Notifications
                 if (eCurrent)
                 {
                     results[DialogResult.Cancel] = action;
+                    results[DialogResult.Abort] = action;
                 }
 
                 eCurrent = action.Type == NotificationAction.EActionType.Yes;
@@ -157,7 +158,7 @@ namespace Belviren.OutlookCommon.Notifications
                     }
                     else if (hasRetry && hasIgnore)
                     {
-                        btns = MessageBoxButtons.YesNoCancel;
+                        btns = MessageBoxButtons.AbortRetryIgnore;
                     }
                     else if (hasRetry)
                     {
