@@ -22,15 +22,17 @@ namespace Belviren.OutlookCommon.TXPanel
             IntPtr hWndReadingBody = WindowFinder.Find(WindowFinder.EWindow.MailReadingAreaSecondChild, HWndMain);
             if (ExtraPane.IsValidHandle(hWndDockWindow) && ExtraPane.IsValidHandle(hWndReadingBody))
             {
+                T oPaneForm = null;
                 try
                 {
-                    T oPaneForm = Activator.CreateInstance(typeof(T), data) as T;
+                    oPaneForm = Activator.CreateInstance(typeof(T), data) as T;
                     InjectForm(oPaneForm, hWndDockWindow, hWndDockWindow, IntPtr.Zero, hWndReadingBody);
                     return oPaneForm;
                 }
                 catch (Win32Exception ex)
                 {
                     Environment.LogTxPanel.LogString(Resources.ExtraPane, Resources.ExtraPaneShow, ex.ToString(), -1, GupLogger.EGupLogType.Error);
+                    (oPaneForm as IDisposable)?.Dispose();
                 }
             }
 
