@@ -44,7 +44,10 @@ namespace Belviren.Tools.Drawing
 		public static stdole.IPictureDisp IconToPictureDisp(Icon icon)
 		{
 			// The icon becomes a Bitmap at its own current size before conversion.
-			return ImageToPictureDisp(icon.ToBitmap());
+			using (Bitmap bitmap = icon.ToBitmap())
+			{
+				return ImageToPictureDisp(bitmap);
+			}
 		}
 
 		/// <summary>
@@ -58,7 +61,11 @@ namespace Belviren.Tools.Drawing
 			// new Icon(icon, size) selects the image in the icon closest to the requested size
 			// before it becomes a bitmap. For example, asking for 16x16 from an icon that holds
 			// 16x16 and 32x32 images uses the 16x16 one.
-			return ImageToPictureDisp(new Icon(icon, size).ToBitmap());
+			using (Icon sizedIcon = new Icon(icon, size))
+			using (Bitmap bitmap = sizedIcon.ToBitmap())
+			{
+				return ImageToPictureDisp(bitmap);
+			}
 		}
 
 		/// <summary>
