@@ -130,7 +130,7 @@ namespace Belviren.Tools
         {
             try
             {
-                return GetKeyVal(Registry.CurrentUser.OpenSubKey(keyPath, false), keyName, options);
+                using (var key = Registry.CurrentUser.OpenSubKey(keyPath, false)) { return GetKeyVal(key, keyName, options); }
             }
             catch (Exception e) { Logging.FensatecLogger.LogException(e, true); }
             return null;
@@ -145,7 +145,7 @@ namespace Belviren.Tools
             {
                 if (string.IsNullOrEmpty(keyName))
                 {
-                    return Registry.CurrentUser.OpenSubKey(keyPath, false) != null;
+                    using (var key = Registry.CurrentUser.OpenSubKey(keyPath, false)) { return key != null; }
                 }
                 return GetCurUserKeyVal(keyPath, keyName) != null;
             }
@@ -162,7 +162,7 @@ namespace Belviren.Tools
             {
                 if (string.IsNullOrEmpty(keyName))
                 {
-                    return Registry.CurrentUser.OpenSubKey(keyPath, false) != null;
+                    using (var key = Registry.CurrentUser.OpenSubKey(keyPath, false)) { return key != null; }
                 }
                 return GetCurUserKeyVal(keyPath, keyName) is TStorage;
             }
@@ -174,7 +174,7 @@ namespace Belviren.Tools
         {
             try
             {
-                return GetKeyVal(Registry.LocalMachine.OpenSubKey(keyPath, false), keyName);
+                using (var key = Registry.LocalMachine.OpenSubKey(keyPath, false)) { return GetKeyVal(key, keyName); }
             }
             catch (Exception e) { Logging.FensatecLogger.LogException(e, true); }
             return null;
@@ -189,7 +189,7 @@ namespace Belviren.Tools
             {
                 if (string.IsNullOrEmpty(keyName))
                 {
-                    return Registry.LocalMachine.OpenSubKey(keyPath, false) != null;
+                    using (var key = Registry.LocalMachine.OpenSubKey(keyPath, false)) { return key != null; }
                 }
                 return GetLocalMachineKeyVal(keyPath, keyName) != null;
             }
@@ -206,7 +206,7 @@ namespace Belviren.Tools
             {
                 if (string.IsNullOrEmpty(keyName))
                 {
-                    return Registry.LocalMachine.OpenSubKey(keyPath, false) != null;
+                    using (var key = Registry.LocalMachine.OpenSubKey(keyPath, false)) { return key != null; }
                 }
 
                 return GetLocalMachineKeyVal(keyPath, keyName) is TStorage;
@@ -220,8 +220,9 @@ namespace Belviren.Tools
             try
             {
                 var curkey = Registry.CurrentUser.OpenSubKey(keyPath, true);
-                if (curkey == null) { Registry.CurrentUser.CreateSubKey(keyPath); curkey = Registry.CurrentUser.OpenSubKey(keyPath, true); }
+                if (curkey == null) { Registry.CurrentUser.CreateSubKey(keyPath)?.Dispose(); curkey = Registry.CurrentUser.OpenSubKey(keyPath, true); }
                 SetKeyValue(curkey, keyName, value);
+                curkey?.Close();
             }
             catch (Exception e) { Logging.FensatecLogger.LogException(e, true); }
         }
@@ -231,8 +232,9 @@ namespace Belviren.Tools
             try
             {
                 var curkey = Registry.CurrentUser.OpenSubKey(keyPath, true);
-                if (curkey == null) { Registry.CurrentUser.CreateSubKey(keyPath); curkey = Registry.CurrentUser.OpenSubKey(keyPath, true); }
+                if (curkey == null) { Registry.CurrentUser.CreateSubKey(keyPath)?.Dispose(); curkey = Registry.CurrentUser.OpenSubKey(keyPath, true); }
                 SetKeyValue(curkey, keyName, value, valueKind);
+                curkey?.Close();
             }
             catch (Exception e) { Logging.FensatecLogger.LogException(e, true); }
         }
@@ -243,7 +245,7 @@ namespace Belviren.Tools
             try
             {
                 machine = Registry.LocalMachine.OpenSubKey(keyPath, true);
-                if (machine == null) { Registry.LocalMachine.CreateSubKey(keyPath); machine = Registry.LocalMachine.OpenSubKey(keyPath, true); }
+                if (machine == null) { Registry.LocalMachine.CreateSubKey(keyPath)?.Dispose(); machine = Registry.LocalMachine.OpenSubKey(keyPath, true); }
                 SetKeyValue(machine, keyName, value);
             }
             catch (Exception e) { Logging.FensatecLogger.LogException(e, true); }
@@ -255,8 +257,9 @@ namespace Belviren.Tools
             try
             {
                 var machine = Registry.LocalMachine.OpenSubKey(keyPath, true);
-                if (machine == null) { Registry.LocalMachine.CreateSubKey(keyPath); machine = Registry.LocalMachine.OpenSubKey(keyPath, true); }
+                if (machine == null) { Registry.LocalMachine.CreateSubKey(keyPath)?.Dispose(); machine = Registry.LocalMachine.OpenSubKey(keyPath, true); }
                 SetKeyValue(machine, keyName, value, valueKind);
+                machine?.Close();
             }
             catch (Exception e) { Logging.FensatecLogger.LogException(e, true); }
         }
@@ -300,7 +303,7 @@ namespace Belviren.Tools
             {
                 current_user = Registry.CurrentUser;
                 if (current_user is null) { return bRet; }
-                bRet = current_user.OpenSubKey(subkey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.EnumerateSubKeys) != null;
+                using (var key = current_user.OpenSubKey(subkey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.EnumerateSubKeys)) { bRet = key != null; }
             }
             catch (Exception e)
             {
@@ -314,10 +317,12 @@ namespace Belviren.Tools
         {
             try
             {
-                var curkey = Registry.CurrentUser.OpenSubKey(keyPath, true);
-                if (curkey != null)
+                using (var curkey = Registry.CurrentUser.OpenSubKey(keyPath, true))
                 {
-                    curkey.DeleteValue(keyName, true);
+                    if (curkey != null)
+                    {
+                        curkey.DeleteValue(keyName, true);
+                    }
                 }
             }
             catch (Exception e) { Logging.FensatecLogger.LogException(e, true); }
@@ -335,7 +340,7 @@ namespace Belviren.Tools
             }
             foreach (var valueName in source.GetValueNames())
             {
-                object objValue = source.GetValue(valueName);
+                object objValue = source.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 RegistryValueKind valKind = source.GetValueKind(valueName);
                 destination.SetValue(valueName, objValue, valKind);
             }
@@ -346,7 +351,11 @@ namespace Belviren.Tools
             //make sure the key exists we use .Net API to make it all simpler
             SetCurUserKey(destPath, "Temp", string.Empty, RegistryValueKind.String);
             DeleteCurUserKeyVal(destPath, "Temp");
-            CopyRegistryKey(Registry.CurrentUser.OpenSubKey(srcPath), Registry.CurrentUser.OpenSubKey(destPath, true), options);
+            using (var source = Registry.CurrentUser.OpenSubKey(srcPath))
+            using (var destination = Registry.CurrentUser.OpenSubKey(destPath, true))
+            {
+                CopyRegistryKey(source, destination, options);
+            }
         }
 
         public static DateTime GetRegKeyLastWriteTime(string regkeyname)
@@ -394,6 +403,7 @@ namespace Belviren.Tools
             }
             finally
             {
+                if (hRegKey != null && !hRegKey.IsClosed) { hRegKey.Close(); }
                 if (safehive != null && !safehive.IsClosed) { safehive.Close(); }
             }
             return ret;
