@@ -22,12 +22,12 @@ namespace Belviren.Tools
         {
             DayOfWeekNames = Enum.GetNames(typeof(DayOfWeek));
 
-            if (useFormsTimer)
+            if (useFormsTimer && useInternalTimer)
             {
                 schedulerFormsTimer = new System.Windows.Forms.Timer();
                 schedulerFormsTimer.Tick += OnScheduleFormTick;
             }
-            else
+            else if (useInternalTimer)
             {
                 schedulerTimer = new System.Threading.Timer(RunSchedulerThreaded);
             }
@@ -73,7 +73,7 @@ namespace Belviren.Tools
                         var dayrangeTo = dayrange.Length > 1 ? GetDayNrFromName(dayrange[1]) : day;
                         if (day > -1 && dayrangeTo > -1)
                         {
-                            for (int d = day; d <= dayrangeTo; d++)
+                            for (int n = 0, d = day; n <= (dayrangeTo - day + 7) % 7; n++, d = (d + 1) % 7)
                             {
                                 InitDayOfTheWeek(d, dayratio[1]);
                             }
