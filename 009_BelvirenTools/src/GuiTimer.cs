@@ -71,12 +71,13 @@ namespace Belviren.Tools
 
 		void IDisposable.Dispose()
 		{
-			// Stop3 kills the timer. Enabled = false then calls Stop3 again, which finds no timer
-			// and does nothing. Only after that is controlTimer cleared, so later reads of Enabled
+			// Stop2 kills the timer and destroys the window. Enabled = false then calls Stop3, which
+			// finds no timer and does nothing. Only after that is controlTimer cleared, so later reads of Enabled
 			// fall back to the isRunning field.
-			if (controlTimer != null) { controlTimer.Stop3(); }
+			if (controlTimer != null) { controlTimer.Stop2(true, IntPtr.Zero); }
 			Enabled = false;
 			controlTimer = null;
+			if (selfReference.IsAllocated) { selfReference.Free(); }
 		}
 
 		/// <summary>Gets or sets a value indicating whether the timer is running.</summary>
