@@ -120,7 +120,7 @@ namespace Belviren.Tools
             if (m_dicExtensionsByEnum.ContainsKey(t) && m_dicExtensionsByEnum[t] != null)
             {
               
-              if (m_dicExtensionsByEnum[t].Any(e => (sFileExt == e || e == @"*")))
+              if (m_dicExtensionsByEnum[t].Any(e => (@"*" + sFileExt == e || e == @"*")))
                 return true;
             }
           }
@@ -152,7 +152,7 @@ namespace Belviren.Tools
           sExtension = sExtension.Trim();
           sExtension = sExtension.ToLower();
           if (!sExtension.StartsWith(@"*.") && sExtension != "" && sExtension != @"*")
-            sExtension = @"*." + sExtension;
+            sExtension = @"*." + sExtension.TrimStart('.');
           foreach (int t in Enum.GetValues(typeof(T)))
           {
             if (IsFlagPresent(iFlagsToSet, t))
