@@ -231,7 +231,7 @@ namespace Belviren.Tools
       var colletedFiles = collectFileInfos(collectPathOrFile, filter, lastDays, withSubDirs);
       foreach (var zipFile in colletedFiles)
       {
-        if (!m_lFiles4Zip.Contains(zipFile))
+        if (!m_lFiles4Zip.Any(f => string.Equals(f.FullName, zipFile.FullName, StringComparison.OrdinalIgnoreCase)))
         {
           m_lFiles4Zip.Add(zipFile);
           m_dicFilesToZipDir[zipFile] = filesToZipDir;
