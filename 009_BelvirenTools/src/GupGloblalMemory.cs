@@ -34,11 +34,11 @@ namespace Belviren.Tools
       finally
       {
         if (pData != IntPtr.Zero)
-          GlobalUnlock(pData);
+          GlobalUnlock(dataHandle);
       }
       if (pData != IntPtr.Zero && bFreeGlobalMemory)
       {
-        Marshal.FreeHGlobal(pData);
+        Marshal.FreeHGlobal(dataHandle);
       }
 
       return data;
