@@ -20,11 +20,14 @@ namespace Belviren.Tools
         char c = htmlCode[pos];
         if (((int) c) > 127)
         {
+          int code = c;
+          if (char.IsHighSurrogate(c) && pos + 1 < htmlCode.Length && char.IsLowSurrogate(htmlCode[pos + 1]))
+            code = char.ConvertToUtf32(c, htmlCode[++pos]);
           if (!insertHexCode)
-            result.Append(@"&#" + ((int) c)+ @";");
+            result.Append(@"&#" + code + @";");
           else
           {
-            var thexColor = (int) c;
+            var thexColor = code;
             result.Append(@"&#x" + thexColor.ToString(@"X") + @";");
           }
         }
@@ -75,7 +78,7 @@ namespace Belviren.Tools
     {
       string strHeader;
       if (htmlBody.ToLower().Contains(@"<head"))
-        strHeader = htmlBody.Between("<head", "</head", true).Trim();
+        strHeader = htmlBody.Between("<head", "</head", true).Behind(@">", false).Trim();
       else
       {
         //no head-tags, only header tags
