@@ -108,7 +108,7 @@ namespace Belviren.Tools
               }
             }
           } while (r > 0);
-          if (gp != resp.ContentLength)
+          if (resp.ContentLength >= 0 && gp != resp.ContentLength)
           {
             throw new Exception("Err-Download content");
           }
