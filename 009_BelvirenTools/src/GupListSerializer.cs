@@ -101,6 +101,7 @@ namespace Belviren.Tools
         
         try
         {
+          Objects.Clear();
           if (m_type == ESerializeType.EXml)
           {
             XmlSerializer serializer = new XmlSerializer(typeof(List<T>));
