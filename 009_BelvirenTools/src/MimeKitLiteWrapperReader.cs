@@ -194,7 +194,7 @@ namespace Belviren.Tools
         private void Reset()
         {
             this.FoundEncryptedMetaData = false;
-            this.Subject = string.Empty;
+            this.Subject = this.mimeMessage.Subject ?? string.Empty;
             this.To = new HashSet<string>();
             this.Cc = new HashSet<string>();
             this.From = string.Empty;
@@ -244,7 +244,7 @@ namespace Belviren.Tools
             var fromData = entity.Headers.FirstOrDefault(u => this.fromRegex.IsMatch(u.Field))?.Value;
             var toData = entity.Headers.FirstOrDefault(w => this.toRegex.IsMatch(w.Field))?.Value;
             var ccData = entity.Headers.FirstOrDefault(x => this.ccRegex.IsMatch(x.Field))?.Value;
-            this.From = fromData?.Split('<', '>')[1].ToLower();
+            this.From = fromData?.Split('<', '>').ElementAtOrDefault(1)?.ToLower() ?? fromData?.Trim().ToLower();
             this.To = SeparateRecipientsFromHeader(toData);
             this.Cc = SeparateRecipientsFromHeader(ccData);
 
@@ -262,7 +262,7 @@ namespace Belviren.Tools
             int startIndex = toData.IndexOf("<", 0, StringComparison.Ordinal);
             int endIndex = toData.IndexOf(">", 0, StringComparison.Ordinal);
 
-            while (startIndex >= 0)
+            while (startIndex >= 0 && endIndex > startIndex)
             {
                 strings.Add(toData.Substring(startIndex + 1, endIndex - startIndex - 1));
 
