@@ -140,7 +140,7 @@ namespace Belviren.Tools
             if (productName != string.Empty)
             {
                 return
-                    $"{(productName.StartsWith("Microsoft") ? string.Empty : "Microsoft ")}{productName}{(!string.IsNullOrEmpty(csdVersion) ? " " + csdVersion : string.Empty)}{(!string.IsNullOrEmpty(buildNumber) ? " (Build " + buildNumber : string.Empty)}{(!string.IsNullOrEmpty(buildLevel) ? " : Level " + buildLevel : string.Empty)}";
+                    $"{(productName.StartsWith("Microsoft") ? string.Empty : "Microsoft ")}{productName}{(!string.IsNullOrEmpty(csdVersion) ? " " + csdVersion : string.Empty)}{(!string.IsNullOrEmpty(buildNumber) ? " (Build " + buildNumber + ")" : string.Empty)}{(!string.IsNullOrEmpty(buildLevel) ? " : Level " + buildLevel : string.Empty)}";
             }
             return string.Empty;
         }
