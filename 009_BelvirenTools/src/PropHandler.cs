@@ -69,8 +69,9 @@ namespace Belviren.Tools
         {
             // Ensures a trailing backslash, so CombinePath("Software\\A", "Sub") returns
             // "Software\\A\\Sub\\" and a name can be appended directly.
-            if (!additionalPath.EndsWith("\\")) additionalPath += "\\";
-            return Path.Combine(rootPath, additionalPath);
+            var combined = Path.Combine(rootPath, additionalPath);
+            if (!combined.EndsWith("\\")) combined += "\\";
+            return combined;
         }
 
         public static T GetPropObjConfPath<T>(IPropAccessor confInstance, string propertyName, string propertyPath = "", object defaultValue = null, bool createKey = false) where T : class, ISaveableProperty
