@@ -24,7 +24,7 @@ namespace Belviren.Tools
         /// Takes the text after "Comment: Hkp: " up to a final ":digits", so "Hkp: host:123" yields
         /// "host".
         /// </summary>
-        public static readonly Regex KeysOpenPgpOrg = new Regex(@"(?<=^[-]+BEGIN PGP PUBLIC KEY BLOCK[-]+\nComment: Hkp: ).*(?=:\d*$)");
+        public static readonly Regex KeysOpenPgpOrg = new Regex(@"(?m)(?<=^[-]+BEGIN PGP PUBLIC KEY BLOCK[-]+\nComment: Hkp: ).*(?=:\d*$)");
 
         /// <summary>
         /// Names must match exactly and case-sensitively.
