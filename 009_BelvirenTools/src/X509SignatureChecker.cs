@@ -113,14 +113,21 @@ namespace Belviren.Tools {
                     // Copies the file info, including a native copy of the path string, into a
                     // newly allocated block referenced by fileInfoPointer.
                     WinTrustData winTrustData = new WinTrustData(wintrustFileInfo);
-                    Marshal.StructureToPtr(guidWVTAction, ptrGUIDPtr, true);
-                    // The struct is copied into unmanaged memory so the native function sees its
-                    // sequential layout, with the size stored in structSize.
-                    Marshal.StructureToPtr(winTrustData, ptrWINTRUST_DATAPtr, true);
+                    try
+                    {
+                        Marshal.StructureToPtr(guidWVTAction, ptrGUIDPtr, true);
+                        // The struct is copied into unmanaged memory so the native function sees its
+                        // sequential layout, with the size stored in structSize.
+                        Marshal.StructureToPtr(winTrustData, ptrWINTRUST_DATAPtr, true);
 
-                    // WinVerifyTrust is the Win32 API call which performs all of the magic; the
-                    // first param is unused, thus its zero.
-                    uintResult = WinVerifyTrust(IntPtr.Zero, ptrGUIDPtr, ptrWINTRUST_DATAPtr);
+                        // WinVerifyTrust is the Win32 API call which performs all of the magic; the
+                        // first param is unused, thus its zero.
+                        uintResult = WinVerifyTrust(IntPtr.Zero, ptrGUIDPtr, ptrWINTRUST_DATAPtr);
+                    }
+                    finally
+                    {
+                        winTrustData.Dispose();
+                    }
                 }
                 finally
                 {
@@ -212,9 +219,10 @@ namespace Belviren.Tools {
             // problem is its validity period still passes.
             if (!X509Cert2.Verify())
             {
+                X509Chain chain1 = null;
                 try
                 {
-                    X509Chain chain1 = new X509Chain();
+                    chain1 = new X509Chain();
                     // ignore time check
                     chain1.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreNotTimeValid;
                     // Build returning false means a problem other than time remains. Each status
@@ -234,6 +242,13 @@ namespace Belviren.Tools {
                     // Any exception during chain building gives a generic message and false.
                     SetLastError("Error in signature verification.");
                     return false;
+                }
+                finally
+                {
+                    if (chain1 != null)
+                    {
+                        chain1.Reset();
+                    }
                 }
             }
 
@@ -372,7 +387,7 @@ namespace Belviren.Tools {
                     WinTrustFileInfo winTrustFileInfo;
                     winTrustFileInfo = new WinTrustFileInfo();
 
-                    Marshal.PtrToStructure(fileInfoPointer, winTrustFileInfo);
+                    winTrustFileInfo = (WinTrustFileInfo)Marshal.PtrToStructure(fileInfoPointer, typeof(WinTrustFileInfo));
 
                     winTrustFileInfo.Dispose();
                     //
