@@ -34,13 +34,20 @@ namespace Belviren.Tools {
                 // failure lands in the catch below.
                 store.Open(OpenFlags.OpenExistingOnly);
 
+                X509Certificate2 found = null;
                 foreach (var certificate in store.Certificates) {
-                    // The first certificate whose hash bytes equal hashCode wins, and finally
-                    // still closes the store on this return.
-                    if (HashEquals(certificate.GetCertHash(), hashCode)) {
-                        this.cert = certificate;
-                        return;
+                    // The first certificate whose hash bytes equal hashCode wins, every other one
+                    // is disposed, and finally still closes the store on the return below.
+                    if (found == null && HashEquals(certificate.GetCertHash(), hashCode)) {
+                        found = certificate;
+                    } else {
+                        certificate.Dispose();
                     }
+                }
+
+                if (found != null) {
+                    this.cert = found;
+                    return;
                 }
             } catch (Exception ex) {
                 throw new OutlookSettingsException("Lookup certificate failed. " + ex.StackTrace);
