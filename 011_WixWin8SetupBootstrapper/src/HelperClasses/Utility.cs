@@ -57,11 +57,11 @@ namespace HelperClasses
 
             try
             {
-                RegistryKey basekey = GetBaseKey(regbase);
+                using (RegistryKey basekey = GetBaseKey(regbase))
                 if (basekey != null)
                 {
-                    RegistryKey subkey =
-                       basekey.OpenSubKey(subkeyname, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
+                    using (RegistryKey subkey =
+                       basekey.OpenSubKey(subkeyname, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey))
                     if (subkey != null)
                     {
                         regkeyexists = true;
@@ -84,11 +84,11 @@ namespace HelperClasses
 
             try
             {
-                RegistryKey basekey = GetBaseKey(regbase);
+                using (RegistryKey basekey = GetBaseKey(regbase))
                 if (basekey != null)
                 {
-                    RegistryKey subkey =
-                       basekey.OpenSubKey(subkeyname, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
+                    using (RegistryKey subkey =
+                       basekey.OpenSubKey(subkeyname, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey))
                     if (subkey != null)
                     {
                         if (!string.IsNullOrEmpty(valuename))
@@ -144,7 +144,8 @@ namespace HelperClasses
                     return string.Empty;
                 }
 
-                RegistryKey uninstkeygroup = basekey.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
+                using (basekey)
+                using (RegistryKey uninstkeygroup = basekey.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey))
 
                 if (uninstkeygroup != null)
                 {
@@ -156,7 +157,7 @@ namespace HelperClasses
                             continue;
                         }
 
-                        RegistryKey uninstkey = basekey.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + entry, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
+                        using (RegistryKey uninstkey = basekey.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + entry, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey))
                         if (uninstkey != null)
                         {
                             string[] listofvalues = uninstkey.GetValueNames();
@@ -230,11 +231,11 @@ namespace HelperClasses
 
             try
             {
-                RegistryKey basekey = GetBaseKey(regbase);
+                using (RegistryKey basekey = GetBaseKey(regbase))
                 if (basekey != null)
                 {
-                    RegistryKey subkey =
-                       basekey.OpenSubKey(subkeyname, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
+                    using (RegistryKey subkey =
+                       basekey.OpenSubKey(subkeyname, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey))
                     if (subkey != null)
                     {
                         string foundregvaluecontent = string.Empty;
@@ -390,17 +391,17 @@ namespace HelperClasses
                 // remove read only from the folder
                 if ((attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                 {
-                    File.SetAttributes(path, attributes ^ FileAttributes.ReadOnly);
+                    File.SetAttributes(path, attributes ^= FileAttributes.ReadOnly);
                 }
                 // remove hidden from the folder
                 if ((attributes & FileAttributes.Hidden) == FileAttributes.Hidden)
                 {
-                    File.SetAttributes(path, attributes ^ FileAttributes.Hidden);
+                    File.SetAttributes(path, attributes ^= FileAttributes.Hidden);
                 }
                 // remove system from the folder
                 if ((attributes & FileAttributes.System) == FileAttributes.System)
                 {
-                    File.SetAttributes(path, attributes ^ FileAttributes.System);
+                    File.SetAttributes(path, attributes ^= FileAttributes.System);
                 }
 
                 if (recursive)
@@ -710,7 +711,7 @@ namespace HelperClasses
 
             if (!string.IsNullOrEmpty(baUninstallCode))
             {
-                string uninstkey = @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall\" + baUninstallCode;
+                string uninstkey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\" + baUninstallCode;
                 WixBootstrapper.Model.Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Verbose,
                     "Deleting BA uninstall entry: HKLM\\" + uninstkey);
 
