@@ -31,19 +31,24 @@ namespace Wix.Win8SetupBootstrapper
         {
             var tmpFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-            ExtractComponentInstallersFromBundle(_bundlePath, tmpFolder);
-
-            foreach (var msi in _msiAndFeaturesToInstall.Keys)
+            try
             {
-                var features = _msiAndFeaturesToInstall[msi];
-                InstallPackage(tmpFolder, msi, features);
+                ExtractComponentInstallersFromBundle(_bundlePath, tmpFolder);
+
+                foreach (var msi in _msiAndFeaturesToInstall.Keys)
+                {
+                    var features = _msiAndFeaturesToInstall[msi];
+                    InstallPackage(tmpFolder, msi, features);
+                }
             }
-
-            if (Directory.Exists(tmpFolder))
+            finally
             {
-                var di = new DirectoryInfo(tmpFolder);
-                ClearReadOnly(di);
-                Directory.Delete(tmpFolder, recursive: true);
+                if (Directory.Exists(tmpFolder))
+                {
+                    var di = new DirectoryInfo(tmpFolder);
+                    ClearReadOnly(di);
+                    Directory.Delete(tmpFolder, recursive: true);
+                }
             }
         }
 
@@ -96,20 +101,22 @@ namespace Wix.Win8SetupBootstrapper
             var cabFilesToExtract = new HashSet<string>();
             foreach (var fi in session.Features)
             {
+                using (var featureRecord = new Record(fi.Name))
                 if (msiPackage
                         .ExecuteIntegerQuery(
                             "SELECT `Level` FROM `Feature` WHERE `Feature` = ?",
-                            new Record(fi.Name)).First() == 1)
+                            featureRecord).First() == 1)
                 {
                     var featureComponents = msiPackage.ExecuteStringQuery(
                         "SELECT `Component_` FROM `FeatureComponents` WHERE `Feature_` = ?",
-                            new Record(fi.Name));
+                            featureRecord);
 
                     foreach (var component in session.Components.Where(cp => featureComponents.Contains(cp.Name)))
                     {
+                        using (var componentRecord = new Record(component.Name))
                         foreach (var file in msiPackage.ExecuteStringQuery(
                                         @"SELECT `File` FROM `File` WHERE `Component_` = ?",
-                                            new Record(component.Name)))
+                                            componentRecord))
                         {
                             cabFilesToExtract.Add(file);
                         }
@@ -140,11 +147,12 @@ namespace Wix.Win8SetupBootstrapper
             
             if (msiPackage.Directories.ContainsKey(keyColumn))
             {
-                var record = new Record(new object[] {
+                using (var record = new Record(new object[] {
                       "." /* DefaultDir: use msiPackage.WorkingDirectory*/,
-                      keyColumn });
-
-                msiPackage.Execute("UPDATE `Directory` SET `DefaultDir` = ? WHERE `Directory` = ?", record);
+                      keyColumn }))
+                {
+                    msiPackage.Execute("UPDATE `Directory` SET `DefaultDir` = ? WHERE `Directory` = ?", record);
+                }
             }
 
             // ensures that directories specified in `File` and`Component` tables in CAB files reside in the temp folder 
@@ -242,6 +250,7 @@ namespace Wix.Win8SetupBootstrapper
                 }
 
                 // delete temp folder
+                ClearReadOnly(new DirectoryInfo(tmpFolder));
                 Directory.Delete(tmpFolder, recursive: true);
             }
             finally
@@ -272,6 +281,7 @@ namespace Wix.Win8SetupBootstrapper
                 ExtractMSIFilesFromTo(tmpFolder + @"\AttachedContainer\Packages", msiFileNameWildCards, extractFolder);
 
                 // delete temp folder
+                ClearReadOnly(new DirectoryInfo(tmpFolder));
                 Directory.Delete(tmpFolder, recursive:true);
             }
             finally
