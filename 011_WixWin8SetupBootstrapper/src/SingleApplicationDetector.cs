@@ -1,3 +1,4 @@
+using System;
 using System.Security.AccessControl;
 using System.Threading;
 
@@ -27,6 +28,11 @@ public static class SingleApplicationDetector
 
             // semaphore existes close it and return true
             Close();
+            return true;
+        }
+        catch (UnauthorizedAccessException)
+        {
+            // semaphore exists but is owned by another session or user
             return true;
         }
         catch
