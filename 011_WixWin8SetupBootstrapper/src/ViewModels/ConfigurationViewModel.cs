@@ -78,6 +78,7 @@ namespace Wix.Win8SetupBootstrapper.ViewModels
                     foreach (var packageId in onlyIfSelected)
                     {
                         packageViewWhichIsMandatory = RootViewModel.PackagesList.FirstOrDefault(e => e.PackageId == packageId);
+                        if (packageViewWhichIsMandatory != null && !packageViewWhichIsMandatory.IsSelected) break;
                     }
                     if (packageViewWhichIsMandatory != null && !packageViewWhichIsMandatory.IsSelected) continue;
                 }
