@@ -84,6 +84,7 @@ namespace Wix.Win8SetupBootstrapper.ViewModels
                 finally
                 {
                     mutex.ReleaseMutex();
+                    mutex.Dispose();
                 }
             }
         }
