@@ -35,7 +35,7 @@ namespace Wix.Win8SetupBootstrapper.Views
             var handle = IntPtr.Zero;
             try
             {
-                handle = new WindowInteropHelper(this).Handle;
+                handle = new WindowInteropHelper(this).EnsureHandle();
                 WixBootstrapper.WindowHandle = handle;
             }
             catch (Exception ex)
