@@ -43,6 +43,7 @@ namespace Wix.Win8SetupBootstrapper.Windows
             animationTimer.Interval = new TimeSpan(0, 0, 0, 0, 20);
             animationTimer.Tick += HandleWorldTimerTick;
             animationTimer.Start();
+            Closed += (sender, e) => animationTimer.Stop();
         }
 
         private void ViewLoaded()
