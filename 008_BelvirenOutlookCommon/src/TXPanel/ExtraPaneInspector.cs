@@ -23,15 +23,17 @@ namespace Belviren.OutlookCommon.TXPanel
                 IntPtr hWndReadingBody = WindowFinder.Find(WindowFinder.EWindow.MailInspectorTopDock, HWndMain);
                 if (ExtraPane.IsValidHandle(hWndDockWindow) && ExtraPane.IsValidHandle(hWndReadingBody))
                 {
+                    T oPaneForm = null;
                     try
                     {
-                        T oPaneForm = Activator.CreateInstance(typeof(T), data) as T;
+                        oPaneForm = Activator.CreateInstance(typeof(T), data) as T;
                         InjectForm(oPaneForm, HWndMain, hWndDockWindow, hWndReadingBody, hWndDockWindow);
                         return oPaneForm;
                     }
                     catch (Win32Exception ex)
                     {
                         Environment.LogTxPanel.LogString(Resources.ExtraPane, Resources.ExtraPaneShow, ex.ToString(), -1, GupLogger.EGupLogType.Error);
+                        (oPaneForm as IDisposable)?.Dispose();
                     }
                 }
             }
