@@ -34,7 +34,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 using (var stream = new System.IO.MemoryStream())
                 {
 
-                    bool isHtml = _miLayer.BodyFormat == Microsoft.Office.Interop.Outlook.OlBodyFormat.olFormatHTML;
+                    bool isHtml = _miLayer.BodyFormat != Microsoft.Office.Interop.Outlook.OlBodyFormat.olFormatHTML;
 
                     var mimeMsg = BuildMimeMessage(System.Text.Encoding.GetEncoding(_miLayer.InternetCodepage), isHtml);
                     mimeMsg.WriteTo(stream);
