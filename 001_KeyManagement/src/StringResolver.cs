@@ -1,6 +1,6 @@
 /*
  * Accessor of the part's hidden strings. The strings are not decoded: each id gives back its
- * own decimal text (PLAN, hidden strings).
+ * own decimal text.
  */
 using System.Globalization;
 
