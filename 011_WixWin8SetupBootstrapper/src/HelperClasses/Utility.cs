@@ -820,10 +820,10 @@ namespace HelperClasses
                 return 0;
             }
 
-            string winrootDir = Environment.GetEnvironmentVariable("ProgramData");
-            winrootDir = TrailingBackslash(winrootDir) + "Package Cache";
+            string packageCacheDir = Environment.GetEnvironmentVariable("ProgramData");
+            packageCacheDir = TrailingBackslash(packageCacheDir) + "Package Cache";
 
-            if (!MyDirExists(winrootDir))
+            if (!MyDirExists(packageCacheDir))
             {
                 WixBootstrapper.Model.Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Verbose,
                     "PackageCache folder does not exist");
@@ -832,7 +832,7 @@ namespace HelperClasses
             }
 
             int totalcount = 0;
-            string[] subdirs = Directory.GetDirectories(winrootDir);
+            string[] subdirs = Directory.GetDirectories(packageCacheDir);
             foreach (string subdirx in subdirs)
             {
                 if (!subdirx.ToUpper().Contains(productcode.ToUpper()))
