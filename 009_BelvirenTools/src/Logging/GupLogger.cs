@@ -234,22 +234,22 @@ namespace Belviren.Tools.Logging
             return str;
         }
 
-        static string regExpReplacerOthers( string e, bool i )
+        static string regExpReplacerOthers( string e, bool maskFilenames )
         {
             string userProfile = System.Environment.GetFolderPath( System.Environment.SpecialFolder.UserProfile );
             string userProfileReversed = userProfile.Replace( '\\', '/' );
             e = e.Replace( userProfile, "~" );
             e = e.Replace( userProfileReversed, "~" );
-            if ( i )
+            if ( maskFilenames )
             {
                 e = sMaskingFilename.Replace( e, "~" );
             }
             return e;
         }
 
-        internal static string maskSetupLogStr( string e, bool i )
+        internal static string maskSetupLogStr( string e, bool disableMaskingData )
         {
-            if ( !i )
+            if ( !disableMaskingData )
             {
                 e = RegExpMaskingF1( e );
                 e = RegExpMaskingAll( e );
