@@ -47,7 +47,7 @@ namespace Belviren.Tools
 
         public void InitScheduler(string times)
         {
-            ModuleLog.td().LogString("Scheduler.InitScheduler(" + times, FensatecLogger.EFensatecLogType.LogDebug);
+            ModuleLog.GetGuplogicLogger().LogString("Scheduler.InitScheduler(" + times, FensatecLogger.EFensatecLogType.LogDebug);
             StopScheduler();
             weekTimes = new BitArray(MaxMinOfWeek, false);
 
@@ -60,7 +60,7 @@ namespace Belviren.Tools
                     var dayratio = days[i].Split('@');
                     if (dayratio.Length != 2)
                     {
-                        ModuleLog.td().LogString("Scheduler.InitScheduler(Invalid Day Value: " + days[i], FensatecLogger.EFensatecLogType.LogError);
+                        ModuleLog.GetGuplogicLogger().LogString("Scheduler.InitScheduler(Invalid Day Value: " + days[i], FensatecLogger.EFensatecLogType.LogError);
                         continue;
                     }
 
@@ -80,7 +80,7 @@ namespace Belviren.Tools
                         }
                         else
                         {
-                            ModuleLog.td().LogString("Scheduler.InitScheduler(Invalid DayRange: " + days[i], FensatecLogger.EFensatecLogType.LogError);
+                            ModuleLog.GetGuplogicLogger().LogString("Scheduler.InitScheduler(Invalid DayRange: " + days[i], FensatecLogger.EFensatecLogType.LogError);
                         }
                     }
                 }
@@ -123,7 +123,7 @@ namespace Belviren.Tools
                 }
                 else
                 {
-                    ModuleLog.td().LogString("Scheduler.InitScheduler(Invalid HHmm: " + minutes[0], FensatecLogger.EFensatecLogType.LogError);
+                    ModuleLog.GetGuplogicLogger().LogString("Scheduler.InitScheduler(Invalid HHmm: " + minutes[0], FensatecLogger.EFensatecLogType.LogError);
                 }
             }
         }
@@ -180,7 +180,7 @@ namespace Belviren.Tools
                 sleepDuration = sleepDuration - (now.TimeOfDay.Seconds * 1000 + now.TimeOfDay.Milliseconds); //first sleep till start of next minute. dont trust 'now'
                 StartScheduler(sleepDuration);
                 var nextex = now.AddMilliseconds(sleepDuration);
-                ModuleLog.td().LogString("Script will run at:" + nextex.DayOfWeek.ToString() + "|" + nextex.ToShortDateString() + "|" + nextex.ToShortTimeString(), FensatecLogger.EFensatecLogType.LogDebug);
+                ModuleLog.GetGuplogicLogger().LogString("Script will run at:" + nextex.DayOfWeek.ToString() + "|" + nextex.ToShortDateString() + "|" + nextex.ToShortTimeString(), FensatecLogger.EFensatecLogType.LogDebug);
                 break;
             }
         }

@@ -97,10 +97,5 @@ namespace Belviren.Tools.Logging
         {
             return GetModuleLogger( "guplogic", "Process" );
         }
-
-        internal static ModuleLogger td()
-        {
-            return GetGuplogicLogger();
-        }
     }
 }
