@@ -6,7 +6,7 @@ namespace Belviren.Tools
   public class GupGloblalMemory
   {
     [DllImport("kernel32.dll", EntryPoint = "GlobalSize", ExactSpelling = true, SetLastError = true)]
-    private static extern uint GlobalSize(IntPtr p0);
+    private static extern uint GlobalSize(IntPtr hMem);
 
     [DllImport("kernel32.dll", EntryPoint = "GlobalLock", ExactSpelling = true, SetLastError = true)]
     public static extern IntPtr GlobalLock(IntPtr handle);
