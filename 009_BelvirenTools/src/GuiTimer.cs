@@ -321,9 +321,9 @@ namespace Belviren.Tools
 
 			protected override void WndProc(ref Message m)
 			{
-				// A message 275 whose WParam equals the current timerID counts as a tick of this
+				// A WM_TIMER message whose WParam equals the current timerID counts as a tick of this
 				// timer. Anything else falls through to default processing.
-				if (m.Msg == 275)
+				if (m.Msg == GupWinAPI.WM_TIMER)
 				{
 					if (((int)((long)m.WParam)) == this.timerID)
 					{
