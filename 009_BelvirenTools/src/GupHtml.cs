@@ -9,7 +9,7 @@ namespace Belviren.Tools
   {
     public static string HexValuesFromColor(Color col)
     {
-      var strHex = string.Format(@"#{0}{1}{2}", col.R.ToString("X2"), col.G.ToString("X2"), col.B.ToString(@"X2"));      return strHex;
+      return string.Format(@"#{0}{1}{2}", col.R.ToString("X2"), col.G.ToString("X2"), col.B.ToString(@"X2"));
     }
 
     public static string HtmlEncodeSpecialChars(string htmlCode, bool insertHexCode)
@@ -18,7 +18,7 @@ namespace Belviren.Tools
       for (int pos = 0; pos < htmlCode.Length; pos++)
       {
         char c = htmlCode[pos];
-        if (((int) c) > 127)
+        if (c > 127)
         {
           int code = c;
           if (char.IsHighSurrogate(c) && pos + 1 < htmlCode.Length && char.IsLowSurrogate(htmlCode[pos + 1]))
@@ -27,8 +27,7 @@ namespace Belviren.Tools
             result.Append(@"&#" + code + @";");
           else
           {
-            var thexColor = code;
-            result.Append(@"&#x" + thexColor.ToString(@"X") + @";");
+            result.Append(@"&#x" + code.ToString(@"X") + @";");
           }
         }
         else
