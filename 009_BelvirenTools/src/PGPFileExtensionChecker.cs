@@ -73,9 +73,7 @@ namespace Belviren.Tools
 
         private bool PGPFileExtensionHasFileExtensionLocal(string filename, EPGPFileExtension extension)
         {
-            var f = filename;
-
-            if (string.IsNullOrEmpty(f))
+            if (string.IsNullOrEmpty(filename))
             {
                 return false;
             }
@@ -84,7 +82,7 @@ namespace Belviren.Tools
 
             GupLogger.LogExpressionEX(new GupLogger.DelegateExceptionLogger(() =>
             {
-                ext = Path.GetExtension(f);
+                ext = Path.GetExtension(filename);
             }));
 
             if (ext == null)
