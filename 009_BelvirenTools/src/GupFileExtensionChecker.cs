@@ -98,17 +98,15 @@ namespace Belviren.Tools
       addExtension(oneOrMoreextensions,ToInt(flagsToSet));
     }
 
-    private bool hasFileExtension(string filename, int iFlagsToCheck, bool bForceExce)
+    private bool hasFileExtension(string filename, int iFlagsToCheck, bool forceException)
     {
       //find extensions
-      string sFilename = filename;
-
-      if (string.IsNullOrEmpty(sFilename))
+      if (string.IsNullOrEmpty(filename))
         return false;
       string sFileExt=null;
       try
       {
-        GupLogger.LogExpressionEX(() => sFileExt = Path.GetExtension(sFilename));
+        GupLogger.LogExpressionEX(() => sFileExt = Path.GetExtension(filename));
         if (sFileExt == null)
           return false;
         sFileExt = sFileExt.ToLower();
@@ -129,7 +127,7 @@ namespace Belviren.Tools
       }
       catch (Exception ex)
       {
-        if (bForceExce)
+        if (forceException)
           throw;
         GupLogger.LogException(ex);
       }
