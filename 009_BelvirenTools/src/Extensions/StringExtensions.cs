@@ -43,8 +43,7 @@ namespace Belviren.Tools.Extensions
 			// add the length of the search term to the index to take us to the end of the search term
 			startIndex += start.Length;
 
-			var toFind = end;
-			var endIndex = myself.IndexOf(toFind, startIndex, sc);
+			var endIndex = myself.IndexOf(end, startIndex, sc);
 			// The end marker is searched only after the start marker, so "a[b]c".Between("[", "]")
 			// gives "b". For "[]" the end marker sits right at startIndex, so the result is an
 			// empty string.
