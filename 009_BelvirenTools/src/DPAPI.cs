@@ -406,7 +406,7 @@ namespace Belviren.Tools
                 // call can overwrite it.
                 if (false == success)
                 {
-                    int errCode = (int)Marshal.GetLastWin32Error();
+                    int errCode = Marshal.GetLastWin32Error();
                     // The Win32Exception becomes the inner exception. With the outer wrap the
                     // chain reads "Encryption failed", then "CryptProtectData call failed.", then
                     // the Win32Exception, so a caller who needs the error code must walk
