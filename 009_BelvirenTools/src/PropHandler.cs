@@ -60,7 +60,7 @@ namespace Belviren.Tools
             // only when nothing is cached yet, and the call then returns null.
             if (!propList.ContainsKey(propertyName) || propertyObject != null)
             {
-                propList[propertyName] = (ISaveableProperty)propertyObject;
+                propList[propertyName] = propertyObject;
             }
             return propList[propertyName] as T;
         }
