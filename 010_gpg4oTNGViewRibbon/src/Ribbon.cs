@@ -208,9 +208,9 @@ LoadManual();
 					case "RibbonManageLicenses":
 						return gpg4o_rs.LabelManageLicenses;
 					case "RibbonHelpAbout":
-					return ((string) gpg4o_rs.LabelHelpAbout).Replace("gpg4o",((string) gpg4o_rs.Caption_min));
+					return gpg4o_rs.LabelHelpAbout.Replace("gpg4o",gpg4o_rs.Caption_min);
 					case "RibbonHelpcenter":
-					return gpg4o_rs.LabelHelpCenter.Replace("gpg4o",((string) gpg4o_rs.Caption_min));
+					return gpg4o_rs.LabelHelpCenter.Replace("gpg4o",gpg4o_rs.Caption_min);
 					case "RibbonOption":
 					return gpg4o_rs.Caption_min;
 					case "RibbonCryptography":
