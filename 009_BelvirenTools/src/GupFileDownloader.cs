@@ -30,11 +30,11 @@ namespace Belviren.Tools
       WorkerReportsProgress = true;
 
       DoWork += DoWorkDownload;
-      RunWorkerCompleted += (e, i) =>
+      RunWorkerCompleted += (sender, args) =>
                             {
                               m_bIsFinished = true;
                               if (m_finishedHandler != null)
-                                m_finishedHandler(e, i);
+                                m_finishedHandler(sender, args);
                             };
 
       ProgressChanged += ReportProgress;
