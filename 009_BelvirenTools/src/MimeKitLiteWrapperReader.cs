@@ -240,7 +240,7 @@ namespace Belviren.Tools
             }
 
             this.Subject = entity.Headers.FirstOrDefault(s => this.subjectRegex.IsMatch(s.Field))?.Value ?? this.mimeMessage.Subject;
-            this.MessageId = entity.Headers.FirstOrDefault(this.MessageIdRegex)?.Value;
+            this.MessageId = entity.Headers.FirstOrDefault(this.IsMessageIdHeader)?.Value;
             var fromData = entity.Headers.FirstOrDefault(u => this.fromRegex.IsMatch(u.Field))?.Value;
             var toData = entity.Headers.FirstOrDefault(w => this.toRegex.IsMatch(w.Field))?.Value;
             var ccData = entity.Headers.FirstOrDefault(x => this.ccRegex.IsMatch(x.Field))?.Value;
@@ -275,7 +275,7 @@ namespace Belviren.Tools
 
         private bool IsSignatureHeader(Header entityHeader) => this.encriptedDataRegex.IsMatch(entityHeader.Value);
 
-        private bool MessageIdRegex(Header entityHeader) => this.messageIdRegex.IsMatch(entityHeader.Field);
+        private bool IsMessageIdHeader(Header entityHeader) => this.messageIdRegex.IsMatch(entityHeader.Field);
 
         private void Initialize()
         {
