@@ -16,7 +16,7 @@ namespace Belviren.OLKernel
 
         public OlReferenceHelper(object comObj, bool incReference = false, bool traceReference = false)
         {
-            this._releaseCount = -255;
+            this._releaseCount = ComUtils.cComObjectInvalid;
             this._olClass = -1;
             this._comObj = comObj;
             this._releaseObject = this.OlClass >= 0;
@@ -46,7 +46,7 @@ namespace Belviren.OLKernel
             {
                 this._releaseObject = false;
                 this._releaseCount = ComUtils.ReleaseOutlookReference(this);
-                if ((this.ReleaseCount == -255) && this._incremented)
+                if ((this.ReleaseCount == ComUtils.cComObjectInvalid) && this._incremented)
                 {
                     ComUtils.ComObjLogger.DecCounter(Enum.GetName(typeof(Microsoft.Office.Interop.Outlook.OlObjectClass), this.OlClass), string.Empty);
                 }
