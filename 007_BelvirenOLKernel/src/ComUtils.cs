@@ -70,11 +70,9 @@ namespace Belviren.OLKernel
     /// <returns></returns>
     public static int ReleaseComObject(object obj)
     {
-      var _obj = obj;
-
       return OlTools.ExecSynchronized(delegate ()
       {
-        using (var tmp = new OlReferenceHelper<object>(_obj, false))
+        using (var tmp = new OlReferenceHelper<object>(obj, false))
         {
           return tmp.Release();
         }
@@ -93,13 +91,12 @@ namespace Belviren.OLKernel
 
     private static int ReleaseOutlookReference_Intern(IOutlookObject olObject)
     {
-      var tmp = olObject;
       return OlTools.ExecSynchronized(delegate ()
       {
-        if ((tmp != null) && (tmp.ComObj != null) && OlTools.CheckOlObj(tmp.ComObj))
+        if ((olObject != null) && (olObject.ComObj != null) && OlTools.CheckOlObj(olObject.ComObj))
         {
-          ComObjLogger.DecCounter(Enum.GetName(typeof(OlObjectClass), tmp.OlClass));
-          return GupCom.ReleaseComObject(tmp.ComObj);
+          ComObjLogger.DecCounter(Enum.GetName(typeof(OlObjectClass), olObject.OlClass));
+          return GupCom.ReleaseComObject(olObject.ComObj);
         }
         else
           return cComObjectInvalid;

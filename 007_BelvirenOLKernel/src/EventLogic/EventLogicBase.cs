@@ -145,16 +145,14 @@ namespace Belviren.OLKernel.EventLogic
         /// </summary>
         public ItemEventWrapper GetNamedWrapper<T>(string name)
         {
-            string nameLocal = name;
-
             // first remove all disposed wrappers
             this._listOfWrappers.RemoveAll(d => d.IsDisposed);
 
             return this._listOfWrappers.FirstOrDefault(d =>
             {
                 return (d.GetType() == typeof(T)) &&
-                       !String.IsNullOrEmpty(nameLocal) &&
-                       (d.AdditionalName == nameLocal);
+                       !String.IsNullOrEmpty(name) &&
+                       (d.AdditionalName == name);
             });
         }
 

@@ -192,14 +192,13 @@ namespace Belviren.OLKernel.ObjectLayer
 
         private AttachmentLayer CreateAttachmentLayer(Microsoft.Office.Interop.Outlook.Attachment att)
         {
-            Microsoft.Office.Interop.Outlook.Attachment copyAtt = att;
             // und das attachment beschaffen
             return OlTools.ExecSynchronized(() =>
             {
-                AttachmentLayer attLayer = CreateLayer<AttachmentLayer, Microsoft.Office.Interop.Outlook.Attachment>(copyAtt);
+                AttachmentLayer attLayer = CreateLayer<AttachmentLayer, Microsoft.Office.Interop.Outlook.Attachment>(att);
                 if (attLayer == null)
                 {
-                    Environment.Library.Log.LogError($"Unable to get Attachment for 'Attachments'-Collection '{new string(copyAtt.FileName.Take(3).ToArray())}', '{copyAtt.Index}'!");
+                    Environment.Library.Log.LogError($"Unable to get Attachment for 'Attachments'-Collection '{new string(att.FileName.Take(3).ToArray())}', '{att.Index}'!");
                 }
                 else
                 {
