@@ -103,11 +103,10 @@ public class AyncTaskEventWrapper : TimerEventWrapper
 
     protected void ExecFinallyHandler(string eventDecription, WrapperEventHandler<ItemEventWrapper> execHandler)
     {
-        WrapperEventHandler<ItemEventWrapper> handler = execHandler;
         this.ExecEventHelper(eventDecription,
             () =>
                 {
-                    handler?.Invoke(this);
+                    execHandler?.Invoke(this);
                     this._evFinallyHandler?.Invoke(this);
                     return;
                 });
@@ -115,12 +114,10 @@ public class AyncTaskEventWrapper : TimerEventWrapper
 
     protected void ExecFinallyHandler(string eventDecription, WrapperEventHandlerWithItem<ItemEventWrapper> execHandler, object item)
     {
-        WrapperEventHandlerWithItem<ItemEventWrapper> handler = execHandler;
-        object obj = item;
         this.ExecEventHelper(eventDecription,
             () =>
                 {
-                    handler?.Invoke(this, obj);
+                    execHandler?.Invoke(this, item);
                     this._evFinallyHandler?.Invoke(this);
                     return;
                 });

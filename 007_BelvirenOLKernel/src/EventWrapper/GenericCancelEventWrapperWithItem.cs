@@ -14,14 +14,13 @@ namespace Belviren.OLKernel.EventWrapper
         {
             if (!Cancel && evHandler != null)
             {
-                var localItem = item;
                 var localCancel = Cancel;
-                ExecEventHelper("Bool&Item", () => this.evHandler(this, localItem, ref localCancel));
+                ExecEventHelper("Bool&Item", () => this.evHandler(this, item, ref localCancel));
                 Cancel = localCancel;
 
                 LogEventWrapper.LogString(this, "Bool&Item", string.Format("Cancel: {0}", Cancel.ToString().PadRight(5)));
 
-                ExecEventPostHelper(!Cancel, localItem);
+                ExecEventPostHelper(!Cancel, item);
             }
         }
     }

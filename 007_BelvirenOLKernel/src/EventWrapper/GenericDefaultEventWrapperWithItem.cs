@@ -24,11 +24,10 @@ namespace Belviren.OLKernel.EventWrapper
 
         protected void miEventHandlerWithArgs(object item, EventArgs argsNotNeededRightNow)
         {
-            object localitem = item;
             if (evHandler != null)
             {
-                ExecEventHelper("Item", () => this.evHandler(this, localitem));
-                ExecEventPostHelper(true, localitem);
+                ExecEventHelper("Item", () => this.evHandler(this, item));
+                ExecEventPostHelper(true, item);
             }
         }
 
