@@ -67,7 +67,6 @@ namespace Belviren.OutlookCommon.TXPanel
             }
             set
             {
-                int iParentHeight = m_iParentHeight;
                 m_iParentHeight = value;
                 if (m_oExtraPaneInjected != null)
                 {
