@@ -20,14 +20,14 @@ namespace Belviren.OutlookCommon.TXPanel
             if (SetMainHWndMainAndDpiContext(insp))
             {
                 IntPtr hWndDockWindow = WindowFinder.Find(WindowFinder.EWindow.MailInspectorCompose, HWndMain);
-                IntPtr hWndReadingBody = WindowFinder.Find(WindowFinder.EWindow.MailInspectorTopDock, HWndMain);
-                if (ExtraPane.IsValidHandle(hWndDockWindow) && ExtraPane.IsValidHandle(hWndReadingBody))
+                IntPtr hWndTopDock = WindowFinder.Find(WindowFinder.EWindow.MailInspectorTopDock, HWndMain);
+                if (ExtraPane.IsValidHandle(hWndDockWindow) && ExtraPane.IsValidHandle(hWndTopDock))
                 {
                     T oPaneForm = null;
                     try
                     {
                         oPaneForm = Activator.CreateInstance(typeof(T), data) as T;
-                        InjectForm(oPaneForm, HWndMain, hWndDockWindow, hWndReadingBody, hWndDockWindow);
+                        InjectForm(oPaneForm, HWndMain, hWndDockWindow, hWndTopDock, hWndDockWindow);
                         return oPaneForm;
                     }
                     catch (Win32Exception ex)
