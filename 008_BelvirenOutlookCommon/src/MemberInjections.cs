@@ -552,9 +552,9 @@ internal sealed class WindowLayoutHook
 	private void SubClassMove(nint hWndWorkingPane, nint hWnd, LayoutMode type)
 	{
 		FensatecWinAPI.RECTWINAPI windowRectRelative = FensatecWinApiHelper.GetWindowRectRelative(hWnd, hWndWorkingPane);
-		int num = windowRectRelative.Right - windowRectRelative.Left;
-		int num2 = windowRectRelative.Bottom - windowRectRelative.Top;
-		global::Belviren.OutlookCommon.Environment.LogTxPanel.LogString(ResourceStringLoader.GetString(-634293113), ResourceStringLoader.GetString(-634290339), $"WM_SHOWWINDOW {hWnd.ToString("x")} {windowRectRelative.Left} {windowRectRelative.Top} {num} {num2}", -1L, FensatecLogger.EFensatecLogType.Debug);
+		int width = windowRectRelative.Right - windowRectRelative.Left;
+		int height = windowRectRelative.Bottom - windowRectRelative.Top;
+		global::Belviren.OutlookCommon.Environment.LogTxPanel.LogString(ResourceStringLoader.GetString(-634293113), ResourceStringLoader.GetString(-634290339), $"WM_SHOWWINDOW {hWnd.ToString("x")} {windowRectRelative.Left} {windowRectRelative.Top} {width} {height}", -1L, FensatecLogger.EFensatecLogType.Debug);
 		FensatecWinAPI.SetWindowPos(hWnd, IntPtr.Zero, windowRectRelative.Left, windowRectRelative.Top + heightOffset, 0, 0, 5);
 	}
 
@@ -563,10 +563,10 @@ internal sealed class WindowLayoutHook
 		FensatecWinAPI.RECTWINAPI rectWinAPI = default(FensatecWinAPI.RECTWINAPI);
 		FensatecWinAPI.GetWindowRect(new HandleRef(null, hWnd), ref rectWinAPI);
 		FensatecWinApiHelper.ScreenToClient(hWndWorkingPane, ref rectWinAPI);
-		int num = rectWinAPI.Right - rectWinAPI.Left;
-		int num2 = rectWinAPI.Bottom - rectWinAPI.Top;
-		global::Belviren.OutlookCommon.Environment.LogTxPanel.LogString(ResourceStringLoader.GetString(-634293113), ResourceStringLoader.GetString(-634290370), $"WM_WINDOWPOSCHANGING {hWnd.ToString("x")} {rectWinAPI.Left} {rectWinAPI.Top} {num} {num2}", -1L, FensatecLogger.EFensatecLogType.Debug);
-		FensatecWinAPI.SetWindowPos(hWnd, IntPtr.Zero, 0, 0, num, num2 + heightOffset, 6);
+		int width = rectWinAPI.Right - rectWinAPI.Left;
+		int height = rectWinAPI.Bottom - rectWinAPI.Top;
+		global::Belviren.OutlookCommon.Environment.LogTxPanel.LogString(ResourceStringLoader.GetString(-634293113), ResourceStringLoader.GetString(-634290370), $"WM_WINDOWPOSCHANGING {hWnd.ToString("x")} {rectWinAPI.Left} {rectWinAPI.Top} {width} {height}", -1L, FensatecLogger.EFensatecLogType.Debug);
+		FensatecWinAPI.SetWindowPos(hWnd, IntPtr.Zero, 0, 0, width, height + heightOffset, 6);
 	}
 
 	private bool OnWindowPosChanging(FensatecSubClassWndMessages objWndMessage, ref Message messageObj)
