@@ -14,13 +14,13 @@ namespace Belviren.OLKernel
 				time = 0L;
 			}
 			ev = string.Format(u.fk(713866127), ev, time.ToString().PadLeft(4, '0'));
-			bool flag2 = !string.IsNullOrEmpty(info);
+			bool hasInfo = !string.IsNullOrEmpty(info);
 			return string.Format(u.fk(713866142), new object[]
 			{
 				flag ? string.Empty : u.fk(713866165),
 				ev.PadRight(16),
 				data.PadRight(36),
-				flag2 ? (u.fk(713866173) + info) : string.Empty
+				hasInfo ? (u.fk(713866173) + info) : string.Empty
 			});
 		}
 	}
