@@ -175,12 +175,11 @@ namespace Belviren.OLKernel.EventWrapper
             {
                 if (discardMailItem)
                 {
-                    var tranferNameO = typeof(IMailItemLayer).Name;
-                    var mlos = eventWrapper.GetData<IMailItemLayer>(tranferNameO) as MailItemLayer;
-                    if (mlos != null  && !mlos.IsDisposed)
+                    var mailItemLayer = eventWrapper.GetData<IMailItemLayer>(typeof(IMailItemLayer).Name) as MailItemLayer;
+                    if (mailItemLayer != null  && !mailItemLayer.IsDisposed)
                     {
-                        mlos.DiscardChanges(false);
-                        mlos.Dispose();
+                        mailItemLayer.DiscardChanges(false);
+                        mailItemLayer.Dispose();
                     }
                 }
                 EventFactory.RemoveEvent(eventWrapper);
