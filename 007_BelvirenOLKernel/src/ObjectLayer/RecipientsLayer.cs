@@ -76,15 +76,15 @@ namespace Belviren.OLKernel.ObjectLayer
                 {
                     if (release.ValidComObj)
                     {
-                        List<string> list = new List<string>(this._recipients.Keys);
+                        List<string> goneEntryIds = new List<string>(this._recipients.Keys);
                         for (int i = 1; i <= this.Count; i++)
                         {
                             dynamic item;
-                            using (Belviren.Tools.GupComAutoRelease release2 = new Belviren.Tools.GupComAutoRelease(release.Item[i]))
+                            using (Belviren.Tools.GupComAutoRelease recipientRelease = new Belviren.Tools.GupComAutoRelease(release.Item[i]))
                             {
-                                item = CreateLayer<RecipientLayer, Microsoft.Office.Interop.Outlook.Recipient>(release2.Item);
+                                item = CreateLayer<RecipientLayer, Microsoft.Office.Interop.Outlook.Recipient>(recipientRelease.Item);
                                 string entryId = item.EntryID;
-                                list.Remove(entryId);
+                                goneEntryIds.Remove(entryId);
                                 if (!this._recipients.Keys.Contains<string>(entryId))
                                 {
                                     this._recipients[item.EntryID] = item;
@@ -92,10 +92,10 @@ namespace Belviren.OLKernel.ObjectLayer
                                 }
                             }
                         }
-                        foreach (string str in list)
+                        foreach (string goneEntryId in goneEntryIds)
                         {
-                            this._recipients[str].Dispose();
-                            this._recipients.Remove(str);
+                            this._recipients[goneEntryId].Dispose();
+                            this._recipients.Remove(goneEntryId);
                         }
                     }
                 }
@@ -127,10 +127,10 @@ namespace Belviren.OLKernel.ObjectLayer
                     return base.OlItem;
                 }
                 return OlTools.ExecSynchronized<Recipients>(delegate {
-                    using (OlReferenceHelper<object> helper = new OlReferenceHelper<object>(base.ParentLayer.Item, false, false))
+                    using (OlReferenceHelper<object> parentItem = new OlReferenceHelper<object>(base.ParentLayer.Item, false, false))
                     {
-                        OlReferenceTraceHelper<Microsoft.Office.Interop.Outlook.Recipients> helper2 = new OlReferenceTraceHelper<Microsoft.Office.Interop.Outlook.Recipients>(OlTools.GetProp<Microsoft.Office.Interop.Outlook.Recipients>(helper.ComObj, "Recipients", true));
-                        return helper2.ReferenceNoRelease;
+                        OlReferenceTraceHelper<Microsoft.Office.Interop.Outlook.Recipients> recipients = new OlReferenceTraceHelper<Microsoft.Office.Interop.Outlook.Recipients>(OlTools.GetProp<Microsoft.Office.Interop.Outlook.Recipients>(parentItem.ComObj, "Recipients", true));
+                        return recipients.ReferenceNoRelease;
                     }
                 });
             }
