@@ -545,7 +545,7 @@ internal sealed class WindowLayoutHook
 
 	public void Restore()
 	{
-		((NativeWindow)subClass).ReleaseHandle();
+		subClass.ReleaseHandle();
 		FensatecWinAPI.SetWindowPos(hookedWindow, IntPtr.Zero, originalRect.Left, originalRect.Top, originalRect.Width(), originalRect.Height(), 4);
 	}
 

@@ -227,7 +227,7 @@ namespace Belviren.OLKernel.EventLogic
 
         protected bool RemoveWrapper<T>() where T : ItemEventWrapper
         {
-            ItemEventWrapper wrapper = this.GetWrapper<T>() as ItemEventWrapper;
+            ItemEventWrapper wrapper = this.GetWrapper<T>();
 
             if (wrapper != null)
             {

@@ -71,7 +71,7 @@ namespace Belviren.OLKernel.ObjectLayer
                     }
                 }
 
-                return (IEnumerable<IAccountLayer>)list;
+                return list;
             });
         }
 

@@ -304,7 +304,7 @@ namespace Belviren.OLKernel.ObjectLayer
             {
                 if (value != null)
                 {
-                    this.SetProp<object>(RequestMailItemProperty.SendUsingAccount, ((Object)value as OlAbstractLayer).Item);
+                    this.SetProp<object>(RequestMailItemProperty.SendUsingAccount, (value as OlAbstractLayer).Item);
                 }
             }
         }

@@ -310,7 +310,7 @@ namespace Belviren.OLKernel.ObjectLayer
                         result = (T)(object)string.Empty;
                     }
 
-                    CacheMap[propName] = (object)result;
+                    CacheMap[propName] = result;
                     return result;
                 }
             }
@@ -332,7 +332,7 @@ namespace Belviren.OLKernel.ObjectLayer
             {
                 CacheMap[propName] = null;
                 T result = OlTools.GetProp<T>(obj, propName);
-                CacheMap[propName] = (object)result;
+                CacheMap[propName] = result;
                 return result;
             }
             else

@@ -89,7 +89,7 @@ namespace Belviren.OutlookCommon.TXPanel
         {
             if ((m_iDpiReference > 0) && (newDpi > 0))
             {
-                float fSizeRatio = (float)newDpi / (float)m_iDpiCurrent;
+                float fSizeRatio = (float)newDpi / m_iDpiCurrent;
                 Scale(new SizeF(fSizeRatio, fSizeRatio));
                 ScaleControlFonts(Controls, fSizeRatio);
                 m_iDpiCurrent = newDpi;
