@@ -49,9 +49,9 @@ namespace Belviren.OLKernel.EventWrapper
 
         protected bool IsConnected { get => connected; }
 
-        private void SetConnected(bool d)
+        private void SetConnected(bool isConnected)
         {
-            connected = d;
+            connected = isConnected;
         }
 
         public bool ConnectTo(object explorer)

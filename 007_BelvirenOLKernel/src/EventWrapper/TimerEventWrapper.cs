@@ -10,9 +10,9 @@ namespace Belviren.OLKernel.EventWrapper
         #region Timer
 
         protected GuiTimer EventTimer { get => eventTimer; }
-        private void SetEventTimer(GuiTimer d)
+        private void SetEventTimer(GuiTimer timer)
         {
-            eventTimer = d;
+            eventTimer = timer;
         }
         protected delegate void DelegateEventHandler();
         private DelegateEventHandler timerEventHandler;

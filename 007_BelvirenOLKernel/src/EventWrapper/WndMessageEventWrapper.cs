@@ -62,9 +62,9 @@ namespace Belviren.OLKernel.EventWrapper
         private Message msg;
         public Message Msg { get => msg; }
 
-        private void SetMsg(Message d)
+        private void SetMsg(Message message)
         {
-            this.msg = d;
+            this.msg = message;
         }
 
         public IntPtr Handle { get => subClassWnd.Handle; }
