@@ -189,8 +189,7 @@ namespace Belviren.OLKernel.ObjectLayer
             //Supported by OL2003/SP3, OL2007 and OL2010
             try
             {
-                var entryId = OlTools.GetRecordKey(attachment);
-                return entryId;
+                return OlTools.GetRecordKey(attachment);
             }
             catch (ArgumentNullException exception)
             {
