@@ -1,6 +1,7 @@
 /*
- * Carries one page of a key list to event handlers: the total count, the page offset, string lists
- * of names, aliases, tags and errors, and a filter flag. All values are set through the
+ * Carries one report of a key server search to event handlers: the processed count, the page
+ * offset, string lists of the key ids found and of the successful imports, fingerprints and key
+ * ids, and a cancelled flag. All values are set through the
  * constructors and private setters, so they cannot change after construction.
  */
 using System;
@@ -8,75 +9,75 @@ using System.Collections.Generic;
 
 internal sealed class KeyListEventArgs : EventArgs
 {
-    private bool _isFiltered;
-    private int _totalCount;
-    private List<string> _names;
-    private List<string> _aliases;
+    private bool _isCancelled;
+    private int _processedCount;
+    private List<string> _foundKeyIds;
+    private List<string> _successfulImports;
     private int _offset;
-    private List<string> _tags;
-    private List<string> _errors;
+    private List<string> _successfulFingerprints;
+    private List<string> _successfulKeyIds;
 
     /// <summary>
-    /// Only the filter flag is set here; the counts stay 0 and every list getter returns null.
+    /// Only the cancelled flag is set here; the counts stay 0 and every list getter returns null.
     /// </summary>
-    public KeyListEventArgs(bool isFiltered)
+    public KeyListEventArgs(bool isCancelled)
     {
-        SetIsFiltered(isFiltered);
+        SetIsCancelled(isCancelled);
     }
 
     /// <summary>
     /// The lists are stored as given, not copied, so later changes made by the caller show through
     /// the getters.
     /// </summary>
-    public KeyListEventArgs(int totalCount, int offset, List<string> names, List<string> aliases, List<string> tags, List<string> errors, bool isFiltered = false)
+    public KeyListEventArgs(int processedCount, int offset, List<string> foundKeyIds, List<string> successfulImports, List<string> successfulFingerprints, List<string> successfulKeyIds, bool isCancelled = false)
     {
-        SetTotalCount(totalCount);
+        SetProcessedCount(processedCount);
         SetOffset(offset);
-        SetNames(names);
-        SetAliases(aliases);
-        SetTags(tags);
-        SetErrors(errors);
-        SetIsFiltered(isFiltered);
+        SetFoundKeyIds(foundKeyIds);
+        SetSuccessfulImports(successfulImports);
+        SetSuccessfulFingerprints(successfulFingerprints);
+        SetSuccessfulKeyIds(successfulKeyIds);
+        SetIsCancelled(isCancelled);
     }
 
-    internal bool GetIsFiltered()
+    internal bool GetIsCancelled()
     {
-        return _isFiltered;
+        return _isCancelled;
     }
 
-    private void SetIsFiltered(bool value)
+    private void SetIsCancelled(bool value)
     {
-        _isFiltered = value;
+        _isCancelled = value;
     }
 
-    internal int GetTotalCount()
+    internal int GetProcessedCount()
     {
-        return _totalCount;
+        return _processedCount;
     }
 
-    private void SetTotalCount(int value)
+    private void SetProcessedCount(int value)
     {
-        _totalCount = value;
+        _processedCount = value;
     }
 
-    internal List<string> GetNames()
+    internal List<string> GetFoundKeyIds()
     {
-        return _names;
+        return _foundKeyIds;
     }
 
-    private void SetNames(List<string> value)
+    private void SetFoundKeyIds(List<string> value)
     {
-        _names = value;
+        _foundKeyIds = value;
     }
 
-    internal List<string> GetAliases()
+    internal List<string> GetSuccessfulImports()
     {
-        return _aliases;
+        return _successfulImports;
     }
 
-    private void SetAliases(List<string> value)
+    private void SetSuccessfulImports(List<string> value)
     {
-        _aliases = value;
+        _successfulImports = value;
     }
 
     internal int GetOffset()
@@ -89,23 +90,23 @@ internal sealed class KeyListEventArgs : EventArgs
         _offset = value;
     }
 
-    internal List<string> GetTags()
+    internal List<string> GetSuccessfulFingerprints()
     {
-        return _tags;
+        return _successfulFingerprints;
     }
 
-    private void SetTags(List<string> value)
+    private void SetSuccessfulFingerprints(List<string> value)
     {
-        _tags = value;
+        _successfulFingerprints = value;
     }
 
-    internal List<string> GetErrors()
+    internal List<string> GetSuccessfulKeyIds()
     {
-        return _errors;
+        return _successfulKeyIds;
     }
 
-    private void SetErrors(List<string> value)
+    private void SetSuccessfulKeyIds(List<string> value)
     {
-        _errors = value;
+        _successfulKeyIds = value;
     }
 }

@@ -924,18 +924,18 @@ namespace Belviren.KeyManagement
 
         private void m_ListSearchOnKeysServerWorker_ProgressChanged(object sender, KeyListEventArgs e)
         {
-            // Ignores reports without names, and reports that arrive while the form is hidden.
-            if (e == null || e.GetNames() == null || e.GetNames().Count <= 0 ||
+            // Ignores reports without key ids, and reports that arrive while the form is hidden.
+            if (e == null || e.GetFoundKeyIds() == null || e.GetFoundKeyIds().Count <= 0 ||
                 !this.Visible)
             {
                 return;
             }
 
             // The counts are read here, before BeginInvoke, so the queued UI update uses this
-            // report's values. For example, 40 names found with 10 processed set the bar to 10 of
+            // report's values. For example, 40 keys found with 10 processed set the bar to 10 of
             // 40 and the counter to 40.
-            int allKeysOnServerCount = e.GetNames().Count;
-            int iteratorCount = e.GetTotalCount();
+            int allKeysOnServerCount = e.GetFoundKeyIds().Count;
+            int iteratorCount = e.GetProcessedCount();
 
             this.BeginInvoke(new Action(() =>
             {
@@ -952,14 +952,14 @@ namespace Belviren.KeyManagement
         private void m_ListSearchOnKeysServerWorker_RunWorkerCompleted(object sender, KeyListEventArgs e)
         {
             // Returns at once while the form is hidden, and the search controls then stay locked.
-            // Otherwise a filtered result first drops the temporary keyring, and the rebinding is
+            // Otherwise a cancelled search first drops the temporary keyring, and the rebinding is
             // queued to the UI thread.
             if (!this.Visible)
             {
                 return;
             }
 
-            if (e.GetIsFiltered())
+            if (e.GetIsCancelled())
             {
                 this.DeleteServerKey();
             }
