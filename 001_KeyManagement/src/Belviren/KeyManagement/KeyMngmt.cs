@@ -518,14 +518,14 @@ namespace Belviren.KeyManagement
         /// <summary>
         /// With no hook set, no key counts as a default key and the account name is empty.
         /// </summary>
-        internal static bool InvokeDefaultKeyForApp(string a, out string e)
+        internal static bool InvokeDefaultKeyForApp(string keyId, out string accountName)
         {
             if (m_UseKeyAsDefaultForApp != null)
             {
-                return m_UseKeyAsDefaultForApp(a, out e);
+                return m_UseKeyAsDefaultForApp(keyId, out accountName);
             }
 
-            e = string.Empty;
+            accountName = string.Empty;
             return false;
         }
 
