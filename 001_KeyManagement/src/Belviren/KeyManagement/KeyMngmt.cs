@@ -2729,7 +2729,7 @@ namespace Belviren.KeyManagement
         /// <summary>
         /// Uploads the keys copied to the clipboard
         /// </summary>
-        private void SendKeyToClipboard()
+        private void UploadKeysFromClipboard()
         {
             // Block for policies
             if (FeaturePolicies.DenyUploadKey)
@@ -2739,7 +2739,7 @@ namespace Belviren.KeyManagement
 
             using (new GupAutomaticLogger())
             {
-                // Despite its name, uploads keys listed on the clipboard to the ribbon combo's
+                // Uploads keys listed on the clipboard to the ribbon combo's
                 // server, when the clipboard holds this application's key list format. For any
                 // other clipboard content it offers an import instead.
                 var clipBoardDataObject = (System.Windows.Forms.DataObject)Clipboard.GetDataObject();
@@ -3924,7 +3924,7 @@ namespace Belviren.KeyManagement
                 case Keys.V:
                     if (e.Control)
                     {
-                        this.SendKeyToClipboard();
+                        this.UploadKeysFromClipboard();
                     }
 
                     break;
