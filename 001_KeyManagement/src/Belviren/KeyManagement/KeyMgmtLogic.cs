@@ -340,11 +340,11 @@ namespace Belviren.KeyManagement
         /// <summary>
         /// Exports one key and either puts its text, a fingerprint marker and the file itself on
         /// the clipboard, or moves the exported file to origFileName. Secret data is exported only
-        /// when the key has a secret part and originFileNameIsInKeyData is true; otherwise the
-        /// public key is exported. ShowExportKeysDialog passes its use-key-ID-as-filename answer
+        /// when the key has a secret part and exportSecretKey is true; otherwise the
+        /// public key is exported. ShowExportKeysDialog passes its export choice answer
         /// for that flag.
         /// </summary>
-        internal static void ExportKeyToFile(ExtendedKey key, string origFileName, bool originFileNameIsInKeyData, bool toClipboard)
+        internal static void ExportKeyToFile(ExtendedKey key, string origFileName, bool exportSecretKey, bool toClipboard)
         {
             if (!IsExportAllowedForExtendedKey(key))
             {
@@ -352,7 +352,7 @@ namespace Belviren.KeyManagement
             }
 
             string exportFileName;
-            if (key.IsSecretKey && originFileNameIsInKeyData)
+            if (key.IsSecretKey && exportSecretKey)
             {
                 exportFileName = GnuPG.ExportSecretKey(key);
             }
@@ -467,12 +467,12 @@ namespace Belviren.KeyManagement
         /// </summary>
         internal static void ShowExportKeysDialog(IWin32Window parent, ICollection<ExtendedKey> keys, bool exportPrivateKeysOfSecPubKeyCombination, Control c)
         {
-            bool useKeyIDAsFilename;
+            bool exportSecretKeys;
             SaveFileDialog saveDlg;
             string msg;
             FolderBrowserDialog openDlg;
             List<ExtendedKey> keysToAskIfOverwrite;
-            DialogResult useKeyIDAsFilenameAnswer;
+            DialogResult exportChoiceAnswer;
             GupGpgCommon.EFilenameTypeForExport filenameType;
             GupAutomaticLogger l = new GupAutomaticLogger();
 
@@ -492,26 +492,26 @@ namespace Belviren.KeyManagement
                     }
 
                     bool multiple = keys.Count > 1;
-                    useKeyIDAsFilenameAnswer = DialogResult.None;
+                    exportChoiceAnswer = DialogResult.None;
                     // The choice dialog appears only when the caller passed false and at least one
-                    // key has a secret part. Its Yes answer sets useKeyIDAsFilename, which selects
+                    // key has a secret part. Its Yes answer sets exportSecretKeys, which selects
                     // FingerprintWithSecInfo names and is also passed on as the secret-export
                     // flag; OK or no dialog leaves Keyid names and public export. When the caller
                     // passes true, no dialog is shown and the answer stays None, so
-                    // useKeyIDAsFilename is false below.
+                    // exportSecretKeys is false below.
                     if (!exportPrivateKeysOfSecPubKeyCombination)
                     {
                         if (keys.Any(p => p.IsSecretKey))
                         {
-                            useKeyIDAsFilenameAnswer = ShowExportChoiceDialog(parent);
-                            if (useKeyIDAsFilenameAnswer == DialogResult.Cancel)
+                            exportChoiceAnswer = ShowExportChoiceDialog(parent);
+                            if (exportChoiceAnswer == DialogResult.Cancel)
                             {
                                 return;
                             }
                         }
                     }
-                    useKeyIDAsFilename = useKeyIDAsFilenameAnswer == DialogResult.Yes;
-                    filenameType = useKeyIDAsFilename ? GupGpgCommon.EFilenameTypeForExport.FingerprintWithSecInfo : GupGpgCommon.EFilenameTypeForExport.Keyid;
+                    exportSecretKeys = exportChoiceAnswer == DialogResult.Yes;
+                    filenameType = exportSecretKeys ? GupGpgCommon.EFilenameTypeForExport.FingerprintWithSecInfo : GupGpgCommon.EFilenameTypeForExport.Keyid;
                     if (multiple)
                     {
                         openDlg = new FolderBrowserDialog();
@@ -533,15 +533,15 @@ namespace Belviren.KeyManagement
                         // keys follow in a second pass only after Yes, each pass with its own
                         // progress dialog.
                         List<ExtendedKey> keysExcept = keys.Except(keysToAskIfOverwrite).ToList();
-                        ExportMultipleIntern(parent, keysExcept, openDlg.SelectedPath, useKeyIDAsFilename, false);
+                        ExportMultipleIntern(parent, keysExcept, openDlg.SelectedPath, exportSecretKeys, false);
                         if (keysToAskIfOverwrite.Count > 0 && DialogResult.Yes == MessageBox.Show(UiResources.ResourceText72(), UiResources.WarningCaption(), MessageBoxButtons.YesNo, MessageBoxIcon.Warning))
                         {
                             //Overwrite all with duplicate names
-                            ExportMultipleIntern(parent, keysToAskIfOverwrite, openDlg.SelectedPath, useKeyIDAsFilename, false);
+                            ExportMultipleIntern(parent, keysToAskIfOverwrite, openDlg.SelectedPath, exportSecretKeys, false);
                         }
-                        // The success message depends only on useKeyIDAsFilename and appears after
+                        // The success message depends only on exportSecretKeys and appears after
                         // both passes.
-                        msg = useKeyIDAsFilename ? UiResources.ResourceText57() : UiResources.ResourceText60();
+                        msg = exportSecretKeys ? UiResources.ResourceText57() : UiResources.ResourceText60();
                         GuiHelper.ShowMsgOrBalloon(parent, msg, UiResources.WarningCaption(), MessageBoxButtons.OK, MessageBoxIcon.Information, c);
                     }
                     else
@@ -556,10 +556,10 @@ namespace Belviren.KeyManagement
                         {
                             return;
                         }
-                        // useKeyIDAsFilename is passed as the secret-export flag, as in the
+                        // exportSecretKeys is passed as the secret-export flag, as in the
                         // multi-key branch.
-                        ExportKeyToFile(keys.ElementAt(0), saveDlg.FileName, useKeyIDAsFilename, false);
-                        msg = useKeyIDAsFilename ? UiResources.ResourceText56() : UiResources.ResourceText59();
+                        ExportKeyToFile(keys.ElementAt(0), saveDlg.FileName, exportSecretKeys, false);
+                        msg = exportSecretKeys ? UiResources.ResourceText56() : UiResources.ResourceText59();
                         GuiHelper.ShowMsgOrBalloon(parent, msg, UiResources.WarningCaption(), MessageBoxButtons.OK, MessageBoxIcon.Information, c);
                     }
                 }
