@@ -346,12 +346,12 @@ namespace Belviren.KeyManagement
         /// True when any top-level UserID row's identity has at least one unresolved signature;
         /// group rows are skipped before the per-node check.
         /// </summary>
-        private bool isPrimaryUser()
+        private bool hasUnresolvedSignatures()
         {
             foreach(TreeGridNode tgn in this.dgvIdentities.Nodes)
             {
                 // filter only userIDs
-                if((((IdentityNodeTag) tgn.Tag).kind == EIdentityTagType.UserID) && (this.isPrimaryUser(tgn)))
+                if((((IdentityNodeTag) tgn.Tag).kind == EIdentityTagType.UserID) && (this.hasUnresolvedSignatures(tgn)))
                 {
                     return true;
                 }
@@ -363,7 +363,7 @@ namespace Belviren.KeyManagement
         /// Throws on null. The tag's userId must be set, which holds only for UserID rows, because
         /// HasUnresolvedSignatures dereferences it.
         /// </summary>
-        private bool isPrimaryUser(TreeGridNode node)
+        private bool hasUnresolvedSignatures(TreeGridNode node)
         {
             if(node == null)
             {
@@ -415,7 +415,7 @@ namespace Belviren.KeyManagement
             if(this.dgvIdentities.SelectedRows.Count < 1)
             {
                 this.btnAdd.Enabled = detailsForm.IsKeyPair;
-                this.btnRevokeIdentity.Enabled = this.isPrimaryUser();
+                this.btnRevokeIdentity.Enabled = this.hasUnresolvedSignatures();
                 return;
             }
             IdentityNodeTag rowIDTag = (IdentityNodeTag) this.dgvIdentities.SelectedRows[0].Tag;
@@ -433,7 +433,7 @@ namespace Belviren.KeyManagement
                 case EIdentityTagType.None:
                 {
                     this.btnDeleteIdentity.Enabled = this.miDeleteIdentity.Enabled = false;
-                    this.btnRevokeIdentity.Enabled = this.miRevokeIdentity.Enabled = this.isPrimaryUser();
+                    this.btnRevokeIdentity.Enabled = this.miRevokeIdentity.Enabled = this.hasUnresolvedSignatures();
                     break;
                 }
                 case EIdentityTagType.UserID:
@@ -441,7 +441,7 @@ namespace Belviren.KeyManagement
                     // Delete depends on the secret-key check for the selected row's index; revoke
                     // depends on that row's unresolved signatures.
                     this.btnDeleteIdentity.Enabled = this.miDeleteIdentity.Enabled = this.hasPrivateKey(this.dgvIdentities.SelectedRows[0].Index);
-                    this.btnRevokeIdentity.Enabled = this.miRevokeIdentity.Enabled = this.isPrimaryUser(this.dgvIdentities.SelectedRows[0] as TreeGridNode);
+                    this.btnRevokeIdentity.Enabled = this.miRevokeIdentity.Enabled = this.hasUnresolvedSignatures(this.dgvIdentities.SelectedRows[0] as TreeGridNode);
                     break;
                 }
                 case EIdentityTagType.Signature:
