@@ -718,14 +718,14 @@ namespace Belviren.KeyManagement
             this.dgvIdentities.ShowRowErrors = false;
             this.dgvIdentities.NodeExpanding += this.dgv_NodeExpanding;
             this.dgvIdentities.NodeExpanded += this.dgv_NodeExpanded;
-            this.dgvIdentities.NodeCollapsing += delegate(object a, CollapsingEventArgs e)
+            this.dgvIdentities.NodeCollapsing += delegate(object sender, CollapsingEventArgs e)
             {
                 if(e.Node.Nodes.Count > 100)
                 {
                     this.Cursor = Cursors.WaitCursor;
                 }
             };
-            this.dgvIdentities.NodeCollapsed += delegate(object a, CollapsedEventArgs e)
+            this.dgvIdentities.NodeCollapsed += delegate(object sender, CollapsedEventArgs e)
             {
                 this.Cursor = Cursors.Default;
             };
@@ -805,7 +805,7 @@ namespace Belviren.KeyManagement
             this.Controls.Add(this.lblIdentities);
             this.Controls.Add(this.flowLayoutPanel1);
             this.Name = "KeyDetailsPage_Identities";
-            this.Load += delegate(object a, EventArgs e)
+            this.Load += delegate(object sender, EventArgs e)
             {
                 this.selectionChanged();
             };
