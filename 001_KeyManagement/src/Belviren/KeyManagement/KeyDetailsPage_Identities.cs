@@ -620,11 +620,11 @@ namespace Belviren.KeyManagement
                                         {
                                             string toolTipText = UiResources.ResourceText109();
                                             // Centres the text horizontally on the button. With a
-                                            // 100-pixel button and 60-pixel text, x is 60 and the
+                                            // 100-pixel button and 60-pixel text, textWidth is 60 and the
                                             // offset is 50 - 30 = 20.
-                                            int x = (int) this.CreateGraphics().MeasureString(toolTipText, this.btnAdd.Font).Width;
+                                            int textWidth = (int) this.CreateGraphics().MeasureString(toolTipText, this.btnAdd.Font).Width;
                                             this.ToolTip.Active = true;
-                                            this.ToolTip.Show(toolTipText, this.btnSign, this.btnSign.Width / 2 - x / 2, this.btnSign.Height / 2);
+                                            this.ToolTip.Show(toolTipText, this.btnSign, this.btnSign.Width / 2 - textWidth / 2, this.btnSign.Height / 2);
                                             this.LastmouseMovePos = e.Location;
                                             this.HideToolTip = false;
                                             return;
