@@ -218,8 +218,8 @@ namespace Belviren.KeyManagement
 			{
                 // A single key counts as a key pair when at least one secret key with encrypting
                 // or signing usage is found for its best key id.
-                List<PrimaryKey> keys2 = GnuPGKeyList.Instance().SecretKeys(m_keys[0].BestKeyId, GnuPGKeyCacheObject.EKeyUsage.Encrypting | GnuPGKeyCacheObject.EKeyUsage.Signing, false);
-				if(keys2 != null && keys2.Count > 0)
+                List<PrimaryKey> secretKeys = GnuPGKeyList.Instance().SecretKeys(m_keys[0].BestKeyId, GnuPGKeyCacheObject.EKeyUsage.Encrypting | GnuPGKeyCacheObject.EKeyUsage.Signing, false);
+				if(secretKeys != null && secretKeys.Count > 0)
 					IsKeyPair = true;
 
 				Text = string.Format(m_formTitlePattern, UiResources.WarningCaption(), m_keys[0].SpacedLongKey);
