@@ -554,7 +554,7 @@ namespace Belviren.KeyManagement
                     // title; when none matches and several keys exist, the count text is shown
                     // again.
                     PrimaryPublicKey primaryPublicKey = m_keys.Find(SearchSelectedKey);
-                    if ((Key) primaryPublicKey != null)
+                    if (primaryPublicKey != null)
 					    Text	= string.Format(m_formTitlePattern, UiResources.WarningCaption(), primaryPublicKey.SpacedLongKey);
 					else if(m_keys.Count > 1)
                     {
@@ -780,7 +780,7 @@ namespace Belviren.KeyManagement
 				return;
 			keyDetailsPage = m_multiViewListView.SelectedRows[0].DataBoundItem as KeyDetailsDisplay;
 			PrimaryPublicKey primaryKey = GetPrimaryKey(m_multiViewListView.SelectedRows[0].Index);
-            if ((Key)primaryKey == null)
+            if (primaryKey == null)
 				return;
 
             m_keys.Remove(primaryKey);
@@ -821,7 +821,7 @@ namespace Belviren.KeyManagement
             
 				primaryKey = GetPrimaryKey(0);
 
-				if((Key)primaryKey != null)
+				if(primaryKey != null)
 					ToggleTabs(primaryKey.MaxKeyId(MaxKeyIdType.LongID), m_multiViewListView, true);
 			
 				UpdateKeyAfterDelete();
