@@ -840,8 +840,7 @@ namespace Belviren.KeyManagement
         /// </summary>
         private PrimaryPublicKey GetPrimaryKey(int index)
         {
-            var result = m_keys[index];
-            return result;
+            return m_keys[index];
         }
 
         /// <summary>
