@@ -445,8 +445,7 @@ namespace Belviren.KeyManagement
                     List<ClipboardKey> clipboardKeys = new List<ClipboardKey>();
                     foreach (ExtendedKey clipboardKey in keys)
                     {
-                        ClipboardKey tempKey = new ClipboardKey(clipboardKey.Fingerprint);
-                        clipboardKeys.Add(tempKey);
+                        clipboardKeys.Add(new ClipboardKey(clipboardKey.Fingerprint));
                     }
                     SetClipboardData(sb.ToString(), clipboardKeys, fileDrop);
                 }
