@@ -755,8 +755,8 @@ namespace Belviren.KeyManagement {
 				// GnuPG writes the exported key to a file and returns its path. An exception or an
 				// empty path makes the method return false.
 				privateBackupFile = GnuPG.ExportSecretKey(this.m_NewKeyTemplate.BestKeyId);
-			} catch (Exception exc2) {
-				GupLogger.LogException(exc2, ExceptionIsNonCritical: true);
+			} catch (Exception exc) {
+				GupLogger.LogException(exc, ExceptionIsNonCritical: true);
 			}
 			if (string.IsNullOrEmpty(privateBackupFile)) {
 				return false;
@@ -768,16 +768,16 @@ namespace Belviren.KeyManagement {
 				GupFileDirectory.MakeDir(this._BackupFolderPath.Text);
 				File.Move(privateBackupFile, target);
 				return true;
-			} catch (Exception exc3) {
-				GupLogger.LogException(exc3, ExceptionIsNonCritical: true);
+			} catch (Exception exc) {
+				GupLogger.LogException(exc, ExceptionIsNonCritical: true);
 			} finally {
 				try {
 					// The source path is deleted whether or not the move worked. After a
 					// successful move nothing remains at that path, and File.Delete does not throw
 					// for a missing file.
 					File.Delete(privateBackupFile);
-				} catch (Exception exc4) {
-					GupLogger.LogException(exc4, ExceptionIsNonCritical: true);
+				} catch (Exception exc) {
+					GupLogger.LogException(exc, ExceptionIsNonCritical: true);
 				}
 			}
 			return false;
