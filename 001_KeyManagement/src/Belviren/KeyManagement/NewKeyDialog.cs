@@ -726,27 +726,27 @@ namespace Belviren.KeyManagement {
 		}
 
 		private static string DynamicKeyBackupInformation(bool revocationCertificateSelected, bool backupSelected, bool keyGenerated, bool exportedRevocationCertifcate, bool exportedSecretKey) {
-			string rBk = string.Empty;
+			string message = string.Empty;
 			// Each format slot receives an empty string on success, or the lower-cased
 			// ResourceText130 plus a newline on failure. For example, with the key generated,
 			// revocation chosen but failed, and no backup chosen, the parts are ResourceText76
 			// with an empty slot, ResourceText77 with ResourceText130, then ResourceText73, then
 			// ResourceText74.
-			rBk = rBk + string.Format(UiResources.ResourceText76(), keyGenerated ? string.Empty : UiResources.ResourceText130().ToLower() + Environment.NewLine);
+			message = message + string.Format(UiResources.ResourceText76(), keyGenerated ? string.Empty : UiResources.ResourceText130().ToLower() + Environment.NewLine);
 			if (revocationCertificateSelected) {
-				rBk = rBk + Environment.NewLine + string.Format(UiResources.ResourceText77(), exportedRevocationCertifcate ? string.Empty : UiResources.ResourceText130().ToLower() + Environment.NewLine);
+				message = message + Environment.NewLine + string.Format(UiResources.ResourceText77(), exportedRevocationCertifcate ? string.Empty : UiResources.ResourceText130().ToLower() + Environment.NewLine);
 			}
 
 			if (!backupSelected) {
-				rBk += Environment.NewLine + UiResources.ResourceText73();
+				message += Environment.NewLine + UiResources.ResourceText73();
 			
 			} else {
-				rBk = rBk + Environment.NewLine + string.Format(UiResources.ResourceText75(), exportedSecretKey ? string.Empty : UiResources.ResourceText130().ToLower() + Environment.NewLine);
+				message = message + Environment.NewLine + string.Format(UiResources.ResourceText75(), exportedSecretKey ? string.Empty : UiResources.ResourceText130().ToLower() + Environment.NewLine);
 			}
 			if (keyGenerated) {
-				rBk += Environment.NewLine + UiResources.ResourceText74();
+				message += Environment.NewLine + UiResources.ResourceText74();
 			}
-			return rBk;
+			return message;
 		}
 
 		private bool ExportSecretKey() {
