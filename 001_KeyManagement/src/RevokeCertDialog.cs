@@ -68,9 +68,9 @@ internal sealed class RevokeCertDialog : Form
     /// <summary>
     /// Standard constructor. Initializes the object instance with given primary key and revocation certificate.
     /// </summary>
-    /// <param name="PrimaryKey">The primary key of the keyring to import the revocation certificate for.</param>
+    /// <param name="primaryKey">The primary key of the keyring to import the revocation certificate for.</param>
     /// <param name="revokeCert">The revocation certificate to import.</param>
-    internal RevokeCertDialog(PrimaryKey PrimaryKey, RevokeCert revokeCert)
+    internal RevokeCertDialog(PrimaryKey primaryKey, RevokeCert revokeCert)
     {
         InitializeComponent();
         // The designer texts and icon are saved before any change, so UpdateFormControls can
@@ -78,7 +78,7 @@ internal sealed class RevokeCertDialog : Form
         this.m_origKeyText = this.m_lblKeyText.Text;
         this.m_origImportText = this.m_cbImport.Text;
         this.m_loadedImage = this.m_pbIcon.Image;
-        this.m_primaryKey = PrimaryKey;
+        this.m_primaryKey = primaryKey;
         this.m_kcFinger.GetStatusText();
         // The lookup must return exactly one key; otherwise the key display stays unlocked,
         // m_revokeCert stays null, and UpdateFormControls is skipped.
