@@ -2345,17 +2345,17 @@ namespace Belviren.KeyManagement
             dg_MasterlistKS.Columns[clm_mngmlistKS_Status.Index].AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
 
             // the last but one visible column fills the remaining width
-            int tmpInt = GetIndexOfFirstVisibleColumn(dg_Masterlist, -1);
+            int lastVisibleIndex = GetIndexOfFirstVisibleColumn(dg_Masterlist, -1);
             // The last visible column is found, and the search continues from the column before
             // it. With columns 0 to 19 and the last visible one at 10, a visible column 9 gets
             // Fill. If only column 0 is visible, the second search starts at -1 and returns column
             // 0 again.
-            int filledIndex = GetIndexOfFirstVisibleColumn(dg_Masterlist, tmpInt - 1);
+            int filledIndex = GetIndexOfFirstVisibleColumn(dg_Masterlist, lastVisibleIndex - 1);
             dg_Masterlist.Columns[filledIndex].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
 
             // keyserver
-            tmpInt = GetIndexOfFirstVisibleColumn(dg_MasterlistKS, -1);
-            filledIndex = GetIndexOfFirstVisibleColumn(dg_MasterlistKS, tmpInt - 1);
+            lastVisibleIndex = GetIndexOfFirstVisibleColumn(dg_MasterlistKS, -1);
+            filledIndex = GetIndexOfFirstVisibleColumn(dg_MasterlistKS, lastVisibleIndex - 1);
             dg_MasterlistKS.Columns[filledIndex].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
         }
 
