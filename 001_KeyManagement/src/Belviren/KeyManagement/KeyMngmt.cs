@@ -547,19 +547,19 @@ namespace Belviren.KeyManagement
         /// </summary>
         private static string GetDefaultAppName()
         {
-            var n = "gpg4o";
-            if (!string.IsNullOrEmpty(GupRegistry.GetCurUserKeyVal($@"Software\{n}\key.conf", "GNUPGHOME", RegistryValueOptions.None) as string))
+            var appName = "gpg4o";
+            if (!string.IsNullOrEmpty(GupRegistry.GetCurUserKeyVal($@"Software\{appName}\key.conf", "GNUPGHOME", RegistryValueOptions.None) as string))
             {
-                return n;
+                return appName;
             }
 
-            n = "gPG4o";
-            if (string.IsNullOrEmpty(GupRegistry.GetCurUserKeyVal($@"Software\{n}\key.conf", "GNUPGHOME", RegistryValueOptions.None) as string))
+            appName = "gPG4o";
+            if (string.IsNullOrEmpty(GupRegistry.GetCurUserKeyVal($@"Software\{appName}\key.conf", "GNUPGHOME", RegistryValueOptions.None) as string))
             {
                 return string.Empty;
             }
 
-            return n;
+            return appName;
         }
 
         protected override void Dispose(bool disposing)
