@@ -971,11 +971,11 @@ namespace Belviren.GPGWrapper
         private string BuildArguments()
         {
             var sbOptions = new StringBuilder(255);
-            var sbCommand = new StringBuilder(255);
+            var sbCommandOptions = new StringBuilder(255);
             var sbCommandAndParams = new StringBuilder(30);
-            this.BuildCommand(sbCommandAndParams, sbCommand);
+            this.BuildCommand(sbCommandAndParams, sbCommandOptions);
             this.BuildOptions(sbOptions);
-            sbOptions.Append(sbCommand);
+            sbOptions.Append(sbCommandOptions);
             return (sbOptions.ToString().Trim() + " " + sbCommandAndParams.ToString().Trim());
         }
         #endregion
