@@ -1367,7 +1367,7 @@ namespace Belviren.GPGWrapper
                             }
                         }
                         // try to restart agent
-                        bool bInactiveCashmode = ResetGPGProcesses(_process, pinentry_proc, bAbortAndremove4Retry);
+                        bool bAgentRestarted = ResetGPGProcesses(_process, pinentry_proc, bAbortAndremove4Retry);
 
                         // need to reset current readthreads
                         ThreadAbortSave(_inputThread, "_inputThread timeout");
@@ -1381,7 +1381,7 @@ namespace Belviren.GPGWrapper
                         else
                             LastError = "Process timed out after " + ProcessTimeOutMilliseconds.ToString(CultureInfo.InvariantCulture) + " milliseconds\r\n";
                         // needed to restart gpg-agent
-                        if (bInactiveCashmode)
+                        if (bAgentRestarted)
                         {
                             LoggingMethod("After agent restart force a second try for the last GnuPG command!", cLogLevelInfo);
                             throw new GnuPGAgentException("gpg-agent restarted. GnuPG command will be executed again!");
