@@ -27,7 +27,7 @@ namespace Belviren.GPGWrapper
             new WaitHelper(taskStartSem).Wait();
         }
 
-        public bool Join(int milliSeconds = -1)
+        public bool Join(int milliSeconds = WaitHelper.INFINITE)
         {
             WaitHelper wait = new WaitHelper(taskRunningSem);
             bool result = wait.Wait(milliSeconds);
@@ -36,9 +36,9 @@ namespace Belviren.GPGWrapper
             return result;
         }
 
-        public bool NativeJoin(int milliSeconds = -1)
+        public bool NativeJoin(int milliSeconds = WaitHelper.INFINITE)
         {
-            if (milliSeconds == -1)
+            if (milliSeconds == WaitHelper.INFINITE)
             {
                 Thread.Join();
                 return this.Join();
@@ -63,7 +63,7 @@ namespace Belviren.GPGWrapper
             taskRunningSem.Set();
         }
 
-        public static bool WaitThread(ThreadStart threadMethod, int milliSeconds = -1)
+        public static bool WaitThread(ThreadStart threadMethod, int milliSeconds = WaitHelper.INFINITE)
         {
             var th = new BlockingThread(threadMethod);
             th.Start();

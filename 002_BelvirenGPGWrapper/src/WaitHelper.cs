@@ -45,7 +45,7 @@ namespace Belviren.GPGWrapper
         /// </summary>
         /// <param name="milliSeconds">The maximum amount of time in milliseconds to wait for the cancel event.</param>
         /// <returns></returns>
-        public bool Wait(int milliSeconds = -1)
+        public bool Wait(int milliSeconds = INFINITE)
         {
             return WAIT_TIMEOUT != WaitForSingleObject(_handleReference.Handle, (uint)milliSeconds);
         }
@@ -56,7 +56,7 @@ namespace Belviren.GPGWrapper
         /// <param name="objectToWait">the objects to wait on</param>
         /// <param name="milliSeconds">the time in milliseconds to wait</param>
         /// <returns>true, if all objects were signaled in time, otherwise false</returns>
-        public static bool WaitForAll(object[] objectToWait, int milliSeconds = -1)
+        public static bool WaitForAll(object[] objectToWait, int milliSeconds = INFINITE)
         {
             var length = objectToWait.Length;
             var handles = new IntPtr[length];
@@ -76,7 +76,7 @@ namespace Belviren.GPGWrapper
         /// <param name="objectToWait">the objects to wait on</param>
         /// <param name="milliSeconds">the time in milliseconds to wait</param>
         /// <returns></returns>
-        public static int WaitForAny(object[] objectToWait, int milliSeconds = -1)
+        public static int WaitForAny(object[] objectToWait, int milliSeconds = INFINITE)
         {
             var length = objectToWait.Length;
             var handles = new IntPtr[length];
