@@ -1482,19 +1482,19 @@ namespace Belviren.GPGWrapper
         {
             try
             {
-                bool closeWorkerProc = true;
+                bool workerAlreadyEnded = true;
                 if (gpgWorker != null && !gpgWorker.HasExited)
                 {
                     // close GPGWorker if not already closed
                     try
                     {
-                        closeWorkerProc = false;
+                        workerAlreadyEnded = false;
                         gpgWorker.Kill();
                     }
                     catch { }
                 }
                 // Abort or gpgWorker failed internal
-                if (UserInterrupted | closeWorkerProc)
+                if (UserInterrupted | workerAlreadyEnded)
                     return false; // force error message
 
                 if (!restartAgent)
