@@ -34,9 +34,9 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 using (var stream = new System.IO.MemoryStream())
                 {
 
-                    bool isHtml = _miLayer.BodyFormat != Microsoft.Office.Interop.Outlook.OlBodyFormat.olFormatHTML;
+                    bool plainText = _miLayer.BodyFormat != Microsoft.Office.Interop.Outlook.OlBodyFormat.olFormatHTML;
 
-                    var mimeMsg = BuildMimeMessage(System.Text.Encoding.GetEncoding(_miLayer.InternetCodepage), isHtml);
+                    var mimeMsg = BuildMimeMessage(System.Text.Encoding.GetEncoding(_miLayer.InternetCodepage), plainText);
                     mimeMsg.WriteTo(stream);
 
                     dynamic patch = QTaskFactory.ExecQTask(sendOptions, stream, true, null);

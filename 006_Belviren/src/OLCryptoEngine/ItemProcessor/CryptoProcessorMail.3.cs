@@ -225,8 +225,8 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             {
                 MimeKit.MimePart enc = null;
 
-                var isHtml = _miLayer.BodyFormat != OlBodyFormat.olFormatHTML;
-                var mime = BuildMimeMessage(Encoding.GetEncoding(_miLayer.InternetCodepage), isHtml);
+                var plainText = _miLayer.BodyFormat != OlBodyFormat.olFormatHTML;
+                var mime = BuildMimeMessage(Encoding.GetEncoding(_miLayer.InternetCodepage), plainText);
                 foreach (MimePart b in mime.BodyParts)
                 {
                     b.ContentTransferEncoding = ContentEncoding.Base64;
