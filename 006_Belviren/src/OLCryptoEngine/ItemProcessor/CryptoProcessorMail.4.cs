@@ -198,7 +198,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         private bool DecryptEncryptedAttachmentBody(bool ignoreNullMdc)
         {
             DecryptedBody = string.Empty;
-            var attachment = _miLayer.Attachments.FirstOrDefault(DelegateCache.Instance.IsSignedAttachment);
+            var attachment = _miLayer.Attachments.FirstOrDefault(DelegateCache.Instance.IsPgpEncryptedAttachment);
             if (attachment != null)
             {
                 CryptoProcessorAttachment cp = attachment.GetItemProcessor<CryptoProcessorAttachment>(true);
@@ -370,7 +370,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
             var mimeKitWrapper = new MimeKitLiteWrapperReader(GetRawData());
             byte[] signedPart = GetSignedPartBytes(mimeKitWrapper);
-            IAttachmentLayer attachment = _miLayer.Attachments.FirstOrDefault(DelegateCache.Instance.IsInlineAttachmentFlagged);
+            IAttachmentLayer attachment = _miLayer.Attachments.FirstOrDefault(DelegateCache.Instance.IsPgpMimeSignatureAttachment);
             if (attachment == null)
                 throw new CryptoProcessorException(ECryptoProcessorError.MissingSignedData, 
                     NoDebug_GetCurrentMethod(), null);

@@ -39,11 +39,11 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         public static DelegateCache Instance { get; } = new DelegateCache();
 
         /// <summary>The attachment carrying the PGP data of a mail body.</summary>
-        public readonly Func<IAttachmentLayer, bool> IsSignedAttachment = a =>
+        public readonly Func<IAttachmentLayer, bool> IsPgpEncryptedAttachment = a =>
             a.GetItemProcessor<CryptoProcessorAttachment>(true).IsPgpEncrypted;
 
         /// <summary>The attachment holding a PGP/MIME detached signature.</summary>
-        public readonly Func<IAttachmentLayer, bool> IsInlineAttachmentFlagged = a =>
+        public readonly Func<IAttachmentLayer, bool> IsPgpMimeSignatureAttachment = a =>
             a.GetItemProcessor<CryptoProcessorAttachment>(true).IsPgpMimeSignatureAttachment;
 
         /// <summary>A direct part of the message's top multipart.</summary>
