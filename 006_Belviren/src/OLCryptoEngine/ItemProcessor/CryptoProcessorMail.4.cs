@@ -264,7 +264,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             return !mdcError | ignoreNullMdc;
         }
 
-        private bool ExecuteRxSynchronized()
+        private bool ApplyDecryptedBodySynchronized()
         {
             using (new GupAutomaticLogger())
             {
@@ -272,7 +272,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             }
         }
 
-        private bool ExecuteRySynchronized()
+        private bool ClearDecryptedBodySynchronized()
         {
             using (new GupAutomaticLogger())
             {
@@ -488,7 +488,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             return snippets.All(b => string.IsNullOrEmpty(Regex.Replace(b, Strings.RE_JUST_SPACES, string.Empty)));
         }
 
-        private bool ExecuteRzSynchronized()
+        private bool ApplyFallbackBodySynchronized()
         {
             using (new GupAutomaticLogger())
             {
