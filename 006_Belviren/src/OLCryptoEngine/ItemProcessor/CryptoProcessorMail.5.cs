@@ -163,7 +163,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
         private static void SetContentTypeBase(MimeKit.Multipart bp, string newContent)
         {
-            bp.ContentType.Parameters[XBodyPartHeadersParser.ParameterNameContentType] = newContent + bp.ContentType.Parameters[XBodyPartHeadersParser.ParameterNameContentType].Substring(2);
+            bp.ContentType.Parameters[XBodyPartHeadersParser.ParameterNameBoundary] = newContent + bp.ContentType.Parameters[XBodyPartHeadersParser.ParameterNameBoundary].Substring(2);
         }
 
         private static MimeKit.Multipart CreateSignedMultipart(MimeKit.MimeEntity content, MimeKit.MimePart signaturePart, SignatureAlgorithm mic)

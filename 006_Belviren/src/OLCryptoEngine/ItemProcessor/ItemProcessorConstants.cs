@@ -27,7 +27,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
     internal static class XBodyPartHeadersParser
     {
-        public const string ParameterNameContentType = "boundary";
+        public const string ParameterNameBoundary = "boundary";
         public const string ParameterNameFilenameRFC2231 = "filename";
     }
 
