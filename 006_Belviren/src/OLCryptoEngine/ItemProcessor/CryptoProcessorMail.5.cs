@@ -77,7 +77,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     attachment = (AttachmentLayer)att;
                     fileName = attachment.FileName;
                     contentId = attachment.ContentId;
-                    contentType = (attachment.GetMapiProperty(XGupProperties.db0PR_ATTACH_MIME_TAG_A, 0) as string);
+                    contentType = (attachment.GetMapiProperty(MAPI_TAGS.PR_ATTACH_MIME_TAG, 0) as string);
                     if (string.IsNullOrEmpty(contentId) || plainText)
                     {
                         if (MimeKit.ContentType.TryParse(contentType, out MimeKit.ContentType mimeType))

@@ -10,11 +10,6 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         public const string textMessageProceed = "text_message_proceed";
     }
 
-    internal static class XGupProperties
-    {
-        public const string db0PR_ATTACH_MIME_TAG_A = AttachmentConstants.MAPI_ATTACH_MIME_TAG;
-    }
-
     internal static class MAPI_TAGS
     {
         public const string PR_ATTACH_MIME_TAG = AttachmentConstants.MAPI_ATTACH_MIME_TAG;
