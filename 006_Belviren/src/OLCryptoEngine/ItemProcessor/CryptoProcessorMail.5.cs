@@ -277,7 +277,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         {
             var setHTMLBody = _miLayer.BodyFormat == OlBodyFormat.olFormatHTML;
             var htmlBody = setHTMLBody ? _miLayer.HTMLBody : string.Empty;
-            RestoreAttachments2(htmlBody);
+            InsertDecryptedAttachments(htmlBody);
             if (Belviren.OutlookCommon.GupOutlookCommon.IsOL2010 || Belviren.OutlookCommon.GupOutlookCommon.IsOL2013)
             {
                 if (setHTMLBody)
@@ -520,7 +520,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         /// <summary>
         /// invoked after completing verifying signature and decypting
         /// </summary>
-        private void RestoreAttachments2(string message)
+        private void InsertDecryptedAttachments(string message)
         {
             GupAutomaticLogger quicklogger = new GupAutomaticLogger();
             try

@@ -207,7 +207,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     currentBody = _miLayer.HTMLBody;
                 }
 
-                RestoreAttachments2(currentBody);
+                InsertDecryptedAttachments(currentBody);
                 if(isReady)
                 {
                     if (IsPlainTextMode())
@@ -230,14 +230,14 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
         private bool ClearDecryptedBody()
         {
-            RestoreAttachments2(string.Empty);
+            InsertDecryptedAttachments(string.Empty);
             return true;
         }
 
         private bool ApplyFallbackBody()
         {
             var cryptoProcessor = ConstructFromCryptoProc;
-            RestoreAttachments2(string.Empty);
+            InsertDecryptedAttachments(string.Empty);
             if (!isReady)
             {
                 return true;
