@@ -47,7 +47,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 // If this instance was called somewhere else, we must not create another key downloader object
                 if (keyDownloader == null)
                 {
-                    closure.RecipientAddress = mV.VerifyResult.SignatureCreatedByLongKeyId;
+                    closure.SignerKeyId = mV.VerifyResult.SignatureCreatedByLongKeyId;
 
                     // Can be called from Background Thread
                     GuiTimer timer = OlTools.ExecSynchronized(() => new GuiTimer(false, 10));
@@ -57,7 +57,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     keyDownloader = new KeyDownloader(timer);
 
                     keyDownloader.Update(
-                        new HashSet<string> { closure.RecipientAddress },
+                        new HashSet<string> { closure.SignerKeyId },
                         (string)((IConfigKeyMgmt)Environment.ConfigGnuPG).KeyServerForAutoImport);
 
                     downloadErrorOccured = !closure.CompletionWaitHandle.WaitOne(new TimeSpan(0, 0, 20));

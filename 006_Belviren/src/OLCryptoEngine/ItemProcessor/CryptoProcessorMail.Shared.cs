@@ -370,12 +370,12 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             public CryptoProcessorMail Owner;
             public bool HasPublicKeys;
             public ManualResetEvent CompletionWaitHandle;
-            public string RecipientAddress;
+            public string SignerKeyId;
 
             public void OnDownloadCompleted(object sender, EventArgs e)
             {
                 (sender as GuiTimer)?.Stop();
-                HasPublicKeys = GnuPGKeyList.Instance().PublicKeys(RecipientAddress, GnuPGKeyCacheObject.EKeyUsage.AllKeys, true).Any();
+                HasPublicKeys = GnuPGKeyList.Instance().PublicKeys(SignerKeyId, GnuPGKeyCacheObject.EKeyUsage.AllKeys, true).Any();
                 CompletionWaitHandle.Set();
             }
         }
