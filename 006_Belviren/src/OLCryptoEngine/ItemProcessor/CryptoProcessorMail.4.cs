@@ -111,12 +111,12 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     NoDebug_GetCurrentMethod(), null);
 
             string s = Resources.UnexpectedAttachmentsPgpMime;
-            string blank = GupString.AddAdditionalUserInfo(mV.MoreInfo, s);
+            string moreInfo = GupString.AddAdditionalUserInfo(mV.MoreInfo, s);
             var ei = mV.DecryptionResult?.EncryptionInfo ?? EncryptionInfo.NotProcessed;
             EncryptionInfo mdcDefect = ei == EncryptionInfo.EncryptionOK ? EncryptionInfo.MdcMissingOrWrong : ei;
-            var s2 = mV.VerifyResult.SignatureStatus;
-            var x2 = s2 == SignInfo.SignOK ? SignInfo.SignBad : s2;
-            ReportDecryptionResult(DecryptedType, mdcDefect, x2, blank);
+            var signatureStatus = mV.VerifyResult.SignatureStatus;
+            var signDefect = signatureStatus == SignInfo.SignOK ? SignInfo.SignBad : signatureStatus;
+            ReportDecryptionResult(DecryptedType, mdcDefect, signDefect, moreInfo);
         }
 
         // Identify PGP attachment
