@@ -123,10 +123,10 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         // Throws if more than one matching attachment is detected 
         private CryptoProcessorAttachment FindPgpStyleAttachment()
         {
-            var miLayers = _miLayer.Attachments.Where(x => x.IsAttachmentPGP).ToArray();
-            IAttachmentLayer attachment1 = miLayers.Count() == 1 ? miLayers.First() : miLayers.SingleOrDefault(x => x.IsAttachmentMsPGP);
-            if (attachment1 != null)
-                return attachment1.GetItemProcessor<CryptoProcessorAttachment>(true);
+            var pgpAttachments = _miLayer.Attachments.Where(x => x.IsAttachmentPGP).ToArray();
+            IAttachmentLayer attachment = pgpAttachments.Count() == 1 ? pgpAttachments.First() : pgpAttachments.SingleOrDefault(x => x.IsAttachmentMsPGP);
+            if (attachment != null)
+                return attachment.GetItemProcessor<CryptoProcessorAttachment>(true);
             throw new CryptoProcessorException(ECryptoProcessorError.MissingPgpStyle, 
                 NoDebug_GetCurrentMethod(), null);
         }
