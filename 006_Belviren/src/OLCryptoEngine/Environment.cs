@@ -40,7 +40,7 @@ namespace Belviren.OLCryptoEngine
         // interfaces, since each as-cast yields null for an interface it lacks.
         LibraryHost.CheckArg(5, param);
         Application appl = param[0] as Application;
-        IGUIProxy bup = param[1] as IGUIProxy;
+        IGUIProxy guiProxy = param[1] as IGUIProxy;
         IConfigGnuPG iConfGnugpg = param[2] as IConfigGnuPG;
         IConfigAccountSettings iConfAccount = param[2] as IConfigAccountSettings;
         IConfigCryptoEngine iConfCryptoEngine = param[2] as IConfigCryptoEngine;
@@ -51,7 +51,7 @@ namespace Belviren.OLCryptoEngine
         GupOutlookCommon.Application = appl;
         OLKernel.Environment.Library.Init(new object[] { appl });
         FeaturesCryptoEngine = iFeatures;
-        GUIProxy = bup;
+        GUIProxy = guiProxy;
         ConfigGnuPG = iConfGnugpg;
         ConfigAccount = iConfAccount;
         KeyDataNotification = iKeyDataNotification;
