@@ -92,17 +92,17 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
 
         internal bool GetDownloadInfo(out string keySearchCurrent, out int keySearchIndex, out int keySearchTotal)
         {
-            bool isNotDownloading;
+            bool isDownloading;
 
             lock (_lockObject)
             {
-                isNotDownloading = _hasWork.WaitOne(0);
+                isDownloading = _hasWork.WaitOne(0);
                 keySearchCurrent = _searchedEmailAddress;
                 keySearchTotal = this._queueCounterTotal;
                 keySearchIndex = this._queueCounter + 1;
             }
 
-            return isNotDownloading;
+            return isDownloading;
         }
 
         internal void SetDownloadInfo(SendOptions sendOptions, out bool isSearching)
