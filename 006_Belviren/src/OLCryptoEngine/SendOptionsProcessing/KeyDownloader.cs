@@ -198,11 +198,11 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
                 {
                     if (primaryKey is PrimaryPublicKey)
                     {
-                        var result2 = primaryKey as PrimaryPublicKey;
+                        var publicKey = primaryKey as PrimaryPublicKey;
 
-                        if (!result2.Revoked && result2.CanBeUsedForEncryption)
+                        if (!publicKey.Revoked && publicKey.CanBeUsedForEncryption)
                         {
-                            var fullPrimaryKeyList = GnuPGKeyList.Instance().PublicKeys(result2.BestKeyId, GnuPGKeyCacheObject.EKeyUsage.Encryption, false);
+                            var fullPrimaryKeyList = GnuPGKeyList.Instance().PublicKeys(publicKey.BestKeyId, GnuPGKeyCacheObject.EKeyUsage.Encryption, false);
 
                             if (fullPrimaryKeyList == null || !fullPrimaryKeyList.Any())
                             {
