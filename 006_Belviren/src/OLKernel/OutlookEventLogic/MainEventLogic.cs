@@ -715,7 +715,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
   private void EventHandlerMailItemBeforeMove( ItemEvents10EventWrapper a, 
                                                object i, 
                                                object ni,
-                                               ref bool b )
+                                               ref bool cancel )
   {
     try
     {
@@ -738,11 +738,11 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
     }
 
     FensatecLogger.LogString( "EventHandlerMailItemBeforeMove - Cancel", FensatecLogger.EFensatecLogType.Error );
-    b = true;
+    cancel = true;
   }
 
 
-  private void EventHandlerMailItemBeforeCopy( ItemEvents10EventWrapper a, ref bool b )
+  private void EventHandlerMailItemBeforeCopy( ItemEvents10EventWrapper a, ref bool cancel )
   {
     if( CheckLayer )
     {
