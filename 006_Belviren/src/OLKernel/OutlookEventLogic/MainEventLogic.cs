@@ -675,9 +675,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
 
             if( modalStart )
             {
-              var test = Environment.FeaturesCryptoEngine.HaveModalInspectorStartet;
-
-              Layer.DiscardChanges( test );
+              Layer.DiscardChanges( Environment.FeaturesCryptoEngine.HaveModalInspectorStartet );
 
               (Layer as OlAbstractLayer).Dispose();
             }
@@ -701,8 +699,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
 
         ((IBasicLogger)Layer).LogNormal( string.Format( "Keystroke Session-Quit-Message from Inspector", new object[] { } ) );
 
-        var test = Environment.FeaturesCryptoEngine.HaveModalInspectorStartet;
-        Layer.DiscardChanges( test );
+        Layer.DiscardChanges( Environment.FeaturesCryptoEngine.HaveModalInspectorStartet );
         (Layer as OlAbstractLayer).Dispose();
       }
     }
