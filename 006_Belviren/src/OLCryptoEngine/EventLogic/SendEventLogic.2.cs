@@ -270,33 +270,33 @@ namespace Belviren.OLCryptoEngine.EventLogic
 		// Resets mapi property for 'last verb execpted' on sent original mail for restoring previous state
 		// Otherwise, an email that has been signed but not encrypted would probably be sent with reply/sent flag
 		// while the new mail would be sent without that flag which would probably be not what the user expects
-		private static void DeleteAttachmentsOnOriginalItem(IMailItemLayer ip)
+		private static void DeleteAttachmentsOnOriginalItem(IMailItemLayer mailLayer)
 		{
 			try
 			{
 				using (GupAutomaticLogger log = new GupAutomaticLogger())
 				{
-					bool isReplyOrForward = ip.IsReply || ip.IsForward;
+					bool isReplyOrForward = mailLayer.IsReply || mailLayer.IsForward;
 
-					IMailItemLayer parentLayer = ip.ReplyForwardParenLayer;
+					IMailItemLayer parentLayer = mailLayer.ReplyForwardParenLayer;
 					if (parentLayer == null || !isReplyOrForward)
 						return;
 
-					CryptoProcessorMail PgpCirparentMail =
+					CryptoProcessorMail parentProcessor =
 						 parentLayer.GetItemProcessor<CryptoProcessorMail>(true) as CryptoProcessorMail;
 
-					if (PgpCirparentMail.MailInfo != null && PgpCirparentMail.MailInfo.IsPGPMimeSignedOnly)
+					if (parentProcessor.MailInfo != null && parentProcessor.MailInfo.IsPGPMimeSignedOnly)
 					{
 						// If the original ol does not contain anything relevant data it is not necessary to delete it
 						return;
 					}
 
-					OlTools.MapiLastVerbExecuted reset = ip.IsReply
+					OlTools.MapiLastVerbExecuted reset = mailLayer.IsReply
 						  ? OlTools.MapiLastVerbExecuted.olRepliedToSender
 						  : OlTools.MapiLastVerbExecuted.olForward;
 
 					//Restore() load the inspector from server for SMtP accounts, 
-					PgpCirparentMail.Restore(); 
+					parentProcessor.Restore(); 
 
 					try
 					{
