@@ -98,11 +98,11 @@ namespace Belviren.OLCryptoEngine
 
         public static void TriggerSelectionChangeManuell(object explorer, bool imeditateCheck = true)
         {
-            var event1 = EventFactory.FindEvent(explorer, false);
+            var explorerWrapper = EventFactory.FindEvent(explorer, false);
 
-            if (event1 != null)
+            if (explorerWrapper != null)
             {
-                var control = Control(event1);
+                var control = Control(explorerWrapper);
                 if (control != null)
                 {
                     control.SetAdjustTimer(1);
@@ -205,12 +205,12 @@ namespace Belviren.OLCryptoEngine
 
         private bool InternHidePanel(EPanelTyp panelType)
         {
-            bool flag = panelType == EPanelTyp.EInlineResponse;
-            object obj = flag ? this._inlineControl : this._statusControl;
+            bool isInlineReply = panelType == EPanelTyp.EInlineResponse;
+            object control = isInlineReply ? this._inlineControl : this._statusControl;
 
-            if (obj != null)
+            if (control != null)
             {
-                if (flag)
+                if (isInlineReply)
                 {
                     this._inlineControl = null;
                 }
@@ -219,9 +219,9 @@ namespace Belviren.OLCryptoEngine
                     this._statusControl = null;
                 }
 
-                this._panel.HideExtraPane(obj);
+                this._panel.HideExtraPane(control);
 
-                if (flag)
+                if (isInlineReply)
                 {
                     this.ChangeSelectionManually();
                 }
