@@ -92,12 +92,11 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
                 #region GPGQueue
                 _miLayer.InternetCodepage = System.Text.Encoding.UTF8.CodePage;
-                var utfE8 = Encoding.UTF8;
                 var data = _miLayer.Body;
                 var htmlJunk = _miLayer.BodyFormat == OlBodyFormat.olFormatHTML ? _miLayer.HTMLBody : string.Empty;
 
 
-                dynamic patch = QTaskFactory.ExecQTask(sendOptions, utfE8.GetBytes(data), true, null);
+                dynamic patch = QTaskFactory.ExecQTask(sendOptions, Encoding.UTF8.GetBytes(data), true, null);
 
                 string body;
                 using (patch)
@@ -109,7 +108,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                         GpgException.HandleException(patch.GetException(), true);
                         return false;
                     }
-                    body = patch.ToString(utfE8);
+                    body = patch.ToString(Encoding.UTF8);
                 }
 
                 #region putting htmlJunk as extra encrypted attachment
