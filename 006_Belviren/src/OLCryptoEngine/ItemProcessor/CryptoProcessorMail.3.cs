@@ -162,7 +162,6 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
         {
             using (new GupAutomaticLogger())
             {
-                var sendOptions1 = sendOptions;
                 var processors = new List<CryptoProcessorAttachment>();
                 for (var i = 0; i < _miLayer.Attachments.Count(); i++)
                 {
@@ -177,11 +176,11 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 }
 
                 bool insertDecryptedHtmlInlineAttachment = _miLayer.BodyFormat == OlBodyFormat.olFormatHTML &&
-                                                           sendOptions1.IsSign && !sendOptions1.IsEncrypt;
+                                                           sendOptions.IsSign && !sendOptions.IsEncrypt;
 
                 foreach (var processor in processors)
                 {
-                    if (sendOptions1.EncryptAttachmentsOnly && processor.IsInlineAttachment)
+                    if (sendOptions.EncryptAttachmentsOnly && processor.IsInlineAttachment)
                     {
                         continue;
                     }
@@ -205,12 +204,12 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
                 //when encrypting, remove all unencrypted attachments because they
                 //are already included in the encrypted data
-                if (sendOptions1.IsEncrypt)
+                if (sendOptions.IsEncrypt)
                 {
                     Predicate<IAttachmentLayer> predicate = a =>
                     {
                         var cryptoProcessor = a.GetItemProcessor<CryptoProcessorAttachment>() as CryptoProcessorAttachment;
-                        return (!sendOptions1.EncryptAttachmentsOnly ||
+                        return (!sendOptions.EncryptAttachmentsOnly ||
                                 !cryptoProcessor.IsInlineAttachment) &&
                                cryptoProcessor.IsCryptoData == false;
                     };
