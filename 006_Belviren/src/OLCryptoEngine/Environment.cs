@@ -181,8 +181,7 @@ namespace Belviren.OLCryptoEngine
         // Only a forward with a known parent layer is rebuilt from the parent's decrypted content.
         if (mLayer.IsForward && mLayer.ReplyForwardParenLayer != null)
         {
-          (
-            mLayer.GetItemProcessor<CryptoProcessorMail>(true) as CryptoProcessorMail).ConstructFromDecrypted(mLayer.ReplyForwardParenLayer, true, true);
+          mLayer.GetItemProcessor<CryptoProcessorMail>(true).ConstructFromDecrypted(mLayer.ReplyForwardParenLayer, true, true);
         }
       }
     }

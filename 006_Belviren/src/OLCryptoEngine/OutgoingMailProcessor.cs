@@ -123,7 +123,7 @@ namespace Belviren.OLCryptoEngine
 
         void VerifyMailAndThrowsCryptoProcessorException()
         {
-            CryptoVerifyProcessor lVerifyProcessor = _miLayer.GetItemProcessor<CryptoVerifyProcessor>(create: true) as CryptoVerifyProcessor;
+            CryptoVerifyProcessor lVerifyProcessor = _miLayer.GetItemProcessor<CryptoVerifyProcessor>(create: true);
             if (lVerifyProcessor != null)
             {
                 bool lValidateSucceeded = lVerifyProcessor.VerifyMail(_sendOptions);
@@ -148,7 +148,7 @@ namespace Belviren.OLCryptoEngine
       
         void CheckIfMailHasBeenProcessedAndCheckFormatAndSendOption(out ICryptoProcessorMail lICryptoProcessorMail)
         {
-            lICryptoProcessorMail = (ICryptoProcessorMail)_miLayer.GetItemProcessor<CryptoProcessorMail>(create: true);
+            lICryptoProcessorMail = _miLayer.GetItemProcessor<CryptoProcessorMail>(create: true);
             if (lICryptoProcessorMail.IsPGPProcessed)
             {
                 throw new CryptoProcessorException(ECryptoProcessorError.MailAlreadyProcessed, StringLookup.ee(1212688611), null);
@@ -278,7 +278,7 @@ namespace Belviren.OLCryptoEngine
                     
 
                     //Eigenen Public Key als Anhang einfügen
-                    CryptoProcessorMail lCryptoProcessorMail = _miLayer.GetItemProcessor<CryptoProcessorMail>(create: true) as CryptoProcessorMail;
+                    CryptoProcessorMail lCryptoProcessorMail = _miLayer.GetItemProcessor<CryptoProcessorMail>(create: true);
                     if (lCryptoProcessorMail == null || lCryptoProcessorMail.AddAttachment(EAttachmentTyp.eOwnPublicKey, lTmpPublicKeyFile, null) == null)
                         throw new Exception(StringConstants.STR_SENDOPTIONS_WANTED_PUBLICKEY_FAILED);
                 }

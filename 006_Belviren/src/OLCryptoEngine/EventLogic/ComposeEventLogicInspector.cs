@@ -97,7 +97,7 @@ namespace Belviren.OLCryptoEngine.EventLogic
                 var l = Layer as MailItemLayer;
                 if (l != null && (l.IsForward || l.IsSendAgain) && l.ReplyForwardParenLayer != null)
                 {
-                    (l.GetItemProcessor<CryptoProcessorMail>() as CryptoProcessorMail).ConstructFromDecrypted(l.ReplyForwardParenLayer, true, true);
+                    l.GetItemProcessor<CryptoProcessorMail>().ConstructFromDecrypted(l.ReplyForwardParenLayer, true, true);
                 }
             }
             else

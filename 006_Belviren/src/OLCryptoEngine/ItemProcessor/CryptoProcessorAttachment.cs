@@ -355,7 +355,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                     }
                     finally
                     {
-                        ((IDisposable)task).Dispose();
+                        task.Dispose();
                     }
                 }
             }
@@ -629,7 +629,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             }
             if (CryptoResult != null)
             {
-                ((IDisposable)CryptoResult).Dispose();
+                CryptoResult.Dispose();
                 CryptoResult = null;
             }
         }

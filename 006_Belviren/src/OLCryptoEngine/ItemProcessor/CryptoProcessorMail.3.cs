@@ -113,7 +113,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
                     //Get crypto layer
                     var processor =
-                        attachmentLayer.GetItemProcessor<CryptoProcessorAttachment>() as CryptoProcessorAttachment;
+                        attachmentLayer.GetItemProcessor<CryptoProcessorAttachment>();
 
                     
                     var isMsg = attachmentLayer.FileName == "Message.msg";
@@ -167,8 +167,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 {
                     var attachmentLayer = _miLayer.Attachments.ElementAt(i) as AttachmentLayer;
                     var processor =
-                        attachmentLayer.GetItemProcessor<CryptoProcessorAttachment>() as
-                            CryptoProcessorAttachment;
+                        attachmentLayer.GetItemProcessor<CryptoProcessorAttachment>();
                     if (!attachmentLayer.InternalMarkForDeletion)
                     {
                         processors.Add(processor);

@@ -153,7 +153,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
             try
             {
-                cp = att.GetItemProcessor<CryptoProcessorAttachment>(true) as CryptoProcessorAttachment;
+                cp = att.GetItemProcessor<CryptoProcessorAttachment>(true);
 
                 byte[] signedPart = GetSignedPartBytes(mimeKitWrapper);
                 cp?.VerifyDetached(signedPart);
@@ -375,7 +375,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 throw new CryptoProcessorException(ECryptoProcessorError.MissingSignedData, 
                     NoDebug_GetCurrentMethod(), null);
 
-            CryptoProcessorAttachment cp = attachment.GetItemProcessor<CryptoProcessorAttachment>(true) as CryptoProcessorAttachment;
+            CryptoProcessorAttachment cp = attachment.GetItemProcessor<CryptoProcessorAttachment>(true);
             if (cp == null)
                 throw new CryptoProcessorException(ECryptoProcessorError.UnknownErrorVerify, 
                     NoDebug_GetCurrentMethod(), null);

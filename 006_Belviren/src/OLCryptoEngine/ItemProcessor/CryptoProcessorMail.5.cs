@@ -245,7 +245,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             {
                 if (!attachment.IsHidden)
                 {
-                    CryptoProcessorAttachment cpa = attachment.GetItemProcessor<CryptoProcessorAttachment>(true) as CryptoProcessorAttachment;
+                    CryptoProcessorAttachment cpa = attachment.GetItemProcessor<CryptoProcessorAttachment>(true);
                     if (cpa != null && cpa.IsPgpEncrypted && !cpa.IsCryptoTransport && cpa.EncInfo == CGnuPG.EncryptionInfo.NotProcessed)
                     {
                         attachmentList.Add(cpa);
@@ -388,7 +388,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 for (int i = 0; i < _miLayer.Attachments.Count(); i++)
                 {
                     AttachmentLayer tempLayer = _miLayer.Attachments.ElementAt(i) as AttachmentLayer;
-                    CryptoProcessorAttachment attachmentProcessor = (CryptoProcessorAttachment)tempLayer.GetItemProcessor<CryptoProcessorAttachment>(true);
+                    CryptoProcessorAttachment attachmentProcessor = tempLayer.GetItemProcessor<CryptoProcessorAttachment>(true);
                     if (!attachmentProcessor.IsPgpEncrypted)
                     {
                         allAttachmentsDecrypted = false;
@@ -507,7 +507,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 // do not process hid attachments
                 return false;
             }
-            CryptoProcessorAttachment cpa = attachment.GetItemProcessor<CryptoProcessorAttachment>(true) as CryptoProcessorAttachment;
+            CryptoProcessorAttachment cpa = attachment.GetItemProcessor<CryptoProcessorAttachment>(true);
             bool result = cpa.IsInsertDecryptedData || (cpa.IsPgpEncrypted && !cpa.IsCryptoTransport);
             if (checkHiddenState && result && cpa.IsInsertDecryptedData)
             {

@@ -70,7 +70,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             var containers = new Dictionary<string, (string, byte[], EAttachmentTyp)>();
             foreach (var attachment in _miLayer.Attachments)
             {
-                var processor =  attachment.GetItemProcessor<CryptoProcessorAttachment>() as CryptoProcessorAttachment;
+                var processor =  attachment.GetItemProcessor<CryptoProcessorAttachment>();
                 if (predicate(processor))
                 {
                     var containerTyp = GetAttachmentType(processor);

@@ -98,7 +98,7 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
             List<GupRecipient> ret = new List<GupRecipient>();
             foreach (var rec in recipients)
             {
-                GupRecipient gupRecipient = ((ICryptoProcessorRecipient) rec.GetItemProcessor<CryptoProcessorRecipient>(true)).GetGupRecipient();
+                GupRecipient gupRecipient = rec.GetItemProcessor<CryptoProcessorRecipient>(true).GetGupRecipient();
                 if (gupRecipient != null)
                 {
                     ret.Add(gupRecipient);

@@ -317,7 +317,7 @@ namespace Belviren.OLKernel.OutlookEventLogic
         }
       }
 
-      var ip = Layer.GetItemProcessor<CryptoProcessorMail>( true ) as CryptoProcessorMail;
+      var ip = Layer.GetItemProcessor<CryptoProcessorMail>( true );
       var execEnc = ip.DoPGPProcessing;
 
       LayerLog.LogNormal(string.Format("MailItemOpen_Initialize DoPGPProcessing {0}", execEnc));
@@ -591,7 +591,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
 
     if( UpdateMessageClassIfNeeded() )
     {
-      (Layer.GetItemProcessor<CryptoProcessorMail>( true ) as CryptoProcessorMail).Decrypt( false, false, false, true );
+      Layer.GetItemProcessor<CryptoProcessorMail>( true ).Decrypt( false, false, false, true );
     }
 
     InheritForwardOrReply( outComItem , false );
@@ -607,7 +607,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
 
     if( UpdateMessageClassIfNeeded() )
     {
-      (Layer.GetItemProcessor<CryptoProcessorMail>( true ) as CryptoProcessorMail).Decrypt( false, false, false, true );
+      Layer.GetItemProcessor<CryptoProcessorMail>( true ).Decrypt( false, false, false, true );
     }
 
     InheritForwardOrReply( outComItem, false );
@@ -632,7 +632,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
 
       var hasProtectedHeader = RegexConstants.ProtectedHeaderPattern.IsMatch( Layer.Subject );
 
-      if( ((CryptoProcessorMail) Layer.GetItemProcessor<CryptoProcessorMail>( true ))
+      if( Layer.GetItemProcessor<CryptoProcessorMail>( true )
               .Decrypt( false, false, false, true )
           && Layer.IsChangedByItemProcessor )
       {
@@ -795,7 +795,7 @@ private void FireAutoImportSignerIfNeeded( CryptoProcessorMail ip, ref bool lock
               Layer.MessageClass.EndsWith(StaticMsgClassDefinitions.TnefSignedMsgClassKey)
               )
           {
-              var ip = Layer.GetItemProcessor<CryptoProcessorMail>(true) as CryptoProcessorMail;
+              var ip = Layer.GetItemProcessor<CryptoProcessorMail>(true);
               if (!ip.MailInfo.IsPGPMimeSignedOnly)
               {
                   ip.Restore();
