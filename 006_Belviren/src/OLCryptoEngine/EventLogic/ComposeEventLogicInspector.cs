@@ -23,11 +23,11 @@ namespace Belviren.OLCryptoEngine.EventLogic
 
             if (!HaveWrapper<MailOpen>())
             {
-                MailOpen event1 = EventFactory.GetItemEvent<MailOpen>(olItem, OnMailOpen);
-                RegisterWrapper(event1);
+                MailOpen mailOpen = EventFactory.GetItemEvent<MailOpen>(olItem, OnMailOpen);
+                RegisterWrapper(mailOpen);
                 if (HaveModalInspector)
                 {
-                    event1.FireManuell(3000);
+                    mailOpen.FireManuell(3000);
                 }
             }
 
