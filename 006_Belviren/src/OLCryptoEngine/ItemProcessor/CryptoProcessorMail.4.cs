@@ -236,8 +236,8 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
             CheckAttachmentsDecryptable(out hasEncAttachments, out hasSignedAttachments, out mdcError, ignoreNullMdc);
 
-            var textS = _miLayer.Attachments.Any(x => x.IsAttachmentPGP);
-            si = hasSignedAttachments ? SignInfo.SignOkOnlyBody : textS ? SignInfo.SignBad : SignInfo.NotSigned;
+            var hasPgpAttachment = _miLayer.Attachments.Any(x => x.IsAttachmentPGP);
+            si = hasSignedAttachments ? SignInfo.SignOkOnlyBody : hasPgpAttachment ? SignInfo.SignBad : SignInfo.NotSigned;
 
             ei = hasEncAttachments ? EncryptionInfo.EncryptionOKOnlyBody : EncryptionInfo.NotProcessed;
 
