@@ -337,15 +337,15 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
 
                     if (retVal == true)
                     {
-                        var l1 = attach.Size == fileinfo.Length;
+                        var sameContent = attach.Size == fileinfo.Length;
 
-                        if (l1 == false && mapiProps != null && mapiProps.ContainsKey("4082"))
+                        if (sameContent == false && mapiProps != null && mapiProps.ContainsKey("4082"))
                         {
                             string attachContentId = (attach as AttachmentLayer).ContentId;
-                            l1 = mapiProps["4082"] as string == attachContentId;
+                            sameContent = mapiProps["4082"] as string == attachContentId;
                         }
 
-                        retVal &= l1;
+                        retVal &= sameContent;
 
                     }
 
