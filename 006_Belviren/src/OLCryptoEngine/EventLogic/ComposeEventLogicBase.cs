@@ -99,9 +99,9 @@ public partial class ComposeEventLogicBase
     public void FreePropertyChangedWrapper()
     {
         var itemWrapper = GetWrapper<ItemPropertyChanged>();
-        if (itemWrapper is ItemPropertyChanged preCheckWrapperOepn)
+        if (itemWrapper is ItemPropertyChanged propertyChangedWrapper)
         {
-            StopDelayTimer(preCheckWrapperOepn, true);
+            StopDelayTimer(propertyChangedWrapper, true);
             while (RemoveWrapper<ItemPropertyChanged>())
             {
                 // No operation
