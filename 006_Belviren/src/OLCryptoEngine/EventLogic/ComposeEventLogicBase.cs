@@ -76,7 +76,7 @@ public partial class ComposeEventLogicBase
         DoAfterMailboxChange(true);
     }
 
-    void RegisterEventitem(ItemEvents10HandlerWithItem fnProperty, string item, int timer)
+    void RegisterEventitem(ItemEvents10HandlerWithItem fnProperty, string propertyName, int delayTime)
     {
         if (!(this.Layer is OlAbstractLayer meLayer))
         {
@@ -86,11 +86,11 @@ public partial class ComposeEventLogicBase
 
         var refItem = EventFactory.GetItemEvent<ItemPropertyChanged>(
             meLayer.Item as ItemEvents_10_Event, fnProperty);
-        refItem.WatchProperties.Add(item);
+        refItem.WatchProperties.Add(propertyName);
 
-        if (timer > 0)
+        if (delayTime > 0)
         {
-            refItem.DelayTime = timer;
+            refItem.DelayTime = delayTime;
         }
 
         RegisterWrapper(refItem);
