@@ -10,7 +10,6 @@ using Belviren.OLKernel.ObjectLayer;
 using Belviren.Tools;
 using Belviren.Tools.Logging;
 using Microsoft.Office.Interop.Outlook;
-using QTaskDecrypt = Belviren.GpgQueue.QTaskResultDecryptVerify;
 
 namespace Belviren.OLCryptoEngine.ItemProcessor
 {
@@ -243,8 +242,8 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 return true;
             }
 
-            var qTask = (FinalCryptoResult as QTaskDecrypt);
-            if (qTask?.VerifyResult.SignatureStatus == SignInfo.EncryptedInInput)
+            var decryptResult = (FinalCryptoResult as QTaskResultDecryptVerify);
+            if (decryptResult?.VerifyResult.SignatureStatus == SignInfo.EncryptedInInput)
             {
                 return true;
             }
