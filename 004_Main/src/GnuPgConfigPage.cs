@@ -256,9 +256,9 @@ internal sealed class GnuPgConfigPage : ConfigPage
         downloadUrl = string.Empty;
         changelogUrl = string.Empty;
         string path = gui_FolderBrowserGnuPGPath.Text;
-        GnuPGVersionHelper.LocateResult result = GnuPGVersionHelper.yz().zm(path, out selectedVersion, updateAllowed || isWizardMode);
+        GnuPGVersionHelper.LocateResult result = GnuPGVersionHelper.Instance().Locate(path, out selectedVersion, updateAllowed || isWizardMode);
         UpdateControls(result, selectedVersion);
-        if (!GnuPGVersionHelper.zn(result))
+        if (!GnuPGVersionHelper.IsUsable(result))
         {
             selectedVersion = null;
             GnuPG.RefreshVersion();
@@ -381,13 +381,13 @@ internal sealed class GnuPgConfigPage : ConfigPage
     private void UpdateControls(GnuPGVersionHelper.LocateResult result, Version version)
     {
         version = result == GnuPGVersionHelper.LocateResult.NotFound ? null : version;
-        latestVersion = GnuPGVersionHelper.yz().zh(selectedVersion, true);
+        latestVersion = GnuPGVersionHelper.Instance().GetNewestVersion(selectedVersion, true);
         if (latestVersion == null)
         {
             latestVersion = selectedVersion ?? new Version(1, 4, 0);
         }
-        downloadUrl = GnuPGVersionHelper.yz().zk(latestVersion);
-        changelogUrl = GnuPGVersionHelper.yz().zl(latestVersion, MainEnvironment.Config.Language.Value);
+        downloadUrl = GnuPGVersionHelper.Instance().GetDownloadUrl(latestVersion);
+        changelogUrl = GnuPGVersionHelper.Instance().GetChangelogUrl(latestVersion, MainEnvironment.Config.Language.Value);
         UpdateVersionInfo(result, version, latestVersion);
         UpdateDownloadControls(result, version, downloadUrl, changelogUrl);
         UpdateAgentControls(version);

@@ -57,17 +57,9 @@ namespace Belviren.GPG
         }
 
         /// <summary>
-        /// The GnuPG page's name for Instance().
-        /// </summary>
-        public static GnuPGVersionHelper yz()
-        {
-            return instance;
-        }
-
-        /// <summary>
         /// Finds the gpg program at the path and judges its version (the GnuPG page).
         /// </summary>
-        public LocateResult zm(string path, out Version version, bool checkLatest)
+        public LocateResult Locate(string path, out Version version, bool checkLatest)
         {
             version = null;
             if (string.IsNullOrEmpty(path) || !System.IO.File.Exists(path))
@@ -89,7 +81,7 @@ namespace Belviren.GPG
         /// <summary>
         /// Whether a located gpg can be used.
         /// </summary>
-        public static bool zn(LocateResult result)
+        public static bool IsUsable(LocateResult result)
         {
             return result == LocateResult.Valid || result == LocateResult.Outdated;
         }
@@ -98,17 +90,17 @@ namespace Belviren.GPG
         /// The newest gpg version, its download and its changelog address come from the maker's
         /// version list, which is not asked (see above): none is known.
         /// </summary>
-        public Version zh(Version installed, bool includeInstalled)
+        public Version GetNewestVersion(Version installed, bool includeInstalled)
         {
             return null;
         }
 
-        public string zk(Version version)
+        public string GetDownloadUrl(Version version)
         {
             return string.Empty;
         }
 
-        public string zl(Version version, string language)
+        public string GetChangelogUrl(Version version, string language)
         {
             return string.Empty;
         }
