@@ -12,8 +12,8 @@ public class UserID : ISignable, IPureUserID
     private bool _filledResolvedSignatures = false;    
     private KeyTrustLevel _trust;
     private KeyValidity _validity;
-    private List<Signature> _resolvableSignatures = new List<Signature>();
-    private List<Signature> _unresolvableSignatures = new List<Signature>();
+    private List<Signature> _unresolvedSignatures = new List<Signature>();
+    private List<Signature> _resolvedSignatures = new List<Signature>();
     private List<Signature> _signatures;
 
     public UserID(string uid, KeyTrustLevel trust)
@@ -75,7 +75,7 @@ public class UserID : ISignable, IPureUserID
         get
         {
             EvaluateResolvedSignatures();
-            return new List<Signature>(_resolvableSignatures);
+            return new List<Signature>(_unresolvedSignatures);
         }
     }
 
@@ -84,7 +84,7 @@ public class UserID : ISignable, IPureUserID
         get
         {
             EvaluateResolvedSignatures();
-            return new List<Signature>(_unresolvableSignatures);
+            return new List<Signature>(_resolvedSignatures);
         }
     }
 
@@ -102,11 +102,11 @@ public class UserID : ISignable, IPureUserID
                     .PublicKeys(signature.LongKeyID, GnuPGKeyCacheObject.EKeyUsage.ValidPublicKeysForVerification, false)
                     .Count > 0)
             {
-                _unresolvableSignatures.Add(signature);
+                _resolvedSignatures.Add(signature);
             }
             else
             {
-                _resolvableSignatures.Add(signature);
+                _unresolvedSignatures.Add(signature);
             }
         }
 
