@@ -167,7 +167,7 @@ namespace Belviren.GPG {
         /// of unique identification on the screen not a filler such as "0x0000 0x000" which
         /// is plain useless cryptograpthically scoped.
         /// </summary>
-        public string BestKeyId { get { return this.MaxKeyId(IsFingerprint ? MaxKeyIdType.FingerPrint : MaxKeyIdType.ShortID); } }
+        public string BestKeyId { get { return this.MaxKeyId(IsV3Fingerprint ? MaxKeyIdType.FingerPrint : MaxKeyIdType.ShortID); } }
 
         /// <summary>
         /// Returns the highest possible Keyid of this key. <seealso cref="MaxKeyIdType"/>
@@ -187,7 +187,7 @@ namespace Belviren.GPG {
             return ShortKeyID; // default=shortkey or nullvalue if none is available
         }
 
-        private bool IsFingerprint; // = false;
+        private bool IsV3Fingerprint; // = false;
         private string _keyId = string.Empty;
 
         /// <summary>
@@ -201,8 +201,8 @@ namespace Belviren.GPG {
                     throw new ArgumentException(value);
                 }
                 this._keyId = value;
-                this.IsFingerprint = this._keyId.Length == 32;
-                if (!this.IsFingerprint && string.IsNullOrEmpty(LongKeyID)) {
+                this.IsV3Fingerprint = this._keyId.Length == 32;
+                if (!this.IsV3Fingerprint && string.IsNullOrEmpty(LongKeyID)) {
                     LongKeyID = value.Substring(24, 16);
                 }
             }
@@ -329,7 +329,7 @@ namespace Belviren.GPG {
         /// </summary>
         public IFingerprint IFingerprint {
             get {
-                if (IsFingerprint) {
+                if (IsV3Fingerprint) {
                     return new FingerprintV3(Fingerprint, this.LongKeyID);
                 } else {
                     return new Fingerprint(Fingerprint);
