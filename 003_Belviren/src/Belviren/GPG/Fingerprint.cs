@@ -64,7 +64,7 @@ namespace Belviren.GPG
 			{
 				// 2.4.2.1 Algo 16, version 3 keys only --> last 8 octets
 				Byte[] temp = (Byte[])fingerprint.Clone();
-				byte[] budiv = System.Linq.Enumerable.Take(
+				byte[] keyIdBytes = System.Linq.Enumerable.Take(
 					System.Linq.Enumerable.Skip(
 					System.Linq.Enumerable.ToArray(temp),
 					fingerprint.Length - 8)
@@ -72,8 +72,8 @@ namespace Belviren.GPG
 					.ToArray();
 
 				// Build text\hex representation
-				StringBuilder stringBuilder = new StringBuilder(budiv.Length * 2);
-				foreach (byte b in budiv)
+				StringBuilder stringBuilder = new StringBuilder(keyIdBytes.Length * 2);
+				foreach (byte b in keyIdBytes)
 				{
 					stringBuilder.Append(b.ToString("X").PadLeft(2, '0'));
 				}
@@ -91,14 +91,14 @@ namespace Belviren.GPG
 			{
 				Byte[] temp = (Byte[])fingerprint.Clone();
 				// 2.4.2.1 Algo 16, version 3 keys only --> last 8 octets
-				byte[] buhuch = System.Linq.Enumerable.Take(
+				byte[] keyIdBytes = System.Linq.Enumerable.Take(
 					System.Linq.Enumerable.Skip(
 					System.Linq.Enumerable.ToArray(temp),
 					fingerprint.Length - 8)
 					, 8)
 					.ToArray();
 
-				return buhuch;
+				return keyIdBytes;
 			}
 		}
 		/// <summary>
