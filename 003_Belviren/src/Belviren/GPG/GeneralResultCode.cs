@@ -19,7 +19,7 @@ namespace Belviren.GPG
             _code = statusCode;
         }
 
-        public GeneralCode GeneralResultCode1
+        public GeneralCode Code
         {   
             get { return _code; }
             private set { _code = value; }
