@@ -18,7 +18,7 @@ namespace PGPWhitespaceFixer
             }
 
             byte[] keyIdAsBytes = RawContent.Skip(1).Take(8).ToArray();
-            SetSenderKeyID(new KeyID(keyIdAsBytes));
+            SetEncryptedTo(new KeyID(keyIdAsBytes));
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace PGPWhitespaceFixer
             get { return m_keyID; }
         }
 
-        private void SetSenderKeyID(KeyID keyID)
+        private void SetEncryptedTo(KeyID keyID)
         {
             m_keyID = keyID;
         }
