@@ -673,12 +673,7 @@ namespace Belviren.GPG
 					PrimaryKey primaryKey = list[0];
 					if (result.AffectedKeys.ContainsKey(primaryKey))
 					{
-						Dictionary<Key, StatusEvaluator.ImportAffectionType> affectedKeys;
-						Dictionary<Key, StatusEvaluator.ImportAffectionType> dictionary = affectedKeys = result.AffectedKeys;
-						Key key;
-						Key key2 = key = primaryKey;
-						StatusEvaluator.ImportAffectionType importAffectionType2 = affectedKeys[key];
-						dictionary[key2] = (importAffectionType2 | importAffectionType);
+						result.AffectedKeys[primaryKey] |= importAffectionType;
 					}
 					else
 					{
