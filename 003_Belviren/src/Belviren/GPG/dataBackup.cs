@@ -507,17 +507,17 @@ namespace Belviren.GPG {
                     while (serializer.Objects.Count() > Set.CountToKeep && stackPtr < dictStackInChrono.Count) {
                         var obsolat = dictStackInChrono.ElementAt(stackPtr);
                         stackPtr++;
-                        bool userInput = false;
+                        bool deleted = false;
                         var isBackUpFile = obsolat.BackupType == (int)DataBackupSet.EDestinationType.Zip;
                         var isBackUpFolder = obsolat.BackupType == (int)DataBackupSet.EDestinationType.Folder;
                         if (isBackUpFile) {
                             GupFileDirectory.DeleteFile(obsolat.Destination, false, false);
-                            userInput = !File.Exists(obsolat.Destination);
+                            deleted = !File.Exists(obsolat.Destination);
                         }else if (isBackUpFolder) {
                             GupFileDirectory.DeleteDirectory(obsolat.Destination, false);
-                            userInput = !Directory.Exists(obsolat.Destination);
+                            deleted = !Directory.Exists(obsolat.Destination);
                         }
-                        if (!userInput) {
+                        if (!deleted) {
                             success = AdditionalLogEntry(obsolat, BackUpLogData.EStatus.BackupDeleteError, null);
                             continue;
                         }
