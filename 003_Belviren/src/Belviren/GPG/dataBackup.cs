@@ -462,10 +462,10 @@ namespace Belviren.GPG {
                 
             }
         }
-        bool AdditionalLogEntry(BackUpLogData p, BackUpLogData.EStatus status,List<BackUpLogData> c) {
-            p.Status = (int) status;
-            AdditLogEntry(p);
-            c?.Remove(p);
+        bool AdditionalLogEntry(BackUpLogData entry, BackUpLogData.EStatus status,List<BackUpLogData> entries) {
+            entry.Status = (int) status;
+            AdditLogEntry(entry);
+            entries?.Remove(entry);
             return true;
         }
         /*########################################################################################*/
