@@ -7,7 +7,7 @@ namespace Belviren.GpgQueue
 {
 	public static class Environment
 	{
-		private static IConfigGnuPG sender;
+		private static IConfigGnuPG config;
 
         public static LibraryHost Library = new LibraryHost("Belviren.GpgQueue")
         
@@ -26,15 +26,15 @@ namespace Belviren.GpgQueue
             }
         };
 
-        internal static void SetConfig(IConfigGnuPG sender)
+        internal static void SetConfig(IConfigGnuPG config)
 		{
-			Belviren.GpgQueue.Environment.sender = sender;
+			Belviren.GpgQueue.Environment.config = config;
 		}
 
 		internal static IConfigGnuPG GetConfig()
 
         {
-			return Environment.sender;
+			return Environment.config;
 		}
 
 	}
