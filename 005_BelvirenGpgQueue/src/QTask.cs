@@ -137,7 +137,7 @@ namespace Belviren.GpgQueue
 
         protected virtual GnuPGWrapper21 CreateGpgWrapper( QTaskConfig config )
         {
-            String language = (String)Belviren.GpgQueue.Environment.GetConfig().Language;
+            String language = Belviren.GpgQueue.Environment.GetConfig().Language;
             if ( language == LanguageTypes.Default )
             {
                 language = LanguageTypes.English;

@@ -22,15 +22,15 @@ namespace Belviren.GpgQueue
         /// </summary>
         public QTaskConfig()
         {
-            this.OpenPGP_Executable = (ConfigProperty<string, string>)Environment.GetConfig().OpenPGP_PathToExecutable;
-            this.OpenPGP_HomeDir = (ConfigProperty<string, string>)Environment.GetConfig().GnuPGHomeDir;
-            this.ProcessTimeoutMilliseconds = (ConfigProperty<int, int>)Environment.GetConfig().GPGTimeout;
-            this.AlwaysTrust = (ConfigProperty<bool, int>)Environment.GetConfig().OpenPGP_AlwaysTrustKeys;
+            this.OpenPGP_Executable = Environment.GetConfig().OpenPGP_PathToExecutable;
+            this.OpenPGP_HomeDir = Environment.GetConfig().GnuPGHomeDir;
+            this.ProcessTimeoutMilliseconds = Environment.GetConfig().GPGTimeout;
+            this.AlwaysTrust = Environment.GetConfig().OpenPGP_AlwaysTrustKeys;
 
             this.EncryptWithMdc = true;
 
             // from config
-            this.HideGnuPGVersion = (ConfigProperty<bool, int>)Environment.GetConfig().OpenPGP_HideGnuPGHeaders;
+            this.HideGnuPGVersion = Environment.GetConfig().OpenPGP_HideGnuPGHeaders;
             this.Comment = Environment.GetConfig().GnuPGComment;
         }
 
