@@ -60,7 +60,7 @@ namespace Belviren.GPG
 			{
 				try
 				{
-					config.BinDirectory = (string)System.IO.Path.GetDirectoryName(Data.OpenPGP_PathToExecutable);
+					config.BinDirectory = System.IO.Path.GetDirectoryName(Data.OpenPGP_PathToExecutable);
 				}
 				catch (Exception)
 				{
@@ -68,7 +68,7 @@ namespace Belviren.GPG
 				}
 				try
 				{
-					config.GpgExecutable = (string)System.IO.Path.GetFileName(Data.OpenPGP_PathToExecutable);
+					config.GpgExecutable = System.IO.Path.GetFileName(Data.OpenPGP_PathToExecutable);
 				}
 				catch (Exception)
 				{
