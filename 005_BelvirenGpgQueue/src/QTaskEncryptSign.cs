@@ -141,13 +141,12 @@ namespace Belviren.GpgQueue
         /// <summary>
         /// Creates and configures the GnuPG wrapper for the task.
         /// </summary>
-        /// <param name="taskConfig">The task configuration. (<see cref="IQTaskConfigBase"/> object)</param>
+        /// <param name="config">The task configuration. (<see cref="IQTaskConfigBase"/> object)</param>
         /// <returns>A configured and initilized <see cref="GnuPGWrapper21"/>.</returns>
-        protected override GnuPGWrapper21 CreateGpgWrapper(QTaskConfig taskConfig)
+        protected override GnuPGWrapper21 CreateGpgWrapper(QTaskConfig config)
         {
-            GnuPGWrapper21 wrapper = base.CreateGpgWrapper(taskConfig);
+            GnuPGWrapper21 wrapper = base.CreateGpgWrapper(config);
 
-            QTaskConfig config = taskConfig;
             if (config != null)
             {
                 if (!config.AsciiArmor)

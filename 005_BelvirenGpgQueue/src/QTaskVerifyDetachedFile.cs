@@ -57,20 +57,19 @@ namespace Belviren.GpgQueue
             }
 
         }
-        protected override GnuPGWrapper21 CreateGpgWrapper(QTaskConfig taskConfig)
+        protected override GnuPGWrapper21 CreateGpgWrapper(QTaskConfig config)
         {
-            GnuPGWrapper21 wrapper1 = base.CreateGpgWrapper(taskConfig);
-            QTaskConfig tmpConfig = taskConfig;
-            if (tmpConfig != null)
+            GnuPGWrapper21 wrapper = base.CreateGpgWrapper(config);
+            if (config != null)
             {
-                wrapper1.AlwaysTrust = tmpConfig.AlwaysTrust;
-                wrapper1.NoAutoKeyRetrieve = tmpConfig.NoAutoKeyRetrieve;
-                wrapper1.FileName = InputFilenameDetachedSignature;
-                wrapper1.SecondFileName = InputFilename;
-                wrapper1.Passphrase = tmpConfig.Passphrase;
+                wrapper.AlwaysTrust = config.AlwaysTrust;
+                wrapper.NoAutoKeyRetrieve = config.NoAutoKeyRetrieve;
+                wrapper.FileName = InputFilenameDetachedSignature;
+                wrapper.SecondFileName = InputFilename;
+                wrapper.Passphrase = config.Passphrase;
             }
 
-            return wrapper1;
+            return wrapper;
         }
 
 
