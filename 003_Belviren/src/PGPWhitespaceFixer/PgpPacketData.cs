@@ -288,7 +288,7 @@ namespace PGPWhitespaceFixer
             {
                 packetType = (EPacketType)potentialPacketType;
 
-                if((byte) packetType == 0)
+                if(packetType == EPacketType.PKT_NONE)
                 {
                     return ParserError.Fail(packetStart, PacketDataErrors.InvalidType(potentialPacketType));
                 }
