@@ -420,7 +420,7 @@ namespace Belviren.GPG
                     if (length < 0)
                         break;
                 }
-                if (tag == 5 || tag == 6)
+                if (tag == (int)PGPWhitespaceFixer.PgpPacketData.EPacketType.PKT_SECRET_KEY || tag == (int)PGPWhitespaceFixer.PgpPacketData.EPacketType.PKT_PUBLIC_KEY)
                     starts.Add(pos);
                 pos += header + length;
             }
