@@ -298,7 +298,7 @@ namespace Belviren.GPG
             return switchCases[sigStatus]();
         }
 
-        private static string GetVerifyInfoString(GnuPG.VerificationInfo Info)
+        private static string GetVerifyInfoString(GnuPG.VerificationInfo verificationInfo)
         {
             var infos =
                 new Dictionary<GnuPG.VerificationInfo, Func<string>>
@@ -324,8 +324,6 @@ namespace Belviren.GPG
                         () => RESOURCES.Verify_ProtectedHeaderError
                     }
                 };
-
-            var verificationInfo = Info;
 
             var foundMatches = infos.Where(kvp => verificationInfo.HasFlag(kvp.Key));
 
