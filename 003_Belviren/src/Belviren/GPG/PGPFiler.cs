@@ -284,15 +284,14 @@ namespace Belviren.GPG
         /// <param name="data">The data.</param>
         private void ProccessPackets(PGPWhitespaceFixer.PgpPacketSeries packets, string data)
         {
-            var currentPacket = packets;
-            if (currentPacket.Error.IsNotOk())
+            if (packets.Error.IsNotOk())
             {
-                GupLogger.LogString($"Error on lexical analyse : {currentPacket.ToString()}", GupLogger.EGupLogType.Warning);
+                GupLogger.LogString($"Error on lexical analyse : {packets.ToString()}", GupLogger.EGupLogType.Warning);
                 State = EPgpType.UnknownData;
                 return;
             }
-            GupLogger.LogString($"Success lexical analysing : {currentPacket.ToString()}", GupLogger.EGupLogType.Warning);
-            Func<PGPWhitespaceFixer.PgpPacketData.EPacketType, bool> packetExists = (a) => currentPacket.Packets.Any(i => i.PacketType == a);
+            GupLogger.LogString($"Success lexical analysing : {packets.ToString()}", GupLogger.EGupLogType.Warning);
+            Func<PGPWhitespaceFixer.PgpPacketData.EPacketType, bool> packetExists = (a) => packets.Packets.Any(i => i.PacketType == a);
 
             if (packetExists(PGPWhitespaceFixer.PgpPacketData.EPacketType.PKT_PUBLIC_KEY))
                 State |= EPgpType.PublicKeyFile;
@@ -306,7 +305,7 @@ namespace Belviren.GPG
 
             if (packetExists(PGPWhitespaceFixer.PgpPacketData.EPacketType.PKT_SIGNATURE) && (State & EPgpType.Signed) != EPgpType.Signed)
             {
-                if (currentPacket.Packets.Where(a => a.PacketType == PGPWhitespaceFixer.PgpPacketData.EPacketType.PKT_SIGNATURE).Any(a => a.IsKeyRevocation()))
+                if (packets.Packets.Where(a => a.PacketType == PGPWhitespaceFixer.PgpPacketData.EPacketType.PKT_SIGNATURE).Any(a => a.IsKeyRevocation()))
                 {
                     State |= EPgpType.RevocationCertificate;
                 }
@@ -324,7 +323,7 @@ namespace Belviren.GPG
                     }
                 }
                 // Fetch Algo
-                foreach (var item in currentPacket.Packets.Where(a => a.PacketType == PGPWhitespaceFixer.PgpPacketData.EPacketType.PKT_SIGNATURE).Where(a => !a.IsKeyRevocation()))
+                foreach (var item in packets.Packets.Where(a => a.PacketType == PGPWhitespaceFixer.PgpPacketData.EPacketType.PKT_SIGNATURE).Where(a => !a.IsKeyRevocation()))
                 {
                     SetSignatureHashAlgo((SignatureAlgorithm)item.SignatureAlgorithm);
                     break;
