@@ -16,7 +16,7 @@ namespace Belviren.GPG
         public KeyPair(string adresse, string name, string key, string fingerprint)
         {
             AdditionalUserIDs = new List<UserID>();
-            this.wAdresse(adresse);
+            this.SetMailAdress(adresse);
             this.UserID = new UserID(name, KeyTrustLevel.Ultimate); //bei allen private Keys ist der Trust bekanntlich je Ultimativ
             if (!string.IsNullOrEmpty(fingerprint))
             {
@@ -72,7 +72,7 @@ namespace Belviren.GPG
 
         public string MailAdress => _mailAdress;
 
-        private void wAdresse(string adresse)
+        private void SetMailAdress(string adresse)
         {
             _mailAdress = adresse;
         }
