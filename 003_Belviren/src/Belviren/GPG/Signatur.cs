@@ -99,11 +99,11 @@ namespace Belviren.GPG
 		}
 		#endregion
 
-		public static bool Contains(List<Signature> list, Key p)
+		public static bool Contains(List<Signature> list, Key key)
 		{
 			foreach (Signature signatur in list)
 			{
-				if ((Key)signatur == p)
+				if (signatur == key)
 				{
 					return true;
 				}
