@@ -98,13 +98,13 @@ namespace Belviren.GPG
         {
             get
             {
-                DateTime minDays = ExpireDate;
+                DateTime firstExpireDate = ExpireDate;
                 foreach (var sub in SubKeys)
                 {
-                    if (sub.ExpireDate < minDays)
-                        minDays = sub.ExpireDate;
+                    if (sub.ExpireDate < firstExpireDate)
+                        firstExpireDate = sub.ExpireDate;
                 }
-                return minDays;
+                return firstExpireDate;
             }
         }
 
