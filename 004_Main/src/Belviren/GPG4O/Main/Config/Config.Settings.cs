@@ -12,7 +12,7 @@ namespace Belviren.GPG4O.Main.Config
 		/// <summary>
 		/// The first-run wizard still has to run; cleared when it finishes or an import succeeds.
 		/// </summary>
-		internal BoolConfigProperty bvn()
+		internal BoolConfigProperty ShowConfigWizard()
 		{
 			return this.GetPropObj<BoolConfigProperty>("ShowConfigWizard", true) as BoolConfigProperty;
 		}
@@ -20,7 +20,7 @@ namespace Belviren.GPG4O.Main.Config
 		/// <summary>
 		/// The wizard's "show at start" box: the wizard runs at every start.
 		/// </summary>
-		internal BoolConfigProperty bvo()
+		internal BoolConfigProperty ShowConfigWizardAtStart()
 		{
 			return this.GetPropObj<BoolConfigProperty>("ShowConfigWizardAtStart", false) as BoolConfigProperty;
 		}

@@ -152,7 +152,7 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
 
             // The same setting is written back from the checkbox in showNextPage and in the Cancel
             // click handler.
-            Boolean configStateAtStart = Environment.Config.bvo();
+            Boolean configStateAtStart = Environment.Config.ShowConfigWizardAtStart();
             this.showAtStart.Checked = configStateAtStart;
             ConfigWizard_OnInit();
         }
@@ -266,8 +266,8 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
             if ((imp.GetImportSucceeded())) {
                 MessageBox.Show(AppResources.apg(), AppResources.are(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
-                // showNextPage clears the same bvn setting when the wizard finishes.
-                Environment.Config.bvn().Value = false;
+                // showNextPage clears the same ShowConfigWizard setting when the wizard finishes.
+                Environment.Config.ShowConfigWizard().Value = false;
                 this.closeForce = true;
                 // Account settings are reloaded after a successful import, before the wizard
                 // closes.
@@ -631,8 +631,8 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
         /// </summary>
         private void showNextPage() {
             Environment.Config.Language.Value = configPageStartP.GetSelectedLanguage();
-            Environment.Config.bvn().Value = false;
-            Environment.Config.bvo().Value = showAtStart.Checked;
+            Environment.Config.ShowConfigWizard().Value = false;
+            Environment.Config.ShowConfigWizardAtStart().Value = showAtStart.Checked;
             configSettingsPageGPG.ApplySettings();
 
             Belviren.OLCryptoEngine.AccountSettingsMapper accset = Environment.Config.GetAccountSettings(SelectedMailAccount);
@@ -720,7 +720,7 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
             this.buttonCancel.Name = "buttonCancel";
             this.buttonCancel.UseVisualStyleBackColor = true;
             this.buttonCancel.Click += new System.EventHandler((object sender, System.EventArgs e) => {
-                Environment.Config.bvo().Value = showAtStart.Checked;
+                Environment.Config.ShowConfigWizardAtStart().Value = showAtStart.Checked;
                 this.Close();
             });
             resources.ApplyResources(this.buttonNext, "buttonNext");

@@ -128,7 +128,7 @@ namespace Belviren.GPG4O.Main.GUI
         /// </summary>
         private static void RunFirstStartWizard()
         {
-            if (!Environment.Config.bvn() && !Environment.Config.bvo())
+            if (!Environment.Config.ShowConfigWizard() && !Environment.Config.ShowConfigWizardAtStart())
             {
                 return;
             }
