@@ -45,8 +45,8 @@ internal static class PolicyConfig
   private static BoolConfigProperty scopedFlag02 = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951921767), false);
   private static BoolConfigProperty scopedFlag03 = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951921788), false);
   private static BoolConfigProperty scopedFlag04 = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951921681), false);
-  private static BoolConfigProperty scopedFlag05 = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951921719), false);
-  private static BoolConfigProperty scopedFlag06 = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951922112), false);
+  private static BoolConfigProperty denyPublicKeyImport = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951921719), false);
+  private static BoolConfigProperty denyKeyPairImport = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951922112), false);
   private static BoolConfigProperty scopedFlag07 = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951922136), false);
   private static BoolConfigProperty scopedFlag08 = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951922161), false);
   private static BoolConfigProperty scopedFlag09 = new BoolConfigProperty(string.Empty, PolicyConfig.GetScopedPolicyPath(), StringTable.GetString(951922057), false);
@@ -160,14 +160,14 @@ internal static class PolicyConfig
     return PolicyConfig.scopedFlag04;
   }
 
-  internal static BoolConfigProperty GetScopedFlag05()
+  internal static BoolConfigProperty GetDenyPublicKeyImport()
   {
-    return PolicyConfig.scopedFlag05;
+    return PolicyConfig.denyPublicKeyImport;
   }
 
-  internal static BoolConfigProperty GetScopedFlag06()
+  internal static BoolConfigProperty GetDenyKeyPairImport()
   {
-    return PolicyConfig.scopedFlag06;
+    return PolicyConfig.denyKeyPairImport;
   }
 
   internal static BoolConfigProperty GetScopedFlag07()

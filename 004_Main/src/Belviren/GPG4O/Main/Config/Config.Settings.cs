@@ -28,7 +28,7 @@ namespace Belviren.GPG4O.Main.Config
 		/// <summary>
 		/// Saved attachments are packed into a zip archive.
 		/// </summary>
-		internal BoolConfigProperty bvl()
+		internal BoolConfigProperty SaveAttachmentsAsZip()
 		{
 			return this.GetPropObj<BoolConfigProperty>("SaveAttachmentsAsZip", false) as BoolConfigProperty;
 		}
@@ -36,7 +36,7 @@ namespace Belviren.GPG4O.Main.Config
 		/// <summary>
 		/// Saved attachments are packed into a 7-zip archive.
 		/// </summary>
-		internal BoolConfigProperty bvm()
+		internal BoolConfigProperty SaveAttachmentsAs7zip()
 		{
 			return this.GetPropObj<BoolConfigProperty>("SaveAttachmentsAs7zip", false) as BoolConfigProperty;
 		}

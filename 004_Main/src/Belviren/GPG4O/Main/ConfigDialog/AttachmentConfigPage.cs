@@ -44,12 +44,12 @@ namespace Belviren.GPG4O.Main.ConfigDialog
                 rbShowFileName.Checked = true;
             }
 
-            // Editable only when the setting is writable and policy flags 05 and 06 are not both
-            // set.
-            chkSaveAttachmentsAsZip.Enabled = !Environment.Config.bvl().IsReadOnly && 
-                (!PolicyConfig.GetScopedFlag05().Value || !PolicyConfig.GetScopedFlag06().Value);
+            // Editable only when the setting is writable and the policies do not deny both key
+            // imports.
+            chkSaveAttachmentsAsZip.Enabled = !Environment.Config.SaveAttachmentsAsZip().IsReadOnly && 
+                (!PolicyConfig.GetDenyPublicKeyImport().Value || !PolicyConfig.GetDenyKeyPairImport().Value);
 
-            chkSaveAttachmentsAsZip.Checked = Environment.Config.bvl().Value;
+            chkSaveAttachmentsAsZip.Checked = Environment.Config.SaveAttachmentsAsZip().Value;
 
 
             chkSaveAttachmentsAs7zip.Enabled = false;
@@ -74,14 +74,14 @@ namespace Belviren.GPG4O.Main.ConfigDialog
                 Environment.Config.HideAttachmentFileName.Value = rbHideFileName.Checked;
             }
 
-            if (!Environment.Config.bvl().IsReadOnly)
+            if (!Environment.Config.SaveAttachmentsAsZip().IsReadOnly)
             {
-                Environment.Config.bvl().Value = chkSaveAttachmentsAsZip.Checked;
+                Environment.Config.SaveAttachmentsAsZip().Value = chkSaveAttachmentsAsZip.Checked;
             }
 
-            if (!Environment.Config.bvm().IsReadOnly)
+            if (!Environment.Config.SaveAttachmentsAs7zip().IsReadOnly)
             {
-                Environment.Config.bvm().Value = chkSaveAttachmentsAs7zip.Checked;
+                Environment.Config.SaveAttachmentsAs7zip().Value = chkSaveAttachmentsAs7zip.Checked;
             }
         }
 

@@ -107,13 +107,13 @@ namespace Belviren.GPG4O.Main.Logic
         public bool CanImportPublicKey
         {
             // The policy flag is inverted: a set flag forbids the import, so this is true only
-            // when GetScopedFlag05 returns false.
-            get { return !PolicyConfig.GetScopedFlag05(); }
+            // when GetDenyPublicKeyImport returns false.
+            get { return !PolicyConfig.GetDenyPublicKeyImport(); }
         }
 
         public bool CanImportKeyPair
         {
-            get { return !PolicyConfig.GetScopedFlag06(); }
+            get { return !PolicyConfig.GetDenyKeyPairImport(); }
         }
 
         public bool CanDetectKeyInAttachments
