@@ -45,8 +45,8 @@ internal sealed class AboutConfigPage : ConfigPage
 
 	internal void SaveMode()
 	{
-		if (!Environment.Config.bwg().IsReadOnly)
-			Environment.Config.bwg().Value =
+		if (!Environment.Config.UpdateCheckMode().IsReadOnly)
+			Environment.Config.UpdateCheckMode().Value =
 				cbHomedirBackup.Checked ? ProgressDialog.ConfigSetting.Automatic : ProgressDialog.ConfigSetting.Off;
 	}
 
@@ -54,10 +54,10 @@ internal sealed class AboutConfigPage : ConfigPage
 	{
 		// The checkbox is ticked only for Automatic, and the update button stays disabled while the
 		// setting is Off.
-		cbHomedirBackup.Enabled = !Environment.Config.bwg().IsReadOnly;
-		cbHomedirBackup.Checked = (ProgressDialog.ConfigSetting)Environment.Config.bwg() == ProgressDialog.ConfigSetting.Automatic;
+		cbHomedirBackup.Enabled = !Environment.Config.UpdateCheckMode().IsReadOnly;
+		cbHomedirBackup.Checked = (ProgressDialog.ConfigSetting)Environment.Config.UpdateCheckMode() == ProgressDialog.ConfigSetting.Automatic;
 		button3.Enabled =
-			(ProgressDialog.ConfigSetting)Environment.Config.bwg() != ProgressDialog.ConfigSetting.Off;
+			(ProgressDialog.ConfigSetting)Environment.Config.UpdateCheckMode() != ProgressDialog.ConfigSetting.Off;
 
 		LicenseManager license = LicenseManager.bls(null, false, true);
 		string textToShow = null;

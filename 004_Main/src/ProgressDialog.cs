@@ -116,7 +116,7 @@ internal sealed class ProgressDialog : Form
     }
 
     /// <summary>
-    /// Compared with the integer from Config.bwg() in ProgressDialog_Load, and only Automatic
+    /// Compared with the integer from Config.UpdateCheckMode() in ProgressDialog_Load, and only Automatic
     /// schedules the delayed start.
     /// </summary>
     internal enum ConfigSetting
@@ -647,7 +647,7 @@ internal sealed class ProgressDialog : Form
         SetVisibility(false);
         SetButtons(ButtonFlags.None, ButtonFlags.None, ButtonFlags.Unchanged);
 
-        if ((ConfigSetting)Belviren.GPG4O.Main.Environment.Config.bwg() == ConfigSetting.Automatic && !s_delayedStartDone)
+        if ((ConfigSetting)Belviren.GPG4O.Main.Environment.Config.UpdateCheckMode() == ConfigSetting.Automatic && !s_delayedStartDone)
         {
             m_worker.lt(BackgroundTask.TaskCommand.Decrypt, 10000, true, true);
             s_delayedStartDone = true;

@@ -44,7 +44,7 @@ namespace Belviren.GPG4O.Main.Config
 		/// <summary>
 		/// How the add-in looks for updates of itself (off, on request, automatically after start).
 		/// </summary>
-		internal CustomConfigProperty<ProgressDialog.ConfigSetting> bwg()
+		internal CustomConfigProperty<ProgressDialog.ConfigSetting> UpdateCheckMode()
 		{
 			string name = "UpdateCheckMode";
 			CustomConfigProperty<ProgressDialog.ConfigSetting> customConfigProperty = this.GetPropObj<CustomConfigProperty<ProgressDialog.ConfigSetting>>(this.RegPathToConfiguration, name, null) as CustomConfigProperty<ProgressDialog.ConfigSetting>;

@@ -138,7 +138,7 @@ namespace Belviren.GPG4O.Main.Update
                 {
                     // The dialog is created when the caller forces it or the update setting is
                     // Automatic; with any other setting the check just ends.
-                    if (forceCreation || (ProgressDialog.ConfigSetting)Environment.Config.bwg() == ProgressDialog.ConfigSetting.Automatic)
+                    if (forceCreation || (ProgressDialog.ConfigSetting)Environment.Config.UpdateCheckMode() == ProgressDialog.ConfigSetting.Automatic)
                     {
                         // Disposes any earlier dialog before it is replaced.
                         this.Shutdown();
