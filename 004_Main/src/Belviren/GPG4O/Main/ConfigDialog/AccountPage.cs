@@ -1,8 +1,8 @@
 /*
  * The wizard's mail account page: lists the host's mail accounts by address and lets the user pick
- * the one to set up. bho/bhp get and set the accounts (address -> settings), bhq/bhr the chosen
- * address, and bht refills the list after the accounts changed. The page is valid once an account
- * is chosen.
+ * the one to set up. GetAccounts/SetAccounts get and set the accounts (address -> settings),
+ * GetSelectedAddress/SetSelectedAddress the chosen address, and RefreshAccountList refills the list
+ * after the accounts changed. The page is valid once an account is chosen.
  */
 using System;
 using System.Collections.Generic;
@@ -26,30 +26,30 @@ internal sealed class AccountPage : ConfigPage
         Controls.Add(accountListBox);
     }
 
-    internal Dictionary<string, AccountSettings> bho()
+    internal Dictionary<string, AccountSettings> GetAccounts()
     {
         return accounts;
     }
 
-    internal void bhp(Dictionary<string, AccountSettings> value)
+    internal void SetAccounts(Dictionary<string, AccountSettings> value)
     {
         accounts = value;
-        bht();
+        RefreshAccountList();
     }
 
-    internal string bhq()
+    internal string GetSelectedAddress()
     {
         return accountListBox.SelectedItem as string;
     }
 
-    internal void bhr(string value)
+    internal void SetSelectedAddress(string value)
     {
         accountListBox.SelectedItem = value;
     }
 
-    internal void bht()
+    internal void RefreshAccountList()
     {
-        string selected = bhq();
+        string selected = GetSelectedAddress();
         accountListBox.Items.Clear();
         foreach (string address in accounts.Keys)
         {

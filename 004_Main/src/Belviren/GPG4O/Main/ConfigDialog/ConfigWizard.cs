@@ -85,19 +85,19 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
         /// wizard on load, and one lets PrepareNextPage pick that account and skip the page.
         /// </summary>
         internal System.Collections.Generic.Dictionary<string, Belviren.OLCryptoEngine.AccountSettings> GetMailAccounts() {
-            return _configPageMailAccounts.bho();
+            return _configPageMailAccounts.GetAccounts();
         }
 
         internal void SetMailAccounts(System.Collections.Generic.Dictionary<string, Belviren.OLCryptoEngine.AccountSettings> value) {
-            _configPageMailAccounts.bhp(value);
+            _configPageMailAccounts.SetAccounts(value);
         }
 
         public string SelectedMailAccount {
             get {
-                return _configPageMailAccounts.bhq();
+                return _configPageMailAccounts.GetSelectedAddress();
             }
             set {
-                _configPageMailAccounts.bhr(value);
+                _configPageMailAccounts.SetSelectedAddress(value);
             }
         }
 
@@ -278,10 +278,10 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
                 MessageBox.Show(AppResources.apf(), AppResources.are(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
 
-            // Runs after both success and failure, refreshing the key list and calling bht on the
-            // account page.
+            // Runs after both success and failure, refreshing the key list and the account page's
+            // list.
             this.configPageKeySelect.LoadPrivateKeys();
-            this._configPageMailAccounts.bht();
+            this._configPageMailAccounts.RefreshAccountList();
         }
 
         private void configWiz_OnRegClick(object sender, EventArgs e) {
