@@ -357,15 +357,15 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
         }
 
         /// <summary>
-        /// While e.biq() is true, Back and Cancel are disabled and _dirtyState is set. Next follows
+        /// While e.IsBusy() is true, Back and Cancel are disabled and _dirtyState is set. Next follows
         /// only the page's own IsValid.
         /// </summary>
         private void configSettingsPageGPG_OnStateChanged(object sender, KeyFileStateEventArgs e) {
-            bool controlsEnabled = !e.biq();
+            bool controlsEnabled = !e.IsBusy();
             this.buttonBack.Enabled = controlsEnabled;
             this.buttonNext.Enabled = this.configSettingsPageGPG.IsValid();
             this.buttonCancel.Enabled = controlsEnabled;
-            this._dirtyState = e.biq();
+            this._dirtyState = e.IsBusy();
         }
 
         private void buttonNext_Click(object sender, EventArgs e) {

@@ -1,5 +1,5 @@
 /*
- * Sent by the GnuPG page while it downloads or installs GnuPG: biq() is true while that work runs.
+ * Sent by the GnuPG page while it downloads or installs GnuPG: IsBusy() is true while that work runs.
  */
 using System;
 
@@ -14,7 +14,7 @@ public class KeyFileStateEventArgs : EventArgs
         this.busy = busy;
     }
 
-    public bool biq()
+    public bool IsBusy()
     {
         return busy;
     }
