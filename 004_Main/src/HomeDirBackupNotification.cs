@@ -39,7 +39,7 @@ sealed internal class HomeDirBackupNotification : NotificationModel
 				if (Environment.Config.HomeDirBackup_Active.IsReadOnly
 					|| !Environment.Config.HomeDirBackup_ShowActivationQuestion)
 				{
-					Environment.GlobalAddin.bsn().StartHomedirBackup();
+					Environment.GlobalAddin.GetHomeDirBackup().StartHomedirBackup();
 					return;
 				}
 

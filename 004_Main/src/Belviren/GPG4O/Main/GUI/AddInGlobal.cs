@@ -62,7 +62,7 @@ namespace Belviren.GPG4O.Main.GUI
         /// <summary>
         /// The home-directory backup of the GnuPG key store.
         /// </summary>
-        internal HomeDirBackup bsn()
+        internal HomeDirBackup GetHomeDirBackup()
         {
             EnsureAddinGlobals();
             return homeDirBackup;
