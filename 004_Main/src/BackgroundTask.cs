@@ -1,10 +1,11 @@
 /*
- * The update task behind the update window (ProgressDialog). A command is queued with lt and runs
- * after its delay from the task's timer (mb on the tick); the work runs on the worker thread and
- * reports states, which the window shows through the handlers registered with lg (running), lo
- * (reset), li (question), lk (auto-confirm) and lm (done), the last state when the work ends. lz
- * passes the current state, with the user's answer, to its handler again; an answer given to the
- * done state makes the task idle.
+ * The update task behind the update window (ProgressDialog). A command is queued with Queue and
+ * runs after its delay from the task's timer (RunQueued on the tick); the work runs on the worker
+ * thread and reports states, which the window shows through the handlers registered with
+ * SetRunningHandler, SetResetHandler, SetQuestionHandler, SetAutoConfirmHandler and
+ * SetDoneHandler, the last state when the work ends. RaiseStateAgain passes the current state,
+ * with the user's answer, to its handler again; an answer given to the done state makes the task
+ * idle.
  * Updates are part of the licence: without a licence that covers updates the task ends at the
  * licence step and the update server is not asked.
  */
@@ -64,13 +65,13 @@ internal sealed class BackgroundTask : BackgroundWorker
             answer = DialogResult.None;
         }
 
-        internal string mq() => title;
+        internal string GetTitle() => title;
 
-        internal string mo() => text;
+        internal string GetText() => text;
 
-        internal StatusIcon ms() => icon;
+        internal StatusIcon GetIcon() => icon;
 
-        internal void mv(DialogResult result) => answer = result;
+        internal void SetAnswer(DialogResult result) => answer = result;
     }
 
     internal delegate void StateHandler(object sender, ref TaskState state);
@@ -86,7 +87,7 @@ internal sealed class BackgroundTask : BackgroundWorker
     /// <summary>
     /// While true the task runs hidden: the window is not shown.
     /// </summary>
-    internal bool ks;
+    internal bool runHidden;
 
     internal BackgroundTask(EventHandler timerTick)
     {
@@ -94,44 +95,44 @@ internal sealed class BackgroundTask : BackgroundWorker
         timer.Tick += timerTick;
     }
 
-    internal void lg(StateHandler handler) => handlers[(int)Step.Running] = handler;
+    internal void SetRunningHandler(StateHandler handler) => handlers[(int)Step.Running] = handler;
 
-    internal void lo(StateHandler handler) => handlers[(int)Step.Reset] = handler;
+    internal void SetResetHandler(StateHandler handler) => handlers[(int)Step.Reset] = handler;
 
-    internal void li(StateHandler handler) => handlers[(int)Step.Question] = handler;
+    internal void SetQuestionHandler(StateHandler handler) => handlers[(int)Step.Question] = handler;
 
-    internal void lk(StateHandler handler) => handlers[(int)Step.AutoConfirm] = handler;
+    internal void SetAutoConfirmHandler(StateHandler handler) => handlers[(int)Step.AutoConfirm] = handler;
 
-    internal void lm(StateHandler handler) => handlers[(int)Step.Done] = handler;
+    internal void SetDoneHandler(StateHandler handler) => handlers[(int)Step.Done] = handler;
 
-    internal Timer la() => timer;
+    internal Timer GetTimer() => timer;
 
     /// <summary>
     /// Whether the task is idle, so the query's command can be queued.
     /// </summary>
-    internal bool lv(TaskQuery query) => !IsBusy && pending == null && current.step == Step.Reset;
+    internal bool CanQueue(TaskQuery query) => !IsBusy && pending == null && current.step == Step.Reset;
 
     /// <summary>
     /// A question is open: closing the window asks it again later.
     /// </summary>
-    internal bool lq() => current.step == Step.Question;
+    internal bool IsQuestionOpen() => current.step == Step.Question;
 
     /// <summary>
     /// A question of a hidden run may be shown as a notification.
     /// </summary>
-    internal bool lr() => ks;
+    internal bool IsRunHidden() => runHidden;
 
     /// <summary>
     /// Queues a command after the delay; restart begins at the first step, hidden runs without
     /// showing the window.
     /// </summary>
-    internal void lt(TaskCommand command, int delay, bool restart, bool hidden)
+    internal void Queue(TaskCommand command, int delay, bool restart, bool hidden)
     {
         if (restart)
         {
             current = new TaskState(Step.Reset, string.Empty, string.Empty, StatusIcon.Default);
         }
-        ks = hidden;
+        runHidden = hidden;
         pending = command;
         timer.Stop();
         timer.Interval = Math.Max(delay, 1);
@@ -141,7 +142,7 @@ internal sealed class BackgroundTask : BackgroundWorker
     /// <summary>
     /// Runs the queued command (timer tick).
     /// </summary>
-    internal void mb()
+    internal void RunQueued()
     {
         if (pending != null && !IsBusy)
         {
@@ -154,7 +155,7 @@ internal sealed class BackgroundTask : BackgroundWorker
     /// <summary>
     /// After a tick: a command that could not run yet waits for the next one.
     /// </summary>
-    internal void ls()
+    internal void RestartTimerIfPending()
     {
         if (pending != null)
         {
@@ -166,7 +167,7 @@ internal sealed class BackgroundTask : BackgroundWorker
     /// Hands the current state to its handler again with the progress; an answer to the done
     /// state ends the run.
     /// </summary>
-    internal void lz(int progress)
+    internal void RaiseStateAgain(int progress)
     {
         Raise();
         if (current.step == Step.Done && current.answer != DialogResult.None)

@@ -12,7 +12,7 @@ internal sealed class ExpiryNotification : NotificationModel, INotifyPropertyCha
 
     internal ExpiryNotification(BackgroundTask.TaskState state)
     {
-        Message = state.mo();
+        Message = state.GetText();
         Type = ENotificationType.Question;
         Actions.Add(new NotificationAction(NotificationAction.EActionType.Details) { MethodToCall = note => Answer(note, StringTable.jp(951931270)) });
         Actions.Add(new NotificationAction(NotificationAction.EActionType.No) { MethodToCall = note => Answer(note, StringTable.jp(951931124)) });

@@ -3,8 +3,9 @@
  * worker five state handlers plus a progress handler and a completion handler. Each state handler
  * sets the progress bar, the message and icon, and which of the Yes, No and OK buttons are shown
  * or enabled. A click only records the answer in m_dialogResult: the next state handler passes it
- * on through state.mv and resets it to None, or OnButtonClick calls lz(100) itself when the worker
- * is idle. Closing only hides the window, and a hidden question can become a notification.
+ * on through state.SetAnswer and resets it to None, or OnButtonClick calls RaiseStateAgain(100)
+ * itself when the worker is idle. Closing only hides the window, and a hidden question can become
+ * a notification.
  */
 using System;
 using System.Collections.Generic;
@@ -89,12 +90,12 @@ internal sealed class ProgressDialog : Form
         m_worker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(OnWorkerCompleted);
 
         // Each state handler takes the TaskState by ref and reports the user's answer through
-        // state.mv.
-        m_worker.lg(OnStateRunning);
-        m_worker.lo(OnStateReset);
-        m_worker.li(OnStateQuestion);
-        m_worker.lk(OnStateAutoConfirm);
-        m_worker.lm(OnStateDone);
+        // state.SetAnswer.
+        m_worker.SetRunningHandler(OnStateRunning);
+        m_worker.SetResetHandler(OnStateReset);
+        m_worker.SetQuestionHandler(OnStateQuestion);
+        m_worker.SetAutoConfirmHandler(OnStateAutoConfirm);
+        m_worker.SetDoneHandler(OnStateDone);
     }
 
     #endregion Public Constructors
@@ -143,15 +144,15 @@ internal sealed class ProgressDialog : Form
         using (GupAutomaticLogger glog = new GupAutomaticLogger())
         {
             GupLogger.LogString(StringTable.jp(951974725), GupLogger.EGupLogType.Info, false, false, null);
-            // When lv returns false, nothing is queued. ks is cleared first because SetVisibility
-            // will not show the window while ks is true.
-            if (m_worker.lv(BackgroundTask.TaskQuery.Decrypt))
+            // When CanQueue returns false, nothing is queued. runHidden is cleared first because
+            // SetVisibility will not show the window while runHidden is true.
+            if (m_worker.CanQueue(BackgroundTask.TaskQuery.Decrypt))
             {
-                m_worker.lt(BackgroundTask.TaskCommand.Decrypt, _msDelay, true, false);
+                m_worker.Queue(BackgroundTask.TaskCommand.Decrypt, _msDelay, true, false);
             }
             else
             {
-                m_worker.ks = false;
+                m_worker.runHidden = false;
                 SetVisibility(true);
             }
         }
@@ -261,12 +262,12 @@ internal sealed class ProgressDialog : Form
     }
 
     /// <summary>
-    /// A request to show is overridden while m_worker.ks is true. ShowInTaskbar follows the final
-    /// decision.
+    /// A request to show is overridden while m_worker.runHidden is true. ShowInTaskbar follows the
+    /// final decision.
     /// </summary>
     private void SetVisibility(bool show)
     {
-        show = show && !m_worker.ks;
+        show = show && !m_worker.runHidden;
         if (show)
         {
             base.Show();
@@ -387,12 +388,12 @@ internal sealed class ProgressDialog : Form
     private void HandleRunning(object sender, ref BackgroundTask.TaskState state)
     {
         SetButtons(ButtonFlags.VisibleEnabled, ButtonFlags.None, ButtonFlags.Unchanged);
-        UpdateStatus(state.mq(), state.mo(), state.ms(), true, false);
+        UpdateStatus(state.GetTitle(), state.GetText(), state.GetIcon(), true, false);
 
         bool cancelled = m_dialogResult == DialogResult.No;
         if (cancelled)
         {
-            state.mv(m_dialogResult);
+            state.SetAnswer(m_dialogResult);
             m_dialogResult = DialogResult.None;
             SetButtons(ButtonFlags.None, ButtonFlags.Visible, ButtonFlags.Unchanged);
         }
@@ -407,12 +408,12 @@ internal sealed class ProgressDialog : Form
     private void HandleAcknowledge(object sender, ref BackgroundTask.TaskState state)
     {
         SetButtons(ButtonFlags.None, ButtonFlags.VisibleEnabled, ButtonFlags.Unchanged);
-        UpdateStatus(state.mq(), state.mo(), state.ms(), true, false);
+        UpdateStatus(state.GetTitle(), state.GetText(), state.GetIcon(), true, false);
 
         bool acknowledged = m_dialogResult == DialogResult.OK;
         if (acknowledged)
         {
-            state.mv(m_dialogResult);
+            state.SetAnswer(m_dialogResult);
             m_dialogResult = DialogResult.None;
             SetButtons(ButtonFlags.None, ButtonFlags.Visible, ButtonFlags.Unchanged);
         }
@@ -426,14 +427,14 @@ internal sealed class ProgressDialog : Form
     /// </summary>
     private void HandleQuestion(object sender, ref BackgroundTask.TaskState state)
     {
-        UpdateStatus(state.mq(), state.mo(), state.ms(), true, false);
+        UpdateStatus(state.GetTitle(), state.GetText(), state.GetIcon(), true, false);
         SetButtons(ButtonFlags.VisibleEnabled, ButtonFlags.None, ButtonFlags.Unchanged);
 
         bool answered = m_dialogResult == DialogResult.Yes || m_dialogResult == DialogResult.No;
         bool show = m_dialogResult == DialogResult.Yes || !answered;
         if (answered)
         {
-            state.mv(m_dialogResult);
+            state.SetAnswer(m_dialogResult);
             m_dialogResult = DialogResult.None;
             SetButtons(ButtonFlags.Visible, ButtonFlags.None, ButtonFlags.Unchanged);
         }
@@ -442,8 +443,8 @@ internal sealed class ProgressDialog : Form
     }
 
     /// <summary>
-    /// ls runs in finally, so it is called even when mb throws. Such an exception is logged, not
-    /// rethrown.
+    /// RestartTimerIfPending runs in finally, so it is called even when RunQueued throws. Such an
+    /// exception is logged, not rethrown.
     /// </summary>
     private void OnTimerTick(object sender, EventArgs e)
     {
@@ -455,7 +456,7 @@ internal sealed class ProgressDialog : Form
                 timer.Stop();
             }
 
-            m_worker.mb();
+            m_worker.RunQueued();
         }
         catch (Exception ex)
         {
@@ -463,7 +464,7 @@ internal sealed class ProgressDialog : Form
         }
         finally
         {
-            m_worker.ls();
+            m_worker.RestartTimerIfPending();
         }
     }
 
@@ -545,7 +546,7 @@ internal sealed class ProgressDialog : Form
         // While the worker is busy, the answer waits in m_dialogResult for the next state handler.
         if (!m_worker.IsBusy && m_dialogResult != DialogResult.None)
         {
-            m_worker.lz(100);
+            m_worker.RaiseStateAgain(100);
         }
     }
 
@@ -555,8 +556,8 @@ internal sealed class ProgressDialog : Form
     }
 
     /// <summary>
-    /// Does nothing once the form is unusable, because Invoke would fail. Otherwise lz(-1) runs on
-    /// the UI thread and the wait cursor is removed.
+    /// Does nothing once the form is unusable, because Invoke would fail. Otherwise
+    /// RaiseStateAgain(-1) runs on the UI thread and the wait cursor is removed.
     /// </summary>
     private void OnWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
     {
@@ -571,7 +572,7 @@ internal sealed class ProgressDialog : Form
             {
                 if (sender is BackgroundTask)
                 {
-                    (sender as BackgroundTask).lz(-1);
+                    (sender as BackgroundTask).RaiseStateAgain(-1);
                 }
             }));
         }
@@ -615,8 +616,8 @@ internal sealed class ProgressDialog : Form
 
         // Only one notification exists at a time, because m_notification is cleared only in
         // OnNotificationPropertyChanged. A notification is raised only while the window is hidden
-        // and lr() is true.
-        if (!this.Visible && m_notification == null && m_worker.lr())
+        // and IsRunHidden() is true.
+        if (!this.Visible && m_notification == null && m_worker.IsRunHidden())
         {
             m_notification = new ExpiryNotification(state);
             m_notification.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnNotificationPropertyChanged);
@@ -630,10 +631,10 @@ internal sealed class ProgressDialog : Form
     /// </summary>
     private void OnStateAutoConfirm(object sender, ref BackgroundTask.TaskState state)
     {
-        UpdateStatus(state.mq(), state.mo(), state.ms(), true, false);
+        UpdateStatus(state.GetTitle(), state.GetText(), state.GetIcon(), true, false);
         SetButtons(ButtonFlags.Visible, ButtonFlags.None, ButtonFlags.Unchanged);
         m_dialogResult = DialogResult.None;
-        state.mv(DialogResult.Yes);
+        state.SetAnswer(DialogResult.Yes);
         m_progressBar.Style = ProgressBarStyle.Marquee;
         SetVisibility(false);
     }
@@ -649,16 +650,16 @@ internal sealed class ProgressDialog : Form
 
         if ((ConfigSetting)Belviren.GPG4O.Main.Environment.Config.UpdateCheckMode() == ConfigSetting.Automatic && !s_delayedStartDone)
         {
-            m_worker.lt(BackgroundTask.TaskCommand.Decrypt, 10000, true, true);
+            m_worker.Queue(BackgroundTask.TaskCommand.Decrypt, 10000, true, true);
             s_delayedStartDone = true;
         }
     }
 
     /// <summary>
-    /// Handles only the two property names looked up in StringTable. The first clears ks and shows
-    /// the window. The second records No while the window is hidden and calls lz(100) when the
-    /// worker is idle. Either one ends the subscription and clears m_notification so a new
-    /// notification can be raised; other names keep listening.
+    /// Handles only the two property names looked up in StringTable. The first clears runHidden and
+    /// shows the window. The second records No while the window is hidden and calls
+    /// RaiseStateAgain(100) when the worker is idle. Either one ends the subscription and clears
+    /// m_notification so a new notification can be raised; other names keep listening.
     /// </summary>
     private void OnNotificationPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
@@ -667,7 +668,7 @@ internal sealed class ProgressDialog : Form
         if (e.PropertyName == StringTable.jp(951931270))
         {
             handled = true;
-            m_worker.ks = false;
+            m_worker.runHidden = false;
             SetVisibility(true);
         }
         else if (e.PropertyName == StringTable.jp(951931124))
@@ -678,7 +679,7 @@ internal sealed class ProgressDialog : Form
                 m_dialogResult = DialogResult.No;
                 if (!m_worker.IsBusy)
                 {
-                    m_worker.lz(100);
+                    m_worker.RaiseStateAgain(100);
                 }
             }
         }
@@ -709,9 +710,9 @@ internal sealed class ProgressDialog : Form
     #region Designer
 
     /// <summary>
-    /// Closing is always cancelled and only hides the window. When lq() is true, la() is stopped
-    /// and Resume is queued with 10000. OK is both the Accept and the Cancel button, so Enter and
-    /// Escape click it.
+    /// Closing is always cancelled and only hides the window. When IsQuestionOpen() is true,
+    /// GetTimer() is stopped and Resume is queued with 10000. OK is both the Accept and the Cancel
+    /// button, so Enter and Escape click it.
     /// </summary>
     private void InitializeComponent()
     {
@@ -788,10 +789,10 @@ internal sealed class ProgressDialog : Form
         this.Name = StringTable.jp(951960830);
         this.FormClosing += (sender, e) =>
         {
-            if (m_worker.lq())
+            if (m_worker.IsQuestionOpen())
             {
-                m_worker.la().Stop();
-                m_worker.lt(BackgroundTask.TaskCommand.Resume, 10000, false, false);
+                m_worker.GetTimer().Stop();
+                m_worker.Queue(BackgroundTask.TaskCommand.Resume, 10000, false, false);
             }
 
             e.Cancel = true;
