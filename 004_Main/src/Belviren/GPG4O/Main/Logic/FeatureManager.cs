@@ -23,7 +23,7 @@ namespace Belviren.GPG4O.Main.Logic
         /// <summary>
         /// Backing field for Instance; it stays null until Instance is first read.
         /// </summary>
-        private static FeatureManager csm;
+        private static FeatureManager instance;
 
         public FeatureManager()
         {
@@ -41,12 +41,12 @@ namespace Belviren.GPG4O.Main.Logic
             get
             {
                 // The instance is created on first access and then reused for every later call.
-                if (csm == null)
+                if (instance == null)
                 {
-                    csm = new FeatureManager();
+                    instance = new FeatureManager();
                 }
 
-                return csm;
+                return instance;
             }
         }
 
