@@ -34,9 +34,9 @@ internal static class PolicyConfig
   private static StringConfigProperty tertiaryPolicyText = new StringConfigProperty(string.Empty, PolicyConfig.GetTertiaryPolicyPath(), StringTable.GetString(951919416), string.Empty, RegistryValueKind.String);
   private static BoolConfigProperty rootPolicyFlagTwo = new BoolConfigProperty(string.Empty, PolicyConfig.GetRootPolicyPath(), StringTable.GetString(951921878), false);
   private static BoolConfigProperty rootPolicyFlagThree = new BoolConfigProperty(string.Empty, PolicyConfig.GetRootPolicyPath(), StringTable.GetString(951921903), false);
-  private static BoolConfigProperty secondaryPolicyFlagOne = new BoolConfigProperty(string.Empty, PolicyConfig.GetSecondaryPolicyPath(), StringTable.GetString(951921912), false);
-  private static BoolConfigProperty secondaryPolicyFlagTwo = new BoolConfigProperty(string.Empty, PolicyConfig.GetSecondaryPolicyPath(), StringTable.GetString(951921809), false);
-  private static BoolConfigProperty secondaryPolicyFlagThree = new BoolConfigProperty(string.Empty, PolicyConfig.GetSecondaryPolicyPath(), StringTable.GetString(951921846), false);
+  private static BoolConfigProperty denyRuleCreation = new BoolConfigProperty(string.Empty, PolicyConfig.GetSecondaryPolicyPath(), StringTable.GetString(951921912), false);
+  private static BoolConfigProperty denyRuleModification = new BoolConfigProperty(string.Empty, PolicyConfig.GetSecondaryPolicyPath(), StringTable.GetString(951921809), false);
+  private static BoolConfigProperty denyRuleDeletion = new BoolConfigProperty(string.Empty, PolicyConfig.GetSecondaryPolicyPath(), StringTable.GetString(951921846), false);
   /// <summary>
   /// These eighteen switches under the scoped key differ only in their StringTable value name.
   /// Adding one means a new field here and a matching getter below.
@@ -125,19 +125,19 @@ internal static class PolicyConfig
     return PolicyConfig.rootPolicyFlagThree;
   }
 
-  internal static BoolConfigProperty GetSecondaryPolicyFlagOne()
+  internal static BoolConfigProperty GetDenyRuleCreation()
   {
-    return PolicyConfig.secondaryPolicyFlagOne;
+    return PolicyConfig.denyRuleCreation;
   }
 
-  internal static BoolConfigProperty GetSecondaryPolicyFlagTwo()
+  internal static BoolConfigProperty GetDenyRuleModification()
   {
-    return PolicyConfig.secondaryPolicyFlagTwo;
+    return PolicyConfig.denyRuleModification;
   }
 
-  internal static BoolConfigProperty GetSecondaryPolicyFlagThree()
+  internal static BoolConfigProperty GetDenyRuleDeletion()
   {
-    return PolicyConfig.secondaryPolicyFlagThree;
+    return PolicyConfig.denyRuleDeletion;
   }
 
   internal static BoolConfigProperty GetScopedFlag01()

@@ -55,9 +55,9 @@ namespace Belviren.GPG4O.Main.RuleEditor
 					}
 					using (RuleOverview overview = new RuleOverview(!rulesAllowed))
 					{
-						overview.DenyRuleCreation = (bool)PolicyConfig.GetSecondaryPolicyFlagOne();
-						overview.DenyRuleModification = (bool)PolicyConfig.GetSecondaryPolicyFlagTwo();
-						overview.DenyRuleDeletion = (bool)PolicyConfig.GetSecondaryPolicyFlagThree();
+						overview.DenyRuleCreation = (bool)PolicyConfig.GetDenyRuleCreation();
+						overview.DenyRuleModification = (bool)PolicyConfig.GetDenyRuleModification();
+						overview.DenyRuleDeletion = (bool)PolicyConfig.GetDenyRuleDeletion();
 						Rulemanager.Instance.RefreshKeysFromKeyRing();
 						overview.ShowDialog(new ParentWin32Window());
 					}
