@@ -468,7 +468,7 @@ internal static class ConfigChecker
     /// and opens the configuration dialog on the General tab. The first true argument wins, and if
     /// all are false nothing changes.
     /// </summary>
-    public static void ShowConfigError(IWin32Window winwnd, Boolean incorrectKey, Boolean revoked, Boolean expired)
+    public static void ShowConfigError(IWin32Window winwnd, Boolean incorrectKey, Boolean revoked, Boolean disabled)
     {
         if (incorrectKey)
         {
@@ -520,7 +520,7 @@ internal static class ConfigChecker
                 }
             };
         }
-        else if (expired)
+        else if (disabled)
         {
             PendingHandler = (s, e) =>
             {
