@@ -390,10 +390,10 @@ internal static class ConfigChecker
 
             return false;
         }
-        var keyOperationSpecification1 = GnuPGKeyList.Instance().SecretKeys(accountSettingsMapper.DefaultKey,
+        var secretKeys = GnuPGKeyList.Instance().SecretKeys(accountSettingsMapper.DefaultKey,
             GnuPGKeyCacheObject.EKeyUsage.Encryption | GnuPGKeyCacheObject.EKeyUsage.Sign);
         // Check for number of found secret keys
-        if (keyOperationSpecification1.Count == 0)
+        if (secretKeys.Count == 0)
         {
             invalidConfigReason |= InvalidConfigReason.DefaultKeyMissing;
 
@@ -405,10 +405,10 @@ internal static class ConfigChecker
 
         // An ambiguous lookup, for example two secret keys for one id, is treated like a missing
         // key: DefaultKeyMissing is flagged and the key is blanked.
-        var keyOperationSpecification2 = GnuPGKeyList.Instance().PublicKeys(accountSettingsMapper.DefaultKey,
+        var publicKeys = GnuPGKeyList.Instance().PublicKeys(accountSettingsMapper.DefaultKey,
             GnuPGKeyCacheObject.EKeyUsage.Encryption | GnuPGKeyCacheObject.EKeyUsage.Sign);
         // Check for number of found public keys
-        if (keyOperationSpecification1.Count > 1 || keyOperationSpecification2.Count > 1)
+        if (secretKeys.Count > 1 || publicKeys.Count > 1)
         {
             invalidConfigReason |= InvalidConfigReason.DefaultKeyMissing;
 
@@ -419,7 +419,7 @@ internal static class ConfigChecker
         }
         // A match of another key type makes the cast yield null, which is handled as a missing
         // key.
-        var keyWithEmail = keyOperationSpecification2.FirstOrDefault() as PrimaryPublicKey;
+        var keyWithEmail = publicKeys.FirstOrDefault() as PrimaryPublicKey;
 
         if (keyWithEmail == null)
         {
