@@ -395,9 +395,9 @@ namespace Belviren.GPG4O.Main.ConfigDialog
         /// request for the current page, does nothing. If no page has the title, every page ends up
         /// hidden and the recorded title stays unchanged.
         /// </summary>
-        private void HandleSelectionChanged(string newPageTitle, bool sender)
+        private void HandleSelectionChanged(string newPageTitle, bool force)
         {
-            if (String.IsNullOrEmpty(newPageTitle) || (!sender && (newPageTitle == _allowChangingOfCurrentPageTo)))
+            if (String.IsNullOrEmpty(newPageTitle) || (!force && (newPageTitle == _allowChangingOfCurrentPageTo)))
             {
                 return;
             }
