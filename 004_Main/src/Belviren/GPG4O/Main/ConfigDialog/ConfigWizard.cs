@@ -29,7 +29,7 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
         /// </summary>
         private int wizPageId = 0;
         /// <summary>
-        /// Written only through SetWizardDirtyState and read by callers through
+        /// Written only through SetRestartByLanguageChange and read by callers through
         /// RestartByLanguageChange after the wizard has closed.
         /// </summary>
         private bool configRestartByLanguageChange = false;
@@ -132,8 +132,8 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
         /// <summary>
         /// Sets the language-restart flag, not _dirtyState, which other code writes directly.
         /// </summary>
-        private void SetWizardDirtyState(bool dirty) {
-            this.configRestartByLanguageChange = dirty;
+        private void SetRestartByLanguageChange(bool restart) {
+            this.configRestartByLanguageChange = restart;
         }
 
         /// <summary>
@@ -167,9 +167,9 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
         private void ConfigWizard_OnInit() {
             // Add control handler to all config pages
             AddPage(configPageStartP);
-            // A language change closes the wizard through configPageStartP_OnLinkPdfClick and sets
-            // the restart flag.
-            this.configPageStartP.AddLanguageChangedHandler(new LanguagePage.LanguageChangedHandler2(configPageStartP_OnLinkPdfClick));
+            // A language change closes the wizard through configPageStartP_OnLanguageChanged and
+            // sets the restart flag.
+            this.configPageStartP.AddLanguageChangedHandler(new LanguagePage.LanguageChangedHandler2(configPageStartP_OnLanguageChanged));
             // The language page's state-changed event opens the key-file import, the same handler
             // that the GnuPG page's action uses.
             this.configPageStartP.AddStateChanged(new System.EventHandler(configPageKeySelect_OnImportButtonClicked));
@@ -241,8 +241,8 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
             this.updateButtons(null);
         }
 
-        private void configPageStartP_OnLinkPdfClick(object sender, EventArgs e) {
-            SetWizardDirtyState(true);
+        private void configPageStartP_OnLanguageChanged(object sender, EventArgs e) {
+            SetRestartByLanguageChange(true);
             this.closeForce = true;
             this.Close();
         }
