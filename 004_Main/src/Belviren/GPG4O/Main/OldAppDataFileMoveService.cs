@@ -14,12 +14,11 @@ public static class OldAppDataFileMoveService
 {
     public static void Run()
     {
-        // Despite its name, the check returns true when the old folder exists.
-        if (CatchNonExistentOldFolder())
+        if (OldFolderExists())
             MoveFilesInNewFolder();
     }
 
-    private static bool CatchNonExistentOldFolder()
+    private static bool OldFolderExists()
     {
         GupLogger.LogString("Running MoveOldAppDataFilesService");
         return DirectoryExists(GetOldSettingsFolderPath());
