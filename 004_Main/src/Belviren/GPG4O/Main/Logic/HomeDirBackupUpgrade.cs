@@ -24,13 +24,13 @@ namespace Belviren.GPG4O.Main.Logic
         {
         }
 
-        static string nameOfHomeDirBackupImport = @"GPG4OUpgradeBackup";
+        static string nameOfHomeDirBackupUpgrade = @"GPG4OUpgradeBackup";
 
         protected override string NameOfHomeDirBackup
         {
             get
             {
-                return nameOfHomeDirBackupImport;
+                return nameOfHomeDirBackupUpgrade;
             }
         }
 
