@@ -48,7 +48,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
         /// <summary>
         /// Dirty flag, set by edits made after the first paint and read by RuleEdit_FormClosing.
         /// </summary>
-        private bool _discardingAlreadyChosenIfUserSaysNo = false;
+        private bool _hasUnsavedChanges = false;
         /// <summary>
         /// Limits the expired-key notice shown during construction to a single message box.
         /// </summary>
@@ -661,7 +661,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             // Checking or unchecking any row counts as an edit once the form has painted.
             if (_formPainted)
             {
-                _discardingAlreadyChosenIfUserSaysNo = true;
+                _hasUnsavedChanges = true;
             }
             
             buttonSpeichern.Enabled = RuleIsValid();
@@ -674,7 +674,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             // in the constructor doesn't.
             if (_formPainted)
             {
-                _discardingAlreadyChosenIfUserSaysNo = true;
+                _hasUnsavedChanges = true;
             }
         }
 
@@ -697,7 +697,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             buttonSpeichern.Enabled = RuleIsValid();
             if (_formPainted)
             {
-                _discardingAlreadyChosenIfUserSaysNo = true;
+                _hasUnsavedChanges = true;
             }
         }
 
@@ -705,7 +705,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
         {
             if (_formPainted)
             {
-                _discardingAlreadyChosenIfUserSaysNo = true;
+                _hasUnsavedChanges = true;
             }
         }
 
@@ -713,7 +713,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
         {
             if (_formPainted)
             {
-                _discardingAlreadyChosenIfUserSaysNo = true;
+                _hasUnsavedChanges = true;
             }
         }
 
@@ -735,7 +735,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             buttonPlus.Enabled = CheckConditions(false);
             if (_formPainted)
             {
-                _discardingAlreadyChosenIfUserSaysNo = true;
+                _hasUnsavedChanges = true;
             }
         }
 
@@ -743,7 +743,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
         {
             if (_formPainted)
             {
-                _discardingAlreadyChosenIfUserSaysNo = true;
+                _hasUnsavedChanges = true;
             }
         }
 
@@ -751,7 +751,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
         {
             if (_formPainted)
             {
-                _discardingAlreadyChosenIfUserSaysNo = true;
+                _hasUnsavedChanges = true;
             }
         }
 
@@ -760,7 +760,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             // Unsaved edits bring up a Yes/No/Cancel prompt with Cancel as default. Yes saves and
             // keeps the form open if saving fails; No closes with DialogResult.No; Cancel keeps
             // the form open.
-            if (_discardingAlreadyChosenIfUserSaysNo && !_somethingChanged)
+            if (_hasUnsavedChanges && !_somethingChanged)
             {
                 DialogResult result = MessageBox.Show(this, AppResources.Get_RULE_EXIT_NOT_WITH_CHANGES(), AppResources.Get_RULE_ERROR_TITLE(), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button3);
                 switch (result)
@@ -787,7 +787,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             // Reached after a save button click or after a failed save from the prompt. The rule
             // is validated again and closing is cancelled if that fails; on success DialogResult
             // becomes OK.
-            if (_discardingAlreadyChosenIfUserSaysNo)
+            if (_hasUnsavedChanges)
             {
                 e.Cancel = !SaveSettings();
             }
