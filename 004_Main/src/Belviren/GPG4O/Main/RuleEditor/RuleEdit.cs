@@ -44,7 +44,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
         /// False while the constructor runs and set at its end. From then on, ListView2_ItemChecked
         /// unchecks expired keys instead of only warning about them.
         /// </summary>
-        private bool _userClickedOk = false;
+        private bool _initialized = false;
         /// <summary>
         /// Dirty flag, set by edits made after the first paint and read by RuleEdit_FormClosing.
         /// </summary>
@@ -156,7 +156,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             this.PerformLayout();
             // From here on, checking an expired key in the list is reverted; see
             // ListView2_ItemChecked.
-            _userClickedOk = true;
+            _initialized = true;
         }
 
         #region Controlevents
@@ -645,12 +645,12 @@ namespace Belviren.GPG4O.Main.RuleEditor
             // handler returns early, which raises this event again for the unchecked state.
             if (e.Item.Checked && Rulemanager.Instance.gpgKeys.IsExpired(e.Item.Text))
             {
-                if (!_warnOutdatedKey && !_userClickedOk)
+                if (!_warnOutdatedKey && !_initialized)
                 {
                     MessageBox.Show(this, AppResources.Get_PGP_EXPIRED_MESSAGE(), AppResources.Get_RULE_ERROR_TITLE(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     _warnOutdatedKey = true;
                 }
-                if (_userClickedOk)
+                if (_initialized)
                 {
                     MessageBox.Show(this, AppResources.Get_EXPIRED_KEY_SEND_ERROR_MSG(), AppResources.Get_RULE_ERROR_TITLE(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     e.Item.Checked = false;
