@@ -28,7 +28,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
         /// True when an existing rule was passed in; SaveSettings then skips the duplicate-name
         /// check as long as the name is unchanged.
         /// </summary>
-        private bool _enabledChanges = false;
+        private bool _editingExistingRule = false;
         /// <summary>
         /// Set on the first paint. Until then RuleIsValid returns false and the change handlers
         /// mark nothing dirty, so the constructor's own setup never counts as an edit.
@@ -108,7 +108,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
         {
             InitializeComponent();
 
-            _enabledChanges = editingRule != null;
+            _editingExistingRule = editingRule != null;
             _Rules = rules;
             // The keyring must be assigned before SetKeyList below reads it, and the combo items
             // added by SetReiter must exist before SetRuleSettings can select them by tag.
@@ -131,7 +131,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             kopfDesMuses.BackColor = InvalidInputColor;
             #region Editing
             //Wenn ein Rule zur bearbeitung an das Fenster übergeben wurde soll es Daten übernehmen.
-            if (_enabledChanges)
+            if (_editingExistingRule)
             {
                 SetRegelName(editingRule.Name);
                 // Kept so SaveSettings can tell a rename, which needs the duplicate-name check,
@@ -615,7 +615,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             }
 
             //Check if there isnt a Rule with that name
-            if (_preChangeName != textBox1.Text || !_enabledChanges)
+            if (_preChangeName != textBox1.Text || !_editingExistingRule)
             {
                 // Checked only for a new rule or a renamed one, so saving an edited rule under its
                 // own name doesn't collide with itself.
