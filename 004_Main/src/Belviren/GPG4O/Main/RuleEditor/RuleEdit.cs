@@ -57,7 +57,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
         /// False while the last encryption option is selected; RuleIsValid then doesn't require a
         /// checked key.
         /// </summary>
-        private bool _mailcomplianceActioPossible = true;
+        private bool _keyRequired = true;
         private Keyring _keyring;
         private Rulelist _Rules;
         /// <summary>
@@ -275,7 +275,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             // expired makes the rule invalid and ends the scan. Example: rows A (checked, valid)
             // and B (checked, expired) leave keySelected and expiredKeySelected both true, so the
             // result is false.
-            if (_mailcomplianceActioPossible)
+            if (_keyRequired)
             {
                 foreach (ListViewItem eintrag in listView2.Items)
                 {
@@ -693,7 +693,7 @@ namespace Belviren.GPG4O.Main.RuleEditor
             // Indices follow SetReiter's order. The key list is enabled only for 0 and 1, and keys
             // stop being required only for the last item.
             listView2.Enabled = comboBox3.SelectedIndex < 2;
-            _mailcomplianceActioPossible = !(comboBox3.SelectedIndex == comboBox3.Items.Count - 1);
+            _keyRequired = !(comboBox3.SelectedIndex == comboBox3.Items.Count - 1);
             buttonSpeichern.Enabled = RuleIsValid();
             if (_formPainted)
             {
