@@ -677,17 +677,17 @@ namespace Belviren.GPG4O.Main.Config
 		/// </summary>
 		public bool ChangeCulture(string language = null)
 		{
-			string b = (string)Config.Instance.Language;
+			string storedLanguage = (string)Config.Instance.Language;
 			if (string.IsNullOrEmpty(language))
 			{
-				language = b;
+				language = storedLanguage;
 			}
 			try
 			{
 				CultureInfo currentCulture = this.GetCurrentCulture(ref language);
 				if (currentCulture != null)
 				{
-					if (b == null || b != language)
+					if (storedLanguage == null || storedLanguage != language)
 					{
 						Config.Instance.Language.Value = language;
 					}
