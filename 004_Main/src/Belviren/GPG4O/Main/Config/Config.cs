@@ -926,7 +926,7 @@ namespace Belviren.GPG4O.Main.Config
 		/// With no stored subkey the account gets fresh settings and no default key. The Outlook
 		/// account is used only for logging, with the address masked by CryptString.
 		/// </summary>
-		private AccountSettings LoadAccountSettingsOfOutlookAccount(string accountEmail, global::Microsoft.Office.Interop.Outlook.Account a)
+		private AccountSettings LoadAccountSettingsOfOutlookAccount(string accountEmail, global::Microsoft.Office.Interop.Outlook.Account account)
 		{
 			RegistryKey registryKey = this.OpenKeyForAccSettings(accountEmail, false);
 			if (registryKey == null)
@@ -937,7 +937,7 @@ namespace Belviren.GPG4O.Main.Config
 			AccountSettings accountSettings = new AccountSettings(accountEmail, defaultKey);
 			this.LoadPropsToAccSettings(registryKey, accountSettings);
 			GupLogger.LogString("Registry settings loaded for " + GupString.CryptString(accountEmail, 3, '*') + ":\r\n" + accountSettings + "\r\n-----END-----", GupLogger.EGupLogType.Debug, false, false, null);
-			if (a == null)
+			if (account == null)
 			{
 				GupLogger.LogString(string.Format("No Account for Email-Address {0} found!", GupString.CryptString(accountEmail, 3, '*')), GupLogger.EGupLogType.Debug, false, false, null);
 			}
@@ -946,10 +946,10 @@ namespace Belviren.GPG4O.Main.Config
 				GupLogger.LogString(string.Format("Found corresponding account for email address {0}:\r\n" + "Account-Type: {1}\r\n" + "AutoDiscoverConnectionMode: {2}\r\n" + "ExchangeConnectionMode: {3}\r\n" + "ExchangeMailboxServerVersion: {4}", new object[]
 				{
 					GupString.CryptString(accountEmail, 3, '*'),
-					a.AccountType,
-					a.AutoDiscoverConnectionMode,
-					a.ExchangeConnectionMode,
-					a.ExchangeMailboxServerVersion
+					account.AccountType,
+					account.AutoDiscoverConnectionMode,
+					account.ExchangeConnectionMode,
+					account.ExchangeMailboxServerVersion
 				}), GupLogger.EGupLogType.Debug, false, false, null);
 			}
 			return accountSettings;
