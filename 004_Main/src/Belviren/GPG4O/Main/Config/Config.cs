@@ -376,7 +376,7 @@ namespace Belviren.GPG4O.Main.Config
 			AccountSettingsMapper accountSettings;
 			using (GupAutomaticLogger gupAutomaticLogger = new GupAutomaticLogger("Config.GetAccountSettings()"))
 			{
-				bool flag = false;
+				bool releaseAccount = false;
 				try
 				{
 					string text = this.DifferentSenderEmail;
@@ -388,7 +388,7 @@ namespace Belviren.GPG4O.Main.Config
 					{
 						if (account == null)
 						{
-							flag = true;
+							releaseAccount = true;
 							account = this.ActualUsedAccount;
 						}
 						if (account == null)
@@ -403,7 +403,7 @@ namespace Belviren.GPG4O.Main.Config
 				{
 					// Only an account this method fetched itself is released; one passed in stays
 					// owned by the caller.
-					if (flag)
+					if (releaseAccount)
 					{
 						GupCom.ReleaseComObject(account);
 					}
