@@ -38,12 +38,12 @@ internal sealed class PolicyWarningNotification : NotificationModel
 
   internal static void ShowWarningNotification()
   {
-    ((NotificationController) GUIProxy.Instance.NotficationController).Add((NotificationModel) new PolicyWarningNotification(), NotificationAction.EActionType.Show, (object) null);
+    GUIProxy.Instance.NotficationController.Add(new PolicyWarningNotification(), NotificationAction.EActionType.Show, null);
   }
 
   private static bool ShowPolicyWarningDetails(NotificationModel notification)
   {
-    MessageBox.Show((IWin32Window) new ParentWin32Window(), AppResources.GetPolicyWarningDetails(), AppResources.GetPolicyWarningCaption(), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+    MessageBox.Show(new ParentWin32Window(), AppResources.GetPolicyWarningDetails(), AppResources.GetPolicyWarningCaption(), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
     // Runs only after the user dismisses the box, since MessageBox.Show blocks until then.
     notification.Close();
     return false;

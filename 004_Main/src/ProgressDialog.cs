@@ -621,7 +621,7 @@ internal sealed class ProgressDialog : Form
         {
             m_notification = new ExpiryNotification(state);
             m_notification.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnNotificationPropertyChanged);
-            ((NotificationController)Belviren.GPG4O.Main.GUIProxy.Instance.NotficationController).Add(m_notification, NotificationAction.EActionType.Custom, null);
+            Belviren.GPG4O.Main.GUIProxy.Instance.NotficationController.Add(m_notification, NotificationAction.EActionType.Custom, null);
         }
     }
 

@@ -67,7 +67,7 @@ namespace Belviren.GPG4O.Main
             {
                 if (m_GlobalGuiAddIn == null)
                 {
-                    m_GlobalGuiAddIn = (AddInGlobal)new AddInGlobal();
+                    m_GlobalGuiAddIn = new AddInGlobal();
                 }
 
                 return m_GlobalGuiAddIn;

@@ -267,7 +267,7 @@ namespace Belviren.GPG4O.Main
                 p_window = new ParentWin32Window();
             // The thread DPI context is changed only when configuration allows it and the Outlook
             // version check passes; otherwise this does nothing.
-            if ((bool)(ConfigProperty<bool, int>)Environment.Config.AllowSettingDpiContext && GupOutlookCommon.IsOL2016_OR_2019)
+            if ((bool)Environment.Config.AllowSettingDpiContext && GupOutlookCommon.IsOL2016_OR_2019)
                 GupDpiHelper.SetThreadDPIContexWnd(p_window.Handle);
         }
 
@@ -372,7 +372,7 @@ namespace Belviren.GPG4O.Main
         public bool IsExportDecryptedVisible(IRibbonControl control, IRibbonUI ribbonUi = null)
         {
             // The export-decrypted control is visible only while the root policy flag is false.
-            return !(bool)(ConfigProperty<bool, int>)PolicyConfig.GetRootPolicyFlagOne();
+            return !(bool)PolicyConfig.GetRootPolicyFlagOne();
         }
 
         public bool IsRibbonVisible(IRibbonControl control, IRibbonUI ribbonUi = null)
