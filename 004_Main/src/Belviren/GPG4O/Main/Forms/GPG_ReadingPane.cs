@@ -140,11 +140,11 @@ namespace Belviren.GPG4O.Main.Forms
         /// the notification. A null result, a null DecryptionResult or any key status other than
         /// MISSING does nothing, and an existing timer blocks a second dialog.
         /// </summary>
-        private void CheckIfSecretMissing(IQTaskResultDecryptVerify a)
+        private void CheckIfSecretMissing(IQTaskResultDecryptVerify result)
         {
             if (_mailReadTimer != null) return;
-            if (a?.DecryptionResult != null
-                && a.DecryptionResult.SecretKeyStatus == Belviren.GPG.StatusEvaluator.ESecretKeyStatus.KeyIsMissing)
+            if (result?.DecryptionResult != null
+                && result.DecryptionResult.SecretKeyStatus == Belviren.GPG.StatusEvaluator.ESecretKeyStatus.KeyIsMissing)
             {
                 _mailReadTimer = new GuiTimer(false, 350);
                 _mailReadTimer.Tick += (obj, eventArgs) =>
