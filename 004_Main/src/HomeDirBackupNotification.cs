@@ -69,10 +69,10 @@ sealed internal class HomeDirBackupNotification : NotificationModel
 
 	internal static void ShowActivationPrompt()
 	{
-		HomeDirBackupNotification controller = new HomeDirBackupNotification();
+		HomeDirBackupNotification notification = new HomeDirBackupNotification();
 
 		GUIProxy.Instance.NotficationController.Add(
-			controller,
+			notification,
 			NotificationAction.EActionType.ActionUnready3);
 	}
 
