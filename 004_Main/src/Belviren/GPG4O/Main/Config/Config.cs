@@ -1052,12 +1052,12 @@ namespace Belviren.GPG4O.Main.Config
 			}
 			RegistryKey registryKey = this.OpenKeyForAccSettings(emailAdress, true);
 			this.SaveDefaultKey(registryKey, accSet.DefaultKey);
-			registryKey.SetValue(StringTable.Get(951937511), (int)(accSet.IsGnupgActive ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);
-			registryKey.SetValue(StringTable.Get(951937514), (int)(accSet.EncryptToMyself ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);
-			registryKey.SetValue(StringTable.Get(951937412), (int)(accSet.EncryptByDefault ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);
-			registryKey.SetValue(StringTable.Get(951937437), (int)(accSet.SignByDefault ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);
+			registryKey.SetValue(StringTable.Get(951937511), accSet.IsGnupgActive ? 1 : 0, Microsoft.Win32.RegistryValueKind.DWord);
+			registryKey.SetValue(StringTable.Get(951937514), accSet.EncryptToMyself ? 1 : 0, Microsoft.Win32.RegistryValueKind.DWord);
+			registryKey.SetValue(StringTable.Get(951937412), accSet.EncryptByDefault ? 1 : 0, Microsoft.Win32.RegistryValueKind.DWord);
+			registryKey.SetValue(StringTable.Get(951937437), accSet.SignByDefault ? 1 : 0, Microsoft.Win32.RegistryValueKind.DWord);
 			registryKey.SetValue(StringTable.Get(951937346), (int)accSet.PreferredPGPStyle, Microsoft.Win32.RegistryValueKind.DWord);
-			registryKey.SetValue(StringTable.Get(951937449), (int)(accSet.SMimeIntegration ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);
+			registryKey.SetValue(StringTable.Get(951937449), accSet.SMimeIntegration ? 1 : 0, Microsoft.Win32.RegistryValueKind.DWord);
 			GupLogger.LogString(string.Concat(new string[]
 			{
 				"Saved account settings for ",
