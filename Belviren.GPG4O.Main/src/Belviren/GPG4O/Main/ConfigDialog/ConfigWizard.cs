@@ -528,7 +528,8 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
             }
 
             bool result = (r.AsyncState as KeyPairGenerator).EndInvoke(ref _result, r);
-            if (result && !string.IsNullOrEmpty(this._result.BestKeyId)) {
+            bool created = result && !string.IsNullOrEmpty(this._result.BestKeyId);
+            if (created) {
                 this.SelectedPrivateKey = this._result.LongKeyID;
 
                 MessageBox.Show(this, AppResources.afp(), AppResources.are(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -541,15 +542,16 @@ namespace Belviren.GPG4O.Main.ConfigDialog {
             } else {
                 MessageBox.Show(this, AppResources.afq(), AppResources.are(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 this.configPageKeyCreate.SetBusy(false);
-                this._dirtyState = false;
-                buttonNext.Enabled = buttonBack.Enabled = buttonCancel.Enabled = true;
-                this.updateButtons(null);
-                return;
             }
 
             // Reset Buttons:
             this._dirtyState = false;
             buttonNext.Enabled = buttonBack.Enabled = buttonCancel.Enabled = true;
+            if (!created) {
+                // A failed generation stays on the key-create page.
+                this.updateButtons(null);
+                return;
+            }
             // Runs after success and advances from the key-create page without
             // validation.
             this.buttonNextEvent(false);
