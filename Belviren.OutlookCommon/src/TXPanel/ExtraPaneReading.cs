@@ -33,7 +33,7 @@ namespace Belviren.OutlookCommon.TXPanel
                 catch (Win32Exception ex)
                 {
                     Environment.LogTxPanel.LogString(Resources.ExtraPane, Resources.ExtraPaneShow, ex.ToString(), -1, GupLogger.EGupLogType.Error);
-                    (oPaneForm as IDisposable)?.Dispose();
+                    oPaneForm?.Dispose();
                 }
             }
 
