@@ -385,7 +385,6 @@ namespace Belviren.Tools {
                 if (unionChoice == UnionChoice.File)
                 {
                     WinTrustFileInfo winTrustFileInfo;
-                    winTrustFileInfo = new WinTrustFileInfo();
 
                     winTrustFileInfo = (WinTrustFileInfo)Marshal.PtrToStructure(fileInfoPointer, typeof(WinTrustFileInfo));
 
