@@ -690,9 +690,9 @@ namespace Belviren.GPG4O.Main.RuleEditor
 
         private void ComboBox3_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Indices follow SetReiter's order. The key list is enabled only for 0 and 1, and keys
-            // stop being required only for the last item.
-            listView2.Enabled = comboBox3.SelectedIndex < 2;
+            // Indices follow SetReiter's order. The key list is enabled, and keys are required, for
+            // all items but the last.
+            listView2.Enabled = comboBox3.SelectedIndex < 3;
             _keyRequired = !(comboBox3.SelectedIndex == comboBox3.Items.Count - 1);
             buttonSpeichern.Enabled = RuleIsValid();
             if (_formPainted)
