@@ -510,7 +510,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                 using (new GupAutoLoggerTimeStamp())
                 {
                     string strMimeType = (AttachmentLayer as OlAbstractLayer).GetMapiProperty(MAPI_TAGS.PR_ATTACH_MIME_TAG, null) as string ?? String.Empty;
-                    string strFilenameAttachment = AttachmentLayer.FileName.ToLower();
+                    string strFilenameAttachment = (AttachmentLayer.FileName ?? String.Empty).ToLower();
                     bool isFilenameVersion = strFilenameAttachment.Contains("versions");
                     bool isPgpMime = isFilenameVersion || strFilenameAttachment.Contains("unnamedattachment") || strMimeType.Contains("pgp-encrypted");
 
