@@ -74,6 +74,8 @@ namespace Tests.Main
 
                     Assert.True(view.Columns[0].Visible);
                     Assert.IsAssignableFrom<System.Drawing.Image>(view.Rows[0].Cells[0].FormattedValue);
+                    // the description names the missing key by its caption, not as the local user
+                    Assert.Equal("getCaptionMissingKeyPlaceHolder;", view.Rows[0].Cells[5].FormattedValue);
                 }
             }
             finally

@@ -25,7 +25,7 @@ namespace Belviren.OLCryptoEngine.SendOptionsProcessing
         public static string currentUserPlaceHolder = "BMF4[P+!n+J~T1[7";
 
 
-        public static string missingKeyPlaceHolder = "BMF4[P+!n+J~T1[7";
+        public static string missingKeyPlaceHolder = "BMF4[P+!n+J~T1[8";
 
         public int GetSize()
         {
