@@ -303,7 +303,7 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
             pos = mpSignature.IndexOf("mailto:", pos, StringComparison.CurrentCultureIgnoreCase);
             while (pos > -1)
             {
-                pos += 9;
+                pos += 7;
                 int lpos = mpSignature.IndexOf("\"", pos);
                 if (lpos > pos)
                 {
@@ -420,16 +420,16 @@ namespace Belviren.OLCryptoEngine.ItemProcessor
                         "Recipients_without_withpublickeys.Message",
                         invalidPublicKeysStringForTrust);
                 }
+            }
 
-                var message = StatusEvaluator.GetEvaluatedStringAfterEncrypt(encRes);
+            var message = StatusEvaluator.GetEvaluatedStringAfterEncrypt(encRes);
 
-                if (encRes.EncryptionInfo == EncryptionInfo.EncryptionFailed ||
-                    encRes.SignResult.SignInfo == SignInfo.SignBad)
-                {
-                    throw new CryptoProcessorException(ECryptoProcessorError.UnknownErrorEncryptionSigning,
-                        message,
-                        null);
-                }
+            if (encRes.EncryptionInfo == EncryptionInfo.EncryptionFailed ||
+                encRes.SignResult.SignInfo == SignInfo.SignBad)
+            {
+                throw new CryptoProcessorException(ECryptoProcessorError.UnknownErrorEncryptionSigning,
+                    message,
+                    null);
             }
         }
 
