@@ -128,7 +128,7 @@ namespace Belviren.GPGWrapper
 
                 if (HaveOutputStream)
                 {
-                    using (StreamReader reader = new StreamReader(OutputStream, _usedEncoding))
+                    using (StreamReader reader = new StreamReader(OutputStream, _usedEncoding, true, 1024, true)) // leave the stream open: it may be the caller's
                     {
                         _output = reader.ReadToEnd();
                     }
@@ -1014,7 +1014,8 @@ namespace Belviren.GPGWrapper
                     inStream = new MemoryStream(GetEncodingAndUpdateCharsetProperty(codepage).GetBytes(inputStrings[0]));
                 }
             }
-            Execute(out outputString, inStream, codepage, inputStrings);
+            using (inStream)
+                Execute(out outputString, inStream, codepage, inputStrings);
         }
 
         public virtual void Execute(out string outputString, byte[] fileContent, int codepage = 0, params string[] inputStrings)
@@ -1057,6 +1058,8 @@ namespace Belviren.GPGWrapper
             catch (GnuPGAgentException)
             {
                 // process should be restarted again
+                if (fileContent != null)
+                    fileContent.Position = 0;
                 ProcessExecute(out outputString, fileContent, codepage, inputStrings);
             }
             finally

@@ -42,5 +42,47 @@ namespace Tests.Gpg
                 Assert.Equal("Hello from the wrapper", plain);
             }
         }
+
+        [Fact]
+        public void VerifyToCallerStream_StreamStaysReadable()
+        {
+            using (var home = new TempGpgHome())
+            {
+                home.GenerateKey("Alice <alice@example.org>");
+                string dataFile = Path.Combine(home.Dir, "note.txt");
+                File.WriteAllText(dataFile, "Signed by Alice\n");
+                home.Run("--batch --clearsign --output \"" + dataFile + ".asc\" \"" + dataFile + "\"");
+
+                var output = new MemoryStream();
+                using (var verify = Wrapper(home, Commands.Verify))
+                using (var input = File.OpenRead(dataFile + ".asc"))
+                {
+                    verify.Execute(input, output);
+                }
+                output.Position = 0;
+                Assert.Equal("Signed by Alice\n", new StreamReader(output).ReadToEnd());
+            }
+        }
+
+        [Fact]
+        public void ExecuteWithFileNameInput_ReleasesTheFile()
+        {
+            using (var home = new TempGpgHome())
+            {
+                string fpr = home.GenerateKey("Alice <alice@example.org>");
+                string dataFile = Path.Combine(home.Dir, "plain.txt");
+                File.WriteAllText(dataFile, "Hello from a file");
+
+                string armored;
+                using (var enc = Wrapper(home, Commands.Encrypt))
+                {
+                    enc.Recipients = new[] { fpr };
+                    enc.AsciiArmor = true;
+                    enc.Execute(out armored, 0, dataFile);
+                }
+                Assert.StartsWith("-----BEGIN PGP MESSAGE-----", armored);
+                using (new FileStream(dataFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            }
+        }
     }
 }
