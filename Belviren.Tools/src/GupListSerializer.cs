@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
 using Belviren.Tools.Logging;
@@ -113,7 +115,7 @@ namespace Belviren.Tools
           }
           else if (m_type == ESerializeType.EUnsafe)
           {
-            BinaryFormatter bf = new BinaryFormatter();
+            BinaryFormatter bf = new BinaryFormatter { Binder = new ListBinder() };
             while (fs.Position < fs.Length)
             {
               T tObj = bf.Deserialize(fs) as T;
@@ -131,6 +133,41 @@ namespace Belviren.Tools
         }
       }
       return true;
+    }
+
+    // Lets the BinaryFormatter rebuild only T and the types its serialized fields use; any other type named in the file is refused
+    private class ListBinder : SerializationBinder
+    {
+      private HashSet<Type> m_allowed = new HashSet<Type>();
+
+      public ListBinder()
+      {
+        Allow(typeof(T));
+      }
+
+      private void Allow(Type t)
+      {
+        if (t.IsArray)
+          Allow(t.GetElementType());
+        else if (m_allowed.Add(t))
+        {
+          foreach (Type arg in t.GetGenericArguments())
+            Allow(arg);
+          for (Type b = t; b != null; b = b.BaseType)
+            foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+              if (!f.IsNotSerialized)
+                Allow(f.FieldType);
+        }
+      }
+
+      public override Type BindToType(string assemblyName, string typeName)
+      {
+        string asm = new AssemblyName(assemblyName).Name;
+        foreach (Type t in m_allowed)
+          if (t.FullName == typeName && t.Assembly.GetName().Name == asm)
+            return t;
+        throw new SerializationException($@"Type {typeName} may not be read into a list of {typeof(T).Name}");
+      }
     }
   }
 }
