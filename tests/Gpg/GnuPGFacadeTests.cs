@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Belviren.GPG;
 using Xunit;
 
@@ -50,6 +51,31 @@ namespace Tests.Gpg
                 Assert.Contains(GnuPG.ListPublicKeys(), k => k.Fingerprint == fpr);
                 Assert.Contains(GnuPGKeyList.Instance().PublicKeys("alice@example.org"), k => k.Fingerprint == fpr);
             }
+        }
+
+        [Fact]
+        public void ParseArmoredBlock_KeepsArmorHeader()
+        {
+            var block = new PGPWhitespaceFixer.PgpBlock();
+            string armored = "-----BEGIN PGP MESSAGE-----\r\nVersion: Test 1\r\n\r\nAQID\r\n=Z2GT\r\n-----END PGP MESSAGE-----\r\n";
+            Assert.True(new PGPWhitespaceFixer.PgpParserComplicated().Parse(armored, block));
+            Assert.Contains("Version: Test 1", block.ToString());
+        }
+
+        [Fact]
+        public void DisposeWhileBackupRuns_SchedulesNoFurtherBackup()
+        {
+            Assert.NotNull(TestGpgConfig.Instance); // initialises the library the backup timer reads its settings from
+            var backup = new DataBackup(Path.GetTempPath(), "DisposeWhileBackupRuns", "Tests", new System.Version(1, 0));
+            backup.Set.SourceFolder = Path.GetTempPath();
+            backup.Set.FilesToBackup.Add("DisposeWhileBackupRuns.txt", false);
+            var completed = new ManualResetEvent(false);
+            backup.BackupStarted += (sender, e) => backup.Dispose();
+            backup.BackupCompleted += (sender, e) => completed.Set();
+            Assert.True(backup.Start(10));
+            Assert.True(completed.WaitOne(10 * 1000));
+            Thread.Sleep(500); // the completion handler goes on after raising BackupCompleted
+            Assert.False(backup.BackupTimer.Enabled);
         }
     }
 }

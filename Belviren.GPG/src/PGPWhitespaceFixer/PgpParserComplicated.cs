@@ -11,7 +11,7 @@ namespace PGPWhitespaceFixer
     public class PgpParserComplicated
     {
         char[] m_charToTrim = { ' ', ' ', '\t', '\n', '\r' };
-        string[] m_possibleHeaders = { "MESSAGE", "PUBLIC KEY BLOCK", "SIGNED MESSAGE", "PRIVATE KEY BLOCK", "SIGNATURE" };
+        string[] m_possibleHeaders = { "Version", "Comment", "MessageID", "Hash", "Charset" };
 
         /// <summary>
         /// Parses a PGP data block and sets the specified PgpBlock object to the extracted values.

@@ -456,9 +456,9 @@ namespace Belviren.GPG
                         return false;
                     }
                     Uri uri = new Uri(serverUri);
-                    // Only the hkps and https schemes are probed. Any other scheme returns false
-                    // without a request.
-                    if ((uri.Scheme != "hkps") && (uri.Scheme != "https"))
+                    // Only the hkp, hkps, http and https schemes are probed. Any other scheme
+                    // returns false without a request.
+                    if ((uri.Scheme != "hkps") && (uri.Scheme != "https") && (uri.Scheme != "hkp") && (uri.Scheme != "http"))
                     {
                         return false;
                     }

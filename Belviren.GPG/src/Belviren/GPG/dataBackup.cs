@@ -377,7 +377,7 @@ namespace Belviren.GPG {
             if (failed && !m_isBackupFailed) {
                 m_isBackupFailed = true;
                 Start(5*60*1000); // don't wait the full time for next try
-            } else {
+            } else if (!e.Cancelled) { // cancelled by Stop or Dispose: schedule no further backup
                 m_isBackupFailed = false;
                 Start();
             }
