@@ -244,13 +244,14 @@ internal sealed class KeyFetcher
                         return;
                     }
 
+                    // The counter is advanced for every key, with or without a progress
+                    // subscriber. With two keys, the progress events carry 1 and then 2.
+                    int counter = this.Counter + 1;
+                    this.Counter = counter;
+
                     // fire the "ContinuousInformation" event
                     if (ContinuousInformation != null)
                     {
-                        // The counter is advanced here, inside the subscriber check. With two
-                        // keys, the progress events carry 1 and then 2.
-                        int counter = this.Counter + 1;
-                        this.Counter = counter;
                         KeyListEventArgs contInfo = new KeyListEventArgs(counter, 0, m_cKeysToImport, m_cSuccessfulImports, m_cSuccessfulFingerprints, m_cSuccessfulKeyIds, false);
                         ContinuousInformation(this, contInfo);
                     }
@@ -267,10 +268,11 @@ internal sealed class KeyFetcher
             }
             catch (Exception exception)
             {
-                // Exceptions are logged and not rethrown, so RunWorkerCompleted never sees an
-                // Error. Finished then reports whatever the lists held when the exception
-                // occurred.
+                // Exceptions are logged and rethrown, so RunWorkerCompleted sees them as Error
+                // and Finished reports the run as not completed, like a cancelled one, with
+                // whatever the lists held when the exception occurred.
                 GupLogger.LogException(exception);
+                throw;
             }
 
             // A cancellation that arrives after the last check still marks the run as cancelled.
@@ -295,8 +297,9 @@ internal sealed class KeyFetcher
         // fire the "Finished" event
         if (Finished != null)
         {
-            // The cancelled flag is the e.Cancel value that SearchOnKeyServer set.
-            KeyListEventArgs fin = new KeyListEventArgs(this.Counter, 0, m_cKeysToImport, m_cSuccessfulImports, m_cSuccessfulFingerprints, m_cSuccessfulKeyIds, e.Cancelled);
+            // The cancelled flag is the e.Cancel value that SearchOnKeyServer set, or true when
+            // it ended with an exception.
+            KeyListEventArgs fin = new KeyListEventArgs(this.Counter, 0, m_cKeysToImport, m_cSuccessfulImports, m_cSuccessfulFingerprints, m_cSuccessfulKeyIds, e.Cancelled || e.Error != null);
             Finished(this, fin);
         }
     }

@@ -29,6 +29,7 @@ namespace Tests.KeyManagement
                 server.Start();
                 TestGpgConfig.Instance.PreferedKeyServer.TemporaryValue = "hkp://127.0.0.1:" + port;
                 string keyServer = TestGpgConfig.Instance.PreferedKeyServer;
+                Assert.True(new Belviren.GPG.KeyServer(keyServer, false).IsOnline()); // an hkp server is probed, too
                 string fpr = alice.GenerateKey("Alice <alice@example.org>");
                 TestGpgConfig.Use(alice);
                 string longKeyId = GnuPG.ListPublicKeys().Single().LongKeyID;
@@ -43,15 +44,26 @@ namespace Tests.KeyManagement
                 TestGpgConfig.Use(bob);
                 var fetcher = new KeyFetcher();
                 var finished = new ManualResetEvent(false);
-                fetcher.AddCompleted((sender, e) => finished.Set());
+                KeyListEventArgs result = null;
+                fetcher.AddCompleted((sender, e) => { result = e; finished.Set(); });
                 Assert.True(fetcher.StartFetch("alice@example.org", keyServer, searchHome.Dir));
                 Assert.True(finished.WaitOne(60 * 1000));
+                Assert.False(result.GetIsCancelled());
+                Assert.Equal(1, result.GetProcessedCount()); // counted without a progress subscriber
                 PrimaryKey found = Assert.Single(GnuPG.ListPublicKeys(searchHome.Dir));
                 Assert.Equal(fpr, found.Fingerprint);
 
                 // then imports it from the key server into the keyring
                 GnuPG.ImportPublicKeysFromServer(found.BestKeyId, out string message, keyServer);
                 Assert.Contains(GnuPG.ListPublicKeys(), k => k.Fingerprint == fpr);
+
+                // a fetch whose import fails (its home dir is taken by a file) is not reported as completed
+                string file = Path.GetTempFileName();
+                finished.Reset();
+                Assert.True(fetcher.StartFetch("alice@example.org", keyServer, file));
+                Assert.True(finished.WaitOne(60 * 1000));
+                File.Delete(file);
+                Assert.True(result.GetIsCancelled());
             }
             Directory.Delete(keyFolder, true);
         }

@@ -491,13 +491,13 @@ namespace Belviren.KeyManagement
                     }
 
                     bool multiple = keys.Count > 1;
-                    exportChoiceAnswer = DialogResult.None;
+                    exportChoiceAnswer = exportPrivateKeysOfSecPubKeyCombination && keys.Any(p => p.IsSecretKey) ? DialogResult.Yes : DialogResult.None;
                     // The choice dialog appears only when the caller passed false and at least one
                     // key has a secret part. Its Yes answer sets exportSecretKeys, which selects
                     // FingerprintWithSecInfo names and is also passed on as the secret-export
                     // flag; OK or no dialog leaves Keyid names and public export. When the caller
-                    // passes true, no dialog is shown and the answer stays None, so
-                    // exportSecretKeys is false below.
+                    // passes true, no dialog is shown and the answer is Yes if at least one key
+                    // has a secret part, as if the user had chosen it.
                     if (!exportPrivateKeysOfSecPubKeyCombination)
                     {
                         if (keys.Any(p => p.IsSecretKey))

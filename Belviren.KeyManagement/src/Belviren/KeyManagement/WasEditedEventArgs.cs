@@ -27,7 +27,7 @@ namespace Belviren.KeyManagement
         /// <summary>
         /// Gets or sets whether the entry was edited.
         /// </summary>
-        private bool IsEdited
+        public bool IsEdited
         {
             get
             {
