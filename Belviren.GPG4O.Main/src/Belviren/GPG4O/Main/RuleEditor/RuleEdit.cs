@@ -692,8 +692,8 @@ namespace Belviren.GPG4O.Main.RuleEditor
         {
             // Indices follow SetReiter's order. The key list is enabled, and keys are required, for
             // all items but the last.
-            listView2.Enabled = comboBox3.SelectedIndex < 3;
             _keyRequired = !(comboBox3.SelectedIndex == comboBox3.Items.Count - 1);
+            listView2.Enabled = _keyRequired;
             buttonSpeichern.Enabled = RuleIsValid();
             if (_formPainted)
             {
